@@ -1,0 +1,9 @@
+public sealed class FileContent
+{
+    public string FileName;
+    public byte[] Data;
+
+    public FileContent()
+    {
+    }
+}

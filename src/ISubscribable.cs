@@ -1,0 +1,13 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+public interface ISubscribable {
+
+	bool IsSubscribed();
+	/// <summary>
+	/// Callers should unsubscribe with the same delegate they subscribed.
+	/// </summary>
+	void Subscribe(Action<object> unload);
+	void Unsubscribe(Action<object> unloaded);
+}

@@ -1,0 +1,464 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+
+/// <summary>
+/// Snapshot of one design: the settings read from the host when it is created, plus a thumbnail
+/// with a clickable border. The thumbnail, border and tile copies exist only when the host had
+/// tiles.
+/// </summary>
+public sealed class PageView
+{
+    private IViewActions host;
+    public ColorPalette Layout;
+    public VisualKit.ArgbColor Tint;
+    public byte Opacity;
+    public int Dpi;
+    public SvgPath Margins;
+    public bool Selected;
+    public Galtevik.AngleType Rotation;
+    public Galtevik.AngleType Orientation;
+    public CloudSize Frame;
+    public string Caption;
+    public Triple<double, double, double> Offsets;
+    public DateTime Created;
+    public UIElement Content;
+    public EntryGroup Skin;
+    public SaveRequest State;
+    public Border Outline;
+    private PageData[] pages;
+    public VisualKit.BitmapCanvas Surface;
+
+    public PageView(IViewActions actions)
+    {
+        int num;
+        Animator tile;
+        PageData item;
+        double num2;
+        double num3;
+        int num4;
+        int num5;
+        float num6;
+        bool flag;
+        int[] numArray2;
+        Image image;
+        Image image2;
+        Border border;
+        // The creation time becomes the timestamp of the manifest entry in SaveArchive.
+        this.Created = DateTime.Now;
+        this.host = actions;
+        this.Frame = new CloudSize(this.host.GetCloudSize());
+        this.Layout = this.host.GetPalette();
+        this.Tint = this.host.GetTint();
+        this.Dpi = (int) this.host.GetDpi();
+        this.Opacity = (byte) this.host.GetOpacity();
+        this.Margins = this.host.GetMargins();
+        this.Selected = this.host.GetSelected();
+        this.Rotation = this.host.GetRotation();
+        this.Orientation = this.host.GetOrientation();
+        this.Caption = this.host.GetCaption();
+        this.Content = null;
+        // The active entry group is captured so that Render can make it active again.
+        this.Skin = EntryRegistry.GetInstance().ActiveGroup;
+        if (this.host.GetTiles() == null)
+        {
+            // With no tiles, no thumbnail or border is built. Render then does nothing, and
+            // CollectResources and BuildManifest cannot iterate a null array.
+            this.pages = null;
+        }
+        else
+        {
+            // Tile fields are copied into PageData, so later edits to the live tiles do not change
+            // this snapshot.
+            this.pages = new PageData[this.host.GetTiles().Length];
+            for (num = 0; num < this.host.GetTiles().Length; num++)
+            {
+                tile = this.host.GetTiles()[num];
+                item = new PageData {
+                    Title = tile.Title,
+                    Weight = tile.Weight,
+                    Spans = tile.Spans,
+                    Anchor = tile.Anchor,
+                    Align = tile.Align,
+                    Note = tile.Note,
+                    Tier = tile.Tier,
+                    Hint = tile.Hint,
+                    Pinned = tile.Pinned,
+                    OffsetX = !tile.Position.HasValue ? 0 : tile.Position.Value.X,
+                    OffsetY = !tile.Position.HasValue ? 0 : tile.Position.Value.Y,
+                    Rank = tile.Rank,
+                    Accent = tile.Accent,
+                    Scale = tile.Scale,
+                    Resource = tile.Resource,
+                    Label = tile.Label
+                };
+                this.pages[num] = item;
+            }
+            // Both ratios compare the host size with the default thumbnail edge, 150.
+            num2 = ((double) this.host.GetWidth()) / ((double) PageHistory.DefaultSize());
+            num3 = ((double) this.host.GetHeight()) / ((double) PageHistory.DefaultSize());
+            // The larger ratio fixes the scale, so the whole design fits inside 150x150 with its
+            // aspect kept. Example: 600x300 gives ratios 4 and 2, so the thumbnail is 150x75 and
+            // the canvas is drawn at 1/4 scale.
+            if (num2 < num3)
+            {
+                num5 = PageHistory.DefaultSize();
+                num4 = (int) Math.Floor((double) (((double) this.host.GetWidth()) / num3));
+            }
+            else
+            {
+                num4 = PageHistory.DefaultSize();
+                num5 = (int) Math.Floor((double) (((double) this.host.GetHeight()) / num2));
+            }
+            num6 = (float) Math.Max(num2, num3);
+            this.Surface = new VisualKit.BitmapCanvas(num4, num5);
+            // The canvas is taken out of its panel only if it is attached, and put back
+            // afterwards. The flag ensures an unattached canvas is never added to the panel.
+            flag = (this.host.GetCanvas() != null) && (this.host.GetCanvas().Parent != null);
+            if (flag)
+            {
+                this.host.GetHostPanel().Children.Remove(this.host.GetCanvas());
+            }
+            numArray2 = this.Surface.GetPixels();
+            // Every pixel is painted with the tint first, so areas the canvas does not cover show
+            // the design's tint.
+            ClientHelpers.FillRange<int>(numArray2, 0, this.Surface.PixelWidth() * this.Surface.PixelHeight(), this.Tint.ToArgbInt());
+            this.Surface.Invalidate();
+            this.Surface.Render(this.host.GetCanvas(), new VisualKit.TransformBuilder().Scale(1f / num6, 1f / num6));
+            if (flag)
+            {
+                this.host.GetHostPanel().Children.Add(this.host.GetCanvas());
+            }
+            image = new Image();
+            image.Width = num4;
+            image.Height = num5;
+            image.Source = this.Surface.Bitmap;
+            image.HorizontalAlignment = HorizontalAlignment.Center;
+            image.VerticalAlignment = VerticalAlignment.Center;
+            image2 = image;
+            border = new Border {
+                BorderBrush = new SolidColorBrush(Colors.Black),
+                BorderThickness = new Thickness(1.0),
+                Child = image2,
+                Tag = this
+            };
+            // The border carries this view in Tag, so click handlers can find which snapshot was
+            // picked.
+            this.Outline = border;
+            this.Outline.MouseEnter += OnOutlineMouseEnter;
+            this.Outline.MouseLeave += delegate (object sender, MouseEventArgs b) {
+                // Leaving the border restores its idle look. A snapshot whose save request is in
+                // the Neon state keeps a thick red outline; all others return to a thin black one.
+                bool flag1 = (this.State != null) && (this.State.State == SaveRequest.SaveState.Neon);
+                int thickness = flag1 ? 5 : 1;
+                Color color = flag1 ? Colors.Red : Colors.Black;
+                (sender as Border).BorderThickness = new Thickness((double) thickness);
+                (sender as Border).BorderBrush = new SolidColorBrush(color);
+            };
+            // Clicking a thumbnail cancels pending work and hands this snapshot to the host, then
+            // resets the background to the default settings.
+            this.Outline.MouseLeftButtonUp += delegate (object sender, MouseButtonEventArgs b) {
+                this.host.CancelPending();
+                this.host.ClearItemCollection(((Border) sender).Tag as PageView);
+                CloudEditorPage.Instance.ApplyBackground(BackgroundSettings.Default);
+            };
+            CloudEditorPage.Instance.AddElement(this.Outline);
+        }
+        // This runs even when there are no tiles, so the host always receives the new view.
+        this.host.SetItemCollection(this);
+        CloudEditorPage.Instance.ShowFirstStep();
+    }
+
+    private static void OnOutlineMouseEnter(object sender, MouseEventArgs e)
+    {
+        (sender as Border).BorderThickness = new Thickness(5.0);
+        (sender as Border).BorderBrush = new SolidColorBrush(Colors.Black);
+    }
+
+    /// <summary>
+    /// Writes the current view, or a fresh snapshot if there is none, as a compressed manifest
+    /// entry. It then adds one entry per distinct resource that has image data to store.
+    /// </summary>
+    public void SaveArchive(Stream output, bool embedAll)
+    {
+        Archive file = Archive.Open(output, FileAccess.ReadWrite);
+        MemoryStream stream = new MemoryStream();
+        PageView view = this.host.GetCurrentView();
+        if (view == null)
+        {
+            view = new PageView(this.host);
+        }
+        new BinaryWriter(stream).Write(view.Serialize(embedAll));
+        // The stream is rewound so AddEntry reads the bytes just written rather than starting at
+        // the end.
+        stream.Seek((long) 0L, SeekOrigin.Begin);
+        file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018559), stream, view.Created, null);
+        stream.Close();
+        Dictionary<string, GlyphSpec> obj2 = this.CollectResources();
+        Dictionary<string, GlyphSpec>.Enumerator enumerator = obj2.GetEnumerator();
+        while (enumerator.MoveNext())
+        {
+            byte[] bufferBase64;
+            GlyphSpec spec = enumerator.Current.Value;
+            // This condition must match the one in BuildManifest, so every resource the manifest
+            // lists as stored has its own entry in the archive.
+            if ((spec.kind == GlyphSpec.SourceKind.Image) || (embedAll && (spec.data != null)))
+            {
+                bufferBase64 = spec.data;
+                // A resource chosen for embedding with no bytes stops the save with an exception.
+                // The archive is not closed on this path.
+                if ((bufferBase64 == null) || (bufferBase64.Length == 0))
+                {
+                    throw new Exception(StringTable.Get(-1127018513));
+                }
+                file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018750) + spec.label, new MemoryStream(bufferBase64), DateTime.Now, null);
+            }
+        }
+        file.Close();
+    }
+
+    /// <summary>
+    /// Returns the manifest as a 4-byte header followed by the encoded bytes. Each byte i gets i*i
+    /// mod 256 added, and is written at a position rotated by a start offset derived from the
+    /// length.
+    /// </summary>
+    public byte[] Serialize(bool embedAll)
+    {
+        string str = this.BuildManifest(embedAll);
+        // The buffer is sized at three bytes per character, enough for the encoded text of
+        // characters below U+10000. Only the bytes written are copied out.
+        byte[] array = new byte[str.Length * 3];
+        MemoryStream stream = new MemoryStream(array, true);
+        StreamWriter writer = new StreamWriter(stream) {
+            NewLine = StringTable.Get(-1127011719)
+        };
+        writer.Write(str);
+        writer.Flush();
+        byte[] dst = new byte[stream.Position];
+        Array.Copy(array, 0, dst, 0, (int) stream.Position);
+        writer.Close();
+        int num = dst.Length;
+        // Worked example for 8 encoded bytes: 64*3.733 = 238.9, truncated to 238; 238 % 4 = 2; 2 +
+        // 8/4 = 4. Writing therefore starts at data slot 4 and wraps to 0 after slot 7.
+        int length = Math.Abs((int) Math.Abs(num * num * 3.733) % (num / 2) + num / 4);
+        byte[] buffer3 = new byte[num + 4];
+        buffer3[0] = 0x54;
+        buffer3[1] = 0x56;
+        buffer3[2] = 0;
+        buffer3[3] = 1;
+        int num5 = length;
+        for (int i = 0; i < num; i++)
+        {
+            int num7 = (i * i) % 0x100;
+            buffer3[num5 + 4] = (byte) ((dst[i] + num7) % 0x100);
+            // The write position wraps to 0 at the data length, so each of the num slots after the
+            // header is filled exactly once.
+            if ((num5 = num5 + 1) == num)
+            {
+                num5 = 0;
+            }
+        }
+        return buffer3;
+    }
+
+    /// <summary>
+    /// Distinct resources used by the tiles, keyed by name. The first tile using a name supplies
+    /// its spec.
+    /// </summary>
+    public Dictionary<string, GlyphSpec> CollectResources()
+    {
+        Dictionary<string, GlyphSpec> dictionary = new Dictionary<string, GlyphSpec>();
+        foreach (PageData page in this.pages)
+        {
+            GlyphSpec spec = page.Resource;
+            if (!dictionary.ContainsKey(spec.GetName()))
+            {
+                dictionary.Add(spec.GetName(), spec);
+            }
+        }
+        return dictionary;
+    }
+
+    /// <summary>
+    /// Builds the text manifest: orientation, margins, palette, background, frame, caption,
+    /// attributes, resources, then one line per tile. The order here is the order of the output.
+    /// </summary>
+    public string BuildManifest(bool embedAll)
+    {
+        Dictionary<string, GlyphSpec> dictionary = this.CollectResources();
+        VisualKit.ArgbColor background = this.Layout.background.ToColor();
+        // Substring(1) drops the first character of the hex form before it is written.
+        string path = background.ToHex8().Substring(1);
+        ColorPalette.ColorCode data = new ColorPalette.ColorCode(this.host.GetBackgroundColor());
+        string str2 = data.ToCode();
+        string str3 = StringTable.Get(-1127011567);
+        str3 = str3 + StringTable.Get(-1127018731);
+        str3 = str3 + StringTable.Get(-1127018693) + FrameworkExtensions.ToLabel(this.Orientation) + StringTable.Get(-1127018682);
+        str3 = str3 + StringTable.Get(-1127018657) + this.Margins.Name + StringTable.Get(-1127018682);
+        str3 = str3 + StringTable.Get(-1127018646);
+        str3 = str3 + this.Layout.name;
+        str3 = str3 + StringTable.Get(-1127010547) + path;
+        foreach (ColorPalette.ColorCode data2 in this.Layout.colors)
+        {
+            str3 = str3 + StringTable.Get(-1127010547) + data2.ToCode();
+        }
+        str3 = str3 + StringTable.Get(-1127018682);
+        str3 = str3 + StringTable.Get(-1127018633) + str2 + StringTable.Get(-1127018682);
+        str3 = str3 + StringTable.Get(-1127018849) + this.Frame.GetWidth() + StringTable.Get(-1127010547) + this.Frame.GetHeight() + StringTable.Get(-1127018841) + this.Frame.GetUnit() + StringTable.Get(-1127018682);
+        str3 = str3 + StringTable.Get(-1127018817) + VisualKit.Escape(this.Caption) + StringTable.Get(-1127018682);
+        foreach (Pair2<string, string> pair in this.host.GetAttributes())
+        {
+            str3 = str3 + StringTable.Get(-1127018803) + VisualKit.Escape(pair.GetFirst()) + StringTable.Get(-1127018788) + VisualKit.Escape(pair.GetFirst()) + StringTable.Get(-1127018682);
+        }
+        foreach (KeyValuePair<string, GlyphSpec> pair2 in dictionary)
+        {
+            GlyphSpec spec = pair2.Value;
+            // A resource is listed either as stored in the archive or by its source name or
+            // typeface id. Which form is used depends on the same test SaveArchive uses.
+            if ((spec.kind == GlyphSpec.SourceKind.Image) || (embedAll && (spec.data != null)))
+            {
+                str3 = str3 + StringTable.Get(-1127018800) + spec.label + StringTable.Get(-1127018761);
+            }
+            else if (spec.kind == GlyphSpec.SourceKind.Text)
+            {
+                str3 = str3 + StringTable.Get(-1127018995) + spec.sourceName + StringTable.Get(-1127018761);
+            }
+            else if (spec.kind == GlyphSpec.SourceKind.Colors)
+            {
+                str3 = str3 + StringTable.Get(-1127018995) + spec.typeface.Id.ToString() + StringTable.Get(-1127018761);
+            }
+            else if (spec.kind == GlyphSpec.SourceKind.Links)
+            {
+                str3 = str3 + StringTable.Get(-1127018995) + spec.typeface.Id.ToString() + StringTable.Get(-1127018761);
+            }
+        }
+        foreach (PageData page in this.pages)
+        {
+            // Each tile line holds title, offsets, rank, scale, accent, weight and resource name.
+            // The note is appended only when present.
+            str3 = str3 + StringTable.Get(-1126998009) + page.Title + StringTable.Get(-1127018984) + page.OffsetX + StringTable.Get(-1127010547) + page.OffsetY + StringTable.Get(-1127010547) + page.Rank + StringTable.Get(-1127010547) + page.Scale + StringTable.Get(-1127010547) + page.Accent.ToHex8().Substring(1) + StringTable.Get(-1127010547) + page.Weight + StringTable.Get(-1127010547) + page.Resource.GetName();
+            if (page.Note != null)
+            {
+                str3 = str3 + StringTable.Get(-1127018991) + page.Note;
+            }
+            str3 = str3 + StringTable.Get(-1127018682);
+        }
+        return (str3 + StringTable.Get(-1127011543));
+    }
+
+    /// <summary>
+    /// Restores this snapshot into the host. It does nothing when the snapshot has no tiles or the
+    /// host reports ready.
+    /// </summary>
+    public void Render()
+    {
+        if (this.pages == null)
+        {
+            return;
+        }
+        IViewActions actions = this.host;
+        if (actions.IsReady())
+        {
+            return;
+        }
+        this.host.SetItemCollection(this);
+        if ((this.State != null) && (this.State.State == SaveRequest.SaveState.Neon))
+        {
+            CloudEditorPage.Instance.ShowSecondStep();
+        }
+        else
+        {
+            CloudEditorPage.Instance.ShowFirstStep();
+        }
+        // Host options, colours, palette and angles are applied before tiles are rebuilt, so the
+        // new tiles are laid out under the restored settings.
+        this.host.PrepareRestore();
+        this.host.ApplyOptions(this.Frame, this.Margins, this.Selected, false);
+        // The alpha comes from the host's current opacity, not the opacity stored in this
+        // snapshot.
+        Color fromArgb = Color.FromArgb((byte) this.host.GetOpacity(), this.Tint.Red, this.Tint.Green, this.Tint.Blue);
+        this.host.ResetScaleMode((VisualKit.ArgbColor) fromArgb);
+        this.host.GetCanvas().Background = new SolidColorBrush((Color) this.host.GetBackgroundColor());
+        this.host.SetImageSource(this.Layout);
+        this.host.SetAngleType(this.Rotation);
+        this.host.ResetAngleType(this.Orientation);
+        if (this.Skin != null)
+        {
+            EntryRegistry.GetInstance().SetActiveGroup(this.Skin);
+        }
+        Animator[] tiles = new Animator[this.pages.Length];
+        int num = 0;
+        foreach (PageData page in this.pages)
+        {
+            PointD? nullable = null;
+            if ((page.OffsetX != 0) || (page.OffsetY != 0))
+            {
+                nullable = new PointD { X = page.OffsetX, Y = page.OffsetY };
+            }
+            Animator animator = new Animator {
+                Rank = page.Rank,
+                Title = page.Title,
+                Accent = page.Accent,
+                Scale = (int) page.Scale,
+                Resource = page.Resource,
+                Position = null,
+                TargetPosition = nullable,
+                Index = num + 1,
+                Weight = page.Weight,
+                Spans = page.Spans,
+                Anchor = page.Anchor,
+                Align = page.Align,
+                Note = page.Note,
+                Tier = page.Tier,
+                Hint = page.Hint,
+                Pinned = page.Pinned,
+                Owner = this.host,
+                Label = page.Label
+            };
+            tiles[num++] = animator;
+        }
+        this.host.ClearTiles();
+        if (this.host.GetTileHistory() != null)
+        {
+            // The outgoing tiles are recorded in the tile history before the layout is replaced.
+            this.host.GetTileHistory().Add(this.host.GetTileSnapshot());
+        }
+        this.host.SetLayout(this.host.GetTilesFiltered(tiles, true));
+        this.host.Validate();
+        num = 0;
+        while (num < this.pages.Length)
+        {
+            Animator animator2 = tiles[num];
+            animator2.MoveTo(animator2.TargetPosition, true);
+            num++;
+        }
+        this.host.GetLayout().Arrange();
+        this.host.GetLayout().UpdateBounds();
+        this.host.Redraw();
+        this.host.SetFlags(false, true);
+    }
+
+    public sealed class PageData
+    {
+        public string Title;
+        public int OffsetX;
+        public int OffsetY;
+        public int Rank;
+        public int Weight;
+        public int Spans;
+        public Pair2<double, double>? Anchor;
+        public VisualKit.ArgbColor? Align;
+        public string Note;
+        public int? Tier;
+        public string Hint;
+        public VisualKit.ArgbColor Accent;
+        public double Scale;
+        public GlyphSpec Resource;
+        public string Label;
+        public bool Pinned;
+    }
+}

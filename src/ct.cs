@@ -1,0 +1,652 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Linq;
+using System.Windows;
+using System.Windows.Ink;
+using System.Windows.Media;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Media.Effects;
+using System.Windows.Shapes;
+using System.Windows.Browser;
+using Path = System.Windows.Shapes.Path;
+
+public sealed partial class VectorFont
+{
+  private FontData fontData;
+  private static PointCombiner addPointCache;
+
+  public VectorFont(string svgDoc) //Ctor
+  {
+    XmlReaderSettings settings = new XmlReaderSettings();
+    settings.DtdProcessing = DtdProcessing.Ignore;
+    XmlReader reader = XmlReader.Create(new StringReader(svgDoc), settings);
+    try
+    {
+      var elementHierarchy = new Stack<string>();
+      string elementName = null, namePath = null;
+      int depth = 0, glyphCount = 0;
+      FontData svgFile = new FontData();
+      while(reader.Read())
+      {
+        switch(reader.NodeType)
+        {
+          case XmlNodeType.Element:
+            elementName = reader.Name.ToLower();
+            elementHierarchy.Push(elementName);
+            depth++;
+            // The slash-joined path of element names is what the branches below match against, so
+            // only direct svg/font children are read.
+            namePath = (depth == 1) ? elementName : namePath + '/' + elementName;
+            if(namePath == "svg/font")
+            {
+              var defaultAdvX = double.Parse(reader.GetAttribute("horiz-adv-x"));
+              svgFile.defaultAdvance = defaultAdvX;
+              svgFile.familyName = reader.GetAttribute("id");
+            }
+            else if(namePath == "svg/font/font-face")
+            {
+              var unitsPerEm = double.Parse(reader.GetAttribute("units-per-em"));
+              var ascent = reader.GetAttribute("ascent"); //nullable
+              var descent = reader.GetAttribute("descent"); //nullable
+              svgFile.metrics.emSize = unitsPerEm;
+              svgFile.metrics.displayName = reader.GetAttribute("font-family");
+              svgFile.metrics.tag = reader.GetAttribute(StringTable.Get(-1127006292));
+              svgFile.metrics.baseline = (ascent == null) ? null : (double?)double.Parse(ascent);
+              svgFile.metrics.descent = (descent == null) ? null : (double?)double.Parse(descent);
+              svgFile.metrics.notes = reader.GetAttribute("font-stretch");
+            }
+            else if(namePath == "svg/font/missing-glyph")
+            {
+              var advX = reader.GetAttribute("horiz-adv-x"); //nullable
+              svgFile.defaultGlyph.advance = (advX == null) ? null : (double?)double.Parse(advX);
+              svgFile.defaultGlyph.pathData = reader.GetAttribute("d");
+            }
+            else if(namePath == "svg/font/glyph")
+            {
+              var strGlyph = reader.GetAttribute("unicode");
+              if(strGlyph != null)
+              {
+                // Only the first character of the unicode attribute is used, so ligature glyphs
+                // map to their leading character.
+                char glyph = strGlyph[0];
+                var advX = reader.GetAttribute("horiz-adv-x"); //nullable
+                var data = new Glyph()
+                {
+                  character = glyph,
+                  name = reader.GetAttribute(StringTable.Get(-1127006438)),
+                  advance = (advX == null) ? null : (double?)double.Parse(advX),
+                  pathData = reader.GetAttribute("d"),
+                };
+                // When two glyphs share a first character, the first one in the file wins.
+                if(!svgFile.glyphs.ContainsKey(glyph))
+                {
+                  svgFile.glyphs.Add(glyph, data);
+                  glyphCount++;
+                }
+              }
+            }
+            // Self-closing elements produce no EndElement node, so the stack and path are unwound
+            // here instead.
+            if(reader.IsEmptyElement)
+            {
+              elementHierarchy.Pop();
+              depth--;
+              // Dropping the last name and its slash restores the parent's path.
+              namePath = (depth == 0) ? null : namePath.Substring(0, namePath.Length - elementName.Length - 1);
+              elementName = (depth == 0) ? null : elementHierarchy.Peek();
+            }
+            break;
+
+          case XmlNodeType.EndElement:
+            elementHierarchy.Pop();
+            depth--;
+            namePath = (depth == 0) ? null : namePath.Substring(0, namePath.Length - elementName.Length - 1);
+            elementName = (depth == 0) ? null : elementHierarchy.Peek();
+            break;
+
+          case XmlNodeType.Attribute:
+          case XmlNodeType.Text:
+            break;
+        }
+      }
+      this.fontData = svgFile;
+    }
+    finally
+    {
+      if(reader != null) ((IDisposable)reader).Dispose();
+    }
+  }
+
+  public string GetFamilyName()
+  { 
+    if(fontData == null) return null;
+    if(fontData.metrics.displayName != null)
+      return fontData.metrics.displayName;
+    return fontData.familyName;
+  }
+
+  public double GetScale()
+  {
+    if(fontData == null) return 0;
+    double ascent = fontData.metrics.baseline.GetValueOrDefault();
+    double unitsPerEm = fontData.metrics.emSize;
+    // A font with no em size gives 0 instead of dividing by zero; a missing ascent also gives 0.
+    if(unitsPerEm == 0) return 0;
+    return ascent / unitsPerEm;
+  }
+
+  public double GetGlyphAdvance(char c)
+  {
+    // Characters not in the font fall back to the missing-glyph entry, and a missing advance falls
+    // back to the font-wide default.
+    Glyph data = (fontData.glyphs.ContainsKey(c)) ? fontData.glyphs[c] : fontData.defaultGlyph;
+    double advX = data.advance.GetValueOrDefault(fontData.defaultAdvance);
+    return advX;
+  }
+
+  public string GetGlyphPath(char c)
+  {
+    Glyph data = (fontData.glyphs.ContainsKey(c)) ? fontData.glyphs[c] : fontData.defaultGlyph;
+    return data.pathData;
+  }
+
+  public double GetFontSize()
+  {
+    return fontData.metrics.emSize;
+  }
+
+  public Triple<Path, VisualKit.DoubleSize, double> CreateTextPath(string text, Color color)
+  {
+    if(fontData == null) throw new Exception();
+    var pathFigures = new PathFigureCollection();
+
+    // Ascent is the distance from the top to the first baseline; each new line moves the baseline
+    // down by ascent minus descent, with descent being negative below the baseline.
+    double totalAscents = fontData.metrics.baseline.GetValueOrDefault();
+    double descent = fontData.metrics.descent.GetValueOrDefault();
+    double totalDescents = totalAscents - descent;
+    VisualKit.DoublePoint origin = new VisualKit.DoublePoint(0, totalAscents);
+
+    if(addPointCache == null)
+    {
+      addPointCache = AddPoint;
+    }
+    PointCombiner cachedAddPoint = addPointCache;
+
+    double overallWidth = 0;
+    double currWidth = 0;
+    // One slot per character plus one is enough because there are at most text.Length newlines and
+    // so at most text.Length+1 lines.
+    double[] lineWidths = new double[text.Length + 1];
+    int line = 0;
+    foreach(char c in text)
+    {
+      if(c == '\n')
+      {
+        lineWidths[line++] = currWidth;
+        currWidth = 0;
+        origin.Y += totalDescents;
+      }
+      else
+      {
+        Glyph data = (fontData.glyphs.ContainsKey(c)) ? fontData.glyphs[c] : fontData.defaultGlyph;
+        double advX = data.advance.GetValueOrDefault(fontData.defaultAdvance);
+        currWidth += advX;
+        if(overallWidth < currWidth) overallWidth = currWidth;
+      }
+    }
+    lineWidths[line++] = currWidth;
+    // The height runs from the top to the last baseline plus the depth below it; with ascent 800,
+    // descent -200 and two lines that is 800+1000+200 = 2000.
+    VisualKit.DoubleSize rect = new VisualKit.DoubleSize(overallWidth, origin.Y - descent);
+    origin = new VisualKit.DoublePoint(0, totalAscents);
+    line = 0;
+    // Each line is centred horizontally inside the widest line; this second pass must match the
+    // first pass so the stored widths line up with the lines.
+    origin.X = (overallWidth - lineWidths[line++]) / 2;
+    foreach(char c in text)
+    {
+      if(c == '\n')
+      {
+        origin.X = (overallWidth - lineWidths[line++]) / 2;
+        origin.Y += totalDescents;
+      }
+      else
+      {
+        Glyph data = (fontData.glyphs.ContainsKey(c)) ? fontData.glyphs[c] : fontData.defaultGlyph;
+        double advX = data.advance.GetValueOrDefault(fontData.defaultAdvance);
+        // Glyphs with no outline, such as a space, still move the pen by their advance.
+        PathFigureCollection glyphFigures = data.GetFigures();
+        if(glyphFigures != null)
+        {
+          foreach(PathFigure figure in glyphFigures)
+          {
+            PathFigure pathFigure = new PathFigure()
+            {
+              IsClosed = figure.IsClosed,
+              IsFilled = figure.IsFilled,
+              StartPoint = cachedAddPoint(figure.StartPoint, (Point)origin),
+              Segments = new PathSegmentCollection(),
+            };
+            pathFigures.Add(pathFigure);
+            foreach(PathSegment segment in figure.Segments)
+            {
+              if(segment is ArcSegment)
+              {
+                var ar = FrameworkExtensions.CastOrThrow<ArcSegment>(segment);
+                pathFigure.Segments.Add(new ArcSegment()
+                {
+                  IsLargeArc = ar.IsLargeArc,
+                  Point = cachedAddPoint(ar.Point, (Point)origin),
+                  RotationAngle = ar.RotationAngle,
+                  Size = ar.Size,
+                  SweepDirection = ar.SweepDirection,
+                });
+              }
+              else if(segment is LineSegment)
+              {
+                var ls = FrameworkExtensions.CastOrThrow<LineSegment>(segment);
+                pathFigure.Segments.Add(new LineSegment()
+                {
+                  Point = cachedAddPoint(ls.Point, (Point)origin),
+                });
+              }
+              else if(segment is BezierSegment)
+              {
+                var bs = FrameworkExtensions.CastOrThrow<BezierSegment>(segment);
+                pathFigure.Segments.Add(new BezierSegment()
+                {
+                  Point1 = cachedAddPoint(bs.Point1, (Point)origin),
+                  Point2 = cachedAddPoint(bs.Point2, (Point)origin),
+                  Point3 = cachedAddPoint(bs.Point3, (Point)origin),
+                });
+              }
+              else if(segment is QuadraticBezierSegment)
+              {
+                var qbs = FrameworkExtensions.CastOrThrow<QuadraticBezierSegment>(segment);
+                pathFigure.Segments.Add(new QuadraticBezierSegment()
+                {
+                  Point1 = cachedAddPoint(qbs.Point1, (Point)origin),
+                  Point2 = cachedAddPoint(qbs.Point2, (Point)origin),
+                });
+              }
+              else
+              {
+                // Only arc, line, cubic and quadratic segments are copied; any other segment type
+                // stops the build.
+                throw new Exception();
+              }
+            }
+          }
+        }
+        origin.X += advX;
+      }
+    }
+    Path path = new Path()
+    {
+      Fill = new SolidColorBrush(color),
+      Data = new PathGeometry()
+      {
+        Figures = pathFigures,
+        FillRule = FillRule.Nonzero,
+      },
+      Tag = new Pair2<Size, double>((Size)rect, fontData.metrics.emSize),
+    };
+    path.RenderTransform = new ScaleTransform()
+    {
+      ScaleX = 1,
+      ScaleY = 1,
+      CenterX = 0,
+      CenterY = 0,
+    };
+    return new Triple<Path, VisualKit.DoubleSize, double>(path, rect, fontData.metrics.emSize);
+  }
+
+  private static void setSvgTextColor(FrameworkElement elem, VisualKit.ArgbColor color)
+  {
+    var path = FrameworkExtensions.CastOrThrow<Path>(FrameworkExtensions.CastOrThrow<Canvas>(elem).Children[0]);
+    path.Fill = new SolidColorBrush((Color)color);
+  }
+
+  public static Size GetScaledSize(VisualKit.ElementWrapper textInfo, float size)
+  {
+    var elem = FrameworkExtensions.CastOrThrow<Path>(FrameworkExtensions.CastOrThrow<Canvas>(textInfo.Element).Children[0]);
+    Pair2<Size, double> rectUnits = (Pair2<Size, double>)elem.Tag;
+    Size rect = rectUnits.GetFirst();
+    double units = rectUnits.GetSecond();
+    // The layout is in font units, so scaling by size/units turns it into pixels; a 2000x1000
+    // layout at 1000 units and size 50 gives 100x50.
+    double scale = size / units;
+    return new Size(rect.Width * scale, rect.Height * scale);
+  }
+
+  private static Point AddPoint(Point point1, Point point2)
+  {
+    // Glyph outlines use a y-up axis, so y is subtracted to flip them into screen space where y
+    // grows downward.
+    return new Point(point2.X + point1.X, point2.Y - point1.Y);
+  }
+
+  internal sealed class FontData
+  {
+    internal string familyName;
+    internal double defaultAdvance;
+    internal FontMetrics metrics;
+    internal Glyph defaultGlyph;
+    internal Dictionary<char, Glyph> glyphs = new Dictionary<char, Glyph>();
+  }
+
+  internal struct FontMetrics
+  {
+    internal string displayName;
+    internal double emSize;
+    internal string tag;
+    internal double? baseline;
+    internal double? descent;
+    internal string notes;
+  }
+
+  internal partial struct Glyph
+  {
+    internal char character;
+    internal double? advance;
+    internal string name;
+    internal string pathData;
+    private bool figuresBuilt;
+    internal PathFigureCollection figures;
+  }
+
+  private delegate Point PointCombiner(Point p0, Point p1);
+}
+
+public sealed partial class GlyphSpec
+{
+  public SourceKind kind;
+  public string sourceName; 
+  public byte[] data; 
+  public VisualKit.FontSettings typeface; 
+  public string label; 
+  public bool isInline;
+
+  public VectorFont font;
+  public VectorFont fallbackFont;
+
+  public bool isVisible = true;
+  public bool isEnabled = true;
+
+  public GlyphSpec
+  (
+    string sourceName, 
+    byte[] data, 
+    VisualKit.FontSettings typeface,
+    bool isInline,
+    VectorFont font
+  )
+  {
+    this.sourceName = sourceName;
+    this.data = data;
+
+    this.isInline = isInline;
+
+    if(font != null)
+    {
+      this.font = font;
+      // A vector font needs a family name, since GetName returns it.
+      if(this.font.GetFamilyName() == string.Empty || this.font.GetFamilyName() == null) 
+        throw new Exception();
+      kind = SourceKind.Vector;
+    }
+    else if(this.sourceName != null)
+    {
+      kind = SourceKind.File;
+    }
+    else if(this.data != null)
+    {
+      kind = SourceKind.Data;
+    }
+    else
+    {
+      // A family name holding '#' points at a font inside a file, as in file#Family; GetName keeps
+      // only the part after the '#'.
+      kind = (typeface.Family.ToString().Contains("#")) ? SourceKind.Embedded : SourceKind.Installed;
+    }
+    this.typeface = typeface;
+    if(typeface == null && this.font == null)
+    {
+      throw new Exception(StringTable.Get(-1127020408));
+    }
+  }
+
+  public bool IsReady()
+  {
+    return isVisible && isEnabled;
+  }
+
+  public bool HasFont()
+  {
+    return font != null;
+  }
+
+  public string GetName()
+  {
+    if(HasFont())
+    {
+      return font.GetFamilyName();
+    }
+    string str = typeface.Family.ToString();
+    int i = str.IndexOf('#');
+    if(i != -1)
+    {
+      str = str.Substring(i + 1);
+    }
+    return str;
+  }
+
+  public static Triple<double, int, int> MeasureInk(VisualKit.IDirtyRenderable c, int outsize, int inresolution)
+  {
+    c.FontSize((float)outsize);
+    int w = (int)Math.Ceiling(c.ActualWidth);
+    int h = (int)Math.Ceiling(c.ActualHeight);
+    if(inresolution == 0)
+    {
+      inresolution = Animator.GetResolution(outsize);
+    }
+    VisualKit.IRenderable dc = c;
+    // A margin of outsize pixels on every side leaves room for the dilation to spread ink without
+    // clipping.
+    int imageWidth = w + 2 * outsize;
+    int imageHeight = h + 2 * outsize;
+    var bitmap = new VisualKit.BitmapCanvas(imageWidth, imageHeight);
+    dc.DrawTo(bitmap, new VisualKit.TransformBuilder().Translate((float)outsize, (float)outsize), true);
+    var pixels = bitmap.ReadPixels();
+    // Dilation widens each inked pixel, so the count below measures ink plus spacing, not the bare
+    // glyph area.
+    ClientHelpers.DilateBitmask(pixels, imageWidth, imageHeight, inresolution, inresolution);
+    bitmap.GetWidth();
+    bitmap.GetHeight();
+    var nCount = 0;
+    var minX = int.MaxValue;
+    var maxX = int.MinValue;
+    var minY = int.MaxValue;
+    var maxY = int.MinValue;
+    for(int y = 0, j = 0; y < imageHeight; y++)
+    {
+      var containsValidPixel = false;
+      for(int x = 0; x < imageWidth; x++, j++)
+      {
+        if(pixels[j] != 0)
+        {
+          nCount++;
+          containsValidPixel = true;
+          if(minX > x) minX = x;
+          if(maxX < x) maxX = x;
+        }
+      }
+      if(containsValidPixel)
+      {
+        if(minY > y) minY = y;
+        if(maxY < y) maxY = y;
+      }
+    }
+    // When no pixel is inked both extents stay inverted and the size reports as zero.
+    int validW = (minX <= maxX) ? (maxX - minX + 1) : 0;
+    int validH = (minY <= maxY) ? (maxY - minY + 1) : 0;
+    // Ink is given as a count of pixels divided by outsize squared, so it is independent of the
+    // chosen size.
+    return new Triple<double, int, int>((double)nCount/(outsize * outsize), validW, validH);
+  }
+}
+
+public sealed partial class ColorPalette
+{
+  public int priority;
+  public string name;
+  public ColorCode[] colors;
+  public ColorCode background;
+  public PaletteStore.PaletteKind owner;
+  public ButtonHost host = new ButtonHost();
+
+  public ColorPalette(string name, PaletteStore.PaletteKind type, params uint[] colors)
+  {
+    if(colors == null || colors.Length < 1) throw new Exception(StringTable.Get(-1127018945));
+    this.name = name;
+    this.owner = type;
+    // The first entry is the background, so only the rest become word colours; a single-entry call
+    // leaves no word colours and makes PickColor and PickPair fail.
+    this.colors = new ColorCode[colors.Length - 1];
+    for(int i = 0; i < colors.Length; i++)
+    {
+      uint original = colors[i];
+      byte b = (byte)(original & 0xFF);
+      // Each entry is read as 0xRRGGBB; any top byte is dropped, so 0x00FF8000 and 0xFFFF8000 both
+      // give orange at full alpha.
+      original >>= 8;
+      byte g = (byte)(original & 0xFF);
+      original >>= 8;
+      byte r = (byte)(original & 0xFF);
+      if(i == 0)
+      {
+        this.background.Set(255, r, g, b);
+      }
+      else
+      {
+        this.colors[i - 1].Set(255, r, g, b);
+      }
+    }
+  }
+
+  public int CompareTo(ColorPalette other)
+  {
+    // Higher priority sorts first; equal priorities fall back to an ordinal name comparison.
+    if(priority < other.priority) return 1;
+    if(priority > other.priority) return -1;
+    return string.CompareOrdinal(name, other.name);
+  }
+
+  public ColorCode PickColor(Random r)
+  {
+    // Random.Next never returns a negative value, so the remainder is always a valid index.
+    return colors[r.Next() % colors.Length];
+  }
+
+  public Pair2<ColorCode, ColorCode> PickPair(Random r)
+  {
+    if(colors.Length == 1) return new Pair2<ColorCode, ColorCode>(colors[0], colors[0]);
+    int n1 = r.Next() % colors.Length;
+    // Starting n2 equal to n1 forces at least one draw, and the loop repeats until a different
+    // index comes up; this ends only because the length is at least 2 here.
+    int n2 = n1;
+    while(n1 == n2) n2 = r.Next() % colors.Length;
+    return new Pair2<ColorCode, ColorCode>(colors[n1], colors[n2]);
+  }
+
+  public Image RenderDefaultSwatch()
+  {
+    return RenderSwatch(10, 10, 3, 3);
+  }
+
+  public Image RenderSwatch(int boxWidth, int boxHeight, int boxMargin, int margin)
+  {
+    int len = colors.Length;
+    // Boxes sit in one row with a gap before each and one after the last; three 10-wide boxes with
+    // margin 3 give a width of 13*3+3 = 42 and a height of 10+2*3 = 16.
+    var bitmap = new VisualKit.BitmapCanvas((boxWidth + boxMargin) * len + boxMargin, boxHeight + 2 * margin);
+    int totalPixels = bitmap.GetWidth() * bitmap.GetHeight();
+    int[] pixels = bitmap.GetPixels();
+    // Pixels are packed as ARGB in one int with opaque alpha; unchecked lets 0xFF000000 become a
+    // negative int.
+    var backPixel = unchecked((int)0xFF000000) | (background.GetRed() << 16) | (background.GetGreen() << 8) | background.GetBlue();
+    for(int i = 0; i < totalPixels; i++)
+    {
+      pixels[i] = backPixel;
+    }
+    for(int i = 0; i < len; i++)
+    {
+      var curPixel = unchecked((int)0xFF000000) | (colors[i].GetRed() << 16) | (colors[i].GetGreen() << 8) | colors[i].GetBlue();
+      int x = boxMargin + (boxWidth + boxMargin) * i;
+      int y = margin;
+      for(int j = 0; j < boxHeight; j++)
+      {
+        int s = 0, pos = x + (j + y) * bitmap.GetWidth();
+        while(s < boxWidth)
+        {
+          pixels[pos] = curPixel;
+          s++;
+          pos++;
+        }
+      }
+    }
+    // Pixel writes are shown only after the bitmap is invalidated.
+    bitmap.Invalidate();
+    var image = new Image()
+    {
+      Width = bitmap.GetWidth(),
+      Height = bitmap.GetHeight(),
+      Source = bitmap.Bitmap,
+      Margin = new Thickness(3.0, 0, 3.0, 0),
+    };
+    return image;
+  }
+
+  public partial struct ColorCode
+  {
+    private byte alpha;
+    private byte red;
+    private byte green;
+    private byte blue;
+    private byte brightness;
+    private double hue;
+    private double saturation;
+    private double lightness;
+
+    public ColorCode(VisualKit.ArgbColor color)
+    {
+      // A struct constructor must assign every field before calling a method, hence the reset to
+      // default.
+      this = default(ColorCode);
+      Set(color.Alpha, color.Red, color.Green, color.Blue);
+    }
+    private static char[] hexDigits = new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F' };
+
+    /// <summary>
+    /// Equality compares only the four channels; the hue, saturation, lightness and brightness
+    /// fields are ignored.
+    /// </summary>
+    public static bool operator ==(ColorCode a, ColorCode b)
+    {
+      return a.GetAlpha() == b.GetAlpha() && a.GetRed() == b.GetRed() && a.GetGreen() == b.GetGreen() && a.GetBlue() == b.GetBlue();
+    }
+    public static bool operator !=(ColorCode a, ColorCode b)
+    {
+      return !(a == b);
+    }
+  }
+
+  public sealed class ButtonHost
+  {
+    public Button actionButton;
+  }
+
+}
