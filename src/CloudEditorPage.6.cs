@@ -24,10 +24,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             buttonGrid.ColumnDefinitions.Add(c);
         }
 
-        Button b = BuildEntryButton(null, StringTable.bkr(-1126980864), true, new Action<SvgPath>(BrowseForImage));
+        Button b = BuildEntryButton(null, StringTable.Get(-1126980864), true, new Action<SvgPath>(BrowseForImage));
         actionPanel.Children.Add(b);
         b.Margin = new Thickness(5);
-        this.clearButton = BuildEntryButton(null, StringTable.bkr(-1126980820), true, new Action<SvgPath>(ApplyTopTemplate));
+        this.clearButton = BuildEntryButton(null, StringTable.Get(-1126980820), true, new Action<SvgPath>(ApplyTopTemplate));
         actionPanel.Children.Add(this.clearButton);
         // The second button starts disabled and faded to 0.2, the same opacity the mouse-leave
         // handler uses.
@@ -35,24 +35,24 @@ public sealed partial class CloudEditorPage : IRenderHost2
         FrameworkExtensions.CastOrThrow<FrameworkElement>(clearButton.Content).Opacity = 0.2;
         clearButton.Margin = new Thickness(5);
 
-        Button bottomButton = BuildEntryButton(null, StringTable.bkr(-1126980807), true, new Action<SvgPath>(ApplyBottomTemplate));
+        Button bottomButton = BuildEntryButton(null, StringTable.Get(-1126980807), true, new Action<SvgPath>(ApplyBottomTemplate));
         actionPanel.Children.Add(bottomButton);
         bottomButton.Margin = new Thickness(5);
 
-        Button saveButton = BuildEntryButton(null, StringTable.bkr(-1126980795), false, new Action<SvgPath>(QueueDesignSave));
+        Button saveButton = BuildEntryButton(null, StringTable.Get(-1126980795), false, new Action<SvgPath>(QueueDesignSave));
         this.actionGrid.Children.Add(saveButton);
         // Save, export and layout take grid columns 0 to 2, stretched to fill them.
         saveButton.SetValue(Grid.ColumnProperty, 0);
         saveButton.HorizontalAlignment = HorizontalAlignment.Stretch;
         saveButton.HorizontalContentAlignment = HorizontalAlignment.Stretch;
         saveButton.Margin = new Thickness(5);
-        Button exportButton = BuildEntryButton(null, StringTable.bkr(-1126980759), false, new Action<SvgPath>(QueueDesignExport));
+        Button exportButton = BuildEntryButton(null, StringTable.Get(-1126980759), false, new Action<SvgPath>(QueueDesignExport));
         this.actionGrid.Children.Add(exportButton);
         exportButton.SetValue(Grid.ColumnProperty, 1);
         exportButton.HorizontalAlignment = HorizontalAlignment.Stretch;
         exportButton.HorizontalContentAlignment = HorizontalAlignment.Stretch;
         exportButton.Margin = new Thickness(5);
-        Button layoutButton = BuildEntryButton(null, StringTable.bkr(-1126980979), false, new Action<SvgPath>(this.ToggleLayoutMode));
+        Button layoutButton = BuildEntryButton(null, StringTable.Get(-1126980979), false, new Action<SvgPath>(this.ToggleLayoutMode));
         this.actionGrid.Children.Add(layoutButton);
         layoutButton.SetValue(Grid.ColumnProperty, 2);
         layoutButton.HorizontalAlignment = HorizontalAlignment.Stretch;
@@ -64,7 +64,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         if (shape == null)
         {
-            throw new Exception(StringTable.bkr(-1126980962));
+            throw new Exception(StringTable.Get(-1126980962));
         }
 
         // Make sure to always add from first row
@@ -167,7 +167,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             StackPanel s = u as StackPanel;
             if (s == null)
             {
-                throw new Exception(StringTable.bkr(-1126980939));
+                throw new Exception(StringTable.Get(-1126980939));
             }
             oldStacks.Add(s);
             foreach (UIElement i in s.Children)
@@ -182,7 +182,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // hold, the layout is out of sync and reflow stops here.
         if (elements.Count != dragStartX)
         {
-            throw new Exception(StringTable.bkr(-1126980888));
+            throw new Exception(StringTable.Get(-1126980888));
         }
 
         // Row count is the element count divided by the column count, rounded up, so 10 items in 4
@@ -254,7 +254,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         s = itemRows.Children[itemRows.Children.Count - 1] as StackPanel;
         if (s == null)
         {
-            throw new Exception(StringTable.bkr(-1126981089));
+            throw new Exception(StringTable.Get(-1126981089));
         }
         s.Children.Add(element);
 
@@ -374,7 +374,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 break;
             // Any ratio not in the table is rejected rather than scaled.
             default:
-                throw new Exception(StringTable.bkr(-1126981070));
+                throw new Exception(StringTable.Get(-1126981070));
         }
 
         // ratio: width, height
@@ -686,7 +686,7 @@ public sealed partial class CloudEditorPage
         // Custom Font Requested?
         ComboBoxItem Item = FrameworkExtensions.CastOrNull<ComboBoxItem>(fontCombo.SelectedItem);
         // The default font applies unless a combo entry is selected.
-        VisualKit.FontSettings Font = new VisualKit.FontSettings(new FontFamily(StringTable.bkr(-1126969402)));
+        VisualKit.FontSettings Font = new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969402)));
         if (Item != null)
         {
             Font = FrameworkExtensions.CastOrThrow<GlyphSpec>(Item.Tag).typeface;
@@ -694,7 +694,7 @@ public sealed partial class CloudEditorPage
         VisualKit.TextLabel f = new VisualKit.TextLabel(Word, Font, FontWeights.Normal, 400, VisualKit.ArgbColor.Black, null);
         System.Windows.Rect r = (System.Windows.Rect)ShapeCatalog.MeasureBounds(f);
 
-        string wordContentInXml = StringTable.bkr(-1126998009) + Regex.Replace(Word.TrimEnd(), StringTable.bkr(-1126981015), StringTable.bkr(-1126997491)) + StringTable.bkr(-1126998009);
+        string wordContentInXml = StringTable.Get(-1126998009) + Regex.Replace(Word.TrimEnd(), StringTable.Get(-1126981015), StringTable.Get(-1126997491)) + StringTable.Get(-1126998009);
         SvgPath shape = SvgPath.Create(wordContentInXml, null, SvgPath.ShapeKind.Text, 1, f, null, (VisualKit.DoubleRect)r, false);
 
         ShapeCatalog.GetInstance().AddItem(shape);

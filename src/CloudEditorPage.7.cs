@@ -36,11 +36,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		int[] aImg = ((WriteableBitmap) previewImage.Source).Pixels;
 
 		if (mImg.Length != w * h) {
-			throw new Exception (StringTable.bkr (-1126980999));
+			throw new Exception (StringTable.Get (-1126980999));
 		}
 
 		if (aImg.Length != w * h) {
-			throw new Exception (StringTable.bkr (-1126981204));
+			throw new Exception (StringTable.Get (-1126981204));
 		}
 
 		int count = 0;
@@ -137,7 +137,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				anm = tag, anl = tag.GetAspectRatio ()
 			}, callback, new FilterFlag[] { FilterFlag.kImage, FilterFlag.kMask });
 		} else {
-			callback (true, StringTable.bkr (-1126973008));
+			callback (true, StringTable.Get (-1126973008));
 		}
 	}
 
@@ -205,7 +205,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return;
 		}
 		if (!TryAddPaletteColour ()) {
-			ShowNotice (StringTable.bkr (-1126981181));
+			ShowNotice (StringTable.Get (-1126981181));
 		}
 	}
 
@@ -227,16 +227,16 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		}
 
 		string tag = FrameworkExtensions.CastOrThrow<string> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);
-		if (tag == StringTable.bkr (-1126981314)) {
+		if (tag == StringTable.Get (-1126981314)) {
 			RunSearch (ColourLoversSource.kKeyword);
-		} else if (tag == StringTable.bkr (-1126981325)) {
+		} else if (tag == StringTable.Get (-1126981325)) {
 			RunSearch (ColourLoversSource.kPaged);
-		} else if (tag == StringTable.bkr (-1126981303)) {
+		} else if (tag == StringTable.Get (-1126981303)) {
 			RunSearch (ColourLoversSource.kPopular);
-		} else if (tag == StringTable.bkr (-1127007664)) {
+		} else if (tag == StringTable.Get (-1127007664)) {
 			RunSearch (ColourLoversSource.kRandom);
 		} else {
-			throw new Exception (StringTable.bkr (-1126981281));
+			throw new Exception (StringTable.Get (-1126981281));
 		}
 	}
 
@@ -247,7 +247,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	{
 		Button o = new Button() {
 			HorizontalAlignment = HorizontalAlignment.Stretch, 
-			Style = (Style) Application.Current.Resources [StringTable.bkr (-1126966247)], 
+			Style = (Style) Application.Current.Resources [StringTable.Get (-1126966247)], 
 			HorizontalContentAlignment = HorizontalAlignment.Left, 
 			Tag = a
 		};
@@ -258,12 +258,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			Orientation = Orientation.Horizontal
 		};
 		Button q = new Button() {
-			Style = (Style)Application.Current.Resources [StringTable.bkr (-1126981262)], 
+			Style = (Style)Application.Current.Resources [StringTable.Get (-1126981262)], 
 			Tag = a, 
-			Content = StringTable.bkr (-1126981477),
+			Content = StringTable.Get (-1126981477),
 			FontSize = 10,
 		}; 
-		q.SetValue (ToolTipService.ToolTipProperty, StringTable.bkr (-1126981460));
+		q.SetValue (ToolTipService.ToolTipProperty, StringTable.Get (-1126981460));
 		q.Click += new RoutedEventHandler (ColourLoversAddToThemeButton_Click);                
 		p.Children.Add (q);
 		p.Children.Add (o);
@@ -281,17 +281,17 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 		ThemeBuildJob e = new ThemeBuildJob ();
 		e.Page = this;
-		e.SourceUrl = StringTable.bkr (-1126981445);
+		e.SourceUrl = StringTable.Get (-1126981445);
 		ColourLoversSource c = a;
 		switch (c) {
 		case ColourLoversSource.kPaged:
 			// The offset is used and then moved on by 50, so each paged search fetches the next
 			// block.
-			e.SourceUrl += StringTable.bkr (-1126981398) + pageOffset.ToString ();
+			e.SourceUrl += StringTable.Get (-1126981398) + pageOffset.ToString ();
 			pageOffset += 50;
 			break;
 		case ColourLoversSource.kPopular:
-			e.SourceUrl += StringTable.bkr (-1126981627);
+			e.SourceUrl += StringTable.Get (-1126981627);
 			break;
 		case ColourLoversSource.kKeyword:
 			// An empty keyword returns before any status message or request.
@@ -303,14 +303,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			// keyword.
 			b = b.Trim (new char[] {'\r', '\n', '\t'});					
 			b = VisualKit.crw (b);
-			e.SourceUrl += StringTable.bkr (-1126981590) + b + StringTable.bkr (-1126981573);
+			e.SourceUrl += StringTable.Get (-1126981590) + b + StringTable.Get (-1126981573);
 			break;
 		default:
-			throw new Exception (StringTable.bkr (-1126981532));
+			throw new Exception (StringTable.Get (-1126981532));
 		}
 
-		ShowMessage (StringTable.bkr (-1126979685), true);
-		BackgroundTask d = new BackgroundTask (StringTable.bkr (-1126979662), e.LoadPalette, null, true);
+		ShowMessage (StringTable.Get (-1126979685), true);
+		BackgroundTask d = new BackgroundTask (StringTable.Get (-1126979662), e.LoadPalette, null, true);
 		d.brs = progressBar;
 	}
 
@@ -323,19 +323,19 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		}
 
 		if (document.sz) {
-			string themeText = StringTable.bkr (-1126979648) + col.name + StringTable.bkr (-1126998009);
+			string themeText = StringTable.Get (-1126979648) + col.name + StringTable.Get (-1126998009);
 			// Substring(2) drops the first two characters of cwk's output, and the background is
 			// written once, ahead of the other colours.
-			themeText += StringTable.bkr (-1126979628) + col.background.cwk ().Substring (2).ToLower ();
+			themeText += StringTable.Get (-1126979628) + col.background.cwk ().Substring (2).ToLower ();
 			foreach (ColorPalette.ColorCode u in col.colors) {
 				// The background colour is left out of the list because it was already written
 				// above.
 				if (!(u == col.background)) {
-					themeText += StringTable.bkr (-1126979590) + u.cwk ().Substring (2).ToLower ();
+					themeText += StringTable.Get (-1126979590) + u.cwk ().Substring (2).ToLower ();
 				}
 			}
-			themeText += StringTable.bkr (-1126979599);
-			themeText = themeText + StringTable.bkr (-1126979833) + b.all + StringTable.bkr (-1126995838) + b.SourceNote + StringTable.bkr (-1126979794) + b.SourceName + StringTable.bkr (-1126979807);
+			themeText += StringTable.Get (-1126979599);
+			themeText = themeText + StringTable.Get (-1126979833) + b.all + StringTable.Get (-1126995838) + b.SourceNote + StringTable.Get (-1126979794) + b.SourceName + StringTable.Get (-1126979807);
 			fontSizeBox.Text = themeText;
 		}
 		CloudWorkspace.AppState.wm (new CloudWorkspace.GenerationRequest () { ann = col, anp = true}, null, new FilterFlag[] { FilterFlag.kTheme });
@@ -375,29 +375,29 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		rightButton.BorderThickness = c;
 		addButton.BorderThickness = c;
 		removeButton.BorderThickness = c;
-		if (b == StringTable.bkr (-1126979790)) {
+		if (b == StringTable.Get (-1126979790)) {
 			paletteState = ColorScheme.LayoutMode.kColourLovers;
 			italicButton.BorderThickness = d;
-		} else if (b == StringTable.bkr (-1126979770)) {
+		} else if (b == StringTable.Get (-1126979770)) {
 			paletteState = ColorScheme.LayoutMode.kCoffeeLark;
 			leftButton.BorderThickness = d;
-		} else if (b == StringTable.bkr (-1126979750)) {
+		} else if (b == StringTable.Get (-1126979750)) {
 			paletteState = ColorScheme.LayoutMode.k30;
 			centerButton.BorderThickness = d;
-		} else if (b == StringTable.bkr (-1126979732)) {
+		} else if (b == StringTable.Get (-1126979732)) {
 			paletteState = ColorScheme.LayoutMode.k3dPastels;
 			rightButton.BorderThickness = d;
-		} else if (b == StringTable.bkr (-1126979716)) {
+		} else if (b == StringTable.Get (-1126979716)) {
 			paletteState = ColorScheme.LayoutMode.kGrandeur;
 			addButton.BorderThickness = d;
-		} else if (b == StringTable.bkr (-1126979953)) {
+		} else if (b == StringTable.Get (-1126979953)) {
 			paletteState = ColorScheme.LayoutMode.kTrends;
 			removeButton.BorderThickness = d;
-		} else if (b == StringTable.bkr (-1126979965)) {
+		} else if (b == StringTable.Get (-1126979965)) {
 			paletteState = ColorScheme.LayoutMode.kWebsafe;
 			boldButton.BorderThickness = d;
 		} else {
-			throw new Exception (StringTable.bkr (-1126979946));
+			throw new Exception (StringTable.Get (-1126979946));
 		}
 
 		// Every listed row is redrawn in the new layout mode; each row must be a StackPanel whose
@@ -438,16 +438,16 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			}
 		}
 
-		if (buttonName == StringTable.bkr (-1126979891)) {
+		if (buttonName == StringTable.Get (-1126979891)) {
 			brushMode = BrushMode.kBlack;
-		} else if (buttonName == StringTable.bkr (-1126972572)) {
+		} else if (buttonName == StringTable.Get (-1126972572)) {
 			brushMode = BrushMode.kBrightLime;
-		} else if (buttonName == StringTable.bkr (-1126972552)) {
+		} else if (buttonName == StringTable.Get (-1126972552)) {
 			brushMode = BrushMode.kBrightBlue;
-		} else if (buttonName == StringTable.bkr (-1126972589)) {
+		} else if (buttonName == StringTable.Get (-1126972589)) {
 			brushMode = BrushMode.kRed;
 		} else {
-			throw new Exception (StringTable.bkr (-1126979873));
+			throw new Exception (StringTable.Get (-1126979873));
 		}
 	}
 
@@ -462,12 +462,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		}
 
 		InteriorMode interior = InteriorMode.kInverted;
-		if (buttonName == StringTable.bkr (-1126972572)) {
+		if (buttonName == StringTable.Get (-1126972572)) {
 			interior = InteriorMode.kInverted;
-		} else if (buttonName == StringTable.bkr (-1126972552)) {
+		} else if (buttonName == StringTable.Get (-1126972552)) {
 			interior = InteriorMode.kMasked;
 		} else {
-			throw new Exception (StringTable.bkr (-1126979854));
+			throw new Exception (StringTable.Get (-1126979854));
 		}
 		// Choosing the current mode again does nothing, which avoids a needless re-render of the
 		// preview.
@@ -479,8 +479,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		VisualKit.BitmapCanvas layer = interiorMode == InteriorMode.kInverted ? interiorCanvas : exteriorCanvas;
 		// The effect receives -1 for inverted and 1 for masked, together with the matching canvas
 		// as its brush.
-		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.bkr (-1126972755), interiorMode == InteriorMode.kInverted ? -1.0 : 1.0);
-		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.bkr (-1126972773), new ImageBrush () {
+		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.Get (-1126972755), interiorMode == InteriorMode.kInverted ? -1.0 : 1.0);
+		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.Get (-1126972773), new ImageBrush () {
 			ImageSource = layer.Bitmap
 		});
 		((WriteableBitmap) previewImage.Source).Render (blurBorder, null);
@@ -529,15 +529,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// Messages over 103 characters are cut to 100 plus a suffix; messages of 101 to 103
 		// characters are kept whole.
 		if (msg.Length > 103) {
-			msg = msg.Substring (0, 100) + StringTable.bkr (-1126980055);
+			msg = msg.Substring (0, 100) + StringTable.Get (-1126980055);
 		} 
 
 		ClientHelpers.InvokeOnUiThreadAndWait (new Action (delegate() {
 			StatusText.Text = StatusText.Text.Trim ();
 			// A trailing copy of the suffix is removed before the new text is joined, so the
 			// suffix appears only at the end.
-			StatusText.Text = StatusText.Text.Substring (StatusText.Text.Length - 1, 1) == StringTable.bkr (-1127007305) ? StatusText.Text.Substring (0, StatusText.Text.Length - 1) : StatusText.Text;
-			StatusText.Text = "\r\n" + DateTime.Now.ToLongTimeString () + StringTable.bkr (-1126998036) + StatusText.Text + msg + StringTable.bkr (-1127007305);
+			StatusText.Text = StatusText.Text.Substring (StatusText.Text.Length - 1, 1) == StringTable.Get (-1127007305) ? StatusText.Text.Substring (0, StatusText.Text.Length - 1) : StatusText.Text;
+			StatusText.Text = "\r\n" + DateTime.Now.ToLongTimeString () + StringTable.Get (-1126998036) + StatusText.Text + msg + StringTable.Get (-1127007305);
 
 			// Layout is updated first so that ScrollToBottom sees the new text height.
 			StatusText.UpdateLayout ();
@@ -558,7 +558,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// Only 1 to 1999 is accepted; anything else puts placeholder text in the other box and
 		// leaves the query fields as they were.
 		if (!Int32.TryParse (hexBox.Text, out value) || value <= 0 || value >= 2000) {
-			heightTextBox.Text = StringTable.bkr (-1126980033);
+			heightTextBox.Text = StringTable.Get (-1126980033);
 			return;
 		}
 
@@ -594,7 +594,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	{
 		int value;
 		if (!Int32.TryParse (heightTextBox.Text, out value) || value <= 0 || value >= 2000) {
-			hexBox.Text = StringTable.bkr (-1126980033);
+			hexBox.Text = StringTable.Get (-1126980033);
 			return;
 		}
 
@@ -687,7 +687,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		}
 
 		if (inkBuffer == null) {
-			throw new Exception (StringTable.bkr (-1126980047));
+			throw new Exception (StringTable.Get (-1126980047));
 		}
 
 		// The ink buffer is cleared first so only the current stroke's coverage is tested below.
@@ -703,7 +703,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// The mask, paint and preview arrays are indexed with the same i, so all three must be the
 		// same size.
 		if (mask.Length != mImg.Length || mask.Length != aImg.Length) {
-			throw new Exception (StringTable.bkr (-1126979996));
+			throw new Exception (StringTable.Get (-1126979996));
 
 		}
 
@@ -768,9 +768,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	internal void AddImageShapeBrushUndoRedoButton_Click (object sender, RoutedEventArgs e)
 	{
 		string tag = FrameworkExtensions.CastOrThrow<string> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);
-		if (tag == StringTable.bkr (-1126980197)) {
+		if (tag == StringTable.Get (-1126980197)) {
 			Undo ();
-		} else if (tag == StringTable.bkr (-1126980178)) {
+		} else if (tag == StringTable.Get (-1126980178)) {
 			Redo ();
 		}
 	}

@@ -29,7 +29,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             // The receiver name is a fresh GUID made lower case, with one string table entry
             // removed. It is used both as the listening name and as part of the channel URI.
-            SetReceiverName(Guid.NewGuid().ToString().Replace(StringTable.bkr(-1126997110), string.Empty).ToLower());
+            SetReceiverName(Guid.NewGuid().ToString().Replace(StringTable.Get(-1126997110), string.Empty).ToLower());
             // Global scope with AnyDomain lets a window from any domain reach this receiver by its
             // name.
             LocalMessageReceiver receiver = new LocalMessageReceiver(GetReceiverName(), ReceiverNameScope.Global, LocalMessageReceiver.AnyDomain);
@@ -39,7 +39,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 // The channel URI carries this receiver's name, so the page it opens knows where
                 // to send its reply.
-                HtmlPage.Window.Navigate(GetChannelUri(), StringTable.bkr(-1127015241));
+                HtmlPage.Window.Navigate(GetChannelUri(), StringTable.Get(-1127015241));
             }
         }
 
@@ -55,7 +55,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public Uri GetChannelUri()
         {
-            return new Uri(StringTable.bkr(-1126972918) + GetReceiverName(), UriKind.RelativeOrAbsolute);
+            return new Uri(StringTable.Get(-1126972918) + GetReceiverName(), UriKind.RelativeOrAbsolute);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 {
                     return;
                 }
-                LocalMessageSender sender = new LocalMessageSender(target, StringTable.bkr(-1127007889));
+                LocalMessageSender sender = new LocalMessageSender(target, StringTable.Get(-1127007889));
                 sender.SendAsync(outgoingMessage);
             }
         }
@@ -116,7 +116,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         /// </summary>
         public void DownloadImage(BackgroundTask task, DoWorkEventArgs e)
         {
-            new ImageFetcher(new Uri(StringTable.bkr(-1126973255) + ImageName + StringTable.bkr(-1126973225), UriKind.Absolute), new Action<Stream>(Command.Page.RunInBackground), 0, new Action<int>(ReportProgress));
+            new ImageFetcher(new Uri(StringTable.Get(-1126973255) + ImageName + StringTable.Get(-1126973225), UriKind.Absolute), new Action<Stream>(Command.Page.RunInBackground), 0, new Action<int>(ReportProgress));
         }
 
         public void ReportProgress(int percent)
@@ -167,7 +167,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             if (e.Error != null)
             {
-                throw new Exception(StringTable.bkr(-1126972870));
+                throw new Exception(StringTable.Get(-1126972870));
             }
             try
             {
@@ -175,10 +175,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 // The second entry name is tried only when the first is missing from the archive.
                 // If both are missing, entry is null, and the exception it raises becomes the
                 // notice below.
-                StreamResourceInfo entry = Application.GetResourceStream(archive, new Uri(StringTable.bkr(-1127018559), UriKind.Relative));
+                StreamResourceInfo entry = Application.GetResourceStream(archive, new Uri(StringTable.Get(-1127018559), UriKind.Relative));
                 if (entry == null)
                 {
-                    entry = Application.GetResourceStream(archive, new Uri(StringTable.bkr(-1126972847), UriKind.Relative));
+                    entry = Application.GetResourceStream(archive, new Uri(StringTable.Get(-1126972847), UriKind.Relative));
                 }
                 Stream data = entry.Stream;
                 // Reads until the buffer is full or the stream ends, because a single Read may
@@ -199,7 +199,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             catch (Exception)
             {
-                Page.ShowNotice(StringTable.bkr(-1126972801) + fileName + StringTable.bkr(-1126998009));
+                Page.ShowNotice(StringTable.Get(-1126972801) + fileName + StringTable.Get(-1126998009));
             }
         }
 
@@ -225,14 +225,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // The comparison is done in lower case, so prefixes in any letter case count. A name
             // with none of the three prefixes gets the first prefix added.
             string lowered = imageName.ToLower();
-            if (!lowered.StartsWith(StringTable.bkr(-1126973100)) && !lowered.StartsWith(StringTable.bkr(-1126973082)) && !lowered.StartsWith(StringTable.bkr(-1126973063)))
+            if (!lowered.StartsWith(StringTable.Get(-1126973100)) && !lowered.StartsWith(StringTable.Get(-1126973082)) && !lowered.StartsWith(StringTable.Get(-1126973063)))
             {
-                imageName = StringTable.bkr(-1126973100) + imageName;
+                imageName = StringTable.Get(-1126973100) + imageName;
             }
-            Page.ShowMessage(StringTable.bkr(-1126973151) + imageName + StringTable.bkr(-1126973302), true);
+            Page.ShowMessage(StringTable.Get(-1126973151) + imageName + StringTable.Get(-1126973302), true);
             // The name is passed through VisualKit.crw before it goes into the URL.
             string encoded = VisualKit.crw(imageName);
-            new ImageFetcher(new Uri(StringTable.bkr(-1126973311) + encoded, UriKind.Absolute), new Action<string>(ApplyLoadedContent), 0, new Action<int>(ReportProgress));
+            new ImageFetcher(new Uri(StringTable.Get(-1126973311) + encoded, UriKind.Absolute), new Action<string>(ApplyLoadedContent), 0, new Action<int>(ReportProgress));
         }
 
         private void ApplyLoadedContent(string content)
@@ -384,7 +384,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // cannot hit a duplicate.
             do
             {
-                id = Guid.NewGuid().ToString().Replace(StringTable.bkr(-1126997110), string.Empty).ToLower();
+                id = Guid.NewGuid().ToString().Replace(StringTable.Get(-1126997110), string.Empty).ToLower();
             }
             while (Page.templatesByName.ContainsKey(id));
             byte[] imageBytes = dataStream.ToArray();
@@ -431,7 +431,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 // The first argument is one of two status strings chosen by success, followed by
                 // the message and the stored argument.
-                Callback.InvokeSelf(success ? StringTable.bkr(-1127009827) : StringTable.bkr(-1127009094), message, callbackArgument);
+                Callback.InvokeSelf(success ? StringTable.Get(-1127009827) : StringTable.Get(-1127009094), message, callbackArgument);
             }
         }
     }
@@ -501,19 +501,19 @@ public sealed partial class CloudEditorPage : IRenderHost2
             if (response == null || response == string.Empty)
             {
                 Request.State = (SaveRequest.SaveState)3;
-                Context.OnDone(false, StringTable.bkr(-1126973055));
+                Context.OnDone(false, StringTable.Get(-1126973055));
                 return;
             }
             Dictionary<string, object> values = FrameworkExtensions.CastOrThrow<Dictionary<string, object>>(new JsonParser().bii(response));
             // The response needs both keys, and the status key must equal the expected value.
             // Otherwise the save fails and the raw response is added to the message.
-            if (!values.ContainsKey(StringTable.bkr(-1126973011)) || !values.ContainsKey(StringTable.bkr(-1126972994)) || values[StringTable.bkr(-1126973011)].ToString() != StringTable.bkr(-1126973008))
+            if (!values.ContainsKey(StringTable.Get(-1126973011)) || !values.ContainsKey(StringTable.Get(-1126972994)) || values[StringTable.Get(-1126973011)].ToString() != StringTable.Get(-1126973008))
             {
                 Request.State = (SaveRequest.SaveState)3;
-                Context.OnDone(false, StringTable.bkr(-1126972991) + response);
+                Context.OnDone(false, StringTable.Get(-1126972991) + response);
                 return;
             }
-            string key = values[StringTable.bkr(-1126972994)].ToString();
+            string key = values[StringTable.Get(-1126972994)].ToString();
             Request.ResultKey = key;
             Request.State = (SaveRequest.SaveState)2;
             // A red 5-pixel border marks the view whose save succeeded.
@@ -549,7 +549,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             if (OnRestored != null)
             {
-                OnRestored(true, StringTable.bkr(-1126973008));
+                OnRestored(true, StringTable.Get(-1126973008));
             }
         }
     }
@@ -602,7 +602,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             if (xml == null)
             {
-                Page.ShowNotice(StringTable.bkr(-1126973376));
+                Page.ShowNotice(StringTable.Get(-1126973376));
                 return;
             }
             XmlParseContext context = new XmlParseContext();
@@ -621,7 +621,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                             openElements.Push(elementName);
                             // Each matching element starts a new scheme. The previous one is kept
                             // at that point, and the last one after the loop.
-                            if (elementName == StringTable.bkr(-1126973322))
+                            if (elementName == StringTable.Get(-1126973322))
                             {
                                 if (scheme != null)
                                 {
@@ -641,25 +641,25 @@ public sealed partial class CloudEditorPage : IRenderHost2
                             if (openElements.Count > 0)
                             {
                                 string current = openElements.Peek();
-                                if (current == StringTable.bkr(-1126971512))
+                                if (current == StringTable.Get(-1126971512))
                                 {
                                     scheme.SourceNote = reader.Value;
                                 }
-                                else if (current == StringTable.bkr(-1126971492))
+                                else if (current == StringTable.Get(-1126971492))
                                 {
                                     scheme.SourceName = reader.Value;
                                 }
-                                else if (current == StringTable.bkr(-1126971473))
+                                else if (current == StringTable.Get(-1126971473))
                                 {
                                     scheme.all = reader.Value;
                                 }
-                                else if (current == StringTable.bkr(-1126971483))
+                                else if (current == StringTable.Get(-1126971483))
                                 {
                                     // int.Parse throws on text that is not a number, and that
                                     // stops the whole parse.
                                     scheme.BestScore = int.Parse(reader.Value);
                                 }
-                                else if (current == StringTable.bkr(-1126971464))
+                                else if (current == StringTable.Get(-1126971464))
                                 {
                                     string hex = reader.Value.ToLower();
                                     // A value that is not exactly six hex digits gives pure red,
@@ -716,7 +716,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 PageHistory.Instance().Open(Page.document);
             }
-            CloudEditorPage.Instance.CreateInstances(StringTable.bkr(-1126972949), StringTable.bkr(-1126972934));
+            CloudEditorPage.Instance.CreateInstances(StringTable.Get(-1126972949), StringTable.Get(-1126972934));
         }
 
         public void RunCallback()
@@ -757,7 +757,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 Page.fadeStoryboard.Begin();
             }
-            Page.CreateInstances(StringTable.bkr(-1126971442), message);
+            Page.CreateInstances(StringTable.Get(-1126971442), message);
         }
     }
 
@@ -832,7 +832,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 return;
             }
             isBusy = true;
-            StatusText.Text = StringTable.bkr(-1126971456);
+            StatusText.Text = StringTable.Get(-1126971456);
             StatusText.Foreground = new SolidColorBrush(Colors.Red);
             Page.document.__ndf7118535f2906f7a2c873c4().__n73fbabf71f7bac68f88466e5(new Action<string>(OnShareLinkCreated), null, false);
         }
@@ -848,7 +848,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 return;
             }
             isBusy = true;
-            StatusText.Text = StringTable.bkr(-1126971456);
+            StatusText.Text = StringTable.Get(-1126971456);
             StatusText.Foreground = new SolidColorBrush(Colors.Red);
             Page.document.__ndf7118535f2906f7a2c873c4().__n73fbabf71f7bac68f88466e5(new Action<string>(OnEmbedLinkCreated), null, true);
         }
@@ -934,7 +934,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // Counts the preview with the suffix added against a 140-character limit. Over the
             // limit, the counter turns red and submit is disabled.
             bool tooLong = preview.Length > 140;
-            CharacterCount.Text = StringTable.bkr(-1126971393) + (140 - preview.Length).ToString() + StringTable.bkr(-1126971401);
+            CharacterCount.Text = StringTable.Get(-1126971393) + (140 - preview.Length).ToString() + StringTable.Get(-1126971401);
             CharacterCount.Foreground = new SolidColorBrush(tooLong ? Colors.Red : Colors.Black);
             SubmitButton.IsEnabled = !isSubmitting && !tooLong;
             PreviewText.Text = preview;
@@ -974,7 +974,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             int pixelHeight = (int)Math.Round(height);
             ImageUploader.bxb(SourceUrl, InputBox.Text.Trim() + TextSuffix, pixelWidth, pixelHeight, new Action(OnUploadComplete), null);
             isSubmitting = true;
-            InputBox.Text = StringTable.bkr(-1126971646);
+            InputBox.Text = StringTable.Get(-1126971646);
             InputBox.Foreground = new SolidColorBrush(Colors.Red);
             InputBox.IsHitTestVisible = false;
             SubmitButton.IsEnabled = false;
@@ -982,7 +982,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void OnUploadComplete()
         {
-            InputBox.Text = StringTable.bkr(-1126971561) + ResultPrefix + StringTable.bkr(-1126973302);
+            InputBox.Text = StringTable.Get(-1126971561) + ResultPrefix + StringTable.Get(-1126973302);
             // Three seconds after completion the detail panel is cleared.
             ClientHelpers.StartTimer(3000, new Action(ClearStatus));
         }

@@ -31,7 +31,7 @@ public sealed class EntryGroup
     /// <summary>
     /// Text block used to measure the line height
     /// </summary>
-    private TextBlock mMeasureBlock = new TextBlock() { Text = StringTable.bkr(-1127020326), FontSize = 14 };
+    private TextBlock mMeasureBlock = new TextBlock() { Text = StringTable.Get(-1127020326), FontSize = 14 };
 
     /// <summary>
     /// EntryGroup constructor
@@ -51,7 +51,7 @@ public sealed class EntryGroup
         else
         {
             this.SetChosenFont(new GlyphSpec(null, null, new VisualKit.FontSettings(
-                new FontFamily(StringTable.bkr(-1127020308))), false, null));
+                new FontFamily(StringTable.Get(-1127020308))), false, null));
         }
 
         if (entries != null)
@@ -100,7 +100,7 @@ public sealed class EntryGroup
     static public EntryGroup FromEntries(List<GlyphSpec> list)
     {
         // No representative is given, so the placeholder font family is used.
-        return new EntryGroup(StringTable.bkr(-1127020353), null, list.ToArray());
+        return new EntryGroup(StringTable.Get(-1127020353), null, list.ToArray());
     }
 
     /// <summary>
@@ -111,7 +111,7 @@ public sealed class EntryGroup
     static public EntryGroup CreateRandomSample(System.Random r, int count)
     {
         // Picks count fonts at random, taking only ready fonts when enough of them exist.
-        string name = StringTable.bkr(-1127020338) + count.ToString() + StringTable.bkr(-1127020350);
+        string name = StringTable.Get(-1127020338) + count.ToString() + StringTable.Get(-1127020350);
         GlyphSpec[] fonts = EntryRegistry.GetInstance().Entries.ToArray();
 
         int numberReadyFonts = 0;
@@ -245,7 +245,7 @@ public sealed class EntryGroup
         if (this.IsAllEntries)
         {
             // The all-fonts group shows a fixed label instead of listing every name.
-            return StringTable.bkr(-1127020294);
+            return StringTable.Get(-1127020294);
         }
 
         // Returns null for a group with no entries.
@@ -258,7 +258,7 @@ public sealed class EntryGroup
             }
             else
             {
-                strFontNameCollection = strFontNameCollection + StringTable.bkr(-1126997491) + font.GetName();
+                strFontNameCollection = strFontNameCollection + StringTable.Get(-1126997491) + font.GetName();
             }
         }
 
@@ -272,7 +272,7 @@ public sealed class EntryGroup
     {
         if (this.IsAllEntries)
         {
-            return new TextBlock() { Text = StringTable.bkr(-1127020294) };
+            return new TextBlock() { Text = StringTable.Get(-1127020294) };
         }
 
         StackPanel strPanel = new StackPanel() { Orientation = Orientation.Horizontal };
@@ -294,8 +294,8 @@ public sealed class EntryGroup
                 {
                     new TextBlock()
                     {
-                        Text = StringTable.bkr(-1127020530),
-                        FontFamily = new FontFamily(StringTable.bkr(-1127020308)),
+                        Text = StringTable.Get(-1127020530),
+                        FontFamily = new FontFamily(StringTable.Get(-1127020308)),
                         FontSize = 14,
                         VerticalAlignment = VerticalAlignment.Center
                     }
@@ -318,7 +318,7 @@ public sealed class EntryGroup
                     Text = sub.GetName(),
                     FontSize = 14,
                     FontSource = null,
-                    FontFamily = new FontFamily(StringTable.bkr(-1127020308)),
+                    FontFamily = new FontFamily(StringTable.Get(-1127020308)),
                     VerticalAlignment = VerticalAlignment.Center,
                     Padding = new Thickness(isFirst ? 0 : 3, 0, 3, 0),
                     Foreground = new SolidColorBrush(color),

@@ -235,8 +235,8 @@ public sealed partial class EntryRegistry
 
         string name = entry.GetName();
         // Empty names and names that contain any of the three listed substrings are rejected.
-        if (name == null || name == string.Empty || name.Contains(StringTable.bkr(-1126998009)) ||
-            name.Contains(StringTable.bkr(-1127010547)) || name.Contains(StringTable.bkr(-1127011527)))
+        if (name == null || name == string.Empty || name.Contains(StringTable.Get(-1126998009)) ||
+            name.Contains(StringTable.Get(-1127010547)) || name.Contains(StringTable.Get(-1127011527)))
         {
             return false;
         }
@@ -268,7 +268,7 @@ public sealed partial class EntryRegistry
         this.Entries.Add(entry);
         // The label is numbered by the list count after adding, so the first entry gets the suffix
         // 1.
-        entry.label = StringTable.bkr(-1127020515) + this.Entries.Count;
+        entry.label = StringTable.Get(-1127020515) + this.Entries.Count;
         // Every new entry also gets its own single-font group, which is what FindSingleGroup looks
         // up.
         EntryGroup group = EntryGroup.FromEntry(entry);

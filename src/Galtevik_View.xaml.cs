@@ -18,8 +18,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
     public void AddImageShapeThresholdSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
     {
         this.CommitInkStroke();
-        this.activeBackdrop.SetParameter(StringTable.bkr(-1126972593), e.NewValue / 255d);
-        this.thresholdLabel.Text = ((int)Math.Round(100d * e.NewValue / 255d)).ToString() + StringTable.bkr(-1127014412);
+        this.activeBackdrop.SetParameter(StringTable.Get(-1126972593), e.NewValue / 255d);
+        this.thresholdLabel.Text = ((int)Math.Round(100d * e.NewValue / 255d)).ToString() + StringTable.Get(-1127014412);
         // The preview is a WriteableBitmap, so rendering into it has no visible effect until
         // Invalidate runs. Both calls must stay in this order.
         FrameworkExtensions.CastOrThrow<WriteableBitmap>(this.previewImage.Source).Render(this.blurBorder, null);
@@ -34,7 +34,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         this.CommitInkStroke();
         this.blurEffect.Radius = e.NewValue;
-        this.blurLabel.Text = Math.Round(100d * (e.NewValue / 20d)).ToString() + StringTable.bkr(-1127014412);
+        this.blurLabel.Text = Math.Round(100d * (e.NewValue / 20d)).ToString() + StringTable.Get(-1127014412);
         FrameworkExtensions.CastOrThrow<WriteableBitmap>(this.previewImage.Source).Render(this.blurBorder, null);
         FrameworkExtensions.CastOrThrow<WriteableBitmap>(this.previewImage.Source).Invalidate();
     }
@@ -198,32 +198,32 @@ public sealed partial class CloudEditorPage : IRenderHost2
         bool isAllowUpScaleY = this.heightOptionButton.BorderThickness != new Thickness(0);
         if (!int.TryParse(this.exportNameBox.Text, out context.Width))
         {
-            this.ShowNotice(StringTable.bkr(-1126980187));
+            this.ShowNotice(StringTable.Get(-1126980187));
             return;
         }
         if (!int.TryParse(this.exportPathBox.Text, out context.Height))
         {
-            this.ShowNotice(StringTable.bkr(-1126980121));
+            this.ShowNotice(StringTable.Get(-1126980121));
             return;
         }
         // Both sides must lie between 50 and 2400 before the aspect fit. The fit can still shrink
         // one side below 50, but never below 1.
         if (context.Width < 50 || context.Width > 2400 || context.Height < 50 || context.Height > 2400)
         {
-            this.ShowNotice(StringTable.bkr(-1126980314));
+            this.ShowNotice(StringTable.Get(-1126980314));
             return;
         }
         this.RedimensionSizeAspect(ref context.Width, ref context.Height, isAllowUpScaleX, isAllowUpScaleY);
         // The notice reports the size after the aspect fit, which may differ from what was typed.
-        this.ShowNotice(StringTable.bkr(-1126980230) + context.Width + StringTable.bkr(-1126980480) + context.Height);
+        this.ShowNotice(StringTable.Get(-1126980230) + context.Width + StringTable.Get(-1126980480) + context.Height);
         try
         {
             ExportWriter exportWriter = new ExportWriter();
             exportWriter.Size = context;
             SaveFileDialog saveFileDialog = new SaveFileDialog()
             {
-                DefaultExt = StringTable.bkr(-1126980458),
-                Filter = StringTable.bkr(-1126980438)
+                DefaultExt = StringTable.Get(-1126980458),
+                Filter = StringTable.Get(-1126980438)
             };
             bool? nullable = saveFileDialog.ShowDialog();
             if (!nullable.HasValue || !nullable.Value)
@@ -232,20 +232,20 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             exportWriter.Output = saveFileDialog.OpenFile();
             exportWriter.writer = new StreamWriter(exportWriter.Output);
-            exportWriter.writer.NewLine = StringTable.bkr(-1127011719);
+            exportWriter.writer.NewLine = StringTable.Get(-1127011719);
             // The text is built before the file name is known. It is written out only when the
             // name matches none of the special suffixes.
             string html = format == CloudFormat.Html
-                ? this.document.GetRenderHost().BuildText(new Pair2<int, int>(context.Width, context.Height), StringTable.bkr(-1126997599), null, false, false)
-                : this.document.GetRenderHost().BuildTextWithPrefix(new Pair2<int, int>(context.Width, context.Height), StringTable.bkr(-1126997599));
+                ? this.document.GetRenderHost().BuildText(new Pair2<int, int>(context.Width, context.Height), StringTable.Get(-1126997599), null, false, false)
+                : this.document.GetRenderHost().BuildTextWithPrefix(new Pair2<int, int>(context.Width, context.Height), StringTable.Get(-1126997599));
             // The export kind is chosen from the lower-cased file name the user picked, not from
             // the dialog filter.
             string fileName = saveFileDialog.SafeFileName.ToLower();
-            exportWriter.ExportAsText = fileName.EndsWith(StringTable.bkr(-1126980410));
-            exportWriter.ExportAsMarkup = fileName.EndsWith(StringTable.bkr(-1126966073));
-            exportWriter.ExportAsXml = fileName.EndsWith(StringTable.bkr(-1126980387));
-            exportWriter.ExportAsPdf = fileName.EndsWith(StringTable.bkr(-1126980400));
-            exportWriter.ExportAsImage = fileName.EndsWith(StringTable.bkr(-1126980458)) && fileName.Contains(StringTable.bkr(-1126980377));
+            exportWriter.ExportAsText = fileName.EndsWith(StringTable.Get(-1126980410));
+            exportWriter.ExportAsMarkup = fileName.EndsWith(StringTable.Get(-1126966073));
+            exportWriter.ExportAsXml = fileName.EndsWith(StringTable.Get(-1126980387));
+            exportWriter.ExportAsPdf = fileName.EndsWith(StringTable.Get(-1126980400));
+            exportWriter.ExportAsImage = fileName.EndsWith(StringTable.Get(-1126980458)) && fileName.Contains(StringTable.Get(-1126980377));
             if (exportWriter.ExportAsText || exportWriter.ExportAsMarkup || exportWriter.ExportAsXml || exportWriter.ExportAsPdf || exportWriter.ExportAsImage)
             {
                 this.document.GetRenderHost().RunAction(new Action(exportWriter.WriteExport));
@@ -289,21 +289,21 @@ public sealed partial class CloudEditorPage : IRenderHost2
         int width, height;
         if (!int.TryParse(this.exportNameBox.Text, out width))
         {
-            this.ShowNotice(StringTable.bkr(-1126980187));
+            this.ShowNotice(StringTable.Get(-1126980187));
             return;
         }
         if (!int.TryParse(this.exportPathBox.Text, out height))
         {
-            this.ShowNotice(StringTable.bkr(-1126980121));
+            this.ShowNotice(StringTable.Get(-1126980121));
             return;
         }
         if (width < 50 || width > 2400 || height < 50 || height > 2400)
         {
-            this.ShowNotice(StringTable.bkr(-1126980314));
+            this.ShowNotice(StringTable.Get(-1126980314));
             return;
         }
         this.RedimensionSizeAspect(ref width, ref height, isAllowUpScaleX, isAllowUpScaleY);
-        this.ShowNotice(StringTable.bkr(-1126980230) + width + StringTable.bkr(-1126980480) + height);
+        this.ShowNotice(StringTable.Get(-1126980230) + width + StringTable.Get(-1126980480) + height);
 
         // The layout is rendered before the dialog opens, so cancelling the dialog still costs a
         // full render.
@@ -324,7 +324,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             saver.Stream = saveFileDialog.OpenFile();
             // A name ending in the PNG suffix is saved losslessly. Any other name is saved as JPEG
             // at quality 80.
-            if (saveFileDialog.SafeFileName.ToLower().EndsWith(StringTable.bkr(-1127009749)))
+            if (saveFileDialog.SafeFileName.ToLower().EndsWith(StringTable.Get(-1127009749)))
             {
                 this.document.SavePng(previewData, saver.Stream, new Action<bool>(saver.CloseStreamOnSuccess), true);
             }
@@ -345,9 +345,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         string imgCode;
         if (backColor == Colors.Black)
-            imgCode = StringTable.bkr(-1126980591) + img;
+            imgCode = StringTable.Get(-1126980591) + img;
         else if (backColor == Colors.White)
-            imgCode = StringTable.bkr(-1126978764) + img;
+            imgCode = StringTable.Get(-1126978764) + img;
         else
             throw new Exception();
 
@@ -565,7 +565,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 FrameworkExtensions.WithProperty(FrameworkExtensions.WithProperty(
                 new TextBlock()
                 {
-                    Text = StringTable.bkr(-1126979111),
+                    Text = StringTable.Get(-1126979111),
                     Style = (Style)Application.Current.Resources["CloudTextBlockStyle"],
                     HorizontalAlignment = HorizontalAlignment.Center,
                     Margin = new Thickness(2)
@@ -574,7 +574,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 FrameworkExtensions.WithProperty(FrameworkExtensions.WithProperty(
                 new TextBlock()
                 {
-                    Text = hasOwnVersion && hasWhiteVersion ? StringTable.bkr(-1126979097) : string.Empty,
+                    Text = hasOwnVersion && hasWhiteVersion ? StringTable.Get(-1126979097) : string.Empty,
                     Style = (Style)Application.Current.Resources["CloudTextBlockStyle"],
                     HorizontalAlignment = HorizontalAlignment.Center,
                     Margin = new Thickness(2)

@@ -16,18 +16,18 @@ public sealed partial class SaveRequest
     /// <summary>
     /// Shared static prefix. The data URI methods below use a different table entry.
     /// </summary>
-    public static string DataUriPrefix = StringTable.bkr(-1126972629);
+    public static string DataUriPrefix = StringTable.Get(-1126972629);
 
     /// <summary>
     /// Throws when ImageBytes is null, because Convert.ToBase64String rejects null.
     /// </summary>
     public string GetImageDataUri()
     {
-        return StringTable.bkr(-1126972663) + Convert.ToBase64String(ImageBytes);
+        return StringTable.Get(-1126972663) + Convert.ToBase64String(ImageBytes);
     }
 
     public string GetThumbnailDataUri()
     {
-        return StringTable.bkr(-1126972663) + Convert.ToBase64String(ThumbnailBytes);
+        return StringTable.Get(-1126972663) + Convert.ToBase64String(ThumbnailBytes);
     }
 }

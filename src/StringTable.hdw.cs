@@ -31,7 +31,7 @@ public sealed class SyncGate {
             // A release without a matching acquire drives the count negative; the throw happens
             // after the decrement, so the count stays negative.
             if (ActiveCount < 0) {
-                throw new Exception(StringTable.bkr(-1126978024));
+                throw new Exception(StringTable.Get(-1126978024));
             }
         }
     }
@@ -91,7 +91,7 @@ public sealed class UniqueKeyRegistry {
         // The constructor is public, but a second instance is refused once GetInstance has created
         // one.
         if (instance != null) {
-            throw new Exception(StringTable.bkr(-1126963682));
+            throw new Exception(StringTable.Get(-1126963682));
         }
     }
     #region Methods

@@ -15,7 +15,7 @@ public sealed class DisplayOptionsAttribute : Attribute
     /// <summary>
     /// Display label
     /// </summary>
-    private string label = StringTable.bkr(-1126977880);
+    private string label = StringTable.Get(-1126977880);
 
     /// <summary>
     /// Defaults: display enabled and the built-in label.
@@ -67,7 +67,7 @@ internal sealed class EntryOptionsAttribute : Attribute
     {
         this.visible = true;
         this.searchable = true;
-        this.defaultText = StringTable.bkr(-1126977902);
+        this.defaultText = StringTable.Get(-1126977902);
         this.editable = true;
     }
 

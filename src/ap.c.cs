@@ -23,8 +23,8 @@ public sealed class LoadingIndicator : StackPanel
                 Child = new TextBlock()
                 {
                     Foreground = new SolidColorBrush(Colors.White),
-                    Text = StringTable.bkr(-1126963396),
-                    FontFamily = new FontFamily(StringTable.bkr(-1127020308)),
+                    Text = StringTable.Get(-1126963396),
+                    FontFamily = new FontFamily(StringTable.Get(-1127020308)),
                     FontSize = 10.0,
                     Padding = new Thickness(2, 0, 2, 0)
                 }
