@@ -7,10 +7,10 @@ using System.Windows.Controls;
 /// </summary>
 public sealed class FormattedLabel<T> where T : IComparable
 {
-    private LabelFormatter<T> formatter;
+    private LabelFormatter formatter;
     private TextBlock txtBlk;
 
-    public FormattedLabel(NumericSource<T> v, LabelFormatter<T> formatter)
+    public FormattedLabel(NumericSource<T> v, LabelFormatter formatter)
     {
         this.formatter = formatter;
 
@@ -38,5 +38,5 @@ public sealed class FormattedLabel<T> where T : IComparable
         txtBlk = value;
     }
 
-    public delegate string LabelFormatter<T1>(T1 value);
+    public delegate string LabelFormatter(T value);
 }

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 public interface ISubscribable {
 
-	bool IsSubscribed();
+	bool IsModified();
 	/// <summary>
 	/// Callers should unsubscribe with the same delegate they subscribed.
 	/// </summary>

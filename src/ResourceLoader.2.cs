@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Browser;
 
-public sealed class ResourceLoader {
+public sealed partial class GridSampler {
     public static IEnumerable<Triple<int, double, double>> ArcPoints(PixelGrid grid) {
         // Wider images sweep a larger angle. With a 300×100 grid the sweep is about 6.31, so only
         // the middle quarter of the columns falls within ±π/2.

@@ -29,7 +29,7 @@ public sealed class ToggleStatus
         this.variables = new Pair2<ISubscribable, bool>[variables.Length];
         for (int i = 0; i < variables.Length; i++)
         {
-            variables[i].AddValueChanged(new Action<object>(Update));
+            variables[i].Subscribe(new Action<object>(Update));
             this.variables[i] = new Pair2<ISubscribable, bool>(variables[i], false);
         }
 
@@ -48,7 +48,7 @@ public sealed class ToggleStatus
     private void Update(object o)
     {
         // Each variable's latest value is recorded; the label shows if any recorded value is true.
-        bool compatible = FrameworkExtensions.CastOrThrow<ISubscribable>(o).GetValue();
+        bool compatible = FrameworkExtensions.CastOrThrow<ISubscribable>(o).IsModified();
         bool failed = false;
         for (int i = 0; i < variables.Length; i++)
         {

@@ -1,0 +1,5 @@
+/// <summary>
+/// Marks a class that hosts rendering; nothing is called through it.
+/// </summary>
+public interface IRenderHost {
+}

@@ -1,0 +1,16 @@
+// Stand-in for Silverlight's System.Windows.Ink: strokes keep their points and attributes; nothing
+// is drawn.
+using System;
+using System.Windows.Media;
+
+namespace System.Windows.Ink {
+	public class DrawingAttributes : DependencyObject {
+		public Color Color { get; set; }
+		public double Width { get; set; }
+		public double Height { get; set; }
+	}
+
+	public class Stroke : DependencyObject {
+		public DrawingAttributes DrawingAttributes { get; set; }
+	}
+}
