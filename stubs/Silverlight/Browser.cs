@@ -1,7 +1,9 @@
 // Stand-in for Silverlight's System.Windows.Browser: the browser page that hosts the plug-in.
-// The host stand-in (stubs/Host) fills in the page address, the query string and the script
-// functions; nothing is opened or evaluated in a real browser.
+// The host stand-in (stubs/Host) sets the page address (HtmlPage.Document.DocumentUri, whose query
+// gives QueryString) and the script side (HtmlPage.Window.EvalHandler, ScriptObject functions);
+// Navigate records the address (HtmlPage.Window.NavigatedUri) and opens nothing.
 using System;
+using System.Collections.Generic;
 using System.Net;
 
 namespace System.Windows.Browser {
@@ -10,5 +12,52 @@ namespace System.Windows.Browser {
 		public static string UrlDecode(string s) { return WebUtility.UrlDecode(s); }
 		public static string HtmlEncode(string s) { return WebUtility.HtmlEncode(s); }
 		public static string HtmlDecode(string s) { return WebUtility.HtmlDecode(s); }
+	}
+
+	public static class HtmlPage {
+		public static HtmlWindow Window { get; } = new HtmlWindow();
+		public static HtmlDocument Document { get; } = new HtmlDocument();
+		public static IDictionary<string, object> ScriptableObjects { get; } = new Dictionary<string, object>();
+
+		public static void RegisterScriptableObject(string scriptKey, object instance) { ScriptableObjects[scriptKey] = instance; }
+	}
+
+	public sealed class HtmlDocument {
+		public Uri DocumentUri { get; set; }
+
+		/// <summary>The name=value pairs of the address's query, decoded.</summary>
+		public IDictionary<string, string> QueryString {
+			get {
+				Dictionary<string, string> pairs = new Dictionary<string, string>();
+				if (DocumentUri == null) return pairs;
+				foreach (string pair in DocumentUri.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)) {
+					int eq = pair.IndexOf('=');
+					pairs[HttpUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? string.Empty : HttpUtility.UrlDecode(pair.Substring(eq + 1));
+				}
+				return pairs;
+			}
+		}
+	}
+
+	public sealed class HtmlWindow {
+		public Uri NavigatedUri { get; private set; }
+		public string NavigatedTarget { get; private set; }
+		public Func<string, object> EvalHandler { get; set; }
+
+		public void Navigate(Uri navigateToUri, string target) { NavigatedUri = navigateToUri; NavigatedTarget = target; }
+
+		/// <summary>Hands the script to the host's EvalHandler; null when the host gave none.</summary>
+		public object Eval(string code) { return EvalHandler == null ? null : EvalHandler(code); }
+	}
+
+	/// <summary>A script function: InvokeSelf calls the delegate the host stand-in gave it.</summary>
+	public class ScriptObject {
+		private readonly Func<object[], object> function;
+		public ScriptObject(Func<object[], object> function) { this.function = function; }
+		public object InvokeSelf(params object[] args) { return function(args); }
+	}
+
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Event)]
+	public sealed class ScriptableMemberAttribute : Attribute {
 	}
 }
