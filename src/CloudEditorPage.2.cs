@@ -490,7 +490,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 document.GetScaleMode(new Triple<int, int, int>(width, height, depth));
         }
         if (initParams.ContainsKey(StringTable.Get(-1126971356)) && initParams[StringTable.Get(-1126971356)].ToLower() == StringTable.Get(-1127009827))
-            document.GetCanvasElement().Visibility = Visibility.Collapsed;
+            document.GetCanvas().Visibility = Visibility.Collapsed;
         // Scale is applied only if the value parses as a double.
         if (initParams.ContainsKey(StringTable.Get(-1126971339))) {
             double scale = 0d;
@@ -585,7 +585,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         page.UseSourceColorStar.Content = new ToggleStatus(new ISubscribable[] { document.GetUseSourceColor() }).GetStatusLabel();
         page.UseCustomBackgroundContentPresenter.Content = new ChoiceButtons<bool>(document.GetUseCustomBackground()).GetPanel();
         page.UseCustomBackgroundStar.Content = new ToggleStatus(new ISubscribable[] { document.GetUseCustomBackground() }).GetStatusLabel();
-        page.ColorPickerStar.Content = new ToggleStatus(new ISubscribable[] { document.GetCustomBackgroundColor() }).GetStatusLabel();
+        page.ColorPickerStar.Content = new ToggleStatus(new ISubscribable[] { document.GetBackgroundColor() }).GetStatusLabel();
 
         page.ScatterContentPresenter.Content = new SliderControl<int>(document.GetScatter(), 10d, 200).GetSlider();
         if (offsetCurve == null)

@@ -460,7 +460,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
 
         document.ApplyAngle(r0, true);
-        document.Regenerate(null, r1, FilterFlag.Angle);
+        document.Generate(null, r1, FilterFlag.Angle);
     }
 
     internal void SaveAsAppMenuButton_Click(object sender, RoutedEventArgs e)
@@ -844,7 +844,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // The preview is encoded into dataStream as JPEG at quality 80. UploadStream is called
         // when encoding completes, and CreateSaveRequest runs after the upload.
-        document.EncodeJpeg(80, vPreview(), vRequest.dataStream, new Action<Boolean>(vRequest.UploadStream), false);
+        document.SaveJpeg(80, vPreview(), vRequest.dataStream, new Action<Boolean>(vRequest.UploadStream), false);
     }
 
     public void LicenseImageSvgButton_Click(object sender, RoutedEventArgs e)
@@ -884,7 +884,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     public void ShowPreviewCard(String r0)
     {
-        ArraySlice vBitmap = CloudWorkspace.AppState.CreateLayout(new Pair2<Int32, Int32>(60, 60), false, AngleSetting.None, CloudWorkspace.AppState.GetDefaultColor(), false, false).Render();
+        ArraySlice vBitmap = CloudWorkspace.AppState.CreateLayout(new Pair2<Int32, Int32>(60, 60), false, AngleSetting.None, CloudWorkspace.AppState.GetTint(), false, false).GetFirst();
         VisualKit.BitmapCanvas vJpg = new VisualKit.BitmapCanvas(vBitmap.Items, 60, 60);
         previewImage.Source = vJpg.Bitmap;
         footerText.Text = r0;
@@ -980,7 +980,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 }
 
                 ColorPalette vFilter = (s as Button).Tag as ColorPalette;
-                document.Regenerate(new CloudWorkspace.GenerationRequest { Palette = vFilter, UsePalette = true }, null, FilterFlag.Theme);
+                document.Generate(new CloudWorkspace.GenerationRequest { Palette = vFilter, UsePalette = true }, null, FilterFlag.Theme);
             };
 
         // Registers the button with the palette's host so the palette can reach its own button

@@ -309,10 +309,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             fontPresenter.Content = BuildLabelPanel(EntryRegistry.GetInstance().ActiveGroup, null);
         }
 
-        if (colorPresenter.Tag != (object)document.GetCurrentShape())
+        if (colorPresenter.Tag != (object)document.GetPalette())
         {
-            colorPresenter.Tag = document.GetCurrentShape();
-            colorPresenter.Content = CreateLayoutPanel(document.GetCurrentShape(), true);
+            colorPresenter.Tag = document.GetPalette();
+            colorPresenter.Content = CreateLayoutPanel(document.GetPalette(), true);
         }
     }
 
@@ -454,7 +454,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         context.OnRestored = handleGif;
         context.Page = this;
 
-        VisualKit.BitmapCanvas decoder = CloudWorkspace.LoadBitmapImage(gifStream);
+        VisualKit.BitmapCanvas decoder = new VisualKit.BitmapCanvas(gifStream);
         // A decode failure reports false through the callback, if one is given, and leaves the
         // canvas untouched.
         if (decoder == null)

@@ -88,7 +88,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // When this check holds, the grid is emptied before the new button goes in, leaving it
         // alone in the grid.
-        if (document.__nd984202f86cf776b855270e9())
+        if (document.SecondaryOption)
         {
             buttonGrid.Children.Clear();
         }
@@ -404,8 +404,8 @@ public sealed partial class CloudEditorPage
             combinedFlags.Add(i);
         CloudWorkspace workspace = document;
         CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
-        request.ank = document.uc;
-        workspace.wm(request, (Action<bool, string>)null, combinedFlags.ToArray());
+        request.Text = document.SourceText;
+        workspace.Generate(request, (Action<bool, string>)null, combinedFlags.ToArray());
     }
 
     /// <summary>
@@ -414,26 +414,26 @@ public sealed partial class CloudEditorPage
     /// <returns></returns>
     private List<FilterFlag> GetPrimaryFlags()
     {
-        bool a = document.tj.__n96666a246be1abadbbd96e36();
-        bool b = document.tf.__n96666a246be1abadbbd96e36();
-        bool c = document.tg.__n96666a246be1abadbbd96e36();
-        bool e = document.th.__n96666a246be1abadbbd96e36();
-        bool g = document.ti.__n96666a246be1abadbbd96e36();
-        bool i = document.tl.__n96666a246be1abadbbd96e36();
-        bool j = document.TitleText.__n96666a246be1abadbbd96e36();
+        bool a = document.Punctuations.IsModified();
+        bool b = document.Numbers.IsModified();
+        bool c = document.RemoveCommonWords.IsModified();
+        bool e = document.CombineRelatedWords.IsModified();
+        bool g = document.CombineIdenticalWords.IsModified();
+        bool i = document.ApplyNonLatinHeuristics.IsModified();
+        bool j = document.TitleText.IsModified();
         // This result is not used, so a change to FileNameFormat alone never triggers a new cloud.
-        document.FileNameFormat.__n96666a246be1abadbbd96e36();
-        bool r = document.tk.__n96666a246be1abadbbd96e36();
+        document.FileNameFormat.IsModified();
+        bool r = document.NormalizeFrequency.IsModified();
 
         // All change checks are read before any commit, since committing would reset what they
         // report.
-        document.tj.akg();
-        document.tk.akk();
-        document.tf.Commit();
-        document.tg.Commit();
-        document.th.Commit();
-        document.ti.Commit();
-        document.tl.Commit();
+        document.Punctuations.Commit();
+        document.NormalizeFrequency.Commit();
+        document.Numbers.Commit();
+        document.RemoveCommonWords.Commit();
+        document.CombineRelatedWords.Commit();
+        document.CombineIdenticalWords.Commit();
+        document.ApplyNonLatinHeuristics.Commit();
         document.TitleText.Commit();
         document.FileNameFormat.Commit();
 
@@ -488,10 +488,10 @@ public sealed partial class CloudEditorPage
         {
             if (s.Status == SkipWordSelector.EnumSkipStatus.Skipped)
             {
-                // Keys are lower-cased, and normalized when AppState.th is set, before registering
+                // Keys are lower-cased, and normalized when CombineRelatedWords is set, before registering
                 // so spelling variants count as one word.
                 string s1 = s.Key.ToLower();
-                string s2 = (bool)CloudWorkspace.AppState.th ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(s1) : s1;
+                string s2 = (bool)CloudWorkspace.AppState.CombineRelatedWords ? CloudWorkspace.NormalizeWord(s1) : s1;
                 // Only a key registered for the first time counts as new, so accepting the same
                 // skips twice asks for no new cloud.
                 if (UniqueKeyRegistry.GetInstance().TryRegister(s2))
@@ -508,8 +508,8 @@ public sealed partial class CloudEditorPage
             // Alterations made
             CloudWorkspace workspace = document;
             CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
-            request.ank = document.uc;
-            workspace.wm(request, (Action<bool, string>)null, new FilterFlag[] { FilterFlag.Words });
+            request.Text = document.SourceText;
+            workspace.Generate(request, (Action<bool, string>)null, new FilterFlag[] { FilterFlag.Words });
         }
     }
 
@@ -705,12 +705,12 @@ public sealed partial class CloudEditorPage
         {
             CloudWorkspace workspace = document;
             CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
-            request.anm = shape;
-            request.anl = shape.GetAspectRatio();
+            request.Shape = shape;
+            request.AspectRatio = shape.GetAspectRatio();
             Action<bool, string> d = delegateAfterAdd;
             // delegateAfterAdd is passed on as the completion callback; the accept button gives
             // null.
-            workspace.wm(request, d, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Layout });
+            workspace.Generate(request, d, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Layout });
         }
     }
 

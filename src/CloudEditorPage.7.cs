@@ -133,8 +133,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// A generation request is only sent when a popup was asked for and the document is not
 		// ready; otherwise the callback is told at once that it succeeded.
 		if (popup && !document.IsReady ()) {
-			document.wm (new CloudWorkspace.GenerationRequest () {
-				anm = tag, anl = tag.GetAspectRatio ()
+			document.Generate (new CloudWorkspace.GenerationRequest () {
+				Shape = tag, AspectRatio = tag.GetAspectRatio ()
 			}, callback, new FilterFlag[] { FilterFlag.kImage, FilterFlag.kMask });
 		} else {
 			callback (true, StringTable.Get (-1126973008));
@@ -322,7 +322,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return;
 		}
 
-		if (document.sz) {
+		if (document.PrimaryOption) {
 			string themeText = StringTable.Get (-1126979648) + col.name + StringTable.Get (-1126998009);
 			// Substring(2) drops the first two characters of cwk's output, and the background is
 			// written once, ahead of the other colours.
@@ -338,7 +338,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			themeText = themeText + StringTable.Get (-1126979833) + b.all + StringTable.Get (-1126995838) + b.SourceNote + StringTable.Get (-1126979794) + b.SourceName + StringTable.Get (-1126979807);
 			fontSizeBox.Text = themeText;
 		}
-		CloudWorkspace.AppState.wm (new CloudWorkspace.GenerationRequest () { ann = col, anp = true}, null, new FilterFlag[] { FilterFlag.kTheme });
+		CloudWorkspace.AppState.Generate (new CloudWorkspace.GenerationRequest () { Palette = col, UsePalette = true}, null, new FilterFlag[] { FilterFlag.kTheme });
 	}
 
 	/// <summary>
@@ -564,7 +564,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 		// The height keeps the document's proportion: a width of 1000 with bqo 600 and cwu 800
 		// gives 750.
-		int h = (int) Math.Round ((double) value * document.__ndf7118535f2906f7a2c873c4 ().bqo () / document.__ndf7118535f2906f7a2c873c4 ().cwu ());
+		int h = (int) Math.Round ((double) value * document.GetPage ().bqo () / document.GetPage ().cwu ());
 
 		hexBox.Text = value.ToString ();
 		heightTextBox.Text = h.ToString ();
@@ -598,7 +598,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return;
 		}
 
-		int w = (int) Math.Round ((double) value * document.__ndf7118535f2906f7a2c873c4 ().cwu () / document.__ndf7118535f2906f7a2c873c4 ().bqo ());
+		int w = (int) Math.Round ((double) value * document.GetPage ().cwu () / document.GetPage ().bqo ());
 
 		hexBox.Text = w.ToString ();
 		heightTextBox.Text = value.ToString ();
@@ -623,7 +623,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	internal void SyncAspectFields ()
 	{
 		// The larger side is taken as the one to derive from.
-		if (document.__ndf7118535f2906f7a2c873c4 ().cwu () > document.__ndf7118535f2906f7a2c873c4 ().bqo ()) {
+		if (document.GetPage ().cwu () > document.GetPage ().bqo ()) {
 			SaveAsAppWidthTextBox_KeyUp (null, null);
 		} else {
 			SaveAsAppHeightTextBox_KeyUp (null, null);

@@ -247,7 +247,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 	private void ApplyColorSelection(System.Windows.Media.Color color) {
 		// Only the RGB values come from the picked colour. The alpha channel is kept from the
 		// document's current background alpha.
-		System.Windows.Media.Color withAlpha = System.Windows.Media.Color.FromArgb((byte)(ObservableValue<byte>)this.document.GetBackgroundAlpha(), color.R, color.G, color.B);
+		System.Windows.Media.Color withAlpha = System.Windows.Media.Color.FromArgb((byte)(ObservableValue<byte>)this.document.GetBackgroundOpacity(), color.R, color.G, color.B);
 		this.document.ResetScaleMode((VisualKit.ArgbColor)withAlpha);
 		this.document.GetBackgroundColor().SetValue((VisualKit.ArgbColor)withAlpha);
 	}
@@ -255,7 +255,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 	private void UpdateZoomState(object state) {
 		// When the mask is enabled, the mask layer is fully opaque and receives input. Otherwise
 		// it is dimmed to 20% and lets clicks through.
-		if (this.document.GetMaskEnabled().GetValue()) {
+		if (this.document.GetUseCustomBackground().GetValue()) {
 			this.maskPresenter.IsHitTestVisible = true;
 			this.maskPresenter.Opacity = 1;
 			return;
@@ -337,7 +337,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 	}
 
 	private ArraySlice CreatePreviewBitmap() {
-		return this.document.RenderThumbnail(128, 128, true);
+		return this.document.RenderPixels(128, 128, true);
 	}
 
 	private ArraySlice CreateRenderedPage() {

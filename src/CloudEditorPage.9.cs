@@ -195,7 +195,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     }
                     offset += read;
                 }
-                Page.document.wm(bytes, new VisualKit.StreamResourceHolder(archive), null);
+                Page.document.LoadTheme(bytes, new VisualKit.StreamResourceHolder(archive), null);
             }
             catch (Exception)
             {
@@ -207,9 +207,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             // A null payload is loaded only for the default file, and only while the workspace
             // flag is off.
-            if (isDefault && !CloudWorkspace.ty)
+            if (isDefault && !CloudWorkspace.Loaded)
             {
-                Page.document.wm((byte[])null, null, null);
+                Page.document.LoadTheme((byte[])null, null, null);
             }
             Page.document.ReportStatus();
         }
@@ -281,13 +281,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             isSubmitted = true;
             CloudWorkspace.GenerationRequest generation = new CloudWorkspace.GenerationRequest();
-            generation.anm = ShapeCatalog.GetInstance().FindItem(Request.styleKey);
-            generation.ans = Request.AngleType;
-            generation.ano = Request.fontName != null ? EntryRegistry.GetInstance().FindSingleGroup(Request.fontName) : null;
-            generation.ann = Request.backgroundName != null ? PaletteStore.GetInstance().FindEntry(Request.backgroundName, false) : null;
+            generation.Shape = ShapeCatalog.GetInstance().FindItem(Request.styleKey);
+            generation.AngleType = Request.AngleType;
+            generation.FontGroup = Request.fontName != null ? EntryRegistry.GetInstance().FindSingleGroup(Request.fontName) : null;
+            generation.Palette = Request.backgroundName != null ? PaletteStore.GetInstance().FindEntry(Request.backgroundName, false) : null;
             // Four filter flags go with the generation request, with values 8, 16, 128 and 256.
             FilterFlag[] flags = new FilterFlag[] { (FilterFlag)8, (FilterFlag)16, (FilterFlag)128, (FilterFlag)256 };
-            Request.Page.document.wm(generation, null, flags);
+            Request.Page.document.Generate(generation, null, flags);
             Request.Page.HandleCommand(Request.StatusMessage);
         }
     }
@@ -325,14 +325,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // ignored.
             if (useSize)
             {
-                return Page.document.wm(Width, Height, Randomize);
+                return Page.document.RenderPixels(Width, Height, Randomize);
             }
             AngleSetting? angle = null;
             if (HasAngle)
             {
                 angle = (AngleSetting)0;
             }
-            return Page.document.CreateLayout(new Pair2<int, int>(Width, Height), false, angle, null, false, true).bsr();
+            return Page.document.CreateLayout(new Pair2<int, int>(Width, Height), false, angle, null, false, true).GetFirst();
         }
     }
 
@@ -395,13 +395,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
             request.ThumbnailBytes = previewBytes;
             request.State = (SaveRequest.SaveState)0;
             request.Options = new VisualKit.ArgbColor(Page.document.GetMinimumRank());
-            request.PageView = FrameworkExtensions.NotNull<PageView>(Page.document.__ndf7118535f2906f7a2c873c4());
+            request.PageView = FrameworkExtensions.NotNull<PageView>(Page.document.GetPage());
             context.Request = request;
             // The request is registered under its id and attached to the view as its state before
             // the view action starts, so the callback can find both.
             Page.templatesByName.Add(id, context.Request);
-            Page.document.__ndf7118535f2906f7a2c873c4().State = context.Request;
-            Page.document.__ndf7118535f2906f7a2c873c4().__n73fbabf71f7bac68f88466e5(new Action(context.avl));
+            Page.document.GetPage().State = context.Request;
+            Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Action(context.avl));
         }
 
         public void UploadStream(bool success)
@@ -410,7 +410,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // position 0 means the upload sends the whole stream rather than nothing.
             previewBytes = dataStream.ToArray();
             dataStream.Seek(0L, SeekOrigin.Begin);
-            Page.document.wm(80, BytesProvider(), dataStream, OnUploaded, false);
+            Page.document.SaveJpeg(80, BytesProvider(), dataStream, OnUploaded, false);
         }
 
         internal sealed partial class SaveContext
@@ -561,7 +561,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void Generate()
         {
-            string markup = Context.Page.document.__ndf7118535f2906f7a2c873c4().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.bpv(), Size.bpx()));
+            string markup = Context.Page.document.GetPage().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.bpv(), Size.bpx()));
             Context.OnDone(true, markup);
         }
     }
@@ -707,8 +707,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void FinishLoading()
         {
-            Page.document.__ndf7118535f2906f7a2c873c4().Opacity = 1.0;
-            Page.document.__ndf7118535f2906f7a2c873c4().Opacity = 1.0;
+            Page.document.GetPage().Opacity = 1.0;
+            Page.document.GetPage().Opacity = 1.0;
             Page.RenderPreview();
             Page.FitToView();
             CloudEditorPage.Instance.Reset();
@@ -783,15 +783,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             if (ExportAsText)
             {
-                writer.Write(Size.Page.document.__ndf7118535f2906f7a2c873c4().__n73fbabf71f7bac68f88466e5(new Pair2<int, int>(Size.Width, Size.Height)));
+                writer.Write(Size.Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Pair2<int, int>(Size.Width, Size.Height)));
             }
             else if (ExportAsMarkup)
             {
-                writer.Write(Size.Page.document.__ndf7118535f2906f7a2c873c4().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.Width, Size.Height)));
+                writer.Write(Size.Page.document.GetPage().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.Width, Size.Height)));
             }
             else if (ExportAsXml)
             {
-                writer.Write(Size.Page.document.__ndf7118535f2906f7a2c873c4().__nd07dab0f0ded94aba52f0bbe(new Pair2<int, int>(Size.Width, Size.Height)));
+                writer.Write(Size.Page.document.GetPage().__nd07dab0f0ded94aba52f0bbe(new Pair2<int, int>(Size.Width, Size.Height)));
             }
             else if (ExportAsPdf)
             {
@@ -800,7 +800,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             else if (ExportAsImage)
             {
-                writer.Write(Size.Page.document.__ndf7118535f2906f7a2c873c4().__n73fbabf71f7bac68f88466e5(new Pair2<int, int>(Size.Width, Size.Height), false));
+                writer.Write(Size.Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Pair2<int, int>(Size.Width, Size.Height), false));
             }
             // Closes both the writer and the stream after writing, including when no format flag
             // was set.
@@ -834,7 +834,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             isBusy = true;
             StatusText.Text = StringTable.Get(-1126971456);
             StatusText.Foreground = new SolidColorBrush(Colors.Red);
-            Page.document.__ndf7118535f2906f7a2c873c4().__n73fbabf71f7bac68f88466e5(new Action<string>(OnShareLinkCreated), null, false);
+            Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Action<string>(OnShareLinkCreated), null, false);
         }
 
         public void RequestShareLink(HyperlinkButton link)
@@ -850,7 +850,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             isBusy = true;
             StatusText.Text = StringTable.Get(-1126971456);
             StatusText.Foreground = new SolidColorBrush(Colors.Red);
-            Page.document.__ndf7118535f2906f7a2c873c4().__n73fbabf71f7bac68f88466e5(new Action<string>(OnEmbedLinkCreated), null, true);
+            Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Action<string>(OnEmbedLinkCreated), null, true);
         }
 
         public void OnShareLinkCreated(string link)
@@ -954,7 +954,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 return;
             }
-            if (Page.document.__ndf7118535f2906f7a2c873c4().cqs < 10.0 || Page.document.__ndf7118535f2906f7a2c873c4().cqt < 10.0)
+            if (Page.document.GetPage().cqs < 10.0 || Page.document.GetPage().cqt < 10.0)
             {
                 return;
             }
@@ -962,13 +962,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // 300 by 600 layout gives 500 by 1000.
             double width = 1000.0;
             double height = 1000.0;
-            if (Page.document.__ndf7118535f2906f7a2c873c4().cqs < Page.document.__ndf7118535f2906f7a2c873c4().cqt)
+            if (Page.document.GetPage().cqs < Page.document.GetPage().cqt)
             {
-                width *= Page.document.__ndf7118535f2906f7a2c873c4().cqs / Page.document.__ndf7118535f2906f7a2c873c4().cqt;
+                width *= Page.document.GetPage().cqs / Page.document.GetPage().cqt;
             }
             else
             {
-                height *= Page.document.__ndf7118535f2906f7a2c873c4().cqt / Page.document.__ndf7118535f2906f7a2c873c4().cqs;
+                height *= Page.document.GetPage().cqt / Page.document.GetPage().cqs;
             }
             int pixelWidth = (int)Math.Round(width);
             int pixelHeight = (int)Math.Round(height);

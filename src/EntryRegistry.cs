@@ -360,7 +360,7 @@ public sealed partial class EntryRegistry
         if (this.ActiveGroup == null)
         {
             // Falls back to the mode stored in the app state when nothing was chosen yet.
-            this.ChooseGroup((SelectionMode)CloudWorkspace.AppState.tn, randGenerator);
+            this.ChooseGroup((SelectionMode)CloudWorkspace.AppState.FontPreference, randGenerator);
         }
 
         // Throws if ChooseGroup failed to set a group; see also the empty-group fallback in

@@ -158,7 +158,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
         // With a document of 800x600 the aspect is 1.333. A request of 1000x1000 with neither flag
         // set goes to the last branch and becomes 1000x750.
-        double aspect = (double)this.document.GetSize().Width / (double)this.document.GetSize().Height;
+        double aspect = (double)this.document.GetCanvasSize().Width / (double)this.document.GetCanvasSize().Height;
         if (keepHeight)
         {
             // Height is fixed, so width is capped at height*aspect. At 1.333, a request of
@@ -236,8 +236,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // The text is built before the file name is known. It is written out only when the
             // name matches none of the special suffixes.
             string html = format == CloudFormat.Html
-                ? this.document.GetRenderHost().BuildText(new Pair2<int, int>(context.Width, context.Height), StringTable.Get(-1126997599), null, false, false)
-                : this.document.GetRenderHost().BuildTextWithPrefix(new Pair2<int, int>(context.Width, context.Height), StringTable.Get(-1126997599));
+                ? this.document.GetExporter().Export(new Pair2<int, int>(context.Width, context.Height), StringTable.Get(-1126997599), null, false, false)
+                : this.document.GetExporter().Export(new Pair2<int, int>(context.Width, context.Height), StringTable.Get(-1126997599), null, true, false);
             // The export kind is chosen from the lower-cased file name the user picked, not from
             // the dialog filter.
             string fileName = saveFileDialog.SafeFileName.ToLower();
@@ -248,7 +248,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             exportWriter.ExportAsImage = fileName.EndsWith(StringTable.Get(-1126980458)) && fileName.Contains(StringTable.Get(-1126980377));
             if (exportWriter.ExportAsText || exportWriter.ExportAsMarkup || exportWriter.ExportAsXml || exportWriter.ExportAsPdf || exportWriter.ExportAsImage)
             {
-                this.document.GetRenderHost().RunAction(new Action(exportWriter.WriteExport));
+                this.document.GetExporter().Export(new Action(exportWriter.WriteExport));
             }
             else
             {
@@ -307,7 +307,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // The layout is rendered before the dialog opens, so cancelling the dialog still costs a
         // full render.
-        ArraySlice previewData = this.document.CreateLayout(new Pair2<int, int>(width, height), false, null, null, false, true).Final();
+        ArraySlice previewData = this.document.CreateLayout(new Pair2<int, int>(width, height), false, null, null, false, true).GetFirst();
         try
         {
             ExportSaver saver = new ExportSaver();
@@ -383,7 +383,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         int leftColumn = 0, rightColumn = 1;
         // Thumbnails are 150 high, with the width following the document's aspect. An 800x600
         // document gives a width of 200.
-        int width = (int)Math.Round(150d * (double)this.document.GetSize().Width / (double)this.document.GetSize().Height);
+        int width = (int)Math.Round(150d * (double)this.document.GetCanvasSize().Width / (double)this.document.GetCanvasSize().Height);
         bool isWhiteBack = clrBack == VisualKit.ArgbColor.White;
         // A white background needs no separate own version. A background that is not dark also
         // gets a white version.
@@ -396,10 +396,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
 
         ArraySlice pdWhite = hasWhiteVersion
-            ? this.document.CreateLayout(new Pair2<int, int>(width, 150), false, default(AngleSetting), VisualKit.ArgbColor.White, true, false).Final()
+            ? this.document.CreateLayout(new Pair2<int, int>(width, 150), false, default(AngleSetting), VisualKit.ArgbColor.White, true, false).GetFirst()
             : null;
         ArraySlice pdBack = hasOwnVersion
-            ? (isWhiteBack ? pdWhite : this.document.CreateLayout(new Pair2<int, int>(width, 150), false, default(AngleSetting), clrBack, false, false).Final())
+            ? (isWhiteBack ? pdWhite : this.document.CreateLayout(new Pair2<int, int>(width, 150), false, default(AngleSetting), clrBack, false, false).GetFirst())
             : null;
 
         ResourceLoader pFactory = new ResourceLoader();

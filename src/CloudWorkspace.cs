@@ -1,0 +1,589 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+/// <summary>
+/// The document: the words (Animator tiles) on their canvas, the shape, theme, fonts and angle, the
+/// options that the page binds, and the layout that places the words in the shape. IsReady() is
+/// its busy flag: true while a layout runs or while actions are switched off (SetEnabled(false)).
+/// </summary>
+public sealed partial class CloudWorkspace : IViewActions
+{
+	/// <summary>The current document, for code that has no page at hand.</summary>
+	public static CloudWorkspace AppState;
+	/// <summary>Seeds the random choices together with the seed given to the constructor.</summary>
+	public static long RandomSeedBase;
+	public static List<string> SourcePrefixes = new List<string>();
+	/// <summary>Set once a cloud has been made or loaded.</summary>
+	public static bool Loaded;
+
+	public LayoutOptions Punctuations = new LayoutOptions(true, "'-");
+	public ObservableChoice<bool> Numbers = Choice(false), RemoveCommonWords = Choice(true), CombineRelatedWords = Choice(false), CombineIdenticalWords = Choice(true), ApplyNonLatinHeuristics = Choice(true);
+	/// <summary>Frequency modifiers: "word" makes a word as frequent as the top word, "word:n" gives it n.</summary>
+	public ObservableValue<string> TitleText = new ObservableValue<string>(string.Empty);
+	/// <summary>The default link: each word of an HTML export links to it with the word appended.</summary>
+	public ObservableValue<string> FileNameFormat = new ObservableValue<string>(string.Empty);
+	public FrequencyOption NormalizeFrequency = new FrequencyOption(false, "2");
+	/// <summary>Percent: 100 makes font size follow the weight linearly, 0 makes all words one size.</summary>
+	public NumericSource<int> Emphasis = new NumericSource<int>(100, 0, 300);
+	public NumericSource<int> MaximumWordCount = new NumericSource<int>(150, 10, 1000);
+	/// <summary>Percent of the shape's area that the words' boxes are sized to cover.</summary>
+	public NumericSource<int> Tightness = new NumericSource<int>(50, 5, 100);
+	private NumericSource<int> colorVariation = new NumericSource<int>(10, 0, 100), dejavu = new NumericSource<int>(1, 0, 10), scatter = new NumericSource<int>(20, 0, 100);
+	private NumericSource<byte> backgroundOpacity = new NumericSource<byte>(255, 0, 255);
+	private ObservableChoice<bool> hardBoundary = Choice(true), useSourceColor = Choice(false), useCustomBackground = Choice(false), allowReplication = Choice(false);
+	public ObservableChoice<PaletteStore.ColorFilter> ThemePreference = Choice(new ModeConverter());
+	public ObservableChoice<EntryRegistry.SelectionMode> FontPreference = Choice(new KindConverter());
+	private ObservableValue<VisualKit.ArgbColor> backgroundColor = new ObservableValue<VisualKit.ArgbColor>(VisualKit.ArgbColor.White);
+	public bool ThemeLocked, OrientationLocked, SecondaryOption;
+	/// <summary>Diagnostics: the layout reports its counts to the log, and the page shows theme sources.</summary>
+	public bool PrimaryOption;
+	public LayoutMode Mode = LayoutMode.Browse;
+	/// <summary>The text the words come from; regenerations after option changes start from it.</summary>
+	public string SourceText;
+
+	private readonly Dictionary<string, Setting> settings = new Dictionary<string, Setting>();
+	private readonly Dictionary<string, string> attributes = new Dictionary<string, string>();
+	private readonly List<Animator[]> tileHistory = new List<Animator[]>();
+	private readonly Grid root, host = new Grid();
+	private readonly Canvas canvas = new Canvas();
+	private readonly Border backdrop = new Border();
+	private readonly ScaleTransform zoom = new ScaleTransform();
+	private readonly WordGrid grid;
+	private readonly Exporter exporter;
+	private readonly Random random;
+	private CloudSize size;
+	private SvgPath shape;
+	private ColorPalette palette;
+	private Galtevik.AngleType angleType = Galtevik.AngleType.Any, orientation = Galtevik.AngleType.Any;
+	private Animator[] tiles;
+	private Animator highlighted;
+	private PageView page;
+	private Controller controller;
+	private string caption = string.Empty;
+	private int dpi = 96;
+	private double userScale;
+	private ViewMode viewMode = ViewMode.Normal;
+	private bool busy, enabled = true, modified, alternate, shapeShown, invert;
+	private Action<string> statusShown, errorShown, logged, progressShown;
+	private Action<bool, bool> flagsChanged;
+	private Action redrawn;
+
+	public CloudWorkspace(Grid root, CloudSize size, int seed)
+	{
+		AppState = this;
+		this.root = root;
+		this.size = size;
+		random = new Random(seed ^ (int)RandomSeedBase);
+		grid = new WordGrid(this);
+		exporter = new Exporter(this);
+		backdrop.SetValue(Canvas.ZIndexProperty, -2);
+		host.Children.Add(backdrop);
+		host.Children.Add(canvas);
+		host.RenderTransform = zoom;
+		root.Children.Add(host);
+		Add("Punctuations", Punctuations.IsEnabled, bool.Parse);
+		Add("PunctuationsExcept", Punctuations.ExceptText, Text);
+		Add("Numbers", Numbers, bool.Parse);
+		Add("RemoveCommonWords", RemoveCommonWords, bool.Parse);
+		Add("CombineRelatedWords", CombineRelatedWords, bool.Parse);
+		Add("CombineIdenticalWords", CombineIdenticalWords, bool.Parse);
+		Add("FrequencyModifier", TitleText, Text);
+		Add("NormalizeFrequency", NormalizeFrequency.IsEnabled, bool.Parse);
+		Add("NormalizeFrequencySpread", NormalizeFrequency.Spread, Text);
+		Add("ApplyNonLatinHeuristics", ApplyNonLatinHeuristics, bool.Parse);
+		Add("DefaultLink", FileNameFormat, Text);
+		Add("Emphasis", Emphasis, s => Clamp(Emphasis, int.Parse(s, CultureInfo.InvariantCulture)));
+		Add("MaximumWordCount", MaximumWordCount, s => Clamp(MaximumWordCount, int.Parse(s, CultureInfo.InvariantCulture)));
+		Add("Tightness", Tightness, s => Clamp(Tightness, int.Parse(s, CultureInfo.InvariantCulture)));
+		Add("ColorVariation", colorVariation, s => Clamp(colorVariation, int.Parse(s, CultureInfo.InvariantCulture)));
+		Add("BackgroundOpacity", backgroundOpacity, s => byte.Parse(s, CultureInfo.InvariantCulture));
+		Add("Dejavu", dejavu, s => Clamp(dejavu, int.Parse(s, CultureInfo.InvariantCulture)));
+		Add("Scatter", scatter, s => Clamp(scatter, int.Parse(s, CultureInfo.InvariantCulture)));
+		Add("HardBoundary", hardBoundary, bool.Parse);
+		Add("UseSourceColor", useSourceColor, bool.Parse);
+		Add("UseCustomBackground", useCustomBackground, bool.Parse);
+		Add("AllowReplication", allowReplication, bool.Parse);
+		Add("ThemePreference", ThemePreference, ThemePreference.Converter().Parse);
+		Add("FontPreference", FontPreference, FontPreference.Converter().Parse);
+		settings["CustomBackgroundColor"] = new Setting { Get = () => Hex(backgroundColor.GetValue()), Set = s => backgroundColor.SetValue(ParseColor(s)), Reset = backgroundColor.Reset, Commit = backgroundColor.Commit };
+		backgroundColor.AddValueChanged(ApplyBackground);
+		useCustomBackground.AddValueChanged(ApplyBackground);
+		backgroundOpacity.AddValueChanged(ApplyBackground);
+		Resize();
+	}
+
+	/// <summary>True while a layout runs or while actions are switched off; callers refuse work then.</summary>
+	public bool IsReady()
+	{
+		return busy || !enabled;
+	}
+
+	/// <summary>The image-shape handlers check only the on/off switch, not the busy flag.</summary>
+	public static bool IsForceActionsStoped()
+	{
+		return AppState != null && !AppState.enabled;
+	}
+
+	public void SetEnabled(bool on)
+	{
+		enabled = on;
+	}
+
+	/// <summary>Cloaked while the canvas is hidden, so the item collection is not shown.</summary>
+	public bool Cloaked
+	{
+		get { return canvas.Visibility == Visibility.Collapsed; }
+	}
+
+	#region Options
+	private sealed class Setting
+	{
+		public Func<string> Get;
+		public Action<string> Set;
+		public Action Reset, Commit;
+	}
+
+	private sealed class BoolConverter : ObservableChoice<bool>.IChoiceConverter
+	{
+		public bool TryParse(string text, out bool value) { return bool.TryParse(text, out value); }
+		public bool Parse(string text) { return bool.Parse(text); }
+		public string Format(bool value) { return value.ToString(); }
+	}
+
+	/// <summary>A switch with a text: the option's own change state covers both.</summary>
+	public abstract class SwitchedOption : ISubscribable
+	{
+		public readonly ObservableChoice<bool> IsEnabled;
+		protected readonly ObservableValue<string> text;
+		private event Action<object> modifiedChanged;
+
+		protected SwitchedOption(bool on, string value)
+		{
+			IsEnabled = Choice(on);
+			text = new ObservableValue<string>(value);
+			IsEnabled.Subscribe(OnModifiedChanged);
+			text.Subscribe(OnModifiedChanged);
+		}
+
+		private void OnModifiedChanged(object sender)
+		{
+			if (modifiedChanged != null) modifiedChanged(this);
+		}
+
+		public bool IsModified() { return IsEnabled.IsModified() || text.IsModified(); }
+		public void Subscribe(Action<object> handler) { modifiedChanged += handler; }
+		public void Unsubscribe(Action<object> handler) { modifiedChanged -= handler; }
+
+		public void Commit()
+		{
+			IsEnabled.Commit();
+			text.Commit();
+		}
+	}
+
+	/// <summary>Punctuation: when enabled, punctuation and symbols are stripped from words, except the marks in ExceptText.</summary>
+	public sealed class LayoutOptions : SwitchedOption
+	{
+		public LayoutOptions(bool on, string value) : base(on, value) { }
+		public ObservableValue<string> ExceptText { get { return text; } }
+
+		public bool GetCurInclude(char c)
+		{
+			return !IsEnabled.GetValue() || text.GetValue().IndexOf(c) >= 0;
+		}
+	}
+
+	/// <summary>When enabled, weights are taken to the power 1/Spread, which evens out the sizes.</summary>
+	public sealed class FrequencyOption : SwitchedOption
+	{
+		public FrequencyOption(bool on, string value) : base(on, value) { }
+		public ObservableValue<string> Spread { get { return text; } }
+	}
+
+	private static ObservableChoice<bool> Choice(bool value)
+	{
+		return new ObservableChoice<bool>(value, new bool[] { true, false }, new BoolConverter());
+	}
+
+	private static ObservableChoice<T> Choice<T>(ObservableChoice<T>.IChoiceConverter converter) where T : IComparable
+	{
+		T[] all = (T[])Enum.GetValues(typeof(T));
+		return new ObservableChoice<T>(all[0], all, converter);
+	}
+
+	private static T Clamp<T>(NumericSource<T> source, T value) where T : IComparable
+	{
+		return value.CompareTo(source.Minimum()) < 0 ? source.Minimum() : value.CompareTo(source.Maximum()) > 0 ? source.Maximum() : value;
+	}
+
+	private static string Text(string value)
+	{
+		return value;
+	}
+
+	private void Add<T>(string name, ObservableValue<T> value, Func<string, T> parse) where T : IComparable
+	{
+		settings[name] = new Setting { Get = () => Convert.ToString(value.GetValue(), CultureInfo.InvariantCulture), Set = s => value.SetValue(parse(s)), Reset = value.Reset, Commit = value.Commit };
+	}
+
+	public NumericSource<int> GetColorVariation() { return colorVariation; }
+	public NumericSource<byte> GetBackgroundOpacity() { return backgroundOpacity; }
+	public NumericSource<int> GetDejavu() { return dejavu; }
+	public NumericSource<int> GetScatter() { return scatter; }
+	public ObservableChoice<bool> GetHardBoundary() { return hardBoundary; }
+	public ObservableChoice<bool> GetUseSourceColor() { return useSourceColor; }
+	public ObservableChoice<bool> GetUseCustomBackground() { return useCustomBackground; }
+	/// <summary>Whether words may be repeated (smaller, up to GetDejavu() times) to fill the shape.</summary>
+	public ObservableChoice<bool> IsShapeStored() { return allowReplication; }
+	public ObservableValue<VisualKit.ArgbColor> GetBackgroundColor() { return backgroundColor; }
+
+	VisualKit.ArgbColor IViewActions.GetBackgroundColor()
+	{
+		return backgroundColor.GetValue();
+	}
+
+	/// <summary>Every option as name=value, in a fixed order; the text identifies the settings.</summary>
+	public string GetSettings()
+	{
+		string text = string.Empty;
+		foreach (KeyValuePair<string, Setting> s in settings)
+			text += s.Key + "=" + s.Value.Get() + ";";
+		return text;
+	}
+
+	/// <summary>
+	/// Sets the options named in the dictionary (values as text); other keys are kept as attributes
+	/// of the design. The options are then committed and the words made anew. A value that does not
+	/// parse throws to the caller.
+	/// </summary>
+	public void ApplySettings(Dictionary<string, object> values, Action<bool, string> done)
+	{
+		foreach (KeyValuePair<string, object> v in values)
+		{
+			string text = Convert.ToString(v.Value, CultureInfo.InvariantCulture);
+			if (settings.ContainsKey(v.Key)) settings[v.Key].Set(text);
+			else attributes[v.Key] = text;
+		}
+		foreach (Setting s in settings.Values) s.Commit();
+		Generate((GenerationRequest)null, done, FilterFlag.Words);
+	}
+
+	/// <summary>With reset set, every option goes back to its initial value.</summary>
+	public void ResetFlag(bool reset)
+	{
+		if (reset)
+			foreach (Setting s in settings.Values) s.Reset();
+	}
+
+	public void SetFlag(bool modified)
+	{
+		this.modified = modified;
+	}
+	#endregion
+
+	#region Callbacks
+	public void SetBoolAction(Action<string> status) { statusShown = status; }
+	public void OnStringAction(Action<string> error) { errorShown = error; }
+	public void OnReadyAction(Action<string> log) { logged = log; }
+	public void OnDispatchAction(Action<string> progress) { progressShown = progress; }
+	public void SetBoolAction(Action<bool, bool> flags) { flagsChanged = flags; }
+	public void AddRedrawListener(Action listener) { redrawn += listener; }
+
+	private static void Tell(Action<string> to, string text)
+	{
+		if (to != null) to(text);
+	}
+
+	/// <summary>Records whether the design was changed by hand and tells the page, which adds finished clouds to the history.</summary>
+	public void SetFlags(bool modified, bool addToHistory)
+	{
+		this.modified = modified;
+		if (flagsChanged != null) flagsChanged(modified, addToHistory);
+	}
+	#endregion
+
+	#region View
+	private int W { get { return size.GetWidth(); } }
+	private int H { get { return size.GetHeight(); } }
+
+	private void Resize()
+	{
+		canvas.Width = host.Width = backdrop.Width = W;
+		canvas.Height = host.Height = backdrop.Height = H;
+		ApplyZoom();
+		ApplyBackground(null);
+	}
+
+	/// <summary>Expanded shows the cloud at its pixel size; Normal uses the scale given by SetScale, or fits the view.</summary>
+	private void ApplyZoom()
+	{
+		double fit = root.ActualWidth > 0 && root.ActualHeight > 0 ? Math.Min(root.ActualWidth / W, root.ActualHeight / H) : 1;
+		zoom.ScaleX = zoom.ScaleY = viewMode == ViewMode.Expanded ? 1 : userScale > 0 ? userScale : fit;
+	}
+
+	private void ApplyBackground(object sender)
+	{
+		Brush brush = new SolidColorBrush((Color)GetTint());
+		backdrop.Background = brush;
+		if (canvas.Background != null) canvas.Background = brush;
+	}
+
+	public void SetScale(double scale)
+	{
+		userScale = scale;
+		ApplyZoom();
+	}
+
+	public void SetViewMode(ViewMode mode)
+	{
+		viewMode = mode;
+		ApplyZoom();
+	}
+
+	/// <summary>Takes the size and resolution from a "width x height x dpi" start parameter.</summary>
+	public void GetScaleMode(Triple<int, int, int> spec)
+	{
+		size = new CloudSize(size.GetUnit(), spec.First, spec.Second);
+		dpi = spec.Third;
+		Resize();
+		grid.Ensure();
+	}
+
+	public Canvas GetCanvas() { return canvas; }
+	public Panel GetItemCollection() { return host; }
+	public Border GetBackdropElement() { return backdrop; }
+	public Size GetCanvasSize() { return new Size(W, H); }
+	public int GetPixelWidth() { return W; }
+	public int GetPixelHeight() { return H; }
+	public CloudSize GetCloudSize() { return size; }
+	public int GetDpi() { return dpi; }
+	public string GetCaption() { return caption; }
+	public double GetViewWidth() { return root.ActualWidth > 0 ? root.ActualWidth : W; }
+	public double GetViewHeight() { return root.ActualHeight > 0 ? root.ActualHeight : H; }
+	public LayoutMode GetLayoutMode() { return Mode; }
+
+	/// <summary>Lets the layers below the words show: the canvas drops its own background, the panel shows the design's.</summary>
+	public void ClearItemCollection(Panel panel)
+	{
+		canvas.Background = null;
+		panel.Background = new SolidColorBrush((Color)GetTint());
+	}
+
+	public Controller GetController()
+	{
+		if (controller == null) controller = new Controller();
+		return controller;
+	}
+
+	/// <summary>Holds the "copy the cloud" panel built for this document.</summary>
+	public sealed class Controller
+	{
+		public UIElement CloudPanel;
+	}
+
+	public void SetPageUrl(string url)
+	{
+		attributes["url"] = url;
+	}
+
+	public IEnumerable<Pair2<string, string>> GetAttributes()
+	{
+		List<Pair2<string, string>> list = new List<Pair2<string, string>>();
+		foreach (KeyValuePair<string, string> a in attributes) list.Add(new Pair2<string, string>(a.Key, a.Value));
+		return list;
+	}
+	#endregion
+
+	#region Design state
+	public SvgPath GetCurrentShape()
+	{
+		if (shape == null) shape = SvgPath.Create(StringTable.Get(-1127015937), null, SvgPath.ShapeKind.Builtin, 0.5, new Point[] { new Point(1, 0), new Point(1, 1), new Point(0, 1), new Point(0, 0) }, new VisualKit.DoubleRect(0, 0, 1, 1), true);
+		return shape;
+	}
+
+	public ColorPalette GetPalette() { return palette; }
+
+	public void SetImageSource(ColorPalette palette)
+	{
+		this.palette = palette;
+		ApplyBackground(null);
+	}
+
+	/// <summary>The colour behind the words: the custom background when chosen, else the theme's, with the background opacity.</summary>
+	public VisualKit.ArgbColor GetTint()
+	{
+		VisualKit.ArgbColor c = useCustomBackground.GetValue() || palette == null ? backgroundColor.GetValue() : palette.background.ToColor();
+		return (VisualKit.ArgbColor)Color.FromArgb(backgroundOpacity.GetValue(), c.Red, c.Green, c.Blue);
+	}
+
+	public int GetMinimumRank() { return GetTint().ToArgbInt(); }
+
+	/// <summary>Makes the colour the committed background and shows it.</summary>
+	public void ResetScaleMode(VisualKit.ArgbColor background)
+	{
+		backgroundColor.SetValue(background);
+		backgroundColor.Commit();
+		ApplyBackground(null);
+	}
+
+	public Galtevik.AngleType GetAngleType() { return angleType; }
+	public Galtevik.AngleType GetOrientation() { return orientation; }
+
+	/// <summary>Sets the angle type the next layout uses; asOrientation also makes it the chosen orientation.</summary>
+	public void ApplyAngle(Galtevik.AngleType type, bool asOrientation)
+	{
+		angleType = type;
+		if (asOrientation) orientation = type;
+	}
+
+	public void ResetAngleType(Galtevik.AngleType orientation) { this.orientation = orientation; }
+
+	public bool IsAlternateLayout() { return alternate; }
+
+	/// <summary>Alternate layout inverts the shape: words go around it instead of inside.</summary>
+	public void SetAlternateLayout(bool inverted) { alternate = inverted; }
+
+	public bool IsShapeShown() { return shapeShown; }
+
+	public void SetShapeShown(bool shown)
+	{
+		shapeShown = shown;
+		Notify();
+	}
+
+	public bool IsColorInvert() { return invert; }
+
+	/// <summary>Colour inversion paints the shape in the theme's colour and the words in the background colour.</summary>
+	public void SetMode(bool invert)
+	{
+		this.invert = invert;
+		if (tiles != null) foreach (Animator a in tiles) a.SetColor(PickColor(a));
+		Notify();
+	}
+
+	public void ApplyOptions(CloudSize size, SvgPath shape, bool inverted, bool regenerate)
+	{
+		this.size = size;
+		if (shape != null) this.shape = shape;
+		alternate = inverted;
+		Resize();
+		if (regenerate) Generate((GenerationRequest)null, null, FilterFlag.Layout);
+	}
+	#endregion
+
+	#region Tiles and snapshots
+	public Animator[] GetTiles() { return tiles; }
+	public Animator[] GetTileSnapshot() { return tiles == null ? null : (Animator[])tiles.Clone(); }
+	public List<Animator[]> GetTileHistory() { return tileHistory; }
+	public WordGrid GetGrid() { return grid; }
+	public Animator GetTile() { return highlighted; }
+	public void SetTile(Animator tile) { highlighted = tile; }
+	public PageView GetPage() { return page; }
+	public void SetItemCollection(PageView view) { page = view; }
+
+	/// <summary>Restores a snapshot from the history; null (no snapshot there) does nothing.</summary>
+	public void ResetText(PageView view)
+	{
+		if (view != null) view.Render();
+	}
+
+	/// <summary>The tiles with text, the largest first when asked.</summary>
+	public Animator[] GetTilesFiltered(Animator[] tiles, bool largestFirst)
+	{
+		List<Animator> list = new List<Animator>();
+		if (tiles != null)
+			foreach (Animator a in tiles)
+				if (!string.IsNullOrEmpty(a.Text)) list.Add(a);
+		if (largestFirst) list.Sort((a, b) => b.FontSize.CompareTo(a.FontSize));
+		return list.ToArray();
+	}
+
+	/// <summary>Takes the words off the canvas and out of the grid; the array stays until SetLayout replaces it.</summary>
+	public void ClearTiles()
+	{
+		if (tiles == null) return;
+		foreach (Animator a in tiles)
+		{
+			a.TrySetLocation(null, true);
+			a.UpdatePositions();
+		}
+	}
+
+	public void SetLayout(Animator[] tiles)
+	{
+		ClearTiles();
+		this.tiles = tiles;
+		foreach (Animator a in tiles) a.Host = this;
+	}
+
+	/// <summary>Brings the grid up to the current size and shape; true when there are words to keep.</summary>
+	public bool Validate()
+	{
+		grid.Ensure();
+		return tiles != null && tiles.Length > 0;
+	}
+
+	public void CancelPending()
+	{
+		grid.SetTask(null);
+	}
+
+	public void PrepareRestore()
+	{
+		CancelPending();
+		if (highlighted != null) highlighted.Hide();
+	}
+
+	/// <summary>Puts every word where it belongs on the canvas and tells the listeners.</summary>
+	public void Redraw()
+	{
+		grid.Refresh();
+		Notify();
+	}
+
+	private void Notify()
+	{
+		ApplyBackground(null);
+		if (redrawn != null) redrawn();
+	}
+
+	/// <summary>A selector for each word of the cloud, for the skip list.</summary>
+	public List<SkipWordSelector> GetSkipWords()
+	{
+		List<SkipWordSelector> list = new List<SkipWordSelector>();
+		foreach (Animator a in GetTilesFiltered(tiles, true)) list.Add(new SkipWordSelector(a.Text));
+		SkipWordSelector.SkipWordSelectors = list;
+		return list;
+	}
+	#endregion
+
+	/// <summary>Reads "#rgb", "#rrggbb" or "#aarrggbb", with or without the '#'.</summary>
+	public static bool TryParseColor(string text, out VisualKit.ArgbColor color)
+	{
+		color = VisualKit.ArgbColor.White;
+		string h = (text ?? string.Empty).Trim().TrimStart('#');
+		if (h.Length == 3) h = new string(new char[] { h[0], h[0], h[1], h[1], h[2], h[2] });
+		uint v;
+		if ((h.Length != 6 && h.Length != 8) || !uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v)) return false;
+		if (h.Length == 6) v |= 0xFF000000;
+		color = (VisualKit.ArgbColor)Color.FromArgb((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+		return true;
+	}
+
+	private static VisualKit.ArgbColor ParseColor(string text)
+	{
+		VisualKit.ArgbColor c;
+		if (!TryParseColor(text, out c)) throw new FormatException(text);
+		return c;
+	}
+
+	private static string Hex(VisualKit.ArgbColor c)
+	{
+		return "#" + c.Red.ToString("x2") + c.Green.ToString("x2") + c.Blue.ToString("x2");
+	}
+}
