@@ -218,7 +218,7 @@ public sealed class PageView
                 file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018750) + spec.label, new MemoryStream(bufferBase64), DateTime.Now, null);
             }
         }
-        file.Close();
+        file.Finish();
     }
 
     /// <summary>

@@ -15,8 +15,8 @@ public sealed partial class ZipDirectoryReader : IDisposable {
             // Entries ending with the marker string count as directories; entries starting with
             // the other prefix are skipped here and in DirectoryNames.
             foreach (var entry in entries)
-                if (!entry.FileName.EndsWith(StringTable.Get(-1127010547)) && !entry.FileName.StartsWith(StringTable.Get(-1127016205)))
-                    yield return entry.FileName;
+                if (!entry.Name.EndsWith(StringTable.Get(-1127010547)) && !entry.Name.StartsWith(StringTable.Get(-1127016205)))
+                    yield return entry.Name;
         }
     }
 
@@ -25,8 +25,8 @@ public sealed partial class ZipDirectoryReader : IDisposable {
             if (entries == null)
                 entries = ReadCentralDirectory();
             foreach (var entry in entries)
-                if (entry.FileName.EndsWith(StringTable.Get(-1127010547)) && !entry.FileName.StartsWith(StringTable.Get(-1127016205)))
-                    yield return entry.FileName;
+                if (entry.Name.EndsWith(StringTable.Get(-1127010547)) && !entry.Name.StartsWith(StringTable.Get(-1127016205)))
+                    yield return entry.Name;
         }
     }
 }

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.IO;
+
+public sealed partial class ZipDirectoryReader {
+    private Stream stream;
+    private List<Archive.ZipEntry> entries;
+
+    public ZipDirectoryReader(Stream stream) {
+        this.stream = stream;
+    }
+
+    private List<Archive.ZipEntry> ReadCentralDirectory() {
+        return Archive.Open(stream, FileAccess.Read).ReadEntries();
+    }
+
+    public void Dispose() {
+        stream.Dispose();
+    }
+}
