@@ -218,6 +218,18 @@ public sealed partial class FontFileParser
             public ushort SearchRange;
             public ushort EntrySelector;
             public ushort RangeShift;
+
+            // The offset subtable at the start of the file (12 bytes). The 32-bit sfnt version is
+            // read as two halves: 0x00010000 gives Format 1 and Reserved 0.
+            public void Read( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
+            {
+                Format = parser.read16( pDataBuf , ref iOffsetIn );
+                Reserved = parser.read16( pDataBuf , ref iOffsetIn );
+                TableCount = parser.read16( pDataBuf , ref iOffsetIn );
+                SearchRange = parser.read16( pDataBuf , ref iOffsetIn );
+                EntrySelector = parser.read16( pDataBuf , ref iOffsetIn );
+                RangeShift = parser.read16( pDataBuf , ref iOffsetIn );
+            }
         }
 
         private partial struct TableRecord
@@ -229,6 +241,25 @@ public sealed partial class FontFileParser
             public uint Checksum;
             public uint Offset;
             public uint Length;
+
+            // One 16-byte table record: four tag bytes, then checksum, offset and length.
+            public void Read( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
+            {
+                TagFirst = parser.read8c( pDataBuf , ref iOffsetIn );
+                TagSecond = parser.read8c( pDataBuf , ref iOffsetIn );
+                TagThird = parser.read8c( pDataBuf , ref iOffsetIn );
+                TagFourth = parser.read8c( pDataBuf , ref iOffsetIn );
+                Checksum = parser.read32( pDataBuf , ref iOffsetIn );
+                Offset = parser.read32( pDataBuf , ref iOffsetIn );
+                Length = parser.read32( pDataBuf , ref iOffsetIn );
+            }
+
+            // The table's start from the beginning of the file; an offset past int's range throws
+            // OverflowException.
+            public int GetOffset()
+            {
+                return checked( (int)Offset );
+            }
         }
 
         private partial struct MaxProfileTable
@@ -249,11 +280,56 @@ public sealed partial class FontFileParser
             public int Reserved3;
             public int MetricDataFormat;
             public int NumberOfHMetrics;
+
+            // Reads the font header table (54 bytes), one field per slot in order, the two 64-bit
+            // dates skipped: version, fontRevision, checkSumAdjustment, magicNumber (32-bit), flags,
+            // unitsPerEm, then xMin, yMin, xMax, yMax, macStyle, lowestRecPPEM, fontDirectionHint,
+            // indexToLocFormat (MetricDataFormat: 0 short loca offsets, 1 long, as LocaTable reads
+            // it) and glyphDataFormat. IsBold is macStyle's bit 0.
+            public void Read( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
+            {
+                Ascent = parser.read32i( pDataBuf , ref iOffsetIn );
+                Descent = parser.read32i( pDataBuf , ref iOffsetIn );
+                LineGap = parser.read32i( pDataBuf , ref iOffsetIn );
+                AdvanceWidthMax = parser.read32i( pDataBuf , ref iOffsetIn );
+                MinLeftBearing = parser.read16( pDataBuf , ref iOffsetIn );
+                MinRightBearing = parser.read16( pDataBuf , ref iOffsetIn );
+
+                // created and modified: two 64-bit dates.
+                for( int i = 0 ; i < 4 ; i++ )
+                    parser.read32( pDataBuf , ref iOffsetIn );
+
+                MaxExtent = parser.read16s( pDataBuf , ref iOffsetIn );
+                CaretSlopeRise = parser.read16s( pDataBuf , ref iOffsetIn );
+                CaretSlopeRun = parser.read16s( pDataBuf , ref iOffsetIn );
+                CaretOffset = parser.read16s( pDataBuf , ref iOffsetIn );
+                Reserved1 = parser.read16( pDataBuf , ref iOffsetIn );
+                Reserved2 = parser.read16( pDataBuf , ref iOffsetIn );
+                Reserved3 = parser.read16s( pDataBuf , ref iOffsetIn );
+                MetricDataFormat = parser.read16s( pDataBuf , ref iOffsetIn );
+                NumberOfHMetrics = parser.read16s( pDataBuf , ref iOffsetIn );
+                IsBold = ( Reserved1 & 1 ) != 0;
+            }
         }
 
         private partial struct KerningTable
         {
             public Pair2<ushort, short>[] Pairs;
+
+            // Reads the horizontal metrics: one (advanceWidth, leftSideBearing) pair for each of
+            // the numberOfHMetrics that the horizontal header gave (HeaderTable.ExtraB), so that
+            // header must be read first. The trailing left side bearings are not read.
+            public void Read( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
+            {
+                int iCount = (ushort)parser.m_header.ExtraB;
+                Pairs = new Pair2<ushort, short>[ iCount ];
+                for( int i = 0 ; i < iCount ; i++ )
+                {
+                    ushort advance = parser.read16( pDataBuf , ref iOffsetIn );
+                    short bearing = parser.read16s( pDataBuf , ref iOffsetIn );
+                    Pairs[ i ] = new Pair2<ushort, short>( advance , bearing );
+                }
+            }
         }
 
         internal partial struct NameDirectory2
@@ -262,6 +338,24 @@ public sealed partial class FontFileParser
             internal ushort RecordSize;
             internal ushort EntryCount;
             internal NameDirectoryEntry[] Items;
+
+            // Reads the character map's index: DataOffset is where the table starts (the base of
+            // every subtable offset), RecordSize its version, EntryCount its number of encoding
+            // records; each record gives platformID (Id), encodingID (Size) and the 32-bit
+            // subtable offset from DataOffset (Position).
+            internal void Read( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
+            {
+                DataOffset = iOffsetIn;
+                RecordSize = parser.read16( pDataBuf , ref iOffsetIn );
+                EntryCount = parser.read16( pDataBuf , ref iOffsetIn );
+                Items = new NameDirectoryEntry[ EntryCount ];
+                for( int i = 0 ; i < EntryCount ; i++ )
+                {
+                    Items[ i ].Id = parser.read16( pDataBuf , ref iOffsetIn );
+                    Items[ i ].Size = parser.read16( pDataBuf , ref iOffsetIn );
+                    Items[ i ].Position = parser.read32( pDataBuf , ref iOffsetIn );
+                }
+            }
 
             internal struct NameDirectoryEntry
             {
@@ -276,6 +370,16 @@ public sealed partial class FontFileParser
             public bool IsSupported;
             public int Reserved;
             public ushort LastIndex;
+
+            // Reads the head of the maximum profile: the 32-bit version (Reserved) and numGlyphs
+            // (LastIndex, the glyph count that LocaTable reads LastIndex + 1 offsets for). Only
+            // version 1.0 carries TrueType outlines; 0.5 is for CFF fonts.
+            public void Read( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
+            {
+                Reserved = parser.read32i( pDataBuf , ref iOffsetIn );
+                LastIndex = parser.read16( pDataBuf , ref iOffsetIn );
+                IsSupported = Reserved == 0x00010000;
+            }
         }
 
         private struct HorizontalHeader
