@@ -749,8 +749,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             Int32 vSize = Int32.Parse(vName);
             Pair2<Int32, Int32> vDensity = document.ComputePoint(0, 0, 0, Int32.MaxValue, Int32.MaxValue, vSize * 1024);
-            vRequest.Width = vDensity.First();
-            vRequest.Height = vDensity.Second();
+            vRequest.Width = vDensity.GetFirst();
+            vRequest.Height = vDensity.GetSecond();
         }
 
         ItemFactory vGetStream = new ItemFactory(vRequest.BuildResult);

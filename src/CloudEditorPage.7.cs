@@ -822,7 +822,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		foreach (var elem in changes) {
 			// Undo sets every touched pixel back to fully transparent rather than to its earlier
 			// value, so ApplyImageShape falls back to the original image there.
-			mImg [elem.bpv ()] = 0x00000000;
+			mImg [elem.GetFirst ()] = 0x00000000;
 		}
 
 		((WriteableBitmap) blankImage.Source).Invalidate ();
@@ -845,7 +845,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 
 		foreach (var elem in changes) {
-			mImg [elem.bpv ()] = elem.bpx ();
+			mImg [elem.GetFirst ()] = elem.GetSecond ();
 		}
 
 		((WriteableBitmap) blankImage.Source).Invalidate ();

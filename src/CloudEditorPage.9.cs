@@ -561,7 +561,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void Generate()
         {
-            string markup = Context.Page.document.__ndf7118535f2906f7a2c873c4().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.bpv(), Size.bpx()));
+            string markup = Context.Page.document.__ndf7118535f2906f7a2c873c4().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.GetFirst(), Size.GetSecond()));
             Context.OnDone(true, markup);
         }
     }

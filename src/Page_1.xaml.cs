@@ -1289,9 +1289,9 @@ public sealed partial class SvgPath
     public VisualKit.DoubleRect GetCenteredBounds(int width, int height, bool bInverted)
     {
         Triple<double, double, double> tCenter = GetCenterScale(width, height, bInverted);
-        double cx = tCenter.First;
-        double cy = tCenter.Second;
-        double dScale = tCenter.Third;
+        double cx = tCenter.GetFirst();
+        double cy = tCenter.GetSecond();
+        double dScale = tCenter.GetThird();
         // Maps the bounds through the same centre-and-scale transform that Rasterize uses. Integer
         // division of width and height matches the translation there.
         double left = (Bounds.GetLeft() - cx) * dScale + width / 2;
@@ -1308,9 +1308,9 @@ public sealed partial class SvgPath
     public void Rasterize(int width, int height, bool bInverted, out int[] rgShape, out int[] rgMask, out Color colorAverage)
     {
         Triple<double, double, double> tCenter = GetCenterScale(width, height, bInverted);
-        float cx = (float)tCenter.First;
-        float cy = (float)tCenter.Second;
-        float scale = (float)tCenter.Third;
+        float cx = (float)tCenter.GetFirst();
+        float cy = (float)tCenter.GetSecond();
+        float scale = (float)tCenter.GetThird();
         // The shape is first moved so its centre is at the origin, then scaled, then moved to the
         // grid centre. Changing this order would scale about the wrong point.
         VisualKit.TransformBuilder tb = new VisualKit.TransformBuilder().Translate(-cx, -cy).Scale(scale, scale).Translate((float)(width / 2), (float)(height / 2));

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public sealed class PriorityQueue<T0, T1>
 {
-    private Pair<T0, T1>[] items;
+    private Pair2<T0, T1>[] items;
     private int capacity;
     private int count;
     private Comparison<T1> comparison;
@@ -70,11 +70,11 @@ public sealed class PriorityQueue<T0, T1>
         this.capacity = num;
         if (this.items == null)
         {
-            this.items = new Pair<T0, T1>[num];
+            this.items = new Pair2<T0, T1>[num];
         }
         else
         {
-            Array.Resize<Pair<T0, T1>>(ref this.items, num);
+            Array.Resize<Pair2<T0, T1>>(ref this.items, num);
         }
     }
 
@@ -85,7 +85,7 @@ public sealed class PriorityQueue<T0, T1>
             // A full queue grows by half: 32 becomes 48, then 72.
             this.Resize((3 * this.Capacity()) / 2);
         }
-        Pair<T0, T1> item = new Pair<T0, T1>(value, priority);
+        Pair2<T0, T1> item = new Pair2<T0, T1>(value, priority);
         int index = this.count;
         this.count++;
         while (index > 0)
@@ -103,9 +103,9 @@ public sealed class PriorityQueue<T0, T1>
         this.items[index] = item;
     }
 
-    private Pair<T0, T1> RemoveAt(int index)
+    private Pair2<T0, T1> RemoveAt(int index)
     {
-        Pair<T0, T1> result = this.items[index];
+        Pair2<T0, T1> result = this.items[index];
         if (index < --this.count)
         {
             // The last item fills the gap and sinks, swapping with its larger child until neither
@@ -132,7 +132,7 @@ public sealed class PriorityQueue<T0, T1>
                 {
                     break;
                 }
-                Pair<T0, T1> swap = this.items[largest];
+                Pair2<T0, T1> swap = this.items[largest];
                 this.items[largest] = this.items[index];
                 this.items[index] = swap;
                 index = largest;
@@ -141,7 +141,7 @@ public sealed class PriorityQueue<T0, T1>
         return result;
     }
 
-    public Pair<T0, T1> Dequeue()
+    public Pair2<T0, T1> Dequeue()
     {
         if (this.Count() == 0)
         {
@@ -151,7 +151,7 @@ public sealed class PriorityQueue<T0, T1>
         return this.RemoveAt(0);
     }
 
-    public Pair<T0, T1> Peek()
+    public Pair2<T0, T1> Peek()
     {
         if (this.Count() == 0)
         {

@@ -19,7 +19,7 @@ public sealed partial class GridSampler {
         const double bottomRadiusX = 92d;
         const double bottomRadiusY = 45d;
         // Only the top centre's X is used for every row, so both centres must share it.
-        if (topCenter.First() != bottomCenter.First()) throw new Exception();
+        if (topCenter.GetFirst() != bottomCenter.GetFirst()) throw new Exception();
         const double fill = 0.8;
         var width = grid.Width;
         var height = grid.Height;
@@ -30,8 +30,8 @@ public sealed partial class GridSampler {
             double t = fill * y / height + (1d - fill) * 0.5;
             double radiusX = topRadiusX + t * (bottomRadiusX - topRadiusX);
             double radiusY = topRadiusY + t * (bottomRadiusY - topRadiusY);
-            double centerX = topCenter.First();
-            double centerY = topCenter.Second() + t * (bottomCenter.Second() - topCenter.Second());
+            double centerX = topCenter.GetFirst();
+            double centerY = topCenter.GetSecond() + t * (bottomCenter.GetSecond() - topCenter.GetSecond());
             // j advances even for skipped columns, so it stays the row-major index into pixels.
             for (int x = 0; x < width; x++, j++) {
                 double angle = (x / (double)width - .5) * sweep;

@@ -1,7 +1,7 @@
-public struct Pair<T0, T1> {
+public struct Pair2<T0, T1> {
     private T0 first;
     private T1 second;
-    public Pair(T0 first, T1 second) {
+    public Pair2(T0 first, T1 second) {
         this.first = first;
         this.second = second;
     }
@@ -13,6 +13,10 @@ public struct Pair<T0, T1> {
 
     public T1 GetSecond() {
         return second;
+    }
+
+    public void SetSecond(T1 value) {
+        second = value;
     }
 
     #endregion
