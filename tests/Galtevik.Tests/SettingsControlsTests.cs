@@ -1,0 +1,69 @@
+using System;
+using Xunit;
+
+public class SettingsControlsTests
+{
+    [Fact]
+    public void SliderAndLabelFollowANumericSetting()
+    {
+        var setting = new NumericSource<int>(5, 0, 10);
+        var slider = new SliderControl<int>(setting, 1, 100).GetSlider();
+        var label = new FormattedLabel<int>(setting, new FormattedLabel<int>.LabelFormatter(v => v + " px")).GetLabel();
+        Assert.Equal(5d, slider.Value);
+        Assert.Equal("5 px", label.Text);
+
+        slider.Value = 7.6;
+        Assert.Equal(8, setting.GetValue());
+        Assert.Equal(8d, slider.Value);
+        Assert.Equal("8 px", label.Text);
+        Assert.True(setting.IsModified());
+    }
+
+    [Fact]
+    public void TextBoxShowsTheCommittedValue()
+    {
+        var setting = new ObservableValue<string>("a");
+        var box = new BoundTextBox(setting, 100).GetTextBox();
+        Assert.Equal("a", box.Text);
+        // Typing sets the value, whose change writes the committed text back into the box.
+        box.Text = "b";
+        Assert.Equal("a", box.Text);
+        Assert.Equal("a", setting.GetValue());
+    }
+
+    [Fact]
+    public void ModifiedFlagFollowsTheCommittedValueAndNotifiesOnlyOnFlips()
+    {
+        var setting = new ObservableValue<int>(1);
+        int flips = 0;
+        setting.Subscribe(o => flips++);
+        setting.SetValue(2);
+        setting.SetValue(3);
+        setting.SetValue(1);
+        Assert.Equal(2, flips);
+        setting.SetValue(4);
+        setting.Commit();
+        Assert.False(setting.IsModified());
+        setting.Reset();
+        Assert.True(setting.IsModified());
+        Assert.Equal(4, setting.CommittedValue());
+    }
+
+    sealed class IntConverter : ObservableChoice<int>.IChoiceConverter
+    {
+        public bool TryParse(string text, out int value) { return int.TryParse(text, out value); }
+        public int Parse(string text) { return int.Parse(text); }
+        public string Format(int value) { return value.ToString(); }
+    }
+
+    [Fact]
+    public void ChoiceRefusesValuesOutsideItsList()
+    {
+        var choice = new ObservableChoice<int>(1, new[] { 1, 2 }, new IntConverter());
+        choice.SetFromString("2");
+        Assert.Equal("2", choice.FormatValue());
+        Assert.Throws<Exception>(() => choice.SetChoice(3));
+        Assert.Throws<Exception>(() => choice.SetFromString("3"));
+        Assert.Equal(2, choice.GetValue());
+    }
+}
