@@ -160,7 +160,7 @@ namespace System.Windows {
 
 	public delegate void StartupEventHandler(object sender, StartupEventArgs e);
 
-	public class Application {
+	public partial class Application {
 		private static Application current;
 		private static readonly SilverlightHost host = new SilverlightHost();
 		private ResourceDictionary resources = new ResourceDictionary();
