@@ -36,7 +36,7 @@ public sealed class Archive : IDisposable
 
     // CRC32 is an implementation of the standard CRC-32 error-checking algorithm
     // it checks the validity of the uncompressed file contents after the archive entry is decompressed
-    static uint[] CrcTable = null;
+    internal static uint[] CrcTable = null;
     static Archive()
     {
         CrcTable = new uint[256];

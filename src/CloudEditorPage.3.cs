@@ -582,7 +582,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             fields.Add(StringTable.Get(-1126968947), secondText);
             // The upload result reaches the host later, through the job's response handler and the
             // holder.
-            ImageUploader.Upload(
+            ImageUploader.Post(
                 uploadUri, fields, new System.Action<string>(job.HandleResponse)
                 );
         }

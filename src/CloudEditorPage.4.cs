@@ -10,6 +10,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Browser;
 using System.IO;
 using Galtevik;
+using EasyPainter.Imaging.Silverlight;
 
 public sealed partial class CloudEditorPage : IRenderHost2
 {
@@ -710,7 +711,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             { StringTable.Get(-1126968508), new FileContent { FileName = StringTable.Get(-1127015102), Data = vImageFile } },
         };
 
-        ImageUploader.Upload(vUri, vPostData, new Action<String>(vResult.AddResult));
+        ImageUploader.Post(vUri, vPostData, new Action<String>(vResult.AddResult));
     }
 
     internal void SaveAsImageMenuButton_Click(object sender, RoutedEventArgs e)

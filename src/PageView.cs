@@ -153,7 +153,7 @@ public sealed class PageView
             this.Outline.MouseLeave += delegate (object sender, MouseEventArgs b) {
                 // Leaving the border restores its idle look. A snapshot whose save request is in
                 // the Neon state keeps a thick red outline; all others return to a thin black one.
-                bool flag1 = (this.State != null) && (this.State.State == SaveRequest.SaveState.Neon);
+                bool flag1 = (this.State != null) && (this.State.State == SaveRequest.SaveState.SUCCESS);
                 int thickness = flag1 ? 5 : 1;
                 Color color = flag1 ? Colors.Red : Colors.Black;
                 (sender as Border).BorderThickness = new Thickness((double) thickness);
@@ -366,7 +366,7 @@ public sealed class PageView
             return;
         }
         this.host.SetItemCollection(this);
-        if ((this.State != null) && (this.State.State == SaveRequest.SaveState.Neon))
+        if ((this.State != null) && (this.State.State == SaveRequest.SaveState.SUCCESS))
         {
             CloudEditorPage.Instance.ShowSecondStep();
         }

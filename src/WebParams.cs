@@ -4,81 +4,81 @@ using System.IO.IsolatedStorage;
 using System.Windows.Messaging;
 
 #region Parsers
-public sealed class KindConverter : ObservableChoice<EntryRegistry.SelectionMode>.IChoiceConverter
+public sealed class KindConverter : ObservableChoice<TextKind>.IChoiceConverter
 {
     public KindConverter() { }
-    public bool TryParse(string str, out EntryRegistry.SelectionMode ret)
+    public bool TryParse(string str, out TextKind ret)
     {
-        if (str == "List") ret = EntryRegistry.SelectionMode.LIST;
-        else if (str == "Series") ret = EntryRegistry.SelectionMode.SERIES;
-        else if (str == "Quote") ret = EntryRegistry.SelectionMode.QUOTE;
-        else if (str == "Words") ret = EntryRegistry.SelectionMode.WORDS;
+        if (str == "List") ret = TextKind.LIST;
+        else if (str == "Series") ret = TextKind.SERIES;
+        else if (str == "Quote") ret = TextKind.QUOTE;
+        else if (str == "Words") ret = TextKind.WORDS;
         else
         {
-            ret = EntryRegistry.SelectionMode.LIST;
+            ret = TextKind.LIST;
             return false;
         }
         return true;
     }
 
-    public EntryRegistry.SelectionMode Parse(string str)
+    public TextKind Parse(string str)
     {
-        EntryRegistry.SelectionMode ret;
+        TextKind ret;
         if (TryParse(str, out ret))
             return ret;
         else
             throw new Exception();
     }
 
-    public string ToString(EntryRegistry.SelectionMode f)
+    public string Format(TextKind f)
     {
         switch (f)
         {
-            case EntryRegistry.SelectionMode.LIST: return "List";
-            case EntryRegistry.SelectionMode.QUOTE: return "Quote";
-            case EntryRegistry.SelectionMode.SERIES: return "Series";
-            case EntryRegistry.SelectionMode.WORDS: return "Words";
+            case TextKind.LIST: return "List";
+            case TextKind.QUOTE: return "Quote";
+            case TextKind.SERIES: return "Series";
+            case TextKind.WORDS: return "Words";
             default: throw new Exception();
         }
     }
 }
-public sealed class ModeConverter : ObservableChoice<PaletteStore.ColorFilter>.IChoiceConverter
+public sealed class ModeConverter : ObservableChoice<SaveRequest.SaveState>.IChoiceConverter
 {
     public ModeConverter() { }
-    public bool TryParse(string str, out PaletteStore.ColorFilter ret)
+    public bool TryParse(string str, out SaveRequest.SaveState ret)
     {
         str = str.Replace(" ", string.Empty);
-        if (str == "NotAttempted") ret = PaletteStore.ColorFilter.NOT_ATTEMPTED;
-        else if (str == "Success") ret = PaletteStore.ColorFilter.SUCCESS;
-        else if (str == "Error") ret = PaletteStore.ColorFilter.ERROR;
-        else if (str == "ErrorMaxSizeLimit") ret = PaletteStore.ColorFilter.ERROR_MAX_SIZE_LIMIT;
-        else if (str == "ErrorNoParse") ret = PaletteStore.ColorFilter.ERROR_NO_PARSE;
+        if (str == "NotAttempted") ret = SaveRequest.SaveState.NOT_ATTEMPTED;
+        else if (str == "Success") ret = SaveRequest.SaveState.SUCCESS;
+        else if (str == "Error") ret = SaveRequest.SaveState.ERROR;
+        else if (str == "ErrorMaxSizeLimit") ret = SaveRequest.SaveState.ERROR_MAX_SIZE_LIMIT;
+        else if (str == "ErrorNoParse") ret = SaveRequest.SaveState.ERROR_NO_PARSE;
         else
         {
-            ret = PaletteStore.ColorFilter.NOT_ATTEMPTED;
+            ret = SaveRequest.SaveState.NOT_ATTEMPTED;
             return false;
         }
         return true;
     }
 
-    public PaletteStore.ColorFilter Parse(string str)
+    public SaveRequest.SaveState Parse(string str)
     {
-        PaletteStore.ColorFilter ret;
+        SaveRequest.SaveState ret;
         if (TryParse(str, out ret))
             return ret;
         else
             throw new Exception();
     }
 
-    public string ToString(PaletteStore.ColorFilter f)
+    public string Format(SaveRequest.SaveState f)
     {
         switch (f)
         {
-            case PaletteStore.ColorFilter.NOT_ATTEMPTED: return "NotAttempted";
-            case PaletteStore.ColorFilter.SUCCESS: return "Success";
-            case PaletteStore.ColorFilter.ERROR: return "Error";
-            case PaletteStore.ColorFilter.ERROR_MAX_SIZE_LIMIT: return "ErrorMaxSizeLimit";
-            case PaletteStore.ColorFilter.ERROR_NO_PARSE: return "ErrorNoParse";
+            case SaveRequest.SaveState.NOT_ATTEMPTED: return "NotAttempted";
+            case SaveRequest.SaveState.SUCCESS: return "Success";
+            case SaveRequest.SaveState.ERROR: return "Error";
+            case SaveRequest.SaveState.ERROR_MAX_SIZE_LIMIT: return "ErrorMaxSizeLimit";
+            case SaveRequest.SaveState.ERROR_NO_PARSE: return "ErrorNoParse";
             default: throw new Exception();
         }
     }
