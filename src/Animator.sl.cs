@@ -90,11 +90,11 @@ public sealed partial class Animator
 		if (this.Outline != null)
 		{
 			// The Tag of Outline and Overlay holds their text element.
-			ClientHelpers.SetElementBrush(FrameworkExtensions.Cast<FrameworkElement>(this.Outline.Tag), new SolidColorBrush((System.Windows.Media.Color)color));
+			ClientHelpers.SetElementBrush(FrameworkExtensions.CastOrThrow<FrameworkElement>(this.Outline.Tag), new SolidColorBrush((System.Windows.Media.Color)color));
 		}
 		if (this.Overlay != null)
 		{
-			ClientHelpers.SetElementBrush(FrameworkExtensions.Cast<FrameworkElement>(this.Overlay.Tag), new SolidColorBrush((System.Windows.Media.Color)color));
+			ClientHelpers.SetElementBrush(FrameworkExtensions.CastOrThrow<FrameworkElement>(this.Overlay.Tag), new SolidColorBrush((System.Windows.Media.Color)color));
 		}
 		if (this.GetOutline() != null)
 		{
@@ -580,7 +580,7 @@ public sealed partial class Animator
 		this.Outline.Children.Add(canvasBlock);
 		if (textBlock.Parent != null)
 		{
-			FrameworkExtensions.Cast<Grid>(textBlock.Parent).Children.Remove(textBlock);
+			FrameworkExtensions.CastOrThrow<Grid>(textBlock.Parent).Children.Remove(textBlock);
 		}
 		this.Outline.Children.Add(textBlock);
 		double offsetRight = this.Width - textWidth - (margin - minX);
@@ -910,7 +910,7 @@ public sealed partial class Animator
 		if (tile.Host.GetLayoutMode() == LayoutMode.Edit)
 		{
 			this.isDragging = true;
-			FrameworkElement frameworkElement = FrameworkExtensions.Cast<FrameworkElement>(tile.Outline.Parent);
+			FrameworkElement frameworkElement = FrameworkExtensions.CastOrThrow<FrameworkElement>(tile.Outline.Parent);
 			// This stores the element's offset from the pointer so the word does not jump to the
 			// cursor while dragging. Capture keeps moves arriving when the pointer leaves the
 			// word.
@@ -938,7 +938,7 @@ public sealed partial class Animator
 			{
 				return;
 			}
-			FrameworkElement frameworkElement = FrameworkExtensions.Cast<FrameworkElement>(tile.Outline.Parent);
+			FrameworkElement frameworkElement = FrameworkExtensions.CastOrThrow<FrameworkElement>(tile.Outline.Parent);
 			Point position = e.GetPosition(frameworkElement);
 			tile.Outline.SetValue(Canvas.LeftProperty, position.X + this.dragOffset.X);
 			tile.Outline.SetValue(Canvas.TopProperty, position.Y + this.dragOffset.Y);

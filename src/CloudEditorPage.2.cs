@@ -255,7 +255,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // buttons, and the random seed base.
         string address = ColorFormatter.NormalizeAddress(HtmlPage.Document.DocumentUri.AbsoluteUri);
         uint siteKey = 0u;
-        IDictionary<string, string> pageQuery = VisualKit.GetPageQuery();
+        IDictionary<string, string> pageQuery = ClientHelpers.GetQueryString();
         // A key in the page query wins. If it is missing or does not parse, TryParse leaves 0, so
         // the lookups below run.
         if (pageQuery.ContainsKey(StringTable.Get(-1126971007)))
@@ -641,7 +641,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         page.RichZoomContentPresenter.Content = overlayBorder;
         page.RichZoomContentPresenter.Visibility = Visibility.Collapsed;
         // Showing the preview panel is deferred until after this constructor returns.
-        VisualKit.InvokeLater(new Action(ShowPreviewPanel));
+        ClientHelpers.BeginOnUiThread(new Action(ShowPreviewPanel));
 
         // Registers a fixed set of font shapes, in this order, before any cloud is loaded.
         ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969402))), false, null));
@@ -667,7 +667,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             templateClient.OpenReadCompleted += new OpenReadCompletedEventHandler(OnTemplateLoaded);
             templateClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(OnUploadProgress);
             // The template name is URL-encoded and appended to a fixed base address.
-            string templateUrl = StringTable.Get(-1126969537) + VisualKit.UrlEncode(templateName);
+            string templateUrl = StringTable.Get(-1126969537) + ClientHelpers.EncodeUrl(templateName);
             templateClient.OpenReadAsync(new Uri(templateUrl, UriKind.Absolute));
         }
         else if (pageState.StatusMessage != null) {
@@ -681,6 +681,6 @@ public sealed partial class CloudEditorPage : IRenderHost2
             CloudWorkspace.ProgressTracker.Instance.AddListener(submit);
         }
         // Finishing runs later, after every branch above has started its work.
-        VisualKit.InvokeLater(new Action(pageState.FinishUpdate));
+        ClientHelpers.BeginOnUiThread(new Action(pageState.FinishUpdate));
     }
 }

@@ -608,7 +608,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             vCount++;
 
-            if (vItem.Value.kind == GlyphSpec.SourceKind.Custom)
+            if (vItem.Value.kind == GlyphSpec.SourceKind.Data)
                 vIsContainSystemFilter = true;
 
             if (vItem.Value.isInline)
@@ -985,7 +985,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // Registers the button with the palette's host so the palette can reach its own button
         // later.
-        r0.host.ThemeButton = vButton;
+        r0.host.actionButton = vButton;
 
         // Inserts the button before the first existing palette that does not sort before r0,
         // keeping leftStack ordered. Int32.MaxValue marks that an insert happened; otherwise the

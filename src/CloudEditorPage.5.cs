@@ -527,7 +527,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         double mat1 = (double)finalX / (double)resultDecoder.GetWidth();
         double mat2 = (double)finalY / (double)resultDecoder.GetHeight();
         decoder.Bitmap.Render(new Image() { Source = resultDecoder.Bitmap }, new ScaleTransform() { ScaleX = mat1, ScaleY = mat2 });
-        decoder.Refresh();
+        decoder.Invalidate();
 
         WriteableBitmap image = decoder.Bitmap;
         baseImage.Source = image;
@@ -540,7 +540,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         SelectItem(exportPanel.GetBorder());
         // Slider values are applied on a deferred call, after the export panel selection has taken
         // effect.
-        VisualKit.Defer(new Action(context.ApplySliderValues));
+        ClientHelpers.BeginOnUiThread(new Action(context.ApplySliderValues));
 
 
         previewImage.Source = new VisualKit.BitmapCanvas(finalX, finalY).Bitmap;
@@ -575,7 +575,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // Without a completion ping, sliders are restored later and the callback is not invoked.
         if (!completionPing)
         {
-            VisualKit.Defer(new Action(context.RestoreSliders));
+            ClientHelpers.BeginOnUiThread(new Action(context.RestoreSliders));
             return;
         }
 

@@ -258,8 +258,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
         s.Children.Add(element);
 
-        // Scrolls after the add is queued through VisualKit.ns rather than at once.
-        VisualKit.ns(new Action(this.ScrollToBottom));
+        // Scrolls after the add is queued through ClientHelpers.BeginOnUiThread rather than at once.
+        ClientHelpers.BeginOnUiThread(new Action(this.ScrollToBottom));
     }
     #endregion
 

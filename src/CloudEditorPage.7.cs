@@ -31,7 +31,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 		bool invert = interiorMode == InteriorMode.kInverted;
 
-		int[] mask = layer.Buffer.buo;
+		int[] mask = layer.Buffer.Pixels;
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 		int[] aImg = ((WriteableBitmap) previewImage.Source).Pixels;
 
@@ -72,7 +72,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 						ymax = y;
 					}
 				} else {
-					layer.Buffer.buo [y * w + x] = 0;
+					layer.Buffer.Pixels [y * w + x] = 0;
 				}
 			}
 		}
@@ -103,7 +103,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				X = -xmin, Y = -ymin
 			});
 		}
-		layer.cyl ();
+		layer.Invalidate ();
 
 		// The icon image gets the same crop and offset, so it stays aligned pixel for pixel with
 		// the mask layer.
@@ -115,11 +115,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				X = -xmin, Y = -ymin
 			});
 		}
-		cropLayer.cyl ();
+		cropLayer.Invalidate ();
 
 		var imgOut = new Image ();
-		imgOut.Width = layer.cjy ();
-		imgOut.Height = layer.cjz ();
+		imgOut.Width = layer.GetWidth ();
+		imgOut.Height = layer.GetHeight ();
 		imgOut.Source = layer.Bitmap;
 
 		var tag = SvgPath.Create (FrameworkExtensions.CastOrThrow<string> (previewImage.Tag), null, SvgPath.ShapeKind.kMask, 1, new VisualKit.ElementWrapper (imgOut, null), cropLayer, (VisualKit.DoubleRect) new Rect (0, 0, imgOut.Width, imgOut.Height), false);
@@ -302,7 +302,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			// Only CR, LF and tab are trimmed here; leading and trailing spaces stay in the
 			// keyword.
 			b = b.Trim (new char[] {'\r', '\n', '\t'});					
-			b = VisualKit.crw (b);
+			b = ClientHelpers.EncodeUrl (b);
 			e.SourceUrl += StringTable.Get (-1126981590) + b + StringTable.Get (-1126981573);
 			break;
 		default:
@@ -324,14 +324,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 		if (document.sz) {
 			string themeText = StringTable.Get (-1126979648) + col.name + StringTable.Get (-1126998009);
-			// Substring(2) drops the first two characters of cwk's output, and the background is
+			// Substring(2) drops the two alpha digits of ToCode's output, and the background is
 			// written once, ahead of the other colours.
-			themeText += StringTable.Get (-1126979628) + col.background.cwk ().Substring (2).ToLower ();
+			themeText += StringTable.Get (-1126979628) + col.background.ToCode ().Substring (2).ToLower ();
 			foreach (ColorPalette.ColorCode u in col.colors) {
 				// The background colour is left out of the list because it was already written
 				// above.
 				if (!(u == col.background)) {
-					themeText += StringTable.Get (-1126979590) + u.cwk ().Substring (2).ToLower ();
+					themeText += StringTable.Get (-1126979590) + u.ToCode ().Substring (2).ToLower ();
 				}
 			}
 			themeText += StringTable.Get (-1126979599);
@@ -691,12 +691,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		}
 
 		// The ink buffer is cleared first so only the current stroke's coverage is tested below.
-		System.Array.Clear (inkBuffer.Buffer.buo, 0, inkBuffer.Buffer.buo.Length);
-		inkBuffer.cjy (inkPresenter, null);
+		System.Array.Clear (inkBuffer.Buffer.Pixels, 0, inkBuffer.Buffer.Pixels.Length);
+		inkBuffer.Render (inkPresenter, null);
 
-		int len = inkBuffer.cjy () * inkBuffer.cjz ();
+		int len = inkBuffer.GetWidth () * inkBuffer.GetHeight ();
 
-		int[] mask = inkBuffer.Buffer.buo;
+		int[] mask = inkBuffer.Buffer.Pixels;
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 		int[] aImg = ((WriteableBitmap) previewImage.Source).Pixels;
 

@@ -230,8 +230,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 imageName = StringTable.Get(-1126973100) + imageName;
             }
             Page.ShowMessage(StringTable.Get(-1126973151) + imageName + StringTable.Get(-1126973302), true);
-            // The name is passed through VisualKit.crw before it goes into the URL.
-            string encoded = VisualKit.crw(imageName);
+            // The name is passed through ClientHelpers.EncodeUrl before it goes into the URL.
+            string encoded = ClientHelpers.EncodeUrl(imageName);
             new ImageFetcher(new Uri(StringTable.Get(-1126973311) + encoded, UriKind.Absolute), new Action<string>(ApplyLoadedContent), 0, new Action<int>(ReportProgress));
         }
 

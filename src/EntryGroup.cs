@@ -304,7 +304,7 @@ public sealed class EntryGroup
 
             if (sub.HasFont())
             {
-                VisualKit.IDirtyRenderable cont = Animator.bwd(null, sub.GetName(), (VisualKit.ArgbColor)color,
+                VisualKit.IDirtyRenderable cont = Animator.GetOrCreateOutline(null, sub.GetName(), (VisualKit.ArgbColor)color,
                     14f, null, sub.font, null);
 
                 // The first item has no left padding, so the strip starts flush.

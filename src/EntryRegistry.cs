@@ -250,10 +250,10 @@ public sealed partial class EntryRegistry
             }
 
             // An entry without a source takes over the source of the new entry
-            if (oldEntry.kind == GlyphSpec.SourceKind.Unresolved &&
+            if (oldEntry.kind == GlyphSpec.SourceKind.Installed &&
                 oldEntry.sourceName == null && entry.sourceName != null)
             {
-                oldEntry.kind = GlyphSpec.SourceKind.Resolved;
+                oldEntry.kind = GlyphSpec.SourceKind.File;
                 oldEntry.sourceName = entry.sourceName;
                 if (this.mContentChanged != null)
                 {

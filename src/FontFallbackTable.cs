@@ -140,13 +140,13 @@ public sealed class FontFallbackTable
         {
             // Any failure while reading the language list, including a non-string value, leaves
             // languages null and adds no fonts.
-            object value = VisualKit.crv(StringTable.Get(-1127019815));
+            object value = ClientHelpers.EvalScript(StringTable.Get(-1127019815));
             string text = FrameworkExtensions.CastOrThrow<string>(value);
             // The language list is split on single spaces.
             languages = text.Split(new char[] { ' ' });
             if (CloudWorkspace.AppState.sz)
             {
-                VisualKit.crv(StringTable.Get(-1127020123));
+                ClientHelpers.EvalScript(StringTable.Get(-1127020123));
             }
         }
         catch

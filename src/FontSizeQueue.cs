@@ -32,7 +32,7 @@ public sealed class FontSizeQueue
         if (_isFree == false)
         {
             _isFree = true;
-            VisualKit.ThreadedFunctionCall_Delegate(AnimateWithCallback);
+            ClientHelpers.BeginOnUiThread(AnimateWithCallback);
         }
 	}
 
@@ -61,7 +61,7 @@ public sealed class FontSizeQueue
         }
         else
         {
-            VisualKit.ThreadedFunctionCall_Delegate(AnimateWithCallback);
+            ClientHelpers.BeginOnUiThread(AnimateWithCallback);
         }
 	}
 

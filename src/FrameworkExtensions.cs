@@ -2,16 +2,31 @@ using System;
 using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Collections;
 
 #region Delegates
 
 public static partial class FrameworkExtensions
 {
-    public static IEnumerable<T> Descendants<T>(this DependencyObject dependencyObject) where T : DependencyObject
-    {
-        // Enumeration is deferred: the tree is walked only when the result is iterated.
-        return new DescendantEnumerator<T>(dependencyObject);
+    /// <summary>
+    /// Walks the visual tree depth first; a matching element comes before its own descendants, and
+    /// matches nested inside matches are also returned. Enumeration is deferred: the tree is walked
+    /// only when the result is iterated.
+    /// </summary>
+    public static IEnumerable<T> Descendants<T>(this DependencyObject parent)
+    where T : DependencyObject {
+        int childCount = VisualTreeHelper.GetChildrenCount(parent);
+        for (int i = 0; i < childCount; i++) {
+            DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+            if (child is T) {
+                yield return CastOrThrow<T>(child);
+            }
+            foreach (T descendant in child.Descendants<T>())
+                if (descendant != null) {
+                    yield return descendant;
+                }
+        }
     }
 
     #region String
@@ -135,12 +150,12 @@ public static partial class FrameworkExtensions
 
     #region CharacterMetric
     /// <summary>
-    /// Midpoint of the first metrics vector, e.g. start (2,4) and end (6,8) give (4,6).
+    /// Midpoint of the bounds rectangle (BoundsRect), e.g. corners (2,4) and (6,8) give (4,6).
     /// </summary>
     public static PointD Center(this Animator jcm)
     {
-        return new PointD((jcm.MetricsFirstVector.Start.X + jcm.MetricsFirstVector.End.X) / 2,
-            (jcm.MetricsFirstVector.Start.Y + jcm.MetricsFirstVector.End.Y) / 2);
+        return new PointD((jcm.BoundsRect.GetFirst().X + jcm.BoundsRect.GetSecond().X) / 2,
+            (jcm.BoundsRect.GetFirst().Y + jcm.BoundsRect.GetSecond().Y) / 2);
     }
     #endregion   
     

@@ -79,21 +79,21 @@ public sealed class PageView
             {
                 tile = this.host.GetTiles()[num];
                 item = new PageData {
-                    Title = tile.Title,
+                    Title = tile.Text,
                     Weight = tile.Weight,
-                    Spans = tile.Spans,
-                    Anchor = tile.Anchor,
-                    Align = tile.Align,
-                    Note = tile.Note,
-                    Tier = tile.Tier,
-                    Hint = tile.Hint,
-                    Pinned = tile.Pinned,
-                    OffsetX = !tile.Position.HasValue ? 0 : tile.Position.Value.X,
-                    OffsetY = !tile.Position.HasValue ? 0 : tile.Position.Value.Y,
-                    Rank = tile.Rank,
-                    Accent = tile.Accent,
-                    Scale = tile.Scale,
-                    Resource = tile.Resource,
+                    Spans = tile.Frequency,
+                    Anchor = tile.PixelBounds,
+                    Align = tile.ColorOverride,
+                    Note = tile.Description,
+                    Tier = tile.TargetAngle,
+                    Hint = tile.Tooltip,
+                    Pinned = tile.IsSelected,
+                    OffsetX = !tile.Location.HasValue ? 0 : tile.Location.Value.X,
+                    OffsetY = !tile.Location.HasValue ? 0 : tile.Location.Value.Y,
+                    Rank = tile.Rotation,
+                    Accent = tile.Color,
+                    Scale = tile.FontSize,
+                    Resource = tile.Context,
                     Label = tile.Label
                 };
                 this.pages[num] = item;
@@ -126,7 +126,7 @@ public sealed class PageView
             numArray2 = this.Surface.GetPixels();
             // Every pixel is painted with the tint first, so areas the canvas does not cover show
             // the design's tint.
-            ClientHelpers.FillRange<int>(numArray2, 0, this.Surface.PixelWidth() * this.Surface.PixelHeight(), this.Tint.ToArgbInt());
+            ClientHelpers.FillRange<int>(numArray2, 0, this.Surface.GetWidth() * this.Surface.GetHeight(), this.Tint.ToArgbInt());
             this.Surface.Invalidate();
             this.Surface.Render(this.host.GetCanvas(), new VisualKit.TransformBuilder().Scale(1f / num6, 1f / num6));
             if (flag)
@@ -206,7 +206,7 @@ public sealed class PageView
             GlyphSpec spec = enumerator.Current.Value;
             // This condition must match the one in BuildManifest, so every resource the manifest
             // lists as stored has its own entry in the archive.
-            if ((spec.kind == GlyphSpec.SourceKind.Image) || (embedAll && (spec.data != null)))
+            if ((spec.kind == GlyphSpec.SourceKind.Data) || (embedAll && (spec.data != null)))
             {
                 bufferBase64 = spec.data;
                 // A resource chosen for embedding with no bytes stops the save with an exception.
@@ -309,31 +309,31 @@ public sealed class PageView
         str3 = str3 + StringTable.Get(-1127018682);
         str3 = str3 + StringTable.Get(-1127018633) + str2 + StringTable.Get(-1127018682);
         str3 = str3 + StringTable.Get(-1127018849) + this.Frame.GetWidth() + StringTable.Get(-1127010547) + this.Frame.GetHeight() + StringTable.Get(-1127018841) + this.Frame.GetUnit() + StringTable.Get(-1127018682);
-        str3 = str3 + StringTable.Get(-1127018817) + VisualKit.Escape(this.Caption) + StringTable.Get(-1127018682);
+        str3 = str3 + StringTable.Get(-1127018817) + ClientHelpers.EncodeHtml(this.Caption) + StringTable.Get(-1127018682);
         foreach (Pair2<string, string> pair in this.host.GetAttributes())
         {
-            str3 = str3 + StringTable.Get(-1127018803) + VisualKit.Escape(pair.GetFirst()) + StringTable.Get(-1127018788) + VisualKit.Escape(pair.GetFirst()) + StringTable.Get(-1127018682);
+            str3 = str3 + StringTable.Get(-1127018803) + ClientHelpers.EncodeHtml(pair.GetFirst()) + StringTable.Get(-1127018788) + ClientHelpers.EncodeHtml(pair.GetFirst()) + StringTable.Get(-1127018682);
         }
         foreach (KeyValuePair<string, GlyphSpec> pair2 in dictionary)
         {
             GlyphSpec spec = pair2.Value;
             // A resource is listed either as stored in the archive or by its source name or
             // typeface id. Which form is used depends on the same test SaveArchive uses.
-            if ((spec.kind == GlyphSpec.SourceKind.Image) || (embedAll && (spec.data != null)))
+            if ((spec.kind == GlyphSpec.SourceKind.Data) || (embedAll && (spec.data != null)))
             {
                 str3 = str3 + StringTable.Get(-1127018800) + spec.label + StringTable.Get(-1127018761);
             }
-            else if (spec.kind == GlyphSpec.SourceKind.Text)
+            else if (spec.kind == GlyphSpec.SourceKind.File)
             {
                 str3 = str3 + StringTable.Get(-1127018995) + spec.sourceName + StringTable.Get(-1127018761);
             }
-            else if (spec.kind == GlyphSpec.SourceKind.Colors)
+            else if (spec.kind == GlyphSpec.SourceKind.Installed)
             {
-                str3 = str3 + StringTable.Get(-1127018995) + spec.typeface.Id.ToString() + StringTable.Get(-1127018761);
+                str3 = str3 + StringTable.Get(-1127018995) + spec.typeface.Family.ToString() + StringTable.Get(-1127018761);
             }
-            else if (spec.kind == GlyphSpec.SourceKind.Links)
+            else if (spec.kind == GlyphSpec.SourceKind.Embedded)
             {
-                str3 = str3 + StringTable.Get(-1127018995) + spec.typeface.Id.ToString() + StringTable.Get(-1127018761);
+                str3 = str3 + StringTable.Get(-1127018995) + spec.typeface.Family.ToString() + StringTable.Get(-1127018761);
             }
         }
         foreach (PageData page in this.pages)
@@ -400,23 +400,23 @@ public sealed class PageView
                 nullable = new PointD { X = page.OffsetX, Y = page.OffsetY };
             }
             Animator animator = new Animator {
-                Rank = page.Rank,
-                Title = page.Title,
-                Accent = page.Accent,
-                Scale = (int) page.Scale,
-                Resource = page.Resource,
-                Position = null,
-                TargetPosition = nullable,
+                Rotation = page.Rank,
+                Text = page.Title,
+                Color = page.Accent,
+                FontSize = (int) page.Scale,
+                Context = page.Resource,
+                Location = null,
+                SavedLocation = nullable,
                 Index = num + 1,
                 Weight = page.Weight,
-                Spans = page.Spans,
-                Anchor = page.Anchor,
-                Align = page.Align,
-                Note = page.Note,
-                Tier = page.Tier,
-                Hint = page.Hint,
-                Pinned = page.Pinned,
-                Owner = this.host,
+                Frequency = page.Spans,
+                PixelBounds = page.Anchor,
+                ColorOverride = page.Align,
+                Description = page.Note,
+                TargetAngle = page.Tier,
+                Tooltip = page.Hint,
+                IsSelected = page.Pinned,
+                Host = this.host,
                 Label = page.Label
             };
             tiles[num++] = animator;
@@ -433,7 +433,7 @@ public sealed class PageView
         while (num < this.pages.Length)
         {
             Animator animator2 = tiles[num];
-            animator2.MoveTo(animator2.TargetPosition, true);
+            animator2.TrySetLocation(animator2.SavedLocation, true);
             num++;
         }
         this.host.GetLayout().Arrange();

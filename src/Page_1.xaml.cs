@@ -1207,7 +1207,7 @@ public sealed partial class SvgPath
         }
         // The thresholded pixels must be committed before the bitmap is drawn into bmpShape below,
         // or the unthresholded image would be copied.
-        bmp.Commit();
+        bmp.Invalidate();
         // No pixel matched, so xMin is still int.MaxValue. Nothing is created and nothing is added
         // to the catalog.
         if (xMin > xMax)

@@ -387,7 +387,7 @@ public sealed partial class PaletteStore
             // Light and dark are judged from the palette background's base colour. For built-ins
             // that is presumably the first table value, such as 16777215 (0xFFFFFF, white) for
             // most Mixed entries.
-            Color color = (Color)col.background.GetBaseColor();
+            Color color = (Color)col.background.ToColor();
             bool dark = ClientHelpers.IsDarkColor(color);
             switch (colorTypes)
             {
@@ -477,7 +477,7 @@ public sealed partial class PaletteStore
         {
             // The replacement path depends on the existing palette already having a picker button.
             // Every palette added through the else branch is expected to have one.
-            Button btn = exist.host.Button;
+            Button btn = exist.host.actionButton;
             if (btn == null)
             {
                 throw new Exception(StringTable.Get(-1127015898));

@@ -43,6 +43,73 @@ public sealed class ResourceLoader
         }
     }
 
+    /// <summary>
+    /// An image of the pixels, Offset wide and Count high, at their pixel size.
+    /// </summary>
+    public Image CreateImage(ArraySlice pixels)
+    {
+        return CreateImage(pixels.Items, pixels.Offset, pixels.Count);
+    }
+
+    /// <summary>
+    /// The pixels turned a quarter clockwise: a 3×2 image becomes 2×3, its bottom-left pixel on
+    /// top at the left.
+    /// </summary>
+    public Image CreateImageRotated90(ArraySlice pixels)
+    {
+        int width = pixels.Offset, height = pixels.Count;
+        int[] turned = new int[width * height];
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                turned[x * height + (height - 1 - y)] = pixels.Items[y * width + x];
+            }
+        }
+        return CreateImage(turned, height, width);
+    }
+
+    public Image CreateImageRotated180(ArraySlice pixels)
+    {
+        int count = pixels.Offset * pixels.Count;
+        int[] turned = new int[count];
+        for (int i = 0; i < count; i++)
+        {
+            turned[count - 1 - i] = pixels.Items[i];
+        }
+        return CreateImage(turned, pixels.Offset, pixels.Count);
+    }
+
+    /// <summary>
+    /// The pixels turned a quarter anticlockwise, that is three quarters clockwise.
+    /// </summary>
+    public Image CreateImageRotated270(ArraySlice pixels)
+    {
+        int width = pixels.Offset, height = pixels.Count;
+        int[] turned = new int[width * height];
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                turned[(width - 1 - x) * height + y] = pixels.Items[y * width + x];
+            }
+        }
+        return CreateImage(turned, height, width);
+    }
+
+    private static Image CreateImage(int[] pixels, int width, int height)
+    {
+        return new Image { Source = new VisualKit.BitmapCanvas(pixels, width, height).Bitmap, Width = width, Height = height };
+    }
+
+    /// <summary>
+    /// Draws the stack of images in the canvas at the given opacity.
+    /// </summary>
+    public void ApplyOpacity(Canvas stack, double opacity)
+    {
+        stack.Opacity = opacity;
+    }
+
     #region Animation
 
     /// <summary>

@@ -312,7 +312,7 @@ public sealed partial class VectorFont
 
   public static Size GetScaledSize(VisualKit.ElementWrapper textInfo, float size)
   {
-    var elem = FrameworkExtensions.CastOrThrow<Path>(FrameworkExtensions.CastOrThrow<Canvas>(textInfo.Element).Children[0]);
+    var elem = FrameworkExtensions.CastOrThrow<Path>(FrameworkExtensions.CastOrThrow<Canvas>(textInfo.FrameworkElement).Children[0]);
     Pair2<Size, double> rectUnits = (Pair2<Size, double>)elem.Tag;
     Size rect = rectUnits.GetFirst();
     double units = rectUnits.GetSecond();
@@ -446,12 +446,12 @@ public sealed partial class GlyphSpec
 
   public static Triple<double, int, int> MeasureInk(VisualKit.IDirtyRenderable c, int outsize, int inresolution)
   {
-    c.FontSize((float)outsize);
+    c.SetScale((float)outsize);
     int w = (int)Math.Ceiling(c.ActualWidth);
     int h = (int)Math.Ceiling(c.ActualHeight);
     if(inresolution == 0)
     {
-      inresolution = Animator.GetResolution(outsize);
+      inresolution = Animator.ComputeStep(outsize);
     }
     VisualKit.IRenderable dc = c;
     // A margin of outsize pixels on every side leaves room for the dilation to spread ink without
@@ -460,7 +460,7 @@ public sealed partial class GlyphSpec
     int imageHeight = h + 2 * outsize;
     var bitmap = new VisualKit.BitmapCanvas(imageWidth, imageHeight);
     dc.DrawTo(bitmap, new VisualKit.TransformBuilder().Translate((float)outsize, (float)outsize), true);
-    var pixels = bitmap.ReadPixels();
+    var pixels = bitmap.GetPixels();
     // Dilation widens each inked pixel, so the count below measures ink plus spacing, not the bare
     // glyph area.
     ClientHelpers.DilateBitmask(pixels, imageWidth, imageHeight, inresolution, inresolution);
