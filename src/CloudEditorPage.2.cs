@@ -544,38 +544,38 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // Label formatters are cached in fields, so the same delegate is reused rather than
         // created again.
         if (minSizeCurve == null)
-            minSizeCurve = new FormattedLabel<int>.LabelFormatter(FormatSizeLabel);
+            minSizeCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatSizeLabel);
         page.EmphasisValue.Content = new FormattedLabel<int>(document.Emphasis, minSizeCurve).GetLabel();
         page.EmphasisValueStar.Content = new ToggleStatus(new ISubscribable[] { document.Emphasis }).GetStatusLabel();
 
         page.MaximumWordCountContentPresenter.Content = new SliderControl<int>(document.MaximumWordCount, 10d, 200).GetSlider();
         if (maxSizeCurve == null)
-            maxSizeCurve = new FormattedLabel<int>.LabelFormatter(FormatNumber);
+            maxSizeCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatNumber);
         page.MaximumWordCountValue.Content = new FormattedLabel<int>(document.MaximumWordCount, maxSizeCurve).GetLabel();
         page.MaximumWordCountValueStar.Content = new ToggleStatus(new ISubscribable[] { document.MaximumWordCount }).GetStatusLabel();
 
         page.TightnessContentPresenter.Content = new SliderControl<int>(document.Tightness, 5d, 200).GetSlider();
         if (stepCurve == null)
-            stepCurve = new FormattedLabel<int>.LabelFormatter(FormatPixelLabel);
+            stepCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatPixelLabel);
         page.TightnessValue.Content = new FormattedLabel<int>(document.Tightness, stepCurve).GetLabel();
         page.TightnessValueStar.Content = new ToggleStatus(new ISubscribable[] { document.Tightness }).GetStatusLabel();
 
         page.ColorVariationContentPresenter.Content = new SliderControl<int>(document.GetColorVariation(), 10d, 200).GetSlider();
         if (rangeCurve == null)
-            rangeCurve = new FormattedLabel<int>.LabelFormatter(FormatDpiLabel);
+            rangeCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatDpiLabel);
         page.ColorVariationValue.Content = new FormattedLabel<int>(document.GetColorVariation(), rangeCurve).GetLabel();
         page.ColorVariationValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetColorVariation() }).GetStatusLabel();
 
         // Background opacity is a byte setting, so it uses its own byte formatter.
         page.BackgroundOpacityContentPresenter.Content = new SliderControl<byte>(document.GetBackgroundOpacity(), 25d, 200).GetSlider();
         if (byteCurve == null)
-            byteCurve = new FormattedLabel<byte>.LabelFormatter(FormatPercentByte);
+            byteCurve = new FormattedLabel<byte>.LabelFormatter<byte>(FormatPercentByte);
         page.BackgroundOpacityValue.Content = new FormattedLabel<byte>(document.GetBackgroundOpacity(), byteCurve).GetLabel();
         page.BackgroundOpacityValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetBackgroundOpacity() }).GetStatusLabel();
 
         page.DejavuContentPresenter.Content = new SliderControl<int>(document.GetDejavu(), 1d, 200).GetSlider();
         if (countCurve == null)
-            countCurve = new FormattedLabel<int>.LabelFormatter(FormatPluralCount);
+            countCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatPluralCount);
         page.DejavuValue.Content = new FormattedLabel<int>(document.GetDejavu(), countCurve).GetLabel();
         page.DejavuValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetDejavu() }).GetStatusLabel();
 
@@ -589,7 +589,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         page.ScatterContentPresenter.Content = new SliderControl<int>(document.GetScatter(), 10d, 200).GetSlider();
         if (offsetCurve == null)
-            offsetCurve = new FormattedLabel<int>.LabelFormatter(FormatUnitLabel);
+            offsetCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatUnitLabel);
         page.ScatterValue.Content = new FormattedLabel<int>(document.GetScatter(), offsetCurve).GetLabel();
         page.ScatterValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetScatter() }).GetStatusLabel();
 

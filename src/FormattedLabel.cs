@@ -7,10 +7,10 @@ using System.Windows.Controls;
 /// </summary>
 public sealed class FormattedLabel<T> where T : IComparable
 {
-    private LabelFormatter formatter;
+    private LabelFormatter<T> formatter;
     private TextBlock txtBlk;
 
-    public FormattedLabel(NumericSource<T> v, LabelFormatter formatter)
+    public FormattedLabel(NumericSource<T> v, LabelFormatter<T> formatter)
     {
         this.formatter = formatter;
 
@@ -38,5 +38,5 @@ public sealed class FormattedLabel<T> where T : IComparable
         txtBlk = value;
     }
 
-    public delegate string LabelFormatter(T value);
+    public delegate string LabelFormatter<T1>(T1 value);
 }

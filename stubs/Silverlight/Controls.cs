@@ -101,6 +101,7 @@ namespace System.Windows.Controls {
 		public FontFamily FontFamily { get; set; }
 		public double FontSize { get; set; } = 11;
 		public FontSource FontSource { get; set; }
+		public FontWeight FontWeight { get; set; } = FontWeights.Normal;
 		public Brush Foreground { get; set; }
 		public Thickness Padding { get; set; }
 		public TextAlignment TextAlignment { get; set; } = TextAlignment.Left;

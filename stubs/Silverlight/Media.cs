@@ -89,6 +89,7 @@ namespace System.Windows.Media {
 	}
 
 	public sealed class CompositeTransform : Transform {
+		public static readonly DependencyProperty ScaleXProperty = new DependencyProperty("ScaleX"), ScaleYProperty = new DependencyProperty("ScaleY");
 		public double CenterX { get; set; }
 		public double CenterY { get; set; }
 		public double Rotation { get; set; }

@@ -8,7 +8,7 @@ public class SettingsControlsTests
     {
         var setting = new NumericSource<int>(5, 0, 10);
         var slider = new SliderControl<int>(setting, 1, 100).GetSlider();
-        var label = new FormattedLabel<int>(setting, new FormattedLabel<int>.LabelFormatter(v => v + " px")).GetLabel();
+        var label = new FormattedLabel<int>(setting, new FormattedLabel<int>.LabelFormatter<int>(v => v + " px")).GetLabel();
         Assert.Equal(5d, slider.Value);
         Assert.Equal("5 px", label.Text);
 
