@@ -307,7 +307,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         else if (command == StringTable.Get(-1126968321))
         {
             // The page's own absolute URI is normalized before it is stored in the app state.
-            string pageUrl = ColorFormatter.Normalize(HtmlPage.Document.DocumentUri.AbsoluteUri);
+            string pageUrl = ColorFormatter.NormalizeAddress(HtmlPage.Document.DocumentUri.AbsoluteUri);
             AppState.SetPageUrl(pageUrl);
         }
         else if (command == StringTable.Get(-1126968334)

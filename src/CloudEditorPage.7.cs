@@ -135,7 +135,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		if (popup && !document.IsReady ()) {
 			document.wm (new CloudWorkspace.GenerationRequest () {
 				anm = tag, anl = tag.GetAspectRatio ()
-			}, callback, new FilterFlag[] { FilterFlag.kImage, FilterFlag.kMask });
+			}, callback, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Aspect });
 		} else {
 			callback (true, StringTable.Get (-1126973008));
 		}
@@ -215,7 +215,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return false;
 		}
 		string a = fontSizeBox.Text;
-		ColorScheme b = ColorScheme.aly (a);
+		ColorScheme b = ColorScheme.Parse (a);
 		optionsStack.Children.Add (BuildPaletteRow (b));
 		return true;
 	}
@@ -251,7 +251,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			HorizontalContentAlignment = HorizontalAlignment.Left, 
 			Tag = a
 		};
-		o.Content = CreateLayoutPanel (a.aly (paletteState), true);
+		o.Content = CreateLayoutPanel (a.ToPalette (paletteState), true);
 		o.Click += new RoutedEventHandler (ColourLoversRespinButton_Click);
 
 		StackPanel p = new StackPanel () {
@@ -317,7 +317,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	void ColourLoversRespinButton_Click (object sender, RoutedEventArgs e)
 	{
 		ColorScheme b = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);
-		ColorPalette col = b.aly (paletteState);
+		ColorPalette col = b.ToPalette (paletteState);
 		if (document.IsReady ()) {
 			return;
 		}
@@ -335,10 +335,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				}
 			}
 			themeText += StringTable.Get (-1126979599);
-			themeText = themeText + StringTable.Get (-1126979833) + b.all + StringTable.Get (-1126995838) + b.SourceNote + StringTable.Get (-1126979794) + b.SourceName + StringTable.Get (-1126979807);
+			themeText = themeText + StringTable.Get (-1126979833) + b.SourceTitle + StringTable.Get (-1126995838) + b.SourceNote + StringTable.Get (-1126979794) + b.SourceName + StringTable.Get (-1126979807);
 			fontSizeBox.Text = themeText;
 		}
-		CloudWorkspace.AppState.wm (new CloudWorkspace.GenerationRequest () { ann = col, anp = true}, null, new FilterFlag[] { FilterFlag.kTheme });
+		CloudWorkspace.AppState.wm (new CloudWorkspace.GenerationRequest () { ann = col, anp = true}, null, new FilterFlag[] { FilterFlag.Theme });
 	}
 
 	/// <summary>
@@ -351,7 +351,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// The dimmed opacity marks a palette that has already been registered.
 		FrameworkExtensions.CastOrThrow<Button> (sender).Opacity = 0.2;
 		ColorScheme b = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);		
-		ColorPalette col = b.aly (paletteState);
+		ColorPalette col = b.ToPalette (paletteState);
 		PaletteStore.GetInstance ().Register (col);
 	}
 
@@ -405,7 +405,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		foreach (UIElement uiElement in optionsStack.Children) {
 			Button button = FrameworkExtensions.CastOrThrow<Button> (FrameworkExtensions.CastOrThrow<StackPanel> (uiElement).Tag);
 			ColorScheme item = FrameworkExtensions.CastOrThrow<ColorScheme> (button.Tag);
-			StackPanel content = CreateLayoutPanel (item.aly (paletteState), true);
+			StackPanel content = CreateLayoutPanel (item.ToPalette (paletteState), true);
 			button.Content = content;
 		}
 	}
@@ -479,8 +479,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		VisualKit.BitmapCanvas layer = interiorMode == InteriorMode.kInverted ? interiorCanvas : exteriorCanvas;
 		// The effect receives -1 for inverted and 1 for masked, together with the matching canvas
 		// as its brush.
-		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.Get (-1126972755), interiorMode == InteriorMode.kInverted ? -1.0 : 1.0);
-		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.Get (-1126972773), new ImageBrush () {
+		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).SetParameter (StringTable.Get (-1126972755), interiorMode == InteriorMode.kInverted ? -1.0 : 1.0);
+		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).SetParameter (StringTable.Get (-1126972773), new ImageBrush () {
 			ImageSource = layer.Bitmap
 		});
 		((WriteableBitmap) previewImage.Source).Render (blurBorder, null);

@@ -519,7 +519,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		}
 	}
 
-	public sealed class ColorScheme {
+	public sealed partial class ColorScheme {
 		internal string SourceName;
 		internal string SourceKey;
 		internal string SourceTitle;

@@ -504,7 +504,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 Context.OnDone(false, StringTable.Get(-1126973055));
                 return;
             }
-            Dictionary<string, object> values = FrameworkExtensions.CastOrThrow<Dictionary<string, object>>(new JsonParser().bii(response));
+            Dictionary<string, object> values = FrameworkExtensions.CastOrThrow<Dictionary<string, object>>(new JsonParser().Parse(response));
             // The response needs both keys, and the status key must equal the expected value.
             // Otherwise the save fails and the raw response is added to the message.
             if (!values.ContainsKey(StringTable.Get(-1126973011)) || !values.ContainsKey(StringTable.Get(-1126972994)) || values[StringTable.Get(-1126973011)].ToString() != StringTable.Get(-1126973008))
@@ -651,7 +651,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                                 }
                                 else if (current == StringTable.Get(-1126971473))
                                 {
-                                    scheme.all = reader.Value;
+                                    scheme.SourceTitle = reader.Value;
                                 }
                                 else if (current == StringTable.Get(-1126971483))
                                 {

@@ -543,7 +543,7 @@ public sealed partial class SvgPath
         float yMax = float.MinValue;
         PathTokenizer psr = new PathTokenizer(szPathData);
         string szChunk;
-        float[] rgfData = new float[6];
+        float[] rgfData = new float[7];
         PathFigureCollection pfc = new PathFigureCollection();
         PathFigure pf = null;
         Point2 atPrev = new Point2() { X = float.MaxValue, Y = float.MaxValue };
@@ -832,7 +832,7 @@ public sealed partial class SvgPath
         float yMax = float.MinValue;
         PathTokenizer psr = new PathTokenizer(szSVGPath);
         string szChunk;
-        float[] rgd2 = new float[6];
+        float[] rgd2 = new float[7];
         PathWriter sb = new PathWriter();
         Point2 atPrev = new Point2() { X = float.MaxValue, Y = float.MaxValue };
         char cPrevSegmentType = '\0';

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Security.Permissions;
 
-public sealed class SyncGate {
+public sealed partial class SyncGate {
 	public static int ActiveCount;
 	public static af SyncRoot;
 	public static Dictionary<string, bool> FlagCache;

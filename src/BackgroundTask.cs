@@ -1,0 +1,28 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+
+/// <summary>
+/// Runs work on a background worker. When it ends, on the UI thread, the progress bar (if one was
+/// given) is filled and the finish callback learns whether the work ran without an error.
+/// </summary>
+public sealed class BackgroundTask {
+    public readonly string Name;
+    /// <summary>
+    /// The progress bar that shows this task.
+    /// </summary>
+    public ProgressBar brs;
+
+    private readonly BackgroundWorker worker = new BackgroundWorker();
+
+    public BackgroundTask(string name, Action<BackgroundTask, DoWorkEventArgs> work, Action<BackgroundTask, bool> finished, bool start) {
+        Name = name;
+        worker.DoWork += (sender, e) => work(this, e);
+        worker.RunWorkerCompleted += (sender, e) => Deployment.Current.Dispatcher.BeginInvoke(() => {
+            if (brs != null) brs.Value = brs.Maximum;
+            if (finished != null) finished(this, e.Error == null && !e.Cancelled);
+        });
+        if (start) worker.RunWorkerAsync();
+    }
+}
