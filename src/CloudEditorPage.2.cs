@@ -255,7 +255,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // buttons, and the random seed base.
         string address = ColorFormatter.NormalizeAddress(HtmlPage.Document.DocumentUri.AbsoluteUri);
         uint siteKey = 0u;
-        IDictionary<string, string> pageQuery = VisualKit.GetPageQuery();
+        IDictionary<string, string> pageQuery = ClientHelpers.GetQueryString();
         // A key in the page query wins. If it is missing or does not parse, TryParse leaves 0, so
         // the lookups below run.
         if (pageQuery.ContainsKey(StringTable.Get(-1126971007)))
@@ -544,38 +544,38 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // Label formatters are cached in fields, so the same delegate is reused rather than
         // created again.
         if (minSizeCurve == null)
-            minSizeCurve = new FormattedLabel<int>.LabelFormatter(FormatSizeLabel);
+            minSizeCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatSizeLabel);
         page.EmphasisValue.Content = new FormattedLabel<int>(document.Emphasis, minSizeCurve).GetLabel();
         page.EmphasisValueStar.Content = new ToggleStatus(new ISubscribable[] { document.Emphasis }).GetStatusLabel();
 
         page.MaximumWordCountContentPresenter.Content = new SliderControl<int>(document.MaximumWordCount, 10d, 200).GetSlider();
         if (maxSizeCurve == null)
-            maxSizeCurve = new FormattedLabel<int>.LabelFormatter(FormatNumber);
+            maxSizeCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatNumber);
         page.MaximumWordCountValue.Content = new FormattedLabel<int>(document.MaximumWordCount, maxSizeCurve).GetLabel();
         page.MaximumWordCountValueStar.Content = new ToggleStatus(new ISubscribable[] { document.MaximumWordCount }).GetStatusLabel();
 
         page.TightnessContentPresenter.Content = new SliderControl<int>(document.Tightness, 5d, 200).GetSlider();
         if (stepCurve == null)
-            stepCurve = new FormattedLabel<int>.LabelFormatter(FormatPixelLabel);
+            stepCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatPixelLabel);
         page.TightnessValue.Content = new FormattedLabel<int>(document.Tightness, stepCurve).GetLabel();
         page.TightnessValueStar.Content = new ToggleStatus(new ISubscribable[] { document.Tightness }).GetStatusLabel();
 
         page.ColorVariationContentPresenter.Content = new SliderControl<int>(document.GetColorVariation(), 10d, 200).GetSlider();
         if (rangeCurve == null)
-            rangeCurve = new FormattedLabel<int>.LabelFormatter(FormatDpiLabel);
+            rangeCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatDpiLabel);
         page.ColorVariationValue.Content = new FormattedLabel<int>(document.GetColorVariation(), rangeCurve).GetLabel();
         page.ColorVariationValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetColorVariation() }).GetStatusLabel();
 
         // Background opacity is a byte setting, so it uses its own byte formatter.
         page.BackgroundOpacityContentPresenter.Content = new SliderControl<byte>(document.GetBackgroundOpacity(), 25d, 200).GetSlider();
         if (byteCurve == null)
-            byteCurve = new FormattedLabel<byte>.LabelFormatter(FormatPercentByte);
+            byteCurve = new FormattedLabel<byte>.LabelFormatter<byte>(FormatPercentByte);
         page.BackgroundOpacityValue.Content = new FormattedLabel<byte>(document.GetBackgroundOpacity(), byteCurve).GetLabel();
         page.BackgroundOpacityValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetBackgroundOpacity() }).GetStatusLabel();
 
         page.DejavuContentPresenter.Content = new SliderControl<int>(document.GetDejavu(), 1d, 200).GetSlider();
         if (countCurve == null)
-            countCurve = new FormattedLabel<int>.LabelFormatter(FormatPluralCount);
+            countCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatPluralCount);
         page.DejavuValue.Content = new FormattedLabel<int>(document.GetDejavu(), countCurve).GetLabel();
         page.DejavuValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetDejavu() }).GetStatusLabel();
 
@@ -589,7 +589,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         page.ScatterContentPresenter.Content = new SliderControl<int>(document.GetScatter(), 10d, 200).GetSlider();
         if (offsetCurve == null)
-            offsetCurve = new FormattedLabel<int>.LabelFormatter(FormatUnitLabel);
+            offsetCurve = new FormattedLabel<int>.LabelFormatter<int>(FormatUnitLabel);
         page.ScatterValue.Content = new FormattedLabel<int>(document.GetScatter(), offsetCurve).GetLabel();
         page.ScatterValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetScatter() }).GetStatusLabel();
 
@@ -641,7 +641,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         page.RichZoomContentPresenter.Content = overlayBorder;
         page.RichZoomContentPresenter.Visibility = Visibility.Collapsed;
         // Showing the preview panel is deferred until after this constructor returns.
-        VisualKit.InvokeLater(new Action(ShowPreviewPanel));
+        ClientHelpers.BeginOnUiThread(new Action(ShowPreviewPanel));
 
         // Registers a fixed set of font shapes, in this order, before any cloud is loaded.
         ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969402))), false, null));
@@ -667,7 +667,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             templateClient.OpenReadCompleted += new OpenReadCompletedEventHandler(OnTemplateLoaded);
             templateClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(OnUploadProgress);
             // The template name is URL-encoded and appended to a fixed base address.
-            string templateUrl = StringTable.Get(-1126969537) + VisualKit.UrlEncode(templateName);
+            string templateUrl = StringTable.Get(-1126969537) + ClientHelpers.EncodeUrl(templateName);
             templateClient.OpenReadAsync(new Uri(templateUrl, UriKind.Absolute));
         }
         else if (pageState.StatusMessage != null) {
@@ -681,6 +681,6 @@ public sealed partial class CloudEditorPage : IRenderHost2
             CloudWorkspace.ProgressTracker.Instance.AddListener(submit);
         }
         // Finishing runs later, after every branch above has started its work.
-        VisualKit.InvokeLater(new Action(pageState.FinishUpdate));
+        ClientHelpers.BeginOnUiThread(new Action(pageState.FinishUpdate));
     }
 }

@@ -307,7 +307,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         else if (command == StringTable.Get(-1126968321))
         {
             // The page's own absolute URI is normalized before it is stored in the app state.
-            string pageUrl = ColorFormatter.Normalize(HtmlPage.Document.DocumentUri.AbsoluteUri);
+            string pageUrl = ColorFormatter.NormalizeAddress(HtmlPage.Document.DocumentUri.AbsoluteUri);
             document.SetPageUrl(pageUrl);
         }
         else if (command == StringTable.Get(-1126968334)
@@ -582,7 +582,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             fields.Add(StringTable.Get(-1126968947), secondText);
             // The upload result reaches the host later, through the job's response handler and the
             // holder.
-            ImageUploader.Upload(
+            ImageUploader.Post(
                 uploadUri, fields, new System.Action<string>(job.HandleResponse)
                 );
         }

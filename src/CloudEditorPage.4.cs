@@ -10,6 +10,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Browser;
 using System.IO;
 using Galtevik;
+using EasyPainter.Imaging.Silverlight;
 
 public sealed partial class CloudEditorPage : IRenderHost2
 {
@@ -608,7 +609,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             vCount++;
 
-            if (vItem.Value.kind == GlyphSpec.SourceKind.Custom)
+            if (vItem.Value.kind == GlyphSpec.SourceKind.Data)
                 vIsContainSystemFilter = true;
 
             if (vItem.Value.isInline)
@@ -710,7 +711,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             { StringTable.Get(-1126968508), new FileContent { FileName = StringTable.Get(-1127015102), Data = vImageFile } },
         };
 
-        ImageUploader.Upload(vUri, vPostData, new Action<String>(vResult.AddResult));
+        ImageUploader.Post(vUri, vPostData, new Action<String>(vResult.AddResult));
     }
 
     internal void SaveAsImageMenuButton_Click(object sender, RoutedEventArgs e)
@@ -749,8 +750,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             Int32 vSize = Int32.Parse(vName);
             Pair2<Int32, Int32> vDensity = document.ComputePoint(0, 0, 0, Int32.MaxValue, Int32.MaxValue, vSize * 1024);
-            vRequest.Width = vDensity.First();
-            vRequest.Height = vDensity.Second();
+            vRequest.Width = vDensity.GetFirst();
+            vRequest.Height = vDensity.GetSecond();
         }
 
         ItemFactory vGetStream = new ItemFactory(vRequest.BuildResult);
@@ -985,7 +986,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // Registers the button with the palette's host so the palette can reach its own button
         // later.
-        r0.host.ThemeButton = vButton;
+        r0.host.actionButton = vButton;
 
         // Inserts the button before the first existing palette that does not sort before r0,
         // keeping leftStack ordered. Int32.MaxValue marks that an insert happened; otherwise the

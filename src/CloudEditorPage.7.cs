@@ -31,7 +31,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 		bool invert = interiorMode == InteriorMode.kInverted;
 
-		int[] mask = layer.Buffer.buo;
+		int[] mask = layer.Buffer.Pixels;
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 		int[] aImg = ((WriteableBitmap) previewImage.Source).Pixels;
 
@@ -72,7 +72,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 						ymax = y;
 					}
 				} else {
-					layer.Buffer.buo [y * w + x] = 0;
+					layer.Buffer.Pixels [y * w + x] = 0;
 				}
 			}
 		}
@@ -103,7 +103,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				X = -xmin, Y = -ymin
 			});
 		}
-		layer.cyl ();
+		layer.Invalidate ();
 
 		// The icon image gets the same crop and offset, so it stays aligned pixel for pixel with
 		// the mask layer.
@@ -115,11 +115,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				X = -xmin, Y = -ymin
 			});
 		}
-		cropLayer.cyl ();
+		cropLayer.Invalidate ();
 
 		var imgOut = new Image ();
-		imgOut.Width = layer.cjy ();
-		imgOut.Height = layer.cjz ();
+		imgOut.Width = layer.GetWidth ();
+		imgOut.Height = layer.GetHeight ();
 		imgOut.Source = layer.Bitmap;
 
 		var tag = SvgPath.Create (FrameworkExtensions.CastOrThrow<string> (previewImage.Tag), null, SvgPath.ShapeKind.kMask, 1, new VisualKit.ElementWrapper (imgOut, null), cropLayer, (VisualKit.DoubleRect) new Rect (0, 0, imgOut.Width, imgOut.Height), false);
@@ -135,7 +135,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		if (popup && !document.IsReady ()) {
 			document.Generate (new CloudWorkspace.GenerationRequest () {
 				Shape = tag, AspectRatio = tag.GetAspectRatio ()
-			}, callback, new FilterFlag[] { FilterFlag.kImage, FilterFlag.kMask });
+			}, callback, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Aspect });
 		} else {
 			callback (true, StringTable.Get (-1126973008));
 		}
@@ -215,7 +215,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return false;
 		}
 		string a = fontSizeBox.Text;
-		ColorScheme b = ColorScheme.aly (a);
+		ColorScheme b = ColorScheme.Parse (a);
 		optionsStack.Children.Add (BuildPaletteRow (b));
 		return true;
 	}
@@ -251,7 +251,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			HorizontalContentAlignment = HorizontalAlignment.Left, 
 			Tag = a
 		};
-		o.Content = CreateLayoutPanel (a.aly (paletteState), true);
+		o.Content = CreateLayoutPanel (a.ToPalette (paletteState), true);
 		o.Click += new RoutedEventHandler (ColourLoversRespinButton_Click);
 
 		StackPanel p = new StackPanel () {
@@ -302,7 +302,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			// Only CR, LF and tab are trimmed here; leading and trailing spaces stay in the
 			// keyword.
 			b = b.Trim (new char[] {'\r', '\n', '\t'});					
-			b = VisualKit.crw (b);
+			b = ClientHelpers.EncodeUrl (b);
 			e.SourceUrl += StringTable.Get (-1126981590) + b + StringTable.Get (-1126981573);
 			break;
 		default:
@@ -317,28 +317,28 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	void ColourLoversRespinButton_Click (object sender, RoutedEventArgs e)
 	{
 		ColorScheme b = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);
-		ColorPalette col = b.aly (paletteState);
+		ColorPalette col = b.ToPalette (paletteState);
 		if (document.IsReady ()) {
 			return;
 		}
 
 		if (document.PrimaryOption) {
 			string themeText = StringTable.Get (-1126979648) + col.name + StringTable.Get (-1126998009);
-			// Substring(2) drops the first two characters of cwk's output, and the background is
+			// Substring(2) drops the two alpha digits of ToCode's output, and the background is
 			// written once, ahead of the other colours.
-			themeText += StringTable.Get (-1126979628) + col.background.cwk ().Substring (2).ToLower ();
+			themeText += StringTable.Get (-1126979628) + col.background.ToCode ().Substring (2).ToLower ();
 			foreach (ColorPalette.ColorCode u in col.colors) {
 				// The background colour is left out of the list because it was already written
 				// above.
 				if (!(u == col.background)) {
-					themeText += StringTable.Get (-1126979590) + u.cwk ().Substring (2).ToLower ();
+					themeText += StringTable.Get (-1126979590) + u.ToCode ().Substring (2).ToLower ();
 				}
 			}
 			themeText += StringTable.Get (-1126979599);
-			themeText = themeText + StringTable.Get (-1126979833) + b.all + StringTable.Get (-1126995838) + b.SourceNote + StringTable.Get (-1126979794) + b.SourceName + StringTable.Get (-1126979807);
+			themeText = themeText + StringTable.Get (-1126979833) + b.SourceTitle + StringTable.Get (-1126995838) + b.SourceNote + StringTable.Get (-1126979794) + b.SourceName + StringTable.Get (-1126979807);
 			fontSizeBox.Text = themeText;
 		}
-		CloudWorkspace.AppState.Generate (new CloudWorkspace.GenerationRequest () { Palette = col, UsePalette = true}, null, new FilterFlag[] { FilterFlag.kTheme });
+		CloudWorkspace.AppState.Generate (new CloudWorkspace.GenerationRequest () { Palette = col, UsePalette = true}, null, new FilterFlag[] { FilterFlag.Theme });
 	}
 
 	/// <summary>
@@ -351,7 +351,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// The dimmed opacity marks a palette that has already been registered.
 		FrameworkExtensions.CastOrThrow<Button> (sender).Opacity = 0.2;
 		ColorScheme b = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);		
-		ColorPalette col = b.aly (paletteState);
+		ColorPalette col = b.ToPalette (paletteState);
 		PaletteStore.GetInstance ().Register (col);
 	}
 
@@ -405,7 +405,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		foreach (UIElement uiElement in optionsStack.Children) {
 			Button button = FrameworkExtensions.CastOrThrow<Button> (FrameworkExtensions.CastOrThrow<StackPanel> (uiElement).Tag);
 			ColorScheme item = FrameworkExtensions.CastOrThrow<ColorScheme> (button.Tag);
-			StackPanel content = CreateLayoutPanel (item.aly (paletteState), true);
+			StackPanel content = CreateLayoutPanel (item.ToPalette (paletteState), true);
 			button.Content = content;
 		}
 	}
@@ -479,8 +479,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		VisualKit.BitmapCanvas layer = interiorMode == InteriorMode.kInverted ? interiorCanvas : exteriorCanvas;
 		// The effect receives -1 for inverted and 1 for masked, together with the matching canvas
 		// as its brush.
-		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.Get (-1126972755), interiorMode == InteriorMode.kInverted ? -1.0 : 1.0);
-		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).chl (StringTable.Get (-1126972773), new ImageBrush () {
+		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).SetParameter (StringTable.Get (-1126972755), interiorMode == InteriorMode.kInverted ? -1.0 : 1.0);
+		FrameworkExtensions.CastOrThrow<BrushEffect> (FrameworkExtensions.CastOrThrow<Grid> (previewImage.Parent).Effect).SetParameter (StringTable.Get (-1126972773), new ImageBrush () {
 			ImageSource = layer.Bitmap
 		});
 		((WriteableBitmap) previewImage.Source).Render (blurBorder, null);
@@ -691,12 +691,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		}
 
 		// The ink buffer is cleared first so only the current stroke's coverage is tested below.
-		System.Array.Clear (inkBuffer.Buffer.buo, 0, inkBuffer.Buffer.buo.Length);
-		inkBuffer.cjy (inkPresenter, null);
+		System.Array.Clear (inkBuffer.Buffer.Pixels, 0, inkBuffer.Buffer.Pixels.Length);
+		inkBuffer.Render (inkPresenter, null);
 
-		int len = inkBuffer.cjy () * inkBuffer.cjz ();
+		int len = inkBuffer.GetWidth () * inkBuffer.GetHeight ();
 
-		int[] mask = inkBuffer.Buffer.buo;
+		int[] mask = inkBuffer.Buffer.Pixels;
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 		int[] aImg = ((WriteableBitmap) previewImage.Source).Pixels;
 
@@ -822,7 +822,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		foreach (var elem in changes) {
 			// Undo sets every touched pixel back to fully transparent rather than to its earlier
 			// value, so ApplyImageShape falls back to the original image there.
-			mImg [elem.bpv ()] = 0x00000000;
+			mImg [elem.GetFirst ()] = 0x00000000;
 		}
 
 		((WriteableBitmap) blankImage.Source).Invalidate ();
@@ -845,7 +845,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 
 		foreach (var elem in changes) {
-			mImg [elem.bpv ()] = elem.bpx ();
+			mImg [elem.GetFirst ()] = elem.GetSecond ();
 		}
 
 		((WriteableBitmap) blankImage.Source).Invalidate ();

@@ -230,8 +230,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 imageName = StringTable.Get(-1126973100) + imageName;
             }
             Page.ShowMessage(StringTable.Get(-1126973151) + imageName + StringTable.Get(-1126973302), true);
-            // The name is passed through VisualKit.crw before it goes into the URL.
-            string encoded = VisualKit.crw(imageName);
+            // The name is passed through ClientHelpers.EncodeUrl before it goes into the URL.
+            string encoded = ClientHelpers.EncodeUrl(imageName);
             new ImageFetcher(new Uri(StringTable.Get(-1126973311) + encoded, UriKind.Absolute), new Action<string>(ApplyLoadedContent), 0, new Action<int>(ReportProgress));
         }
 
@@ -504,7 +504,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 Context.OnDone(false, StringTable.Get(-1126973055));
                 return;
             }
-            Dictionary<string, object> values = FrameworkExtensions.CastOrThrow<Dictionary<string, object>>(new JsonParser().bii(response));
+            Dictionary<string, object> values = FrameworkExtensions.CastOrThrow<Dictionary<string, object>>(new JsonParser().Parse(response));
             // The response needs both keys, and the status key must equal the expected value.
             // Otherwise the save fails and the raw response is added to the message.
             if (!values.ContainsKey(StringTable.Get(-1126973011)) || !values.ContainsKey(StringTable.Get(-1126972994)) || values[StringTable.Get(-1126973011)].ToString() != StringTable.Get(-1126973008))
@@ -561,7 +561,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void Generate()
         {
-            string markup = Context.Page.document.GetPage().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.bpv(), Size.bpx()));
+            string markup = Context.Page.document.GetPage().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.GetFirst(), Size.GetSecond()));
             Context.OnDone(true, markup);
         }
     }
@@ -651,7 +651,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                                 }
                                 else if (current == StringTable.Get(-1126971473))
                                 {
-                                    scheme.all = reader.Value;
+                                    scheme.SourceTitle = reader.Value;
                                 }
                                 else if (current == StringTable.Get(-1126971483))
                                 {
@@ -972,7 +972,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             int pixelWidth = (int)Math.Round(width);
             int pixelHeight = (int)Math.Round(height);
-            ImageUploader.bxb(SourceUrl, InputBox.Text.Trim() + TextSuffix, pixelWidth, pixelHeight, new Action(OnUploadComplete), null);
+            ImageUploader.NavigateAndListen(SourceUrl, InputBox.Text.Trim() + TextSuffix, pixelWidth, pixelHeight, new Action(OnUploadComplete), null);
             isSubmitting = true;
             InputBox.Text = StringTable.Get(-1126971646);
             InputBox.Foreground = new SolidColorBrush(Colors.Red);

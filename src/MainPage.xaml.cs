@@ -284,8 +284,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
 
         var action = actions.Pop();
-        var name = action.First().Trim();
-        var arg = action.Second();
+        var name = action.GetFirst().Trim();
+        var arg = action.GetSecond();
 
         // Only the last command receives the caller's finish directly. Earlier ones report to the
         // restorer, which holds the remaining stack.

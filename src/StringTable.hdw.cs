@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Security.Permissions;
 
-public sealed class SyncGate {
+public sealed partial class SyncGate {
 	public static int ActiveCount;
 	public static af SyncRoot;
 	public static Dictionary<string, bool> FlagCache;
@@ -119,26 +119,6 @@ public sealed class UniqueKeyRegistry {
 
     public bool IsRegistered(string key) {
         return keys.ContainsKey(key);
-    }
-
-    #endregion
-}
-
-public struct Pair<T0, T1> {
-    private T0 first;
-    private T1 second;
-    public Pair(T0 first, T1 second) {
-        this.first = first;
-        this.second = second;
-    }
-    #region Methods
-
-    public T0 GetFirst() {
-        return first;
-    }
-
-    public T1 GetSecond() {
-        return second;
     }
 
     #endregion
