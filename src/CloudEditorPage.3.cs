@@ -179,7 +179,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 object parsed = new JsonParser().Parse(argument);
                 System.Collections.Generic.Dictionary<string, object> options = FrameworkExtensions.CastOrThrow<System.Collections.Generic.Dictionary<string, object>>(parsed);
-                document.ApplySettings(options, done);
+                document.LoadSettings2(options, (UIntProvider)null, done);
             }
             catch (System.Exception)
             {

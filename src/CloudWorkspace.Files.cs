@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using EasyPainter.Imaging.Silverlight;
 
 /// <summary>
 /// What the document reads and writes: words, shapes and saved clouds in; PNG, JPEG and HTML out.
@@ -52,23 +53,20 @@ public sealed partial class CloudWorkspace
 		Generate(new GenerationRequest { Shape = made, AspectRatio = made.GetAspectRatio() }, done, FilterFlag.Shape, FilterFlag.Aspect);
 	}
 
-	/// <summary>Adds the font files the user picks to the registry, named by the family inside each file.</summary>
+	/// <summary>Adds the font file the user picks to the registry, named by the family inside the file.</summary>
 	public void OpenFontFiles()
 	{
-		OpenFileDialog dialog = new OpenFileDialog { Multiselect = true };
+		OpenFileDialog dialog = new OpenFileDialog();
 		if (dialog.ShowDialog() != true) return;
-		foreach (FileInfo file in dialog.Files)
+		byte[] data;
+		using (Stream s = dialog.File.OpenRead())
 		{
-			byte[] data;
-			using (Stream s = file.OpenRead())
-			{
-				data = new byte[s.Length];
-				s.Read(data, 0, data.Length);
-			}
-			string family = FontFileParser.ExtractFamilyName(new MemoryStream(data));
-			if (family != null)
-				EntryRegistry.GetInstance().TryAddEntry(new GlyphSpec(file.Name, data, new VisualKit.FontSettings(new FontFamily(file.Name + "#" + family)), false, null));
+			data = new byte[s.Length];
+			s.Read(data, 0, data.Length);
 		}
+		string family = FontFileParser.ExtractFamilyName(new MemoryStream(data));
+		if (family != null)
+			EntryRegistry.GetInstance().TryAddEntry(new GlyphSpec(dialog.File.Name, data, new VisualKit.FontSettings(new FontFamily(dialog.File.Name + "#" + family)), false, null));
 	}
 
 	#region Images

@@ -93,6 +93,20 @@ public sealed partial class CloudWorkspace
 		}));
 	}
 
+	/// <summary>Tells the status listener how many of the words are placed.</summary>
+	public void ReportStatus()
+	{
+		Tell(statusShown, Placed());
+	}
+
+	private string Placed()
+	{
+		int placed = 0;
+		if (tiles != null)
+			foreach (Animator a in tiles) if (a.Location.HasValue) placed++;
+		return placed.ToString(CultureInfo.InvariantCulture) + "/" + (tiles == null ? 0 : tiles.Length).ToString(CultureInfo.InvariantCulture);
+	}
+
 	private static bool Has(FilterFlag[] flags, FilterFlag flag)
 	{
 		return Array.IndexOf(flags, flag) >= 0;
@@ -129,9 +143,7 @@ public sealed partial class CloudWorkspace
 		if (places) Arrange();
 		foreach (Animator a in tiles) a.SetColor(PickColor(a));
 		grid.Refresh();
-		int placed = 0;
-		foreach (Animator a in tiles) if (a.Location.HasValue) placed++;
-		return placed.ToString(CultureInfo.InvariantCulture) + "/" + tiles.Length.ToString(CultureInfo.InvariantCulture);
+		return Placed();
 	}
 
 	private Dictionary<string, double> weights;
@@ -283,10 +295,13 @@ public sealed partial class CloudWorkspace
 
 	/// <summary>
 	/// Places the words that have no place, the largest first; then, when replication is allowed,
-	/// up to GetDejavu() rounds of smaller copies go into the gaps that are left.
+	/// up to GetDejavu() rounds of smaller copies go into the gaps that are left. Copies from an
+	/// earlier layout are dropped first.
 	/// </summary>
 	private void Arrange()
 	{
+		Array.Resize(ref tiles, tiles.Length - copies);
+		copies = 0;
 		grid.Arrange();
 		if (!allowReplication.GetValue()) return;
 		List<Animator> all = new List<Animator>(tiles);
@@ -297,6 +312,7 @@ public sealed partial class CloudWorkspace
 				copy.SetRotation(a.Rotation);
 				if (grid.Place(copy, false)) all.Add(copy);
 			}
+		copies = all.Count - tiles.Length;
 		tiles = all.ToArray();
 		grid.UpdateBounds();
 	}
@@ -488,16 +504,10 @@ public sealed partial class CloudWorkspace
 
 		private static Rgb[] Runs(Animator tile, ref int x, ref int y)
 		{
-			Rgb[] rows = tile.GetFirstPlacement().GetRows();
-			int minX = int.MaxValue, maxX = int.MinValue, minY = int.MaxValue, maxY = int.MinValue;
-			foreach (Rgb r in rows)
-			{
-				minX = Math.Min(minX, r.Red); maxX = Math.Max(maxX, r.Red + r.Blue);
-				minY = Math.Min(minY, r.Green); maxY = Math.Max(maxY, r.Green + 1);
-			}
-			x -= (minX + maxX) / 2;
-			y -= (minY + maxY) / 2;
-			return rows;
+			Animator.PlacementResult p = tile.GetFirstPlacement();
+			x -= p.GetOffsetX();
+			y -= p.GetOffsetY();
+			return p.GetRows();
 		}
 
 		/// <summary>Visits the cells the tile covers at (x, y); false when one lies off the canvas or visit refuses it.</summary>

@@ -36,10 +36,12 @@ public sealed partial class CloudWorkspace : IViewActions
 	private NumericSource<int> colorVariation = new NumericSource<int>(10, 0, 100), dejavu = new NumericSource<int>(1, 0, 10), scatter = new NumericSource<int>(20, 0, 100);
 	private NumericSource<byte> backgroundOpacity = new NumericSource<byte>(255, 0, 255);
 	private ObservableChoice<bool> hardBoundary = Choice(true), useSourceColor = Choice(false), useCustomBackground = Choice(false), allowReplication = Choice(false);
-	public ObservableChoice<PaletteStore.ColorFilter> ThemePreference = Choice(new ModeConverter());
-	public ObservableChoice<EntryRegistry.SelectionMode> FontPreference = Choice(new KindConverter());
-	private ObservableValue<VisualKit.ArgbColor> backgroundColor = new ObservableValue<VisualKit.ArgbColor>(VisualKit.ArgbColor.White);
-	public bool ThemeLocked, OrientationLocked, SecondaryOption;
+	public ObservableChoice<PaletteStore.ColorFilter> ThemePreference = Choice<PaletteStore.ColorFilter>();
+	public ObservableChoice<EntryRegistry.SelectionMode> FontPreference = Choice<EntryRegistry.SelectionMode>();
+	private ColorValue backgroundColor = new ColorValue(VisualKit.ArgbColor.White);
+	public bool ThemeLocked, OrientationLocked;
+	/// <summary>The shape menu keeps only the newest shape's button.</summary>
+	public bool SecondaryOption;
 	/// <summary>Diagnostics: the layout reports its counts to the log, and the page shows theme sources.</summary>
 	public bool PrimaryOption;
 	public LayoutMode Mode = LayoutMode.Browse;
@@ -55,7 +57,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	private readonly ScaleTransform zoom = new ScaleTransform();
 	private readonly WordGrid grid;
 	private readonly Exporter exporter;
-	private readonly Random random;
+	private Random random;
 	private CloudSize size;
 	private SvgPath shape;
 	private ColorPalette palette;
@@ -68,7 +70,8 @@ public sealed partial class CloudWorkspace : IViewActions
 	private int dpi = 96;
 	private double userScale;
 	private ViewMode viewMode = ViewMode.Normal;
-	private bool busy, enabled = true, modified, alternate, shapeShown, invert;
+	private bool busy, enabled = true, alternate, shapeShown, invert;
+	private int copies;
 	private Action<string> statusShown, errorShown, logged, progressShown;
 	private Action<bool, bool> flagsChanged;
 	private Action redrawn;
@@ -86,31 +89,31 @@ public sealed partial class CloudWorkspace : IViewActions
 		host.Children.Add(canvas);
 		host.RenderTransform = zoom;
 		root.Children.Add(host);
-		Add("Punctuations", Punctuations.IsEnabled, bool.Parse);
-		Add("PunctuationsExcept", Punctuations.ExceptText, Text);
-		Add("Numbers", Numbers, bool.Parse);
-		Add("RemoveCommonWords", RemoveCommonWords, bool.Parse);
-		Add("CombineRelatedWords", CombineRelatedWords, bool.Parse);
-		Add("CombineIdenticalWords", CombineIdenticalWords, bool.Parse);
-		Add("FrequencyModifier", TitleText, Text);
-		Add("NormalizeFrequency", NormalizeFrequency.IsEnabled, bool.Parse);
-		Add("NormalizeFrequencySpread", NormalizeFrequency.Spread, Text);
-		Add("ApplyNonLatinHeuristics", ApplyNonLatinHeuristics, bool.Parse);
-		Add("DefaultLink", FileNameFormat, Text);
-		Add("Emphasis", Emphasis, s => Clamp(Emphasis, int.Parse(s, CultureInfo.InvariantCulture)));
-		Add("MaximumWordCount", MaximumWordCount, s => Clamp(MaximumWordCount, int.Parse(s, CultureInfo.InvariantCulture)));
-		Add("Tightness", Tightness, s => Clamp(Tightness, int.Parse(s, CultureInfo.InvariantCulture)));
-		Add("ColorVariation", colorVariation, s => Clamp(colorVariation, int.Parse(s, CultureInfo.InvariantCulture)));
+		Add("Punctuations", Punctuations.IsEnabled);
+		Add("PunctuationsExcept", Punctuations.ExceptText);
+		Add("Numbers", Numbers);
+		Add("RemoveCommonWords", RemoveCommonWords);
+		Add("CombineRelatedWords", CombineRelatedWords);
+		Add("CombineIdenticalWords", CombineIdenticalWords);
+		Add("FrequencyModifier", TitleText);
+		Add("NormalizeFrequency", NormalizeFrequency.IsEnabled);
+		Add("NormalizeFrequencySpread", NormalizeFrequency.Spread);
+		Add("ApplyNonLatinHeuristics", ApplyNonLatinHeuristics);
+		Add("DefaultLink", FileNameFormat);
+		Add("Emphasis", Emphasis);
+		Add("MaximumWordCount", MaximumWordCount);
+		Add("Tightness", Tightness);
+		Add("ColorVariation", colorVariation);
 		Add("BackgroundOpacity", backgroundOpacity, s => byte.Parse(s, CultureInfo.InvariantCulture));
-		Add("Dejavu", dejavu, s => Clamp(dejavu, int.Parse(s, CultureInfo.InvariantCulture)));
-		Add("Scatter", scatter, s => Clamp(scatter, int.Parse(s, CultureInfo.InvariantCulture)));
-		Add("HardBoundary", hardBoundary, bool.Parse);
-		Add("UseSourceColor", useSourceColor, bool.Parse);
-		Add("UseCustomBackground", useCustomBackground, bool.Parse);
-		Add("AllowReplication", allowReplication, bool.Parse);
-		Add("ThemePreference", ThemePreference, ThemePreference.Converter().Parse);
-		Add("FontPreference", FontPreference, FontPreference.Converter().Parse);
-		settings["CustomBackgroundColor"] = new Setting { Get = () => Hex(backgroundColor.GetValue()), Set = s => backgroundColor.SetValue(ParseColor(s)), Reset = backgroundColor.Reset, Commit = backgroundColor.Commit };
+		Add("Dejavu", dejavu);
+		Add("Scatter", scatter);
+		Add("HardBoundary", hardBoundary);
+		Add("UseSourceColor", useSourceColor);
+		Add("UseCustomBackground", useCustomBackground);
+		Add("AllowReplication", allowReplication);
+		Add("ThemePreference", ThemePreference);
+		Add("FontPreference", FontPreference);
+		settings["CustomBackgroundColor"] = new Setting { Get = () => Hex(backgroundColor), Set = s => backgroundColor.SetValue(ParseColor(s)), Reset = backgroundColor.Reset, Commit = backgroundColor.Commit };
 		backgroundColor.AddValueChanged(ApplyBackground);
 		useCustomBackground.AddValueChanged(ApplyBackground);
 		backgroundOpacity.AddValueChanged(ApplyBackground);
@@ -148,11 +151,21 @@ public sealed partial class CloudWorkspace : IViewActions
 		public Action Reset, Commit;
 	}
 
-	private sealed class BoolConverter : ObservableChoice<bool>.IChoiceConverter
+	/// <summary>Reads and writes the choices of a switch or an enum by their names.</summary>
+	private sealed class ChoiceConverter<T> : ObservableChoice<T>.IChoiceConverter where T : IComparable
 	{
-		public bool TryParse(string text, out bool value) { return bool.TryParse(text, out value); }
-		public bool Parse(string text) { return bool.Parse(text); }
-		public string Format(bool value) { return value.ToString(); }
+		public bool TryParse(string text, out T value)
+		{
+			try { value = Parse(text); return true; }
+			catch (Exception) { value = default(T); return false; }
+		}
+
+		public T Parse(string text)
+		{
+			return typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), text, true) : (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+		}
+
+		public string Format(T value) { return value.ToString(); }
 	}
 
 	/// <summary>A switch with a text: the option's own change state covers both.</summary>
@@ -207,13 +220,13 @@ public sealed partial class CloudWorkspace : IViewActions
 
 	private static ObservableChoice<bool> Choice(bool value)
 	{
-		return new ObservableChoice<bool>(value, new bool[] { true, false }, new BoolConverter());
+		return new ObservableChoice<bool>(value, new bool[] { true, false }, new ChoiceConverter<bool>());
 	}
 
-	private static ObservableChoice<T> Choice<T>(ObservableChoice<T>.IChoiceConverter converter) where T : IComparable
+	private static ObservableChoice<T> Choice<T>() where T : IComparable
 	{
 		T[] all = (T[])Enum.GetValues(typeof(T));
-		return new ObservableChoice<T>(all[0], all, converter);
+		return new ObservableChoice<T>(all[0], all, new ChoiceConverter<T>());
 	}
 
 	private static T Clamp<T>(NumericSource<T> source, T value) where T : IComparable
@@ -221,14 +234,24 @@ public sealed partial class CloudWorkspace : IViewActions
 		return value.CompareTo(source.Minimum()) < 0 ? source.Minimum() : value.CompareTo(source.Maximum()) > 0 ? source.Maximum() : value;
 	}
 
-	private static string Text(string value)
-	{
-		return value;
-	}
-
 	private void Add<T>(string name, ObservableValue<T> value, Func<string, T> parse) where T : IComparable
 	{
 		settings[name] = new Setting { Get = () => Convert.ToString(value.GetValue(), CultureInfo.InvariantCulture), Set = s => value.SetValue(parse(s)), Reset = value.Reset, Commit = value.Commit };
+	}
+
+	private void Add<T>(string name, ObservableChoice<T> choice) where T : IComparable
+	{
+		Add(name, choice, choice.Converter().Parse);
+	}
+
+	private void Add(string name, NumericSource<int> number)
+	{
+		Add(name, number, s => Clamp(number, int.Parse(s, CultureInfo.InvariantCulture)));
+	}
+
+	private void Add(string name, ObservableValue<string> text)
+	{
+		Add(name, text, s => s);
 	}
 
 	public NumericSource<int> GetColorVariation() { return colorVariation; }
@@ -240,11 +263,21 @@ public sealed partial class CloudWorkspace : IViewActions
 	public ObservableChoice<bool> GetUseCustomBackground() { return useCustomBackground; }
 	/// <summary>Whether words may be repeated (smaller, up to GetDejavu() times) to fill the shape.</summary>
 	public ObservableChoice<bool> IsShapeStored() { return allowReplication; }
-	public ObservableValue<VisualKit.ArgbColor> GetBackgroundColor() { return backgroundColor; }
+	public ColorValue GetBackgroundColor() { return backgroundColor; }
+
+	/// <summary>A colour setting, kept as its 0xAARRGGBB number.</summary>
+	public sealed class ColorValue : ObservableValue<int>
+	{
+		public ColorValue(VisualKit.ArgbColor color) : base(color.ToArgbInt()) { }
+
+		public void SetValue(VisualKit.ArgbColor color) { SetValue(color.ToArgbInt()); }
+
+		public static implicit operator VisualKit.ArgbColor(ColorValue value) { return new VisualKit.ArgbColor(value.GetValue()); }
+	}
 
 	VisualKit.ArgbColor IViewActions.GetBackgroundColor()
 	{
-		return backgroundColor.GetValue();
+		return backgroundColor;
 	}
 
 	/// <summary>Every option as name=value, in a fixed order; the text identifies the settings.</summary>
@@ -273,6 +306,13 @@ public sealed partial class CloudWorkspace : IViewActions
 		Generate((GenerationRequest)null, done, FilterFlag.Words);
 	}
 
+	/// <summary>As ApplySettings; a seed provider, when given, also restarts the random choices from its number.</summary>
+	public void LoadSettings2(Dictionary<string, object> values, UIntProvider seed, Action<bool, string> done)
+	{
+		if (seed != null) random = new Random(unchecked((int)seed()));
+		ApplySettings(values, done);
+	}
+
 	/// <summary>With reset set, every option goes back to its initial value.</summary>
 	public void ResetFlag(bool reset)
 	{
@@ -280,9 +320,10 @@ public sealed partial class CloudWorkspace : IViewActions
 			foreach (Setting s in settings.Values) s.Reset();
 	}
 
-	public void SetFlag(bool modified)
+	/// <summary>Whether a cloud counts as made; false lets the start load the default one.</summary>
+	public void SetFlag(bool loaded)
 	{
-		this.modified = modified;
+		Loaded = loaded;
 	}
 	#endregion
 
@@ -299,10 +340,9 @@ public sealed partial class CloudWorkspace : IViewActions
 		if (to != null) to(text);
 	}
 
-	/// <summary>Records whether the design was changed by hand and tells the page, which adds finished clouds to the history.</summary>
+	/// <summary>Tells the page whether the design was changed by hand and whether to add it to the history.</summary>
 	public void SetFlags(bool modified, bool addToHistory)
 	{
-		this.modified = modified;
 		if (flagsChanged != null) flagsChanged(modified, addToHistory);
 	}
 	#endregion
@@ -348,8 +388,8 @@ public sealed partial class CloudWorkspace : IViewActions
 	/// <summary>Takes the size and resolution from a "width x height x dpi" start parameter.</summary>
 	public void GetScaleMode(Triple<int, int, int> spec)
 	{
-		size = new CloudSize(size.GetUnit(), spec.First, spec.Second);
-		dpi = spec.Third;
+		size = new CloudSize(size.GetUnit(), spec.GetFirst(), spec.GetSecond());
+		dpi = spec.GetThird();
 		Resize();
 		grid.Ensure();
 	}
@@ -417,7 +457,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	/// <summary>The colour behind the words: the custom background when chosen, else the theme's, with the background opacity.</summary>
 	public VisualKit.ArgbColor GetTint()
 	{
-		VisualKit.ArgbColor c = useCustomBackground.GetValue() || palette == null ? backgroundColor.GetValue() : palette.background.ToColor();
+		VisualKit.ArgbColor c = useCustomBackground.GetValue() || palette == null ? backgroundColor : palette.background.ToColor();
 		return (VisualKit.ArgbColor)Color.FromArgb(backgroundOpacity.GetValue(), c.Red, c.Green, c.Blue);
 	}
 
@@ -518,6 +558,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	{
 		ClearTiles();
 		this.tiles = tiles;
+		copies = 0;
 		foreach (Animator a in tiles) a.Host = this;
 	}
 
@@ -555,10 +596,9 @@ public sealed partial class CloudWorkspace : IViewActions
 	/// <summary>A selector for each word of the cloud, for the skip list.</summary>
 	public List<SkipWordSelector> GetSkipWords()
 	{
-		List<SkipWordSelector> list = new List<SkipWordSelector>();
-		foreach (Animator a in GetTilesFiltered(tiles, true)) list.Add(new SkipWordSelector(a.Text));
-		SkipWordSelector.SkipWordSelectors = list;
-		return list;
+		SkipWordSelector.SkipWordSelectors = new List<SkipWordSelector>();
+		foreach (Animator a in GetTilesFiltered(tiles, true)) new SkipWordSelector(a.Text);
+		return SkipWordSelector.SkipWordSelectors;
 	}
 	#endregion
 

@@ -213,7 +213,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
         // The source is set before the collection is cleared, and the first entry of CurrentImage
         // is used.
-        backgroundImage.Source = document.CurrentImage().First().Bitmap;
+        backgroundImage.Source = document.CurrentImage().GetFirst().Bitmap;
         document.ClearItemCollection(document.GetItemCollection());
 
         // With colour inversion the bitmap background is shown and the view is refitted with

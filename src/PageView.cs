@@ -16,7 +16,7 @@ public sealed class PageView
     private IViewActions host;
     public ColorPalette Layout;
     public VisualKit.ArgbColor Tint;
-    public byte Opacity;
+    public double Opacity;
     public int Dpi;
     public SvgPath Margins;
     public bool Selected;
@@ -55,10 +55,10 @@ public sealed class PageView
         this.Layout = this.host.GetPalette();
         this.Tint = this.host.GetTint();
         this.Dpi = (int) this.host.GetDpi();
-        this.Opacity = (byte) this.host.GetOpacity();
-        this.Margins = this.host.GetMargins();
-        this.Selected = this.host.GetSelected();
-        this.Rotation = this.host.GetRotation();
+        this.Opacity = (byte) this.host.GetBackgroundOpacity();
+        this.Margins = this.host.GetCurrentShape();
+        this.Selected = this.host.IsAlternateLayout();
+        this.Rotation = this.host.GetAngleType();
         this.Orientation = this.host.GetOrientation();
         this.Caption = this.host.GetCaption();
         this.Content = null;
@@ -99,20 +99,20 @@ public sealed class PageView
                 this.pages[num] = item;
             }
             // Both ratios compare the host size with the default thumbnail edge, 150.
-            num2 = ((double) this.host.GetWidth()) / ((double) PageHistory.DefaultSize());
-            num3 = ((double) this.host.GetHeight()) / ((double) PageHistory.DefaultSize());
+            num2 = ((double) this.host.GetPixelWidth()) / ((double) PageHistory.DefaultSize());
+            num3 = ((double) this.host.GetPixelHeight()) / ((double) PageHistory.DefaultSize());
             // The larger ratio fixes the scale, so the whole design fits inside 150x150 with its
             // aspect kept. Example: 600x300 gives ratios 4 and 2, so the thumbnail is 150x75 and
             // the canvas is drawn at 1/4 scale.
             if (num2 < num3)
             {
                 num5 = PageHistory.DefaultSize();
-                num4 = (int) Math.Floor((double) (((double) this.host.GetWidth()) / num3));
+                num4 = (int) Math.Floor((double) (((double) this.host.GetPixelWidth()) / num3));
             }
             else
             {
                 num4 = PageHistory.DefaultSize();
-                num5 = (int) Math.Floor((double) (((double) this.host.GetHeight()) / num2));
+                num5 = (int) Math.Floor((double) (((double) this.host.GetPixelHeight()) / num2));
             }
             num6 = (float) Math.Max(num2, num3);
             this.Surface = new VisualKit.BitmapCanvas(num4, num5);
@@ -121,7 +121,7 @@ public sealed class PageView
             flag = (this.host.GetCanvas() != null) && (this.host.GetCanvas().Parent != null);
             if (flag)
             {
-                this.host.GetHostPanel().Children.Remove(this.host.GetCanvas());
+                this.host.GetItemCollection().Children.Remove(this.host.GetCanvas());
             }
             numArray2 = this.Surface.GetPixels();
             // Every pixel is painted with the tint first, so areas the canvas does not cover show
@@ -131,7 +131,7 @@ public sealed class PageView
             this.Surface.Render(this.host.GetCanvas(), new VisualKit.TransformBuilder().Scale(1f / num6, 1f / num6));
             if (flag)
             {
-                this.host.GetHostPanel().Children.Add(this.host.GetCanvas());
+                this.host.GetItemCollection().Children.Add(this.host.GetCanvas());
             }
             image = new Image();
             image.Width = num4;
@@ -163,7 +163,7 @@ public sealed class PageView
             // resets the background to the default settings.
             this.Outline.MouseLeftButtonUp += delegate (object sender, MouseButtonEventArgs b) {
                 this.host.CancelPending();
-                this.host.ClearItemCollection(((Border) sender).Tag as PageView);
+                this.host.ResetText(((Border) sender).Tag as PageView);
                 CloudEditorPage.Instance.ApplyBackground(BackgroundSettings.Default);
             };
             CloudEditorPage.Instance.AddElement(this.Outline);
@@ -187,7 +187,7 @@ public sealed class PageView
     {
         Archive file = Archive.Open(output, FileAccess.ReadWrite);
         MemoryStream stream = new MemoryStream();
-        PageView view = this.host.GetCurrentView();
+        PageView view = this.host.GetPage();
         if (view == null)
         {
             view = new PageView(this.host);
@@ -380,11 +380,11 @@ public sealed class PageView
         this.host.ApplyOptions(this.Frame, this.Margins, this.Selected, false);
         // The alpha comes from the host's current opacity, not the opacity stored in this
         // snapshot.
-        Color fromArgb = Color.FromArgb((byte) this.host.GetOpacity(), this.Tint.Red, this.Tint.Green, this.Tint.Blue);
+        Color fromArgb = Color.FromArgb((byte) this.host.GetBackgroundOpacity(), this.Tint.Red, this.Tint.Green, this.Tint.Blue);
         this.host.ResetScaleMode((VisualKit.ArgbColor) fromArgb);
         this.host.GetCanvas().Background = new SolidColorBrush((Color) this.host.GetBackgroundColor());
         this.host.SetImageSource(this.Layout);
-        this.host.SetAngleType(this.Rotation);
+        this.host.ApplyAngle(this.Rotation, false);
         this.host.ResetAngleType(this.Orientation);
         if (this.Skin != null)
         {
@@ -436,8 +436,8 @@ public sealed class PageView
             animator2.TrySetLocation(animator2.SavedLocation, true);
             num++;
         }
-        this.host.GetLayout().Arrange();
-        this.host.GetLayout().UpdateBounds();
+        this.host.GetGrid().Arrange();
+        this.host.GetGrid().UpdateBounds();
         this.host.Redraw();
         this.host.SetFlags(false, true);
     }
