@@ -65,7 +65,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // CastOrThrow throws when the JSON is not an object, and this branch has no catch, so
             // the exception reaches the caller instead of the callback.
             System.Collections.Generic.Dictionary<string, object> settings = FrameworkExtensions.CastOrThrow<System.Collections.Generic.Dictionary<string, object>>(parsed);
-            AppState.ApplySettings(settings, done);
+            document.ApplySettings(settings, done);
         }
         else if (command == StringTable.Get(-1126969796))
         {
@@ -191,7 +191,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // The argument must be exactly "width,height" with two integers, for example
             // "800,600". Any other form, or a document that is not ready, falls through to the
             // failure reply.
-            if (document.IsReady && argument != null)
+            if (document.IsReady() && argument != null)
             {
                 string[] parts = argument.Split(',');
                 int width, height;
@@ -308,7 +308,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             // The page's own absolute URI is normalized before it is stored in the app state.
             string pageUrl = ColorFormatter.NormalizeAddress(HtmlPage.Document.DocumentUri.AbsoluteUri);
-            AppState.SetPageUrl(pageUrl);
+            document.SetPageUrl(pageUrl);
         }
         else if (command == StringTable.Get(-1126968334)
                 || command == StringTable.Get(-1126968571))
@@ -425,9 +425,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
             string state = argument == null ? string.Empty : argument.ToLower();
             // An unrecognized state leaves the enabled flag unchanged but still reports success.
             if (state == StringTable.Get(-1126968651))
-                AppState.SetEnabled(true);
+                document.SetEnabled(true);
             else if (state == StringTable.Get(-1126968629))
-                AppState.SetEnabled(false);
+                document.SetEnabled(false);
             done(true, StringTable.Get(-1126973008));
         }
         else if (command == StringTable.Get(-1126968640))
@@ -436,10 +436,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // Empty, null and unrecognized values all select the normal view; only one value
             // selects the expanded view.
             if (view == string.Empty)
-                AppState.SetViewMode(CloudWorkspace.ViewMode.Normal);
+                document.SetViewMode(CloudWorkspace.ViewMode.Normal);
             else if (view == StringTable.Get(-1126968598))
-                AppState.SetViewMode(CloudWorkspace.ViewMode.Expanded);
-            else AppState.SetViewMode(CloudWorkspace.ViewMode.Normal);
+                document.SetViewMode(CloudWorkspace.ViewMode.Expanded);
+            else document.SetViewMode(CloudWorkspace.ViewMode.Normal);
         }
         else if (command == StringTable.Get(-1126968581))
         {

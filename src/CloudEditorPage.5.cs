@@ -181,7 +181,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         BuildToolLayout();
 
-        Button button = BuildActionButton(a_font, null, new Action<EntryGroup>(SelectEntry));
+        Button button = BuildActionButton(a_font, null, new Action<EntryGroup>(ApplyFontGroup));
         button.HorizontalAlignment = HorizontalAlignment.Stretch;
         button.HorizontalContentAlignment = HorizontalAlignment.Left;
 

@@ -533,15 +533,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		} 
 
 		ClientHelpers.InvokeOnUiThreadAndWait (new Action (delegate() {
-			StatusText.Text = StatusText.Text.Trim ();
+			statusText.Text = statusText.Text.Trim ();
 			// A trailing copy of the suffix is removed before the new text is joined, so the
 			// suffix appears only at the end.
-			StatusText.Text = StatusText.Text.Substring (StatusText.Text.Length - 1, 1) == StringTable.Get (-1127007305) ? StatusText.Text.Substring (0, StatusText.Text.Length - 1) : StatusText.Text;
-			StatusText.Text = "\r\n" + DateTime.Now.ToLongTimeString () + StringTable.Get (-1126998036) + StatusText.Text + msg + StringTable.Get (-1127007305);
+			statusText.Text = statusText.Text.Substring (statusText.Text.Length - 1, 1) == StringTable.Get (-1127007305) ? statusText.Text.Substring (0, statusText.Text.Length - 1) : statusText.Text;
+			statusText.Text = "\r\n" + DateTime.Now.ToLongTimeString () + StringTable.Get (-1126998036) + statusText.Text + msg + StringTable.Get (-1127007305);
 
 			// Layout is updated first so that ScrollToBottom sees the new text height.
-			StatusText.UpdateLayout ();
-			(FrameworkExtensions.CastOrThrow<ScrollViewer> (StatusText.Parent)).ScrollToBottom ();
+			statusText.UpdateLayout ();
+			(FrameworkExtensions.CastOrThrow<ScrollViewer> (statusText.Parent)).ScrollToBottom ();
 			EnsurePulseStoryboard (error);
 		}));
 	}

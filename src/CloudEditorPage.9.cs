@@ -859,10 +859,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // always cleared.
             if (link != null)
             {
-                ShareLink.Tag = Page.afg(link, Colors.White);
-                ShareLink.NavigateUri = new Uri(Page.afg(link, Colors.White));
+                ShareLink.Tag = Page.GenerateCloud(link, Colors.White);
+                ShareLink.NavigateUri = new Uri(Page.GenerateCloud(link, Colors.White));
                 // The link is also queued to the other window through the channel.
-                MessageChannel.QueueMessage(Page.afg(link, Colors.White));
+                MessageChannel.QueueMessage(Page.GenerateCloud(link, Colors.White));
             }
             isBusy = false;
             StatusText.Text = string.Empty;
@@ -873,9 +873,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             if (link != null)
             {
-                EmbedLink.Tag = Page.afg(link, Colors.White);
-                EmbedLink.NavigateUri = new Uri(Page.afg(link, Colors.White));
-                SecondaryChannel.QueueMessage(Page.afg(link, Colors.White));
+                EmbedLink.Tag = Page.GenerateCloud(link, Colors.White);
+                EmbedLink.NavigateUri = new Uri(Page.GenerateCloud(link, Colors.White));
+                SecondaryChannel.QueueMessage(Page.GenerateCloud(link, Colors.White));
             }
             isBusy = false;
             StatusText.Text = string.Empty;

@@ -146,7 +146,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     private Border footerBorder;
     private Border sideBorder;
     private TextBlock footerText;
-    private Image footerImage;
+    private Image viralThumbnailImage;
     private Button historyBackButton;
     private Button historyForwardButton;
     private Button helpButton;

@@ -174,7 +174,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("ShareButtonBorder")).Visibility = Visibility.Collapsed;
 
-            ApplyOverlayMode(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
+            ToggleOverlay(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
 
             isBlurred = true;
         }
@@ -213,7 +213,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
         // The source is set before the collection is cleared, and the first entry of CurrentImage
         // is used.
-        backgroundImage.Source = document.CurrentImage().First().Bitmap;
+        backgroundImage.Source = document.CurrentImage().GetFirst().Bitmap;
         document.ClearItemCollection(document.GetItemCollection());
 
         // With colour inversion the bitmap background is shown and the view is refitted with
@@ -259,7 +259,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("ShareButtonBorder")).Visibility = Visibility.Visible;
 
-            ApplyOverlayMode(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
+            ToggleOverlay(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
 
             isBlurred = false;
         }

@@ -30,6 +30,14 @@ public sealed class CollapsibleMenu
         return m_tabStrip;
     }
 
+    /// <summary>
+    /// The selected tab of the menu's tab strip; null for a menu without one.
+    /// </summary>
+    public string beu()
+    {
+        return m_tabStrip == null ? null : m_tabStrip.SelectedTag;
+    }
+
     private void SetTabStrip(TabStrip tabStrip)
     {
         m_tabStrip = tabStrip;

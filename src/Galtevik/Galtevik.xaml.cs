@@ -783,7 +783,7 @@ namespace Galtevik
         {
             // RichZoomContentPresenter is passed in with OverlayMode.Auto; the engine decides
             // visibility from that mode, not from the button state.
-            UI.SwitchToRichZoomVisibility(RichZoomContentPresenter, CloudEditorPage.OverlayMode.Auto);
+            UI.ToggleOverlay(RichZoomContentPresenter, CloudEditorPage.OverlayMode.Auto);
         }
 
         /// <summary>
