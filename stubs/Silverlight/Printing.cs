@@ -1,4 +1,5 @@
-// Stand-in for Silverlight's System.Windows.Printing: the event data of a print job; nothing is printed.
+// Stand-in for Silverlight's System.Windows.Printing: a print job raises its events with the
+// printable area of a US Letter page in pixels; nothing is printed.
 using System;
 
 namespace System.Windows.Printing {
@@ -9,5 +10,15 @@ namespace System.Windows.Printing {
 	}
 
 	public sealed class EndPrintEventArgs : EventArgs {
+	}
+
+	public class PrintDocument {
+		public event EventHandler<PrintPageEventArgs> PrintPage;
+		public event EventHandler<EndPrintEventArgs> EndPrint;
+
+		public void Print(string documentName) {
+			if (PrintPage != null) PrintPage(this, new PrintPageEventArgs(new Size(816, 1056)));
+			if (EndPrint != null) EndPrint(this, new EndPrintEventArgs());
+		}
 	}
 }
