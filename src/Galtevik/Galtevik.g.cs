@@ -1,8 +1,6 @@
-// The part of MainPage that Silverlight's build generates from Galtevik.xaml: a field for each
-// x:Name and InitializeComponent, which loads the XAML into this control and looks each field up
-// by its name. No tool here generates it, so it is kept by hand; it follows the XAML.
+// The part that Silverlight's build generates from Galtevik.xaml: a field for each x:Name and
+// InitializeComponent, which loads the XAML into this control and then finds each named element.
 using System;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -10,101 +8,471 @@ namespace Galtevik
 {
     public partial class MainPage : UserControl
     {
-        internal Border MainCriticalWindowBorder, ZazzleMenuContent, TweetableMenuContent,
-            FacebookPostableMenuContent, ViralMenuContent, MainCanvasBorder, MainCanvasGlass,
-            OuterMessageBorder, MessageBorder, MainSummaryBorder, MainControlBorder, MainMessageBorder;
-        internal Button RichZoomVisibilityButton, LoadTextButton, SaveButton, LicenseButton, RespinColorButton,
-            RespinThemeButton, ThemeLockButton, ThemePickButton, FontLockButton, FontPickButton,
-            RespinOrientationButton, OrientationLockButton, RespinLayoutButton, RespinAllButton,
-            ChangeShapeButton, ShowHistoryButton, OptionButton, LayoutEditButton,
-            ViralTweetableButton, ViralFacebookPostableButton, ViralTopButton, ZazzleTeaserButton,
-            AnyButton, HorizontalButton, VerticalButton, OrthogonalButton, SaveAsJpg64MP,
-            SaveAsPng64MP, LicensedImageAcquireButton, LicensedImagePngButton, LicensedImageSvgButton,
-            LicensedImageReceiptButton, SaveAsHtmlCloudWidthExact, SaveAsHtmlCloudWidthMax,
-            SaveAsHtmlCloudHeightExact, SaveAsHtmlCloudHeightMax, SaveAsHtmlCloudImageButton,
-            SaveAsHtmlCloudHtmlButton, SaveAsHtmlCloudTwoHtmlButton, SaveAsEmbeddedAppCreateButton,
-            SaveAsDynamicAppCreateButton, LoadFileButton, LoadWebpageButton, LoadEnterTextButton,
-            LoadPlayerButton, SaveToWebSubmitButton, SkipWordsMenuAcceptButton,
-            SkipWordsMenuResetButton, SkipWordsMenuCancelButton, AddWordShapeAcceptButton,
-            AddImageShapeBrushUndoButton, AddImageShapeBrushRedoButton,
-            AddImageShapeBrushShowOriginalButton, ColourLoversManualAcceptButton,
-            ColourLoversSearchAcceptButton, ColourLoversNewButton, ColourLoversMostLovedButton,
-            ColourLoversAutoButton, ColourLoversBlackButton, ColourLoversWhiteButton,
-            ColourLoversDarkestButton, ColourLoversBrightestButton, ColourLoversFarthestButton,
-            ColourLoversFirstButton, PopupMessageAcceptButton;
+        internal Grid LayoutRoot;
+        internal Border MainCriticalWindowBorder;
+        internal Grid MainCriticalWindow;
+        internal Border ZazzleMenuContent;
+        internal Border TweetableMenuContent;
+        internal Border FacebookPostableMenuContent;
+        internal Border ViralMenuContent;
+        internal Image ViralMenuThumbnailImage;
+        internal TextBlock ViralMenuMessageTextBlock;
+        internal ContentPresenter ViralStoreContentPresenter;
+        internal ContentPresenter ViralZazzleContentPresenter;
+        internal ContentPresenter ViralDonateContentPresenter;
+        internal ContentPresenter ViralFacebookContentPresenter;
+        internal ContentPresenter ViralTwitterContentPresenter;
+        internal ContentPresenter ViralLikeContentPresenter;
+        internal ContentPresenter ViralLaterContentPresenter;
+        internal Border MainCanvasBorder;
+        internal Grid MainCanvasGrid;
         internal Canvas MainCanvas;
-        internal CheckBox SaveToWebPrivateCheckBox;
-        internal ComboBox AddWordShapeFontComboBox;
-        internal ContentPresenter ViralStoreContentPresenter, ViralZazzleContentPresenter, ViralDonateContentPresenter,
-            ViralFacebookContentPresenter, ViralTwitterContentPresenter, ViralLikeContentPresenter,
-            ViralLaterContentPresenter, RichZoomContentPresenter, ShapeContentPresenter,
-            FontContentPresenter, ThemeContentPresenter, OrientationContentPresenter,
-            PunctuationsContentPresenter, PunctuationsExceptContentPresenter, PunctuationsStar,
-            NumbersContentPresenter, NumbersStar, RemoveCommonWordsContentPresenter,
-            RemoveCommonWordsStar, CombineRelatedWordsContentPresenter, CombineRelatedWordsStar,
-            CombineIdenticalWordsContentPresenter, CombineIdenticalWordsStar,
-            FrequencyModifierContentPresenter, FrequencyModifierStar,
-            ApplyNonLatinHeuristicsContentPresenter, ApplyNonLatinHeuristicsStar,
-            DefaultLinkContentPresenter, DefaultLinkStar, EmphasisContentPresenter, EmphasisValue,
-            EmphasisValueStar, MaximumWordCountContentPresenter, MaximumWordCountValue,
-            MaximumWordCountValueStar, TightnessContentPresenter, TightnessValue, TightnessValueStar,
-            ColorVariationContentPresenter, ColorVariationValue, ColorVariationValueStar,
-            NormalizeFrequencyContentPresenter, NormalizeFrequencySpreadContentPresenter,
-            NormalizeFrequencyStar, HardBoundaryContentPresenter, HardBoundaryStar,
-            UseSourceColorContentPresenter, UseSourceColorStar, AllowReplicationContentPresenter,
-            AllowReplicationStar, ThemePreferenceContentPresenter, ThemePreferenceStar,
-            FontPreferenceContentPresenter, FontPreferenceStar, BackgroundOpacityContentPresenter,
-            BackgroundOpacityValue, BackgroundOpacityValueStar, DejavuContentPresenter, DejavuValue,
-            DejavuValueStar, ScatterContentPresenter, ScatterValue, ScatterValueStar,
-            UseCustomBackgroundContentPresenter, UseCustomBackgroundStar, ColorPickerContentPresenter,
-            ColorPickerStar;
-        internal Grid LayoutRoot, MainCriticalWindow, MainCanvasGrid, ThemeMenuAddButtonGrid,
-            FontMenuAddButtonGrid, ShapeMenuGrid, ShapeMenuAddButtonTopRowGrid,
-            SaveAsImageMenuContent, LicenseMenuContent, SaveAsThumbnailMenuContent, ShareMenuContent,
-            SaveMenuAdvancedContent, LoadMenuContent, SaveToWebMenuContent, SkipWordsGrid,
-            WordOptionMenuContent, LayoutOptionMenuContent, AdvancedLayoutOptionMenuContent,
-            ColourLoversContainerGrid;
-        internal Image ViralMenuThumbnailImage, ThemeLockImage, FontLockImage, OrientationLockImage,
-            FrontThumbnail, AddImageShapeImage, AddImageShapeCommitImage,
-            AddImageShapeShowOriginalImage;
-        internal InkPresenter AddImageShapeCommitInkPresenter;
-        internal ListBox SkipWordsListBox;
-        internal ProgressBar MainProgressBar;
         internal ScrollViewer HistoryScrollViewer;
-        internal Slider AddImageShapeThresholdSlider, AddImageShapeBlurSlider;
-        internal StackPanel HistoryScrollViewerStackPanel, SummaryStackPanel, MainStackPanel, OrientationMenuContent,
-            ThemeMenuContent, ThemeMenuStackPanel, FontMenuContent, FontMenuStackPanel,
-            ShapeMenuContent, ShapeMenuAddButtonStackPanel, ShapeMenuAddButtonBottomRowStackPanel,
-            SkipWordsMenuContent, AddWordShapeMenuContent, AddImageShapeMenuContent,
-            ColourLoversMenuContent, ColourLoversBackgroundStackPanel, ColourLoversResultStackPanel,
-            PopupMessageMenuContent;
-        internal TextBlock ViralMenuMessageTextBlock, MessageTextBlock, RichZoomVisibilityTextBlock, LogoTextBlock,
-            MainMessage, LicensedImageDescription, SaveToWebMessageTextBlock, ThemePreferencePrompt,
-            AddImageShapeThresholdSliderValue, AddImageShapeBlurSliderValue, PopupMessageTextBlock;
-        internal TextBox SaveAsHtmlCloudWidthTextBox, SaveAsHtmlCloudHeightTextBox, SaveAsAppNameTextBox,
-            SaveAsAppWidthTextBox, SaveAsAppHeightTextBox, SaveAsAppSnippetTextBox,
-            SaveAsAppFullHtmlTextBox, WebpageTextBox, EnterTextBox, SaveToWebNameTextBox,
-            SaveToWebTitleTextBox, SaveToWebCommentTextBox, SaveToWebThumbnailTextBox,
-            SaveToWebCompleteURLTextBox, SaveToWebPlayerOnlyURLTextBox, SaveToWebIFrameTextBox,
-            AddWordShapeTextBox, ColourLoversManualTextBox, ColourLoversSearchTextBox;
+        internal StackPanel HistoryScrollViewerStackPanel;
+        internal Border MainCanvasGlass;
+        internal ContentPresenter RichZoomContentPresenter;
+        internal Border OuterMessageBorder;
+        internal Border MessageBorder;
+        internal TextBlock MessageTextBlock;
+        internal ProgressBar MainProgressBar;
+        internal Border MainSummaryBorder;
+        internal StackPanel SummaryStackPanel;
+        internal ContentPresenter ShapeContentPresenter;
+        internal ContentPresenter FontContentPresenter;
+        internal ContentPresenter ThemeContentPresenter;
+        internal ContentPresenter OrientationContentPresenter;
+        internal Button RichZoomVisibilityButton;
+        internal TextBlock RichZoomVisibilityTextBlock;
+        internal Border MainControlBorder;
+        internal StackPanel MainStackPanel;
+        internal TextBlock LogoTextBlock;
+        internal Button LoadTextButton;
+        internal Button SaveButton;
+        internal Button LicenseButton;
+        internal Button RespinColorButton;
+        internal Button RespinThemeButton;
+        internal Button ThemeLockButton;
+        internal Image ThemeLockImage;
+        internal Button ThemePickButton;
+        internal Button FontLockButton;
+        internal Image FontLockImage;
+        internal Button FontPickButton;
+        internal Button RespinOrientationButton;
+        internal Button OrientationLockButton;
+        internal Image OrientationLockImage;
+        internal Button RespinLayoutButton;
+        internal Button RespinAllButton;
+        internal Button ChangeShapeButton;
+        internal Button ShowHistoryButton;
+        internal Button OptionButton;
+        internal Button LayoutEditButton;
+        internal Button ViralTweetableButton;
+        internal Button ViralFacebookPostableButton;
+        internal Button ViralTopButton;
+        internal Button ZazzleTeaserButton;
+        internal Image FrontThumbnail;
+        internal Border MainMessageBorder;
+        internal TextBlock MainMessage;
+        internal StackPanel OrientationMenuContent;
+        internal Button AnyButton;
+        internal Button HorizontalButton;
+        internal Button VerticalButton;
+        internal Button OrthogonalButton;
+        internal StackPanel ThemeMenuContent;
+        internal StackPanel ThemeMenuStackPanel;
+        internal Grid ThemeMenuAddButtonGrid;
+        internal StackPanel FontMenuContent;
+        internal StackPanel FontMenuStackPanel;
+        internal Grid FontMenuAddButtonGrid;
+        internal StackPanel ShapeMenuContent;
+        internal Grid ShapeMenuGrid;
+        internal StackPanel ShapeMenuAddButtonStackPanel;
+        internal Grid ShapeMenuAddButtonTopRowGrid;
+        internal StackPanel ShapeMenuAddButtonBottomRowStackPanel;
+        internal Grid SaveAsImageMenuContent;
+        internal Button SaveAsJpg64MP;
+        internal Button SaveAsPng64MP;
+        internal Grid LicenseMenuContent;
+        internal Button LicensedImageAcquireButton;
+        internal TextBlock LicensedImageDescription;
+        internal Button LicensedImagePngButton;
+        internal Button LicensedImageSvgButton;
+        internal Button LicensedImageReceiptButton;
+        internal Grid SaveAsThumbnailMenuContent;
+        internal Grid ShareMenuContent;
+        internal Grid SaveMenuAdvancedContent;
+        internal TextBox SaveAsHtmlCloudWidthTextBox;
+        internal Button SaveAsHtmlCloudWidthExact;
+        internal Button SaveAsHtmlCloudWidthMax;
+        internal TextBox SaveAsHtmlCloudHeightTextBox;
+        internal Button SaveAsHtmlCloudHeightExact;
+        internal Button SaveAsHtmlCloudHeightMax;
+        internal Button SaveAsHtmlCloudImageButton;
+        internal Button SaveAsHtmlCloudHtmlButton;
+        internal Button SaveAsHtmlCloudTwoHtmlButton;
+        internal TextBox SaveAsAppNameTextBox;
+        internal TextBox SaveAsAppWidthTextBox;
+        internal TextBox SaveAsAppHeightTextBox;
+        internal TextBox SaveAsAppSnippetTextBox;
+        internal TextBox SaveAsAppFullHtmlTextBox;
+        internal Button SaveAsEmbeddedAppCreateButton;
+        internal Button SaveAsDynamicAppCreateButton;
+        internal Grid LoadMenuContent;
+        internal Button LoadFileButton;
+        internal TextBox WebpageTextBox;
+        internal Button LoadWebpageButton;
+        internal TextBox EnterTextBox;
+        internal Button LoadEnterTextButton;
+        internal Button LoadPlayerButton;
+        internal Grid SaveToWebMenuContent;
+        internal TextBox SaveToWebNameTextBox;
+        internal TextBox SaveToWebTitleTextBox;
+        internal TextBox SaveToWebCommentTextBox;
+        internal Button SaveToWebSubmitButton;
+        internal CheckBox SaveToWebPrivateCheckBox;
+        internal TextBlock SaveToWebMessageTextBlock;
+        internal TextBox SaveToWebThumbnailTextBox;
+        internal TextBox SaveToWebCompleteURLTextBox;
+        internal TextBox SaveToWebPlayerOnlyURLTextBox;
+        internal TextBox SaveToWebIFrameTextBox;
+        internal StackPanel SkipWordsMenuContent;
+        internal Grid SkipWordsGrid;
+        internal ListBox SkipWordsListBox;
+        internal Button SkipWordsMenuAcceptButton;
+        internal Button SkipWordsMenuResetButton;
+        internal Button SkipWordsMenuCancelButton;
+        internal Grid WordOptionMenuContent;
+        internal ContentPresenter PunctuationsContentPresenter;
+        internal ContentPresenter PunctuationsExceptContentPresenter;
+        internal ContentPresenter PunctuationsStar;
+        internal ContentPresenter NumbersContentPresenter;
+        internal ContentPresenter NumbersStar;
+        internal ContentPresenter RemoveCommonWordsContentPresenter;
+        internal ContentPresenter RemoveCommonWordsStar;
+        internal ContentPresenter CombineRelatedWordsContentPresenter;
+        internal ContentPresenter CombineRelatedWordsStar;
+        internal ContentPresenter CombineIdenticalWordsContentPresenter;
+        internal ContentPresenter CombineIdenticalWordsStar;
+        internal ContentPresenter FrequencyModifierContentPresenter;
+        internal ContentPresenter FrequencyModifierStar;
+        internal ContentPresenter ApplyNonLatinHeuristicsContentPresenter;
+        internal ContentPresenter ApplyNonLatinHeuristicsStar;
+        internal ContentPresenter DefaultLinkContentPresenter;
+        internal ContentPresenter DefaultLinkStar;
+        internal Grid LayoutOptionMenuContent;
+        internal ContentPresenter EmphasisContentPresenter;
+        internal ContentPresenter EmphasisValue;
+        internal ContentPresenter EmphasisValueStar;
+        internal ContentPresenter MaximumWordCountContentPresenter;
+        internal ContentPresenter MaximumWordCountValue;
+        internal ContentPresenter MaximumWordCountValueStar;
+        internal ContentPresenter TightnessContentPresenter;
+        internal ContentPresenter TightnessValue;
+        internal ContentPresenter TightnessValueStar;
+        internal ContentPresenter ColorVariationContentPresenter;
+        internal ContentPresenter ColorVariationValue;
+        internal ContentPresenter ColorVariationValueStar;
+        internal ContentPresenter NormalizeFrequencyContentPresenter;
+        internal ContentPresenter NormalizeFrequencySpreadContentPresenter;
+        internal ContentPresenter NormalizeFrequencyStar;
+        internal ContentPresenter HardBoundaryContentPresenter;
+        internal ContentPresenter HardBoundaryStar;
+        internal ContentPresenter UseSourceColorContentPresenter;
+        internal ContentPresenter UseSourceColorStar;
+        internal ContentPresenter AllowReplicationContentPresenter;
+        internal ContentPresenter AllowReplicationStar;
+        internal TextBlock ThemePreferencePrompt;
+        internal ContentPresenter ThemePreferenceContentPresenter;
+        internal ContentPresenter ThemePreferenceStar;
+        internal ContentPresenter FontPreferenceContentPresenter;
+        internal ContentPresenter FontPreferenceStar;
+        internal Grid AdvancedLayoutOptionMenuContent;
+        internal ContentPresenter BackgroundOpacityContentPresenter;
+        internal ContentPresenter BackgroundOpacityValue;
+        internal ContentPresenter BackgroundOpacityValueStar;
+        internal ContentPresenter DejavuContentPresenter;
+        internal ContentPresenter DejavuValue;
+        internal ContentPresenter DejavuValueStar;
+        internal ContentPresenter ScatterContentPresenter;
+        internal ContentPresenter ScatterValue;
+        internal ContentPresenter ScatterValueStar;
+        internal ContentPresenter UseCustomBackgroundContentPresenter;
+        internal ContentPresenter UseCustomBackgroundStar;
+        internal ContentPresenter ColorPickerContentPresenter;
+        internal ContentPresenter ColorPickerStar;
+        internal StackPanel AddWordShapeMenuContent;
+        internal TextBox AddWordShapeTextBox;
+        internal Button AddWordShapeAcceptButton;
+        internal ComboBox AddWordShapeFontComboBox;
+        internal StackPanel AddImageShapeMenuContent;
+        internal Image AddImageShapeImage;
+        internal Image AddImageShapeCommitImage;
+        internal InkPresenter AddImageShapeCommitInkPresenter;
+        internal Image AddImageShapeShowOriginalImage;
+        internal Slider AddImageShapeThresholdSlider;
+        internal TextBlock AddImageShapeThresholdSliderValue;
+        internal Slider AddImageShapeBlurSlider;
+        internal TextBlock AddImageShapeBlurSliderValue;
+        internal Button AddImageShapeBrushUndoButton;
+        internal Button AddImageShapeBrushRedoButton;
+        internal Button AddImageShapeBrushShowOriginalButton;
+        internal StackPanel ColourLoversMenuContent;
+        internal TextBox ColourLoversManualTextBox;
+        internal Button ColourLoversManualAcceptButton;
+        internal Grid ColourLoversContainerGrid;
+        internal TextBox ColourLoversSearchTextBox;
+        internal Button ColourLoversSearchAcceptButton;
+        internal Button ColourLoversNewButton;
+        internal Button ColourLoversMostLovedButton;
+        internal StackPanel ColourLoversBackgroundStackPanel;
+        internal Button ColourLoversAutoButton;
+        internal Button ColourLoversBlackButton;
+        internal Button ColourLoversWhiteButton;
+        internal Button ColourLoversDarkestButton;
+        internal Button ColourLoversBrightestButton;
+        internal Button ColourLoversFarthestButton;
+        internal Button ColourLoversFirstButton;
+        internal StackPanel ColourLoversResultStackPanel;
+        internal StackPanel PopupMessageMenuContent;
+        internal TextBlock PopupMessageTextBlock;
+        internal Button PopupMessageAcceptButton;
 
-        private bool contentLoaded;
+        private bool _contentLoaded;
 
         public void InitializeComponent()
         {
-            if (contentLoaded)
-            {
+            if (_contentLoaded)
                 return;
-            }
-            contentLoaded = true;
+            _contentLoaded = true;
             Application.LoadComponent(this, new Uri("/Galtevik;component/Galtevik/Galtevik.xaml", UriKind.Relative));
-            foreach (FieldInfo field in typeof(MainPage).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-            {
-                if (typeof(FrameworkElement).IsAssignableFrom(field.FieldType))
-                {
-                    field.SetValue(this, FindName(field.Name));
-                }
-            }
+            this.LayoutRoot = (Grid)this.FindName("LayoutRoot");
+            this.MainCriticalWindowBorder = (Border)this.FindName("MainCriticalWindowBorder");
+            this.MainCriticalWindow = (Grid)this.FindName("MainCriticalWindow");
+            this.ZazzleMenuContent = (Border)this.FindName("ZazzleMenuContent");
+            this.TweetableMenuContent = (Border)this.FindName("TweetableMenuContent");
+            this.FacebookPostableMenuContent = (Border)this.FindName("FacebookPostableMenuContent");
+            this.ViralMenuContent = (Border)this.FindName("ViralMenuContent");
+            this.ViralMenuThumbnailImage = (Image)this.FindName("ViralMenuThumbnailImage");
+            this.ViralMenuMessageTextBlock = (TextBlock)this.FindName("ViralMenuMessageTextBlock");
+            this.ViralStoreContentPresenter = (ContentPresenter)this.FindName("ViralStoreContentPresenter");
+            this.ViralZazzleContentPresenter = (ContentPresenter)this.FindName("ViralZazzleContentPresenter");
+            this.ViralDonateContentPresenter = (ContentPresenter)this.FindName("ViralDonateContentPresenter");
+            this.ViralFacebookContentPresenter = (ContentPresenter)this.FindName("ViralFacebookContentPresenter");
+            this.ViralTwitterContentPresenter = (ContentPresenter)this.FindName("ViralTwitterContentPresenter");
+            this.ViralLikeContentPresenter = (ContentPresenter)this.FindName("ViralLikeContentPresenter");
+            this.ViralLaterContentPresenter = (ContentPresenter)this.FindName("ViralLaterContentPresenter");
+            this.MainCanvasBorder = (Border)this.FindName("MainCanvasBorder");
+            this.MainCanvasGrid = (Grid)this.FindName("MainCanvasGrid");
+            this.MainCanvas = (Canvas)this.FindName("MainCanvas");
+            this.HistoryScrollViewer = (ScrollViewer)this.FindName("HistoryScrollViewer");
+            this.HistoryScrollViewerStackPanel = (StackPanel)this.FindName("HistoryScrollViewerStackPanel");
+            this.MainCanvasGlass = (Border)this.FindName("MainCanvasGlass");
+            this.RichZoomContentPresenter = (ContentPresenter)this.FindName("RichZoomContentPresenter");
+            this.OuterMessageBorder = (Border)this.FindName("OuterMessageBorder");
+            this.MessageBorder = (Border)this.FindName("MessageBorder");
+            this.MessageTextBlock = (TextBlock)this.FindName("MessageTextBlock");
+            this.MainProgressBar = (ProgressBar)this.FindName("MainProgressBar");
+            this.MainSummaryBorder = (Border)this.FindName("MainSummaryBorder");
+            this.SummaryStackPanel = (StackPanel)this.FindName("SummaryStackPanel");
+            this.ShapeContentPresenter = (ContentPresenter)this.FindName("ShapeContentPresenter");
+            this.FontContentPresenter = (ContentPresenter)this.FindName("FontContentPresenter");
+            this.ThemeContentPresenter = (ContentPresenter)this.FindName("ThemeContentPresenter");
+            this.OrientationContentPresenter = (ContentPresenter)this.FindName("OrientationContentPresenter");
+            this.RichZoomVisibilityButton = (Button)this.FindName("RichZoomVisibilityButton");
+            this.RichZoomVisibilityTextBlock = (TextBlock)this.FindName("RichZoomVisibilityTextBlock");
+            this.MainControlBorder = (Border)this.FindName("MainControlBorder");
+            this.MainStackPanel = (StackPanel)this.FindName("MainStackPanel");
+            this.LogoTextBlock = (TextBlock)this.FindName("LogoTextBlock");
+            this.LoadTextButton = (Button)this.FindName("LoadTextButton");
+            this.SaveButton = (Button)this.FindName("SaveButton");
+            this.LicenseButton = (Button)this.FindName("LicenseButton");
+            this.RespinColorButton = (Button)this.FindName("RespinColorButton");
+            this.RespinThemeButton = (Button)this.FindName("RespinThemeButton");
+            this.ThemeLockButton = (Button)this.FindName("ThemeLockButton");
+            this.ThemeLockImage = (Image)this.FindName("ThemeLockImage");
+            this.ThemePickButton = (Button)this.FindName("ThemePickButton");
+            this.FontLockButton = (Button)this.FindName("FontLockButton");
+            this.FontLockImage = (Image)this.FindName("FontLockImage");
+            this.FontPickButton = (Button)this.FindName("FontPickButton");
+            this.RespinOrientationButton = (Button)this.FindName("RespinOrientationButton");
+            this.OrientationLockButton = (Button)this.FindName("OrientationLockButton");
+            this.OrientationLockImage = (Image)this.FindName("OrientationLockImage");
+            this.RespinLayoutButton = (Button)this.FindName("RespinLayoutButton");
+            this.RespinAllButton = (Button)this.FindName("RespinAllButton");
+            this.ChangeShapeButton = (Button)this.FindName("ChangeShapeButton");
+            this.ShowHistoryButton = (Button)this.FindName("ShowHistoryButton");
+            this.OptionButton = (Button)this.FindName("OptionButton");
+            this.LayoutEditButton = (Button)this.FindName("LayoutEditButton");
+            this.ViralTweetableButton = (Button)this.FindName("ViralTweetableButton");
+            this.ViralFacebookPostableButton = (Button)this.FindName("ViralFacebookPostableButton");
+            this.ViralTopButton = (Button)this.FindName("ViralTopButton");
+            this.ZazzleTeaserButton = (Button)this.FindName("ZazzleTeaserButton");
+            this.FrontThumbnail = (Image)this.FindName("FrontThumbnail");
+            this.MainMessageBorder = (Border)this.FindName("MainMessageBorder");
+            this.MainMessage = (TextBlock)this.FindName("MainMessage");
+            this.OrientationMenuContent = (StackPanel)this.FindName("OrientationMenuContent");
+            this.AnyButton = (Button)this.FindName("AnyButton");
+            this.HorizontalButton = (Button)this.FindName("HorizontalButton");
+            this.VerticalButton = (Button)this.FindName("VerticalButton");
+            this.OrthogonalButton = (Button)this.FindName("OrthogonalButton");
+            this.ThemeMenuContent = (StackPanel)this.FindName("ThemeMenuContent");
+            this.ThemeMenuStackPanel = (StackPanel)this.FindName("ThemeMenuStackPanel");
+            this.ThemeMenuAddButtonGrid = (Grid)this.FindName("ThemeMenuAddButtonGrid");
+            this.FontMenuContent = (StackPanel)this.FindName("FontMenuContent");
+            this.FontMenuStackPanel = (StackPanel)this.FindName("FontMenuStackPanel");
+            this.FontMenuAddButtonGrid = (Grid)this.FindName("FontMenuAddButtonGrid");
+            this.ShapeMenuContent = (StackPanel)this.FindName("ShapeMenuContent");
+            this.ShapeMenuGrid = (Grid)this.FindName("ShapeMenuGrid");
+            this.ShapeMenuAddButtonStackPanel = (StackPanel)this.FindName("ShapeMenuAddButtonStackPanel");
+            this.ShapeMenuAddButtonTopRowGrid = (Grid)this.FindName("ShapeMenuAddButtonTopRowGrid");
+            this.ShapeMenuAddButtonBottomRowStackPanel = (StackPanel)this.FindName("ShapeMenuAddButtonBottomRowStackPanel");
+            this.SaveAsImageMenuContent = (Grid)this.FindName("SaveAsImageMenuContent");
+            this.SaveAsJpg64MP = (Button)this.FindName("SaveAsJpg64MP");
+            this.SaveAsPng64MP = (Button)this.FindName("SaveAsPng64MP");
+            this.LicenseMenuContent = (Grid)this.FindName("LicenseMenuContent");
+            this.LicensedImageAcquireButton = (Button)this.FindName("LicensedImageAcquireButton");
+            this.LicensedImageDescription = (TextBlock)this.FindName("LicensedImageDescription");
+            this.LicensedImagePngButton = (Button)this.FindName("LicensedImagePngButton");
+            this.LicensedImageSvgButton = (Button)this.FindName("LicensedImageSvgButton");
+            this.LicensedImageReceiptButton = (Button)this.FindName("LicensedImageReceiptButton");
+            this.SaveAsThumbnailMenuContent = (Grid)this.FindName("SaveAsThumbnailMenuContent");
+            this.ShareMenuContent = (Grid)this.FindName("ShareMenuContent");
+            this.SaveMenuAdvancedContent = (Grid)this.FindName("SaveMenuAdvancedContent");
+            this.SaveAsHtmlCloudWidthTextBox = (TextBox)this.FindName("SaveAsHtmlCloudWidthTextBox");
+            this.SaveAsHtmlCloudWidthExact = (Button)this.FindName("SaveAsHtmlCloudWidthExact");
+            this.SaveAsHtmlCloudWidthMax = (Button)this.FindName("SaveAsHtmlCloudWidthMax");
+            this.SaveAsHtmlCloudHeightTextBox = (TextBox)this.FindName("SaveAsHtmlCloudHeightTextBox");
+            this.SaveAsHtmlCloudHeightExact = (Button)this.FindName("SaveAsHtmlCloudHeightExact");
+            this.SaveAsHtmlCloudHeightMax = (Button)this.FindName("SaveAsHtmlCloudHeightMax");
+            this.SaveAsHtmlCloudImageButton = (Button)this.FindName("SaveAsHtmlCloudImageButton");
+            this.SaveAsHtmlCloudHtmlButton = (Button)this.FindName("SaveAsHtmlCloudHtmlButton");
+            this.SaveAsHtmlCloudTwoHtmlButton = (Button)this.FindName("SaveAsHtmlCloudTwoHtmlButton");
+            this.SaveAsAppNameTextBox = (TextBox)this.FindName("SaveAsAppNameTextBox");
+            this.SaveAsAppWidthTextBox = (TextBox)this.FindName("SaveAsAppWidthTextBox");
+            this.SaveAsAppHeightTextBox = (TextBox)this.FindName("SaveAsAppHeightTextBox");
+            this.SaveAsAppSnippetTextBox = (TextBox)this.FindName("SaveAsAppSnippetTextBox");
+            this.SaveAsAppFullHtmlTextBox = (TextBox)this.FindName("SaveAsAppFullHtmlTextBox");
+            this.SaveAsEmbeddedAppCreateButton = (Button)this.FindName("SaveAsEmbeddedAppCreateButton");
+            this.SaveAsDynamicAppCreateButton = (Button)this.FindName("SaveAsDynamicAppCreateButton");
+            this.LoadMenuContent = (Grid)this.FindName("LoadMenuContent");
+            this.LoadFileButton = (Button)this.FindName("LoadFileButton");
+            this.WebpageTextBox = (TextBox)this.FindName("WebpageTextBox");
+            this.LoadWebpageButton = (Button)this.FindName("LoadWebpageButton");
+            this.EnterTextBox = (TextBox)this.FindName("EnterTextBox");
+            this.LoadEnterTextButton = (Button)this.FindName("LoadEnterTextButton");
+            this.LoadPlayerButton = (Button)this.FindName("LoadPlayerButton");
+            this.SaveToWebMenuContent = (Grid)this.FindName("SaveToWebMenuContent");
+            this.SaveToWebNameTextBox = (TextBox)this.FindName("SaveToWebNameTextBox");
+            this.SaveToWebTitleTextBox = (TextBox)this.FindName("SaveToWebTitleTextBox");
+            this.SaveToWebCommentTextBox = (TextBox)this.FindName("SaveToWebCommentTextBox");
+            this.SaveToWebSubmitButton = (Button)this.FindName("SaveToWebSubmitButton");
+            this.SaveToWebPrivateCheckBox = (CheckBox)this.FindName("SaveToWebPrivateCheckBox");
+            this.SaveToWebMessageTextBlock = (TextBlock)this.FindName("SaveToWebMessageTextBlock");
+            this.SaveToWebThumbnailTextBox = (TextBox)this.FindName("SaveToWebThumbnailTextBox");
+            this.SaveToWebCompleteURLTextBox = (TextBox)this.FindName("SaveToWebCompleteURLTextBox");
+            this.SaveToWebPlayerOnlyURLTextBox = (TextBox)this.FindName("SaveToWebPlayerOnlyURLTextBox");
+            this.SaveToWebIFrameTextBox = (TextBox)this.FindName("SaveToWebIFrameTextBox");
+            this.SkipWordsMenuContent = (StackPanel)this.FindName("SkipWordsMenuContent");
+            this.SkipWordsGrid = (Grid)this.FindName("SkipWordsGrid");
+            this.SkipWordsListBox = (ListBox)this.FindName("SkipWordsListBox");
+            this.SkipWordsMenuAcceptButton = (Button)this.FindName("SkipWordsMenuAcceptButton");
+            this.SkipWordsMenuResetButton = (Button)this.FindName("SkipWordsMenuResetButton");
+            this.SkipWordsMenuCancelButton = (Button)this.FindName("SkipWordsMenuCancelButton");
+            this.WordOptionMenuContent = (Grid)this.FindName("WordOptionMenuContent");
+            this.PunctuationsContentPresenter = (ContentPresenter)this.FindName("PunctuationsContentPresenter");
+            this.PunctuationsExceptContentPresenter = (ContentPresenter)this.FindName("PunctuationsExceptContentPresenter");
+            this.PunctuationsStar = (ContentPresenter)this.FindName("PunctuationsStar");
+            this.NumbersContentPresenter = (ContentPresenter)this.FindName("NumbersContentPresenter");
+            this.NumbersStar = (ContentPresenter)this.FindName("NumbersStar");
+            this.RemoveCommonWordsContentPresenter = (ContentPresenter)this.FindName("RemoveCommonWordsContentPresenter");
+            this.RemoveCommonWordsStar = (ContentPresenter)this.FindName("RemoveCommonWordsStar");
+            this.CombineRelatedWordsContentPresenter = (ContentPresenter)this.FindName("CombineRelatedWordsContentPresenter");
+            this.CombineRelatedWordsStar = (ContentPresenter)this.FindName("CombineRelatedWordsStar");
+            this.CombineIdenticalWordsContentPresenter = (ContentPresenter)this.FindName("CombineIdenticalWordsContentPresenter");
+            this.CombineIdenticalWordsStar = (ContentPresenter)this.FindName("CombineIdenticalWordsStar");
+            this.FrequencyModifierContentPresenter = (ContentPresenter)this.FindName("FrequencyModifierContentPresenter");
+            this.FrequencyModifierStar = (ContentPresenter)this.FindName("FrequencyModifierStar");
+            this.ApplyNonLatinHeuristicsContentPresenter = (ContentPresenter)this.FindName("ApplyNonLatinHeuristicsContentPresenter");
+            this.ApplyNonLatinHeuristicsStar = (ContentPresenter)this.FindName("ApplyNonLatinHeuristicsStar");
+            this.DefaultLinkContentPresenter = (ContentPresenter)this.FindName("DefaultLinkContentPresenter");
+            this.DefaultLinkStar = (ContentPresenter)this.FindName("DefaultLinkStar");
+            this.LayoutOptionMenuContent = (Grid)this.FindName("LayoutOptionMenuContent");
+            this.EmphasisContentPresenter = (ContentPresenter)this.FindName("EmphasisContentPresenter");
+            this.EmphasisValue = (ContentPresenter)this.FindName("EmphasisValue");
+            this.EmphasisValueStar = (ContentPresenter)this.FindName("EmphasisValueStar");
+            this.MaximumWordCountContentPresenter = (ContentPresenter)this.FindName("MaximumWordCountContentPresenter");
+            this.MaximumWordCountValue = (ContentPresenter)this.FindName("MaximumWordCountValue");
+            this.MaximumWordCountValueStar = (ContentPresenter)this.FindName("MaximumWordCountValueStar");
+            this.TightnessContentPresenter = (ContentPresenter)this.FindName("TightnessContentPresenter");
+            this.TightnessValue = (ContentPresenter)this.FindName("TightnessValue");
+            this.TightnessValueStar = (ContentPresenter)this.FindName("TightnessValueStar");
+            this.ColorVariationContentPresenter = (ContentPresenter)this.FindName("ColorVariationContentPresenter");
+            this.ColorVariationValue = (ContentPresenter)this.FindName("ColorVariationValue");
+            this.ColorVariationValueStar = (ContentPresenter)this.FindName("ColorVariationValueStar");
+            this.NormalizeFrequencyContentPresenter = (ContentPresenter)this.FindName("NormalizeFrequencyContentPresenter");
+            this.NormalizeFrequencySpreadContentPresenter = (ContentPresenter)this.FindName("NormalizeFrequencySpreadContentPresenter");
+            this.NormalizeFrequencyStar = (ContentPresenter)this.FindName("NormalizeFrequencyStar");
+            this.HardBoundaryContentPresenter = (ContentPresenter)this.FindName("HardBoundaryContentPresenter");
+            this.HardBoundaryStar = (ContentPresenter)this.FindName("HardBoundaryStar");
+            this.UseSourceColorContentPresenter = (ContentPresenter)this.FindName("UseSourceColorContentPresenter");
+            this.UseSourceColorStar = (ContentPresenter)this.FindName("UseSourceColorStar");
+            this.AllowReplicationContentPresenter = (ContentPresenter)this.FindName("AllowReplicationContentPresenter");
+            this.AllowReplicationStar = (ContentPresenter)this.FindName("AllowReplicationStar");
+            this.ThemePreferencePrompt = (TextBlock)this.FindName("ThemePreferencePrompt");
+            this.ThemePreferenceContentPresenter = (ContentPresenter)this.FindName("ThemePreferenceContentPresenter");
+            this.ThemePreferenceStar = (ContentPresenter)this.FindName("ThemePreferenceStar");
+            this.FontPreferenceContentPresenter = (ContentPresenter)this.FindName("FontPreferenceContentPresenter");
+            this.FontPreferenceStar = (ContentPresenter)this.FindName("FontPreferenceStar");
+            this.AdvancedLayoutOptionMenuContent = (Grid)this.FindName("AdvancedLayoutOptionMenuContent");
+            this.BackgroundOpacityContentPresenter = (ContentPresenter)this.FindName("BackgroundOpacityContentPresenter");
+            this.BackgroundOpacityValue = (ContentPresenter)this.FindName("BackgroundOpacityValue");
+            this.BackgroundOpacityValueStar = (ContentPresenter)this.FindName("BackgroundOpacityValueStar");
+            this.DejavuContentPresenter = (ContentPresenter)this.FindName("DejavuContentPresenter");
+            this.DejavuValue = (ContentPresenter)this.FindName("DejavuValue");
+            this.DejavuValueStar = (ContentPresenter)this.FindName("DejavuValueStar");
+            this.ScatterContentPresenter = (ContentPresenter)this.FindName("ScatterContentPresenter");
+            this.ScatterValue = (ContentPresenter)this.FindName("ScatterValue");
+            this.ScatterValueStar = (ContentPresenter)this.FindName("ScatterValueStar");
+            this.UseCustomBackgroundContentPresenter = (ContentPresenter)this.FindName("UseCustomBackgroundContentPresenter");
+            this.UseCustomBackgroundStar = (ContentPresenter)this.FindName("UseCustomBackgroundStar");
+            this.ColorPickerContentPresenter = (ContentPresenter)this.FindName("ColorPickerContentPresenter");
+            this.ColorPickerStar = (ContentPresenter)this.FindName("ColorPickerStar");
+            this.AddWordShapeMenuContent = (StackPanel)this.FindName("AddWordShapeMenuContent");
+            this.AddWordShapeTextBox = (TextBox)this.FindName("AddWordShapeTextBox");
+            this.AddWordShapeAcceptButton = (Button)this.FindName("AddWordShapeAcceptButton");
+            this.AddWordShapeFontComboBox = (ComboBox)this.FindName("AddWordShapeFontComboBox");
+            this.AddImageShapeMenuContent = (StackPanel)this.FindName("AddImageShapeMenuContent");
+            this.AddImageShapeImage = (Image)this.FindName("AddImageShapeImage");
+            this.AddImageShapeCommitImage = (Image)this.FindName("AddImageShapeCommitImage");
+            this.AddImageShapeCommitInkPresenter = (InkPresenter)this.FindName("AddImageShapeCommitInkPresenter");
+            this.AddImageShapeShowOriginalImage = (Image)this.FindName("AddImageShapeShowOriginalImage");
+            this.AddImageShapeThresholdSlider = (Slider)this.FindName("AddImageShapeThresholdSlider");
+            this.AddImageShapeThresholdSliderValue = (TextBlock)this.FindName("AddImageShapeThresholdSliderValue");
+            this.AddImageShapeBlurSlider = (Slider)this.FindName("AddImageShapeBlurSlider");
+            this.AddImageShapeBlurSliderValue = (TextBlock)this.FindName("AddImageShapeBlurSliderValue");
+            this.AddImageShapeBrushUndoButton = (Button)this.FindName("AddImageShapeBrushUndoButton");
+            this.AddImageShapeBrushRedoButton = (Button)this.FindName("AddImageShapeBrushRedoButton");
+            this.AddImageShapeBrushShowOriginalButton = (Button)this.FindName("AddImageShapeBrushShowOriginalButton");
+            this.ColourLoversMenuContent = (StackPanel)this.FindName("ColourLoversMenuContent");
+            this.ColourLoversManualTextBox = (TextBox)this.FindName("ColourLoversManualTextBox");
+            this.ColourLoversManualAcceptButton = (Button)this.FindName("ColourLoversManualAcceptButton");
+            this.ColourLoversContainerGrid = (Grid)this.FindName("ColourLoversContainerGrid");
+            this.ColourLoversSearchTextBox = (TextBox)this.FindName("ColourLoversSearchTextBox");
+            this.ColourLoversSearchAcceptButton = (Button)this.FindName("ColourLoversSearchAcceptButton");
+            this.ColourLoversNewButton = (Button)this.FindName("ColourLoversNewButton");
+            this.ColourLoversMostLovedButton = (Button)this.FindName("ColourLoversMostLovedButton");
+            this.ColourLoversBackgroundStackPanel = (StackPanel)this.FindName("ColourLoversBackgroundStackPanel");
+            this.ColourLoversAutoButton = (Button)this.FindName("ColourLoversAutoButton");
+            this.ColourLoversBlackButton = (Button)this.FindName("ColourLoversBlackButton");
+            this.ColourLoversWhiteButton = (Button)this.FindName("ColourLoversWhiteButton");
+            this.ColourLoversDarkestButton = (Button)this.FindName("ColourLoversDarkestButton");
+            this.ColourLoversBrightestButton = (Button)this.FindName("ColourLoversBrightestButton");
+            this.ColourLoversFarthestButton = (Button)this.FindName("ColourLoversFarthestButton");
+            this.ColourLoversFirstButton = (Button)this.FindName("ColourLoversFirstButton");
+            this.ColourLoversResultStackPanel = (StackPanel)this.FindName("ColourLoversResultStackPanel");
+            this.PopupMessageMenuContent = (StackPanel)this.FindName("PopupMessageMenuContent");
+            this.PopupMessageTextBlock = (TextBlock)this.FindName("PopupMessageTextBlock");
+            this.PopupMessageAcceptButton = (Button)this.FindName("PopupMessageAcceptButton");
         }
     }
 }
