@@ -174,7 +174,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("ShareButtonBorder")).Visibility = Visibility.Collapsed;
 
-            ApplyOverlayMode(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
+            ToggleOverlay(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
 
             isBlurred = true;
         }
@@ -259,7 +259,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("ShareButtonBorder")).Visibility = Visibility.Visible;
 
-            ApplyOverlayMode(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
+            ToggleOverlay(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
 
             isBlurred = false;
         }
