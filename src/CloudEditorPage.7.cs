@@ -562,9 +562,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return;
 		}
 
-		// The height keeps the document's proportion: a width of 1000 with bqo 600 and cwu 800
+		// The height keeps the document's proportion: a width of 1000 with height 600 and width 800
 		// gives 750.
-		int h = (int) Math.Round ((double) value * document.GetPage ().bqo () / document.GetPage ().cwu ());
+		int h = (int) Math.Round ((double) value * document.GetCanvasSize ().Height / document.GetCanvasSize ().Width);
 
 		hexBox.Text = value.ToString ();
 		heightTextBox.Text = h.ToString ();
@@ -598,7 +598,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return;
 		}
 
-		int w = (int) Math.Round ((double) value * document.GetPage ().cwu () / document.GetPage ().bqo ());
+		int w = (int) Math.Round ((double) value * document.GetCanvasSize ().Width / document.GetCanvasSize ().Height);
 
 		hexBox.Text = w.ToString ();
 		heightTextBox.Text = value.ToString ();
@@ -623,7 +623,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	internal void SyncAspectFields ()
 	{
 		// The larger side is taken as the one to derive from.
-		if (document.GetPage ().cwu () > document.GetPage ().bqo ()) {
+		if (document.GetCanvasSize ().Width > document.GetCanvasSize ().Height) {
 			SaveAsAppWidthTextBox_KeyUp (null, null);
 		} else {
 			SaveAsAppHeightTextBox_KeyUp (null, null);

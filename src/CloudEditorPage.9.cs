@@ -954,7 +954,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 return;
             }
-            if (Page.document.GetPage().cqs < 10.0 || Page.document.GetPage().cqt < 10.0)
+            if (Page.document.GetCanvasSize().Width < 10.0 || Page.document.GetCanvasSize().Height < 10.0)
             {
                 return;
             }
@@ -962,13 +962,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // 300 by 600 layout gives 500 by 1000.
             double width = 1000.0;
             double height = 1000.0;
-            if (Page.document.GetPage().cqs < Page.document.GetPage().cqt)
+            if (Page.document.GetCanvasSize().Width < Page.document.GetCanvasSize().Height)
             {
-                width *= Page.document.GetPage().cqs / Page.document.GetPage().cqt;
+                width *= Page.document.GetCanvasSize().Width / Page.document.GetCanvasSize().Height;
             }
             else
             {
-                height *= Page.document.GetPage().cqt / Page.document.GetPage().cqs;
+                height *= Page.document.GetCanvasSize().Height / Page.document.GetCanvasSize().Width;
             }
             int pixelWidth = (int)Math.Round(width);
             int pixelHeight = (int)Math.Round(height);

@@ -53,20 +53,29 @@ public sealed partial class CloudWorkspace
 		Generate(new GenerationRequest { Shape = made, AspectRatio = made.GetAspectRatio() }, done, FilterFlag.Shape, FilterFlag.Aspect);
 	}
 
-	/// <summary>Adds the font file the user picks to the registry, named by the family inside the file.</summary>
+	/// <summary>Adds the font file the user picks to the registry.</summary>
 	public void OpenFontFiles()
 	{
 		OpenFileDialog dialog = new OpenFileDialog();
 		if (dialog.ShowDialog() != true) return;
-		byte[] data;
-		using (Stream s = dialog.File.OpenRead())
+		using (Stream s = dialog.File.OpenRead()) AddFont(dialog.File.Name, s);
+	}
+
+	/// <summary>An SVG font as a vector font; any other file as a font file named by the family inside it.</summary>
+	private static void AddFont(string name, Stream stream)
+	{
+		MemoryStream m = new MemoryStream();
+		stream.CopyTo(m);
+		byte[] data = m.ToArray();
+		string text = Encoding.UTF8.GetString(data).TrimStart();
+		if (text.StartsWith("<", StringComparison.Ordinal))
 		{
-			data = new byte[s.Length];
-			s.Read(data, 0, data.Length);
+			EntryRegistry.GetInstance().TryAddEntry(new GlyphSpec(null, data, null, false, new VectorFont(text)));
+			return;
 		}
 		string family = FontFileParser.ExtractFamilyName(new MemoryStream(data));
 		if (family != null)
-			EntryRegistry.GetInstance().TryAddEntry(new GlyphSpec(dialog.File.Name, data, new VisualKit.FontSettings(new FontFamily(dialog.File.Name + "#" + family)), false, null));
+			EntryRegistry.GetInstance().TryAddEntry(new GlyphSpec(name, data, new VisualKit.FontSettings(new FontFamily(name + "#" + family)), false, null));
 	}
 
 	#region Images
@@ -138,9 +147,9 @@ public sealed partial class CloudWorkspace
 
 	/// <summary>
 	/// Opens a saved cloud: the manifest that PageView.Serialize wrote (its header and scrambled
-	/// bytes undone), with its orientation, shape, theme, background, size, caption, attributes and
-	/// words; words whose fonts are not registered get one from the active group. Without data the
-	/// current words are laid out anew.
+	/// bytes undone), with its orientation, shape, theme, background, size, caption, attributes,
+	/// the fonts stored in the package, and words; words whose fonts are not registered get one from
+	/// the active group. Without data the current words are laid out anew.
 	/// </summary>
 	public void LoadTheme(byte[] data, VisualKit.StreamResourceHolder package, Action<bool, string> done)
 	{
@@ -156,6 +165,7 @@ public sealed partial class CloudWorkspace
 			for (int i = 0; i < n; i++, k = (k + 1) % n) text[i] = (byte)(data[k + 4] - i * i % 256);
 			string sep = StringTable.Get(-1127010547), v;
 			VisualKit.ArgbColor color;
+			Stream stream;
 			List<Animator> loaded = new List<Animator>();
 			Dictionary<Animator, PointD> places = new Dictionary<Animator, PointD>();
 			foreach (string part in Encoding.UTF8.GetString(text).Split(new string[] { StringTable.Get(-1127018682), StringTable.Get(-1127018761) }, StringSplitOptions.RemoveEmptyEntries))
@@ -176,6 +186,7 @@ public sealed partial class CloudWorkspace
 					string[] a = v.Split(new string[] { StringTable.Get(-1127018788) }, StringSplitOptions.None);
 					attributes[a[0]] = a[1];
 				}
+				else if (Field(part, -1127018800, out v) && package != null && (stream = package.GetStream(StringTable.Get(-1127018750) + v)) != null) AddFont(v, stream);
 				else if (Field(part, -1126998009, out v)) loaded.Add(ReadTile(v, sep, loaded.Count + 1, places));
 			}
 			Resize();
@@ -190,12 +201,12 @@ public sealed partial class CloudWorkspace
 
 	private static bool Field(string part, int key, out string value)
 	{
-		int at = part.IndexOf(StringTable.Get(key));
+		int at = part.IndexOf(StringTable.Get(key), StringComparison.Ordinal);
 		value = at < 0 ? null : part.Substring(at + StringTable.Get(key).Length);
 		return at >= 0;
 	}
 
-	/// <summary>title, then x, y, rank, size, colour, weight and font, and a note; a place of (0, 0) means none.</summary>
+	/// <summary>title, then x, y, angle, size, colour, weight and font, and a note; a place of (0, 0) means none.</summary>
 	private Animator ReadTile(string line, string sep, int index, Dictionary<Animator, PointD> places)
 	{
 		string[] t = line.Split(new string[] { StringTable.Get(-1127018984) }, StringSplitOptions.None);
@@ -204,6 +215,7 @@ public sealed partial class CloudWorkspace
 		a.Context = EntryRegistry.GetInstance().FindByName(f[6]) ?? EntryRegistry.GetInstance().PickRandomEntry(random);
 		VisualKit.ArgbColor color;
 		if (TryParseColor(f[4], out color)) a.SetColor(color);
+		a.SetRotation(int.Parse(f[2]));
 		if (f[0] != "0" || f[1] != "0") places[a] = new PointD { X = int.Parse(f[0]), Y = int.Parse(f[1]) };
 		return a;
 	}

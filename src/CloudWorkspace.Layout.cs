@@ -109,14 +109,16 @@ public sealed partial class CloudWorkspace
 
 	private static bool Has(FilterFlag[] flags, FilterFlag flag)
 	{
-		return Array.IndexOf(flags, flag) >= 0;
+		foreach (FilterFlag f in flags)
+			if ((f & flag) != 0) return true;
+		return false;
 	}
 
 	private string Run(GenerationRequest r, FilterFlag[] flags)
 	{
 		bool auto = r.AutoMode || Has(flags, FilterFlag.Auto);
 		bool words = tiles == null || r.Text != null || r.Weights != null || Has(flags, FilterFlag.Words) || Has(flags, FilterFlag.Text);
-		bool fonts = r.FontGroup != null || auto || Has(flags, FilterFlag.Font);
+		bool fonts = r.FontGroup != null || (auto || Has(flags, FilterFlag.Font)) && !FontLocked;
 		bool angles = r.AngleType.HasValue || auto || Has(flags, FilterFlag.Angle) || Has(flags, FilterFlag.Layout);
 		bool places = words || fonts || angles || r.Shape != null || r.AspectRatio != null || Has(flags, FilterFlag.Shape) || Has(flags, FilterFlag.Aspect);
 		if (r.Text != null || r.Weights != null)
@@ -216,8 +218,8 @@ public sealed partial class CloudWorkspace
 	/// <summary>Joins spelling variants: a possessive "'s" and a plural "s" are dropped.</summary>
 	public static string NormalizeWord(string word)
 	{
-		if (word.EndsWith("'s")) return word.Substring(0, word.Length - 2);
-		if (word.Length > 3 && word.EndsWith("s") && !word.EndsWith("ss")) return word.Substring(0, word.Length - 1);
+		if (word.EndsWith("'s", StringComparison.Ordinal)) return word.Substring(0, word.Length - 2);
+		if (word.Length > 3 && word.EndsWith("s", StringComparison.Ordinal) && !word.EndsWith("ss", StringComparison.Ordinal)) return word.Substring(0, word.Length - 1);
 		return word;
 	}
 

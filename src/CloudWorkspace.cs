@@ -39,7 +39,8 @@ public sealed partial class CloudWorkspace : IViewActions
 	public ObservableChoice<PaletteStore.ColorFilter> ThemePreference = Choice<PaletteStore.ColorFilter>();
 	public ObservableChoice<EntryRegistry.SelectionMode> FontPreference = Choice<EntryRegistry.SelectionMode>();
 	private ColorValue backgroundColor = new ColorValue(VisualKit.ArgbColor.White);
-	public bool ThemeLocked, OrientationLocked;
+	/// <summary>Locked choices stay when a respin would change them at random.</summary>
+	public bool ThemeLocked, FontLocked, OrientationLocked;
 	/// <summary>The shape menu keeps only the newest shape's button.</summary>
 	public bool SecondaryOption;
 	/// <summary>Diagnostics: the layout reports its counts to the log, and the page shows theme sources.</summary>
