@@ -12,6 +12,25 @@ public sealed class ChoiceButtons<T> where T : IComparable
     private ObservableChoice<T> v;
     private StackPanel panel;
 
+    /// <summary>
+    /// One button a choice, tagged with the choice's text; a click selects it, and a change of the
+    /// choice from elsewhere moves the border.
+    /// </summary>
+    public ChoiceButtons(ObservableChoice<T> v)
+    {
+        SetSelector(v);
+        SetPanel(new StackPanel { Orientation = Orientation.Horizontal });
+        foreach (T choice in v.Choices())
+        {
+            string key = v.Converter().Format(choice);
+            Button btn = new Button { Content = key, Tag = key, Margin = new Thickness(2) };
+            btn.Click += OnClick;
+            GetPanel().Children.Add(btn);
+        }
+        v.AddValueChanged(new Action<object>(Update));
+        Update(v.FormatValue());
+    }
+
     public ObservableChoice<T> GetSelector()
     {
         return v;

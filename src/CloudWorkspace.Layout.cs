@@ -198,7 +198,7 @@ public sealed partial class CloudWorkspace
 	{
 		string lower = word.ToLower();
 		if (RemoveCommonWords.GetValue() && CommonWords.Contains(" " + lower + " ")) return;
-		if (UniqueKeyRegistry.GetInstance().IsRegistered(CombineRelatedWords.GetValue() ? NormalizeWord(lower) : lower)) return;
+		if (UniqueKeyRegistry.GetInstance().IsRegistered(CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(lower) : lower)) return;
 		string key = Key(word);
 		if (!count.ContainsKey(key))
 		{
@@ -212,15 +212,7 @@ public sealed partial class CloudWorkspace
 	private string Key(string word)
 	{
 		string key = CombineIdenticalWords.GetValue() ? word.ToLower() : word;
-		return CombineRelatedWords.GetValue() ? NormalizeWord(key) : key;
-	}
-
-	/// <summary>Joins spelling variants: a possessive "'s" and a plural "s" are dropped.</summary>
-	public static string NormalizeWord(string word)
-	{
-		if (word.EndsWith("'s", StringComparison.Ordinal)) return word.Substring(0, word.Length - 2);
-		if (word.Length > 3 && word.EndsWith("s", StringComparison.Ordinal) && !word.EndsWith("ss", StringComparison.Ordinal)) return word.Substring(0, word.Length - 1);
-		return word;
+		return CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(key) : key;
 	}
 
 	/// <summary>

@@ -120,9 +120,9 @@ public static partial class VisualKit
 			this.text = text;
 			this.font = font;
 			Triple<Path, DoubleSize, double> layout = font.CreateTextPath(text, (Color)color);
-			path = layout.First;
-			size = layout.Second;
-			units = layout.Third;
+			path = layout.GetFirst();
+			size = layout.GetSecond();
+			units = layout.GetThird();
 			canvas.Children.Add(path);
 			SetScale(scale);
 		}
