@@ -17,6 +17,7 @@ public interface IViewActions : IStateChecker {
 	string GetCaption();
 	CloudSize GetCloudSize();
 	PageView GetPage();
+	CloudWorkspace.Exporter GetExporter();
 	int GetDpi();
 	CloudWorkspace.WordGrid GetGrid();
 	Panel GetItemCollection();

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -440,6 +442,80 @@ public sealed class PageView
         this.host.GetGrid().UpdateBounds();
         this.host.Redraw();
         this.host.SetFlags(false, true);
+    }
+
+    /// <summary>The placed words as text, a line each: word, x, y, font size, angle, colour, font (tab-separated, fitted into size).</summary>
+    public string __n73fbabf71f7bac68f88466e5(Pair2<int, int> size)
+    {
+        return this.Words(size, string.Empty, "{0}\t{1:0.#}\t{2:0.#}\t{3:0.#}\t{4}\t{5}\t{6}\n", string.Empty, false);
+    }
+
+    /// <summary>The exporter's HTML of the cloud, its div only; twoColor draws all words in the theme's first colour.</summary>
+    public string __n73fbabf71f7bac68f88466e5(Pair2<int, int> size, bool twoColor)
+    {
+        return this.host.GetExporter().Export(size, twoColor);
+    }
+
+    /// <summary>The placed words as SVG (the licence panel's SVG button writes the same markup).</summary>
+    public string __naaba637744b6c8098f25dfa1(Pair2<int, int> size)
+    {
+        return this.Words(size, "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"{0}\" height=\"{1}\"><rect width=\"100%\" height=\"100%\" fill=\"{2}\"/>",
+            "<text x=\"{1:0.#}\" y=\"{2:0.#}\" font-family=\"{6}\" font-size=\"{3:0.#}\" fill=\"{5}\" text-anchor=\"middle\" dominant-baseline=\"central\" transform=\"rotate({4} {1:0.#} {2:0.#})\">{0}</text>", "</svg>", true);
+    }
+
+    /// <summary>The placed words as XML: one word element each under a cloud element.</summary>
+    public string __nd07dab0f0ded94aba52f0bbe(Pair2<int, int> size)
+    {
+        return this.Words(size, "<cloud width=\"{0}\" height=\"{1}\" background=\"{2}\">", "<word text=\"{0}\" x=\"{1:0.#}\" y=\"{2:0.#}\" size=\"{3:0.#}\" angle=\"{4}\" color=\"{5}\" font=\"{6}\"/>", "</cloud>", true);
+    }
+
+    /// <summary>
+    /// Fits the design into size as the exporter does. head gets width, height and tint; line gets
+    /// each placed word's text, centre x and y, font size, angle, colour and font (a place of
+    /// (0, 0) means none, as in Render); encode escapes the texts for markup.
+    /// </summary>
+    private string Words(Pair2<int, int> size, string head, string line, string tail, bool encode)
+    {
+        double s = Math.Min(size.GetFirst() / (double) this.Frame.GetWidth(), size.GetSecond() / (double) this.Frame.GetHeight());
+        StringBuilder b = new StringBuilder().AppendFormat(CultureInfo.InvariantCulture, head, Math.Round(this.Frame.GetWidth() * s), Math.Round(this.Frame.GetHeight() * s), this.Tint.ToHex6());
+        foreach (PageData page in this.pages ?? new PageData[0])
+        {
+            if ((page.OffsetX != 0) || (page.OffsetY != 0))
+            {
+                b.AppendFormat(CultureInfo.InvariantCulture, line, encode ? ClientHelpers.EncodeHtml(page.Title) : page.Title, page.OffsetX * s, page.OffsetY * s, page.Scale * s, page.Rank, page.Accent.ToHex6(), encode ? ClientHelpers.EncodeHtml(page.Resource.GetName()) : page.Resource.GetName());
+            }
+        }
+        return b.Append(tail).ToString();
+    }
+
+    /// <summary>
+    /// The licence step: the SVG of this design at its own size goes into the save request in
+    /// State, whose FileName the licence panel's SVG button writes out; then done runs.
+    /// </summary>
+    public void __n73fbabf71f7bac68f88466e5(Action done)
+    {
+        this.State.FileName = this.__naaba637744b6c8098f25dfa1(new Pair2<int, int>(this.Frame.GetWidth(), this.Frame.GetHeight()));
+        done();
+    }
+
+    /// <summary>
+    /// Posts the cloud as the web publishing does (the player with this design, every font
+    /// embedded when embed) and hands the server's answer to done as the link; null when the post
+    /// fails or the answer is empty.
+    /// </summary>
+    public void __n73fbabf71f7bac68f88466e5(Action<string> done, Dictionary<string, string> headers, bool embed)
+    {
+        try
+        {
+            MemoryStream app = new MemoryStream();
+            CloudEditorPage.Instance.WriteSignedStream(app, embed, false);
+            Dictionary<string, object> data = new Dictionary<string, object> { { StringTable.Get(-1126965916), new FileContent { FileName = StringTable.Get(-1126965894), Data = app.ToArray() } } };
+            ImageUploader.PostWithHeaders(new Uri(StringTable.Get(-1126966004), UriKind.Absolute), data, headers, delegate (string link) { done(string.IsNullOrEmpty(link) ? null : link); });
+        }
+        catch (Exception)
+        {
+            done(null);
+        }
     }
 
     public sealed class PageData
