@@ -39,6 +39,7 @@ namespace System.Windows.Media {
 	public class FontFamily {
 		public FontFamily(string familyName) { Source = familyName; }
 		public string Source { get; private set; }
+		public override string ToString() { return Source; }
 	}
 
 	public abstract class Brush : DependencyObject {

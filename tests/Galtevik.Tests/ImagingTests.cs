@@ -1,0 +1,93 @@
+using System.IO;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using EasyPainter.Imaging.Silverlight;
+using Xunit;
+
+public class ImagingTests
+{
+    static int[] Pixels(int width, int height)
+    {
+        int[] pixels = new int[width * height];
+        for (int i = 0; i < pixels.Length; i++)
+            pixels[i] = unchecked((int)0xFF000000) | (i * 7 % 256) << 16 | (i * 3 % 256) << 8 | 200;
+        return pixels;
+    }
+
+    [Fact]
+    public void PngWrittenByPngWriterReadsBackIntoABitmapCanvas()
+    {
+        int[] pixels = Pixels(13, 7);
+        var stream = new MemoryStream();
+        new PngWriter(null).WriteImage(pixels, 13, 7, stream);
+        stream.Position = 0;
+        var canvas = new VisualKit.BitmapCanvas(stream);
+        Assert.Equal(13, canvas.GetWidth());
+        Assert.Equal(7, canvas.GetHeight());
+        Assert.Equal(pixels, canvas.GetPixels());
+    }
+
+    [Fact]
+    public void JpegEncodingKeepsTheColoursCloseAndFlattensTransparencyOnWhite()
+    {
+        int[] pixels = new int[16 * 16];
+        for (int i = 0; i < pixels.Length; i++) pixels[i] = i < 128 ? unchecked((int)0xFF3C507E) : 0x00000000;
+        var stream = new MemoryStream();
+        var image = new RasterImage(16, 16, 3, new Placement { Item = WordItem.Baseline, IsSelected = false }, pixels);
+        new JpegEncoder(image, null, 90, stream, null).Encode();
+        stream.Position = 0;
+        int[] decoded = new VisualKit.BitmapCanvas(stream).GetPixels();
+        Assert.InRange(decoded[0] >> 16 & 255, 0x3C - 6, 0x3C + 6);
+        Assert.InRange(decoded[0] & 255, 0x7E - 6, 0x7E + 6);
+        Assert.InRange(decoded[255] >> 8 & 255, 249, 255);
+    }
+
+    [Fact]
+    public void BitmapCanvasFillsASolidPathWithTheNonZeroRule()
+    {
+        var canvas = new VisualKit.BitmapCanvas(10, 10);
+        var figure = new PathFigure { StartPoint = new System.Windows.Point(2, 2), IsClosed = true };
+        foreach (var p in new[] { new System.Windows.Point(8, 2), new System.Windows.Point(8, 8), new System.Windows.Point(2, 8) })
+            figure.Segments.Add(new LineSegment { Point = p });
+        var geometry = new PathGeometry();
+        geometry.Figures.Add(figure);
+        canvas.Render(new System.Windows.Shapes.Path { Data = geometry, Fill = new SolidColorBrush(Colors.Red) }, null);
+        int[] pixels = canvas.GetPixels();
+        Assert.Equal(unchecked((int)0xFFFF0000), pixels[5 * 10 + 5]);
+        Assert.Equal(0, pixels[1 * 10 + 1]);
+        Assert.Equal(36, System.Array.FindAll(pixels, p => p != 0).Length);
+    }
+}
+
+public class ParsingTests
+{
+    [Fact]
+    public void JsonParserGivesPlainValuesAndNullForBadText()
+    {
+        var value = (System.Collections.Generic.Dictionary<string, object>)new JsonParser().Parse("{\"a\":[1,2.5,\"x\",true,null]}");
+        Assert.Equal(new object[] { 1, 2.5, "x", true, null }, (System.Collections.Generic.List<object>)value["a"]);
+        Assert.Null(new JsonParser().Parse("{oops"));
+    }
+
+    [Fact]
+    public void ColorSchemeReadsItsColoursAndPicksTheBackground()
+    {
+        string Hidden(int id) => StringTable.Get(id);
+        string text = Hidden(-1126979648) + "key" + Hidden(-1126998009) + Hidden(-1126979628) + "FFFFFF" + Hidden(-1126979590) + "202020" + Hidden(-1126979599);
+        CloudEditorPage.ColorScheme scheme = CloudEditorPage.ColorScheme.Parse(text);
+        ColorPalette full = scheme.ToPalette(CloudEditorPage.ColorScheme.LayoutMode.Full);
+        Assert.Equal("key", full.name);
+        Assert.Equal(0x20, Assert.Single(full.colors).GetRed());
+        Assert.Null(CloudEditorPage.ColorScheme.Parse("no colours"));
+    }
+
+    [Fact]
+    public void SvgPathReadsFiguresWithArcsAndRepeatedCommands()
+    {
+        VisualKit.DoubleRect bounds;
+        PathFigureCollection figures = SvgPath.ParseFigures("M0,0 L10,0 10,10 A5,5 0 0 1 0,10 Z", out bounds, false);
+        Assert.Single(figures);
+        Assert.Equal(10, bounds.Width, 3);
+        Assert.InRange(bounds.Height, 10, 15.1);
+    }
+}
