@@ -237,6 +237,12 @@ namespace Galtevik
         internal TextBlock PopupMessageTextBlock;
         internal Button PopupMessageAcceptButton;
 
+        internal Border FrontSaveCloakWrapper;
+        internal Border BackCloakWrapper;
+        internal Border PreviewGrid;
+        internal Border ShareButtonBorder;
+        internal ContentPresenter SaveCloak;
+        internal Border MenuButtonsOverlay;
         private bool _contentLoaded;
 
         public void InitializeComponent()
@@ -473,6 +479,12 @@ namespace Galtevik
             this.PopupMessageMenuContent = (StackPanel)this.FindName("PopupMessageMenuContent");
             this.PopupMessageTextBlock = (TextBlock)this.FindName("PopupMessageTextBlock");
             this.PopupMessageAcceptButton = (Button)this.FindName("PopupMessageAcceptButton");
+            this.FrontSaveCloakWrapper = (Border)this.FindName("FrontSaveCloakWrapper");
+            this.BackCloakWrapper = (Border)this.FindName("BackCloakWrapper");
+            this.PreviewGrid = (Border)this.FindName("PreviewGrid");
+            this.ShareButtonBorder = (Border)this.FindName("ShareButtonBorder");
+            this.SaveCloak = (ContentPresenter)this.FindName("SaveCloak");
+            this.MenuButtonsOverlay = (Border)this.FindName("MenuButtonsOverlay");
         }
     }
 }

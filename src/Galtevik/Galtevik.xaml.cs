@@ -314,7 +314,7 @@ namespace Galtevik
             {
                 return;
             }
-            UI.OrientationButton_Click(sender, e);
+            UI.OrientationMenuButton_Click(sender, e);
         }
 
         private void OrientationLockButton_Click(object sender, RoutedEventArgs e)
@@ -328,7 +328,7 @@ namespace Galtevik
             {
                 return;
             }
-            UI.OrientationMenuButton_Click(sender, e);
+            UI.OrientationButton_Click(sender, e);
         }
 
         private void SaveAsImageMenuButton_Click(object sender, RoutedEventArgs e)
