@@ -1,12 +1,10 @@
-using System;
-
 /// <summary>
 /// The page address as the editor checks it, and the site key and random seed base derived from
-/// it.
+/// it. The site lock stays in force: the function that made the preset site keys is not in the
+/// repository, so no key is derived from an address and no key given to the page is taken as
+/// valid.
 /// </summary>
 public static class ColorFormatter {
-    private static int expectedDraw = -1;
-
     /// <summary>
     /// The address without its query and fragment, in lower case.
     /// </summary>
@@ -16,26 +14,24 @@ public static class ColorFormatter {
     }
 
     /// <summary>
-    /// The key derived from the address itself: its hash, hashed again from the first result.
+    /// The key derived from the address itself: none (0), as no key can be made here.
     /// </summary>
     public static uint ComputeSiteKey(string address) {
-        return ClientHelpers.ComputeHashText(address, ClientHelpers.ComputeHashText(address, null));
+        return 0u;
     }
 
     /// <summary>
-    /// The seed base of address and key. A page with a key expects the first draw of a Random
-    /// seeded with it (GetSeed); a page without one expects -1, which no draw gives.
+    /// The seed base of address and key: the address's hash chained from the key.
     /// </summary>
     public static int ComputeSeed(string address, uint siteKey) {
-        int seed = (int)ClientHelpers.ComputeHashText(address, siteKey);
-        expectedDraw = siteKey != 0u ? new Random(seed).Next() : -1;
-        return seed;
+        return (int)ClientHelpers.ComputeHashText(address, siteKey);
     }
 
     /// <summary>
-    /// The draw that the last ComputeSeed expects.
+    /// The first draw that a page with a valid key expects from a Random seeded with its seed
+    /// base. No key can be checked here, so it is -1, which no draw gives.
     /// </summary>
     public static int GetSeed() {
-        return expectedDraw;
+        return -1;
     }
 }
