@@ -180,11 +180,11 @@ public sealed partial class CloudWorkspace
 					string[] f = v.Split(new string[] { sep, StringTable.Get(-1127018841) }, StringSplitOptions.None);
 					size = new CloudSize(f[2], int.Parse(f[0]), int.Parse(f[1]));
 				}
-				else if (Field(part, -1127018817, out v)) caption = v;
+				else if (Field(part, -1127018817, out v)) caption = ClientHelpers.DecodeHtml(v);
 				else if (Field(part, -1127018803, out v))
 				{
 					string[] a = v.Split(new string[] { StringTable.Get(-1127018788) }, StringSplitOptions.None);
-					attributes[a[0]] = a[1];
+					attributes[ClientHelpers.DecodeHtml(a[0])] = ClientHelpers.DecodeHtml(a[1]);
 				}
 				else if (Field(part, -1127018800, out v) && package != null && (stream = package.GetStream(StringTable.Get(-1127018750) + v)) != null) AddFont(v, stream);
 				else if (Field(part, -1126998009, out v)) loaded.Add(ReadTile(v, sep, loaded.Count + 1, places));
