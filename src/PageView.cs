@@ -314,7 +314,7 @@ public sealed class PageView
         str3 = str3 + StringTable.Get(-1127018817) + ClientHelpers.EncodeHtml(this.Caption) + StringTable.Get(-1127018682);
         foreach (Pair2<string, string> pair in this.host.GetAttributes())
         {
-            str3 = str3 + StringTable.Get(-1127018803) + ClientHelpers.EncodeHtml(pair.GetFirst()) + StringTable.Get(-1127018788) + ClientHelpers.EncodeHtml(pair.GetFirst()) + StringTable.Get(-1127018682);
+            str3 = str3 + StringTable.Get(-1127018803) + ClientHelpers.EncodeHtml(pair.GetFirst()) + StringTable.Get(-1127018788) + ClientHelpers.EncodeHtml(pair.GetSecond()) + StringTable.Get(-1127018682);
         }
         foreach (KeyValuePair<string, GlyphSpec> pair2 in dictionary)
         {
