@@ -9,7 +9,7 @@ public static partial class VisualKit
 	/// A page element used as a renderable, such as a shape's Path, a mask's Image or a sample
 	/// TextBlock. A tag given is put on the element.
 	/// </summary>
-	public sealed class ElementWrapper : IRenderable
+	public class ElementWrapper : IRenderable
 	{
 		private readonly FrameworkElement element;
 
@@ -48,7 +48,7 @@ public static partial class VisualKit
 	/// A word in an installed or embedded font, shown by a TextBlock whose font size is the
 	/// scale. The tag is put on the TextBlock, so its mouse handlers find the word's owner.
 	/// </summary>
-	public sealed class TextLabel : IDirtyRenderable
+	public sealed class TextLabel : ElementWrapper, IDirtyRenderable
 	{
 		public static readonly FontWeight NormalWeight = FontWeights.Normal;
 		private readonly TextBlock block;
@@ -56,34 +56,15 @@ public static partial class VisualKit
 		private bool dirty;
 
 		public TextLabel(string text, FontSettings font, FontWeight weight, float size, ArgbColor color, object tag)
+			: this(new TextBlock { Text = text, FontWeight = weight, FontSize = size, Foreground = new SolidColorBrush((Color)color) }, font, tag)
 		{
+		}
+
+		private TextLabel(TextBlock block, FontSettings font, object tag) : base(block, tag)
+		{
+			this.block = block;
 			this.font = font;
-			block = new TextBlock { Text = text, FontWeight = weight, FontSize = size, Foreground = new SolidColorBrush((Color)color), Tag = tag };
 			font.ApplyTo(block);
-		}
-
-		public FrameworkElement FrameworkElement
-		{
-			get { return block; }
-		}
-
-		public double ActualWidth
-		{
-			get { return block.ActualWidth; }
-		}
-
-		public double ActualHeight
-		{
-			get { return block.ActualHeight; }
-		}
-
-		public void DrawTo(BitmapCanvas target, TransformBuilder transform, bool invalidate)
-		{
-			target.Render(block, transform);
-			if (invalidate)
-			{
-				target.Invalidate();
-			}
 		}
 
 		public bool Dirty() { return dirty; }
@@ -104,9 +85,9 @@ public static partial class VisualKit
 	/// A word in a vector font: a Canvas holding the text's Path in font units, scaled so that one
 	/// em is the scale in pixels. For example 1000 units per em at scale 50 draws at 1/20.
 	/// </summary>
-	public sealed class PathIcon : IDirtyRenderable
+	public sealed class PathIcon : ElementWrapper, IDirtyRenderable
 	{
-		private readonly Canvas canvas = new Canvas();
+		private readonly Canvas canvas;
 		private readonly Path path;
 		private readonly VectorFont font;
 		private readonly string text;
@@ -115,8 +96,13 @@ public static partial class VisualKit
 		private float scale;
 		private bool dirty;
 
-		public PathIcon(string text, VectorFont font, ArgbColor color, float scale)
+		public PathIcon(string text, VectorFont font, ArgbColor color, float scale) : this(new Canvas(), text, font, color, scale)
 		{
+		}
+
+		private PathIcon(Canvas canvas, string text, VectorFont font, ArgbColor color, float scale) : base(canvas, null)
+		{
+			this.canvas = canvas;
 			this.text = text;
 			this.font = font;
 			Triple<Path, DoubleSize, double> layout = font.CreateTextPath(text, (Color)color);
@@ -125,30 +111,6 @@ public static partial class VisualKit
 			units = layout.GetThird();
 			canvas.Children.Add(path);
 			SetScale(scale);
-		}
-
-		public FrameworkElement FrameworkElement
-		{
-			get { return canvas; }
-		}
-
-		public double ActualWidth
-		{
-			get { return canvas.Width; }
-		}
-
-		public double ActualHeight
-		{
-			get { return canvas.Height; }
-		}
-
-		public void DrawTo(BitmapCanvas target, TransformBuilder transform, bool invalidate)
-		{
-			target.Render(canvas, transform);
-			if (invalidate)
-			{
-				target.Invalidate();
-			}
 		}
 
 		public bool Dirty() { return dirty; }
