@@ -4,15 +4,15 @@ using System.Linq;
 
 public sealed partial class CloudEditorPage {
     /// <summary>
-    /// How the zoom overlay is switched: ToggleOverlay acts on Toggle, Show and Hide; Auto and
-    /// Restore are the requests of the page's panels.
+    /// How the zoom overlay is switched: ToggleOverlay acts on Toggle, Show and Hide; Auto, the
+    /// zoom button's request, is Toggle; Restore is the request of the page's panels.
     /// </summary>
     public enum OverlayMode {
-        Auto,
         Toggle,
         Show,
         Hide,
-        Restore
+        Restore,
+        Auto = Toggle
     }
 
     public sealed partial class ColorScheme {

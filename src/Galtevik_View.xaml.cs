@@ -95,8 +95,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
     }
 
     /// <summary>
-    /// Show and Hide act only when the overlay is in the opposite state, while Toggle and Auto (the
-    /// zoom button's mode) always act. A null presenter or a missing overlay makes this a no-op.
+    /// Show and Hide act only when the overlay is in the opposite state, while Toggle always acts.
+    /// A null presenter or a missing overlay makes this a no-op.
     /// </summary>
     public void ToggleOverlay(ContentPresenter presenter, OverlayMode mode)
     {
@@ -104,7 +104,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             return;
         }
-        bool shouldToggle = mode == OverlayMode.Toggle || mode == OverlayMode.Auto
+        bool shouldToggle = mode == OverlayMode.Toggle
             || (mode == OverlayMode.Show && this.overlayBorder.Visibility == Visibility.Collapsed)
             || (mode == OverlayMode.Hide && this.overlayBorder.Visibility == Visibility.Visible);
         if (!shouldToggle)
@@ -124,6 +124,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
             this.ZoomControl.Enable();
             this.SelectItem((Border)null);
         }
+        // The glass over the canvas takes the mouse for panning only while zooming is enabled.
+        FrameworkExtensions.CastOrThrow<Border>(this.RootGrid.FindName("MainCanvasGlass")).Visibility = this.overlayBorder.Visibility;
         // The presenter is flipped rather than set, so it stays in step only if it starts in the
         // opposite state to the overlay.
         presenter.Visibility = presenter.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;

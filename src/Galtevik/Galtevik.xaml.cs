@@ -787,6 +787,30 @@ namespace Galtevik
         }
 
         /// <summary>
+        /// The glass is shown with the zoom overlay, so it takes the mouse for panning only while
+        /// zooming is on; the wheel over the canvas zooms only then too.
+        /// </summary>
+        private void MainCanvasGlass_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            UI.MainCanvasGlass_MouseLeftButtonDown(sender, e);
+        }
+
+        private void MainCanvasGlass_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            UI.MainCanvasGlass_MouseLeftButtonUp(sender, e);
+        }
+
+        private void MainCanvasGlass_MouseMove(object sender, MouseEventArgs e)
+        {
+            UI.MainCanvasGlass_MouseMove(sender, e);
+        }
+
+        private void MainCanvasGrid_MouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            UI.ZoomByWheelDelta(e.Delta);
+        }
+
+        /// <summary>
         /// SizeChanged fires during the first layout pass, which can come before Loaded, so the
         /// call is skipped while UI is null.
         /// </summary>

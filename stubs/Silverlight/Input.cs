@@ -40,6 +40,13 @@ namespace System.Windows.Input {
 
 	public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
 
+	public class MouseWheelEventArgs : MouseEventArgs {
+		public MouseWheelEventArgs(Point position, int delta) : base(position) { Delta = delta; }
+		public int Delta { get; private set; }
+	}
+
+	public delegate void MouseWheelEventHandler(object sender, MouseWheelEventArgs e);
+
 	public sealed class StylusDevice {
 		private readonly MouseEventArgs args;
 		internal StylusDevice(MouseEventArgs args) { this.args = args; }

@@ -261,6 +261,7 @@ namespace System.Windows {
 
 		public event Input.MouseEventHandler MouseEnter, MouseLeave, MouseMove, LostMouseCapture;
 		public event Input.MouseButtonEventHandler MouseLeftButtonDown, MouseLeftButtonUp;
+		public event Input.MouseWheelEventHandler MouseWheel;
 		public event Input.KeyEventHandler KeyDown, KeyUp;
 		public event RoutedEventHandler GotFocus, LostFocus;
 
