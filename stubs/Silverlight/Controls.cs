@@ -174,6 +174,9 @@ namespace System.Windows.Controls {
 	public class ItemsControl : Control {
 		public ItemsControl() { Items = new ItemCollection { Owner = this }; }
 		public ItemCollection Items { get; private set; }
+		private IEnumerable itemsSource;
+		/// <summary>Items become the source's items.</summary>
+		public IEnumerable ItemsSource { get { return itemsSource; } set { itemsSource = value; Items.Clear(); foreach (object item in value ?? new object[0]) Items.Add(item); } }
 		internal override IEnumerable<UIElement> VisualChildren { get { return Items.OfType<UIElement>(); } }
 	}
 

@@ -2,7 +2,8 @@
 // Application.LoadComponent): a plain reader. Element names are types of this stand-in,
 // attributes are set by reflection with plain conversions (numbers, enums, Thickness, #AARRGGBB and
 // named brushes, GridLength), x:Name sets the element's Name (the name scope that FindName
-// searches), and event attributes are hooked to the component's method of that name.
+// searches), event attributes are hooked to the component's method of that name, and "{Binding}"
+// (the one binding form) binds the property to the element's DataContext.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -82,6 +83,10 @@ namespace System.Windows.Markup {
 			}
 			PropertyInfo property = instance.GetType().GetProperty(name);
 			if (property == null) throw new XamlParseException("Unknown attribute " + name + " on " + instance.GetType().Name);
+			if (text == "{Binding}") {
+				((FrameworkElement)instance).DataContextBinding = value => property.SetValue(instance, value);
+				return;
+			}
 			property.SetValue(instance, Convert(text, property.PropertyType));
 		}
 

@@ -301,7 +301,10 @@ namespace System.Windows {
 		public Style Style { get; set; }
 		public object Tag { get; set; }
 		public string Name { get; set; }
-		public object DataContext { get; set; }
+		private object dataContext;
+		/// <summary>Set by the XAML reader for a property bound as "{Binding}": it takes each new DataContext.</summary>
+		internal Action<object> DataContextBinding;
+		public object DataContext { get { return dataContext; } set { dataContext = value; if (DataContextBinding != null) DataContextBinding(value); } }
 		public DependencyObject Parent { get { return parent; } }
 
 		public event RoutedEventHandler Loaded;
