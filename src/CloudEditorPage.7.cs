@@ -536,7 +536,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			statusText.Text = statusText.Text.Trim ();
 			// A trailing copy of the suffix is removed before the new text is joined, so the
 			// suffix appears only at the end.
-			statusText.Text = statusText.Text.Substring (statusText.Text.Length - 1, 1) == StringTable.Get (-1127007305) ? statusText.Text.Substring (0, statusText.Text.Length - 1) : statusText.Text;
+			statusText.Text = statusText.Text.Length > 0 && statusText.Text.Substring (statusText.Text.Length - 1, 1) == StringTable.Get (-1127007305) ? statusText.Text.Substring (0, statusText.Text.Length - 1) : statusText.Text;
 			statusText.Text = "\r\n" + DateTime.Now.ToLongTimeString () + StringTable.Get (-1126998036) + statusText.Text + msg + StringTable.Get (-1127007305);
 
 			// Layout is updated first so that ScrollToBottom sees the new text height.

@@ -7,8 +7,11 @@ using Xunit;
 // document), so the tests run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class StartTests
+public class StartTests : IDisposable
 {
+    // The next test starts its own page.
+    public void Dispose() { CloudEditorPage.Instance = null; }
+
     [Fact]
     public void HostStartsTheAppBuildsMainPageFromItsXamlAndStopsAtTheFirstHiddenLink()
     {
@@ -24,5 +27,18 @@ public class StartTests
         // (CloudEditorPage.2.cs:94 through MainPage.xaml.cs:143); the instance is set before it.
         Assert.Throws<UriFormatException>(() => page.RaiseLoaded());
         Assert.NotNull(CloudEditorPage.Instance);
+    }
+
+    // The page sets its message log before the hidden link stops it. The log starts empty, and
+    // ShowMessage scrolls the ScrollViewer that holds it.
+    [Fact]
+    public void NoticeAndErrorAreLoggedInMainMessageOneAfterTheOther()
+    {
+        var app = new Galtevik.App();
+        app.RaiseStartup();
+        Assert.Throws<UriFormatException>(() => ((Galtevik.MainPage)app.RootVisual).RaiseLoaded());
+        CloudEditorPage.Instance.ShowNotice("first");
+        CloudEditorPage.Instance.ShowMessage("second", true);
+        Assert.Matches("first.+second", ((TextBlock)CloudEditorPage.Instance.RootGrid.FindName("MainMessage")).Text);
     }
 }
