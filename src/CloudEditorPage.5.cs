@@ -454,7 +454,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         context.OnRestored = handleGif;
         context.Page = this;
 
-        VisualKit.BitmapCanvas decoder = new VisualKit.BitmapCanvas(gifStream);
+        VisualKit.BitmapCanvas decoder = CloudWorkspace.LoadBitmapImage(gifStream);
         // A decode failure reports false through the callback, if one is given, and leaves the
         // canvas untouched.
         if (decoder == null)

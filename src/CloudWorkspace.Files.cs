@@ -53,6 +53,13 @@ public sealed partial class CloudWorkspace
 		Generate(new GenerationRequest { Shape = made, AspectRatio = made.GetAspectRatio() }, done, FilterFlag.Shape, FilterFlag.Aspect);
 	}
 
+	/// <summary>The image file in the stream, or null when its data is no image.</summary>
+	public static VisualKit.BitmapCanvas LoadBitmapImage(Stream stream)
+	{
+		try { return new VisualKit.BitmapCanvas(stream); }
+		catch (Exception) { return null; }
+	}
+
 	/// <summary>Adds the font file the user picks to the registry.</summary>
 	public void OpenFontFiles()
 	{

@@ -356,14 +356,14 @@ public sealed partial class CloudWorkspace
 		int[] pixels = new int[w * h];
 		int fill = bg.A << 24 | bg.R << 16 | bg.G << 8 | bg.B;
 		for (int i = 0; i < pixels.Length; i++) pixels[i] = fill;
-		if (invert)
+		if (invert || shapeShown)
 		{
 			Color shapeColor = (Color)CurrentImage().GetSecond();
 			for (int y = 0; y < h; y++)
 				for (int x = 0; x < w; x++)
 				{
 					int cx = (int)((x - ox) / s), cy = (int)((y - oy) / s);
-					if (cx >= 0 && cy >= 0 && cx < W && cy < H && grid.InShape(cx, cy)) pixels[y * w + x] = Blend(pixels[y * w + x], shapeColor, 255);
+					if (cx >= 0 && cy >= 0 && cx < W && cy < H && grid.InShape(cx, cy)) pixels[y * w + x] = Blend(pixels[y * w + x], shapeColor, invert ? 255 : 64);
 				}
 		}
 		if (tiles != null)

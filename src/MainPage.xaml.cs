@@ -217,7 +217,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         document.ClearItemCollection(document.GetItemCollection());
 
         // With colour inversion the bitmap background is shown and the view is refitted with
-        // Reposition. Otherwise it is hidden and the fit keeps the current position.
+        // Reposition. Otherwise only a shown shape is seen, and the fit keeps the current position.
         if (document.IsColorInvert())
         {
             if (ZoomControl != null)
@@ -237,7 +237,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 ZoomControl.DisableBg();
             }
-            backgroundImage.Visibility = Visibility.Collapsed;
+            backgroundImage.Visibility = document.IsShapeShown() ? Visibility.Visible : Visibility.Collapsed;
             if (ZoomControl != null)
             {
                 ZoomControl.Fit(RichZoom.FitMode.Keep);

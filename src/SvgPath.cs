@@ -8,11 +8,11 @@ public sealed partial class SvgPath {
     /// </summary>
     public enum ShapeKind {
         Builtin,
-        Path,
         Custom,
-        Text,
+        Path = Custom,
+        Text = Custom,
         Image,
-        kMask
+        kMask = Image
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media.Imaging;
 using Xunit;
 
 public class WorkspaceJobsTests : IDisposable
@@ -99,5 +100,52 @@ public class WorkspaceJobsTests : IDisposable
         Assert.False(grid.InShape(0, d.GetPixelHeight() - 1));
         Assert.Equal(7, d.GetTiles().Count(a => a.Location.HasValue));
         Assert.True(Cells(d).All(c => grid.InShape(c.X, c.Y)));
+    }
+
+    // ShapeCatalog.AddItem puts a shape into the group of its kind and hands it to the page's shape
+    // menu, whose first row needs the action panel that the constructor binds after its stop; the menu's
+    // button shows the shape's preview (RenderImage) in the colour of its kind.
+    [Fact]
+    public void PathAndImageShapesJoinTheCustomAndImageGroupsAndShowTheirPreviews()
+    {
+        Cloud();
+        var picture = new VisualKit.BitmapCanvas(80, 60);
+        Array.Fill(picture.GetPixels(), unchecked((int)0xFF000000));
+        var path = SvgPath.Create("V", null, SvgPath.ShapeKind.Path, 1, "M0 0L100 0L50 100Z", null, true);
+        var image = SvgPath.Create("Picture", null, SvgPath.ShapeKind.kMask, 1, new VisualKit.ElementWrapper(new Image { Width = 80, Height = 60, Source = picture.Bitmap }, null), picture, new VisualKit.DoubleRect(0, 0, 80, 60), false);
+        foreach (var (shape, kind, colour) in new[] { (path, SvgPath.ShapeKind.Custom, 0xFF7777FF), (image, SvgPath.ShapeKind.Image, 0xFFFFAAAA) })
+        {
+            Assert.Throws<NullReferenceException>(() => ShapeCatalog.GetInstance().AddItem(shape));
+            Assert.Equal(kind, shape.Group.Kind);
+            var preview = ((WriteableBitmap)shape.RenderImage(20, 20, false).Source).Pixels;
+            Assert.Equal(unchecked((int)colour), preview[10 * 20 + 10]);
+            Assert.Equal(-1, preview[0]);
+        }
+    }
+
+    // Show shape redraws the page's preview, RenderPixels(128, 128, true): where no word lies, the
+    // shape's colour shows a quarter strong over the background, which stays outside the shape.
+    [Fact]
+    public void ShownShapeLiesFaintlyBehindTheWordsOfThePreview()
+    {
+        var d = Cloud();
+        VisualKit.ArgbColor back = d.GetTint(), shape = d.CurrentImage().GetSecond();
+        int[] hidden = d.RenderPixels(128, 128, true).Items;
+        d.SetShapeShown(true);
+        int[] shown = d.RenderPixels(128, 128, true).Items;
+        int Faint(byte over, byte under) => (over * 64 + under * 191) / 255;
+        int faint = 255 << 24 | Faint(shape.Red, back.Red) << 16 | Faint(shape.Green, back.Green) << 8 | Faint(shape.Blue, back.Blue);
+        Assert.Equal(new[] { back.ToArgbInt(), faint }.OrderBy(v => v), Enumerable.Range(0, hidden.Length).Where(i => hidden[i] == back.ToArgbInt()).Select(i => shown[i]).Distinct().OrderBy(v => v));
+    }
+
+    // The image-shape dialog hands the picked file to SaveImage, which reports data that is no
+    // image as a failure.
+    [Fact]
+    public void PickedFileThatIsNoImageIsReportedAsAFailure()
+    {
+        Cloud();
+        bool? ok = null;
+        CloudEditorPage.Instance.SaveImage(new MemoryStream(Encoding.UTF8.GetBytes(Text)), "words.txt", null, null, true, (success, status) => ok = success);
+        Assert.False(ok);
     }
 }
