@@ -146,10 +146,11 @@ public sealed partial class CloudWorkspace
 	#endregion
 
 	/// <summary>
-	/// Opens a saved cloud: the manifest that PageView.Serialize wrote (its header and scrambled
-	/// bytes undone), with its orientation, shape, theme, background, size, caption, attributes,
-	/// the fonts stored in the package, and words; words whose fonts are not registered get one from
-	/// the active group. Without data the current words are laid out anew.
+	/// Opens a saved cloud: the manifest that PageView.Serialize wrote (its header checked and
+	/// scrambled bytes undone), with its orientation, shape, theme (built from its colours when the
+	/// store has none of its name), background, size, caption, attributes, the fonts stored in the
+	/// package, and words; words whose fonts are not registered get one from the active group.
+	/// Without data the current words are laid out anew.
 	/// </summary>
 	public void LoadTheme(byte[] data, VisualKit.StreamResourceHolder package, Action<bool, string> done)
 	{
@@ -160,6 +161,7 @@ public sealed partial class CloudWorkspace
 		}
 		Start(delegate
 		{
+			if (data.Length < 4 || data[0] != 0x54 || data[1] != 0x56 || data[2] != 0 || data[3] != 1) throw new FormatException();
 			int n = data.Length - 4, k = Math.Abs((int)Math.Abs(n * n * 3.733) % (n / 2) + n / 4);
 			byte[] text = new byte[n];
 			for (int i = 0; i < n; i++, k = (k + 1) % n) text[i] = (byte)(data[k + 4] - i * i % 256);
@@ -173,7 +175,11 @@ public sealed partial class CloudWorkspace
 				if (Field(part, -1127018693, out v))
 					foreach (Galtevik.AngleType t in Enum.GetValues(typeof(Galtevik.AngleType))) { if (t.ToLabel() == v) ApplyAngle(t, true); }
 				else if (Field(part, -1127018657, out v)) shape = ShapeCatalog.GetInstance().FindItem(v) ?? shape;
-				else if (Field(part, -1127018646, out v)) palette = PaletteStore.GetInstance().FindEntry(v.Split(new string[] { sep }, StringSplitOptions.None)[0], false) ?? palette;
+				else if (Field(part, -1127018646, out v))
+				{
+					string[] c = v.Split(new string[] { sep }, StringSplitOptions.None);
+					palette = PaletteStore.GetInstance().FindEntry(c[0], false) ?? new ColorPalette(c[0], PaletteStore.PaletteKind.Mixed, Array.ConvertAll(c[1..], delegate (string code) { return uint.Parse(code, NumberStyles.HexNumber); }));
+				}
 				else if (Field(part, -1127018633, out v) && TryParseColor(v, out color)) ResetScaleMode(color);
 				else if (Field(part, -1127018849, out v))
 				{

@@ -338,8 +338,8 @@ public sealed partial class CloudWorkspace
 	}
 
 	/// <summary>
-	/// Draws the cloud (or only the words' area) scaled to fit size; exact keeps size and centres the
-	/// cloud in it. The background is the given colour or the design's; the backdrop setting makes
+	/// Draws the cloud (or only the words' area) centred in exactly size: fitted inside when exact,
+	/// else filling it. The background is the given colour or the design's; the backdrop setting makes
 	/// it transparent (None), opaque (Default), lighter (Light) or darker (Shadow). contrast turns
 	/// words that are too close to the background black or white.
 	/// </summary>
@@ -347,8 +347,8 @@ public sealed partial class CloudWorkspace
 	{
 		grid.UpdateBounds();
 		VisualKit.DoubleRect area = wordsOnly ? grid.Bounds : new VisualKit.DoubleRect(0, 0, W, H);
-		double s = Math.Min(size.GetFirst() / area.Width, size.GetSecond() / area.Height);
-		int w = exact ? size.GetFirst() : Math.Max(1, (int)Math.Round(area.Width * s)), h = exact ? size.GetSecond() : Math.Max(1, (int)Math.Round(area.Height * s));
+		double fx = size.GetFirst() / area.Width, fy = size.GetSecond() / area.Height, s = exact ? Math.Min(fx, fy) : Math.Max(fx, fy);
+		int w = size.GetFirst(), h = size.GetSecond();
 		double ox = (w - area.Width * s) / 2 - area.Left * s, oy = (h - area.Height * s) / 2 - area.Top * s;
 		Color bg = (Color)(background ?? GetTint());
 		if (backdrop == AngleSetting.None) bg = Color.FromArgb(0, bg.R, bg.G, bg.B);

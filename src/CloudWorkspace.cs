@@ -89,7 +89,8 @@ public sealed partial class CloudWorkspace : IViewActions
 		host.Children.Add(backdrop);
 		host.Children.Add(canvas);
 		host.RenderTransform = zoom;
-		root.Children.Add(host);
+		// On the page's main canvas, which printing, FitToView and the zoom box work on.
+		(root.FindName("MainCanvas") as Panel ?? root).Children.Add(host);
 		Add("Punctuations", Punctuations.IsEnabled);
 		Add("PunctuationsExcept", Punctuations.ExceptText);
 		Add("Numbers", Numbers);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using System.Windows.Threading;
 
 #region Styles
 
@@ -103,11 +104,28 @@ public sealed class ResourceLoader
     }
 
     /// <summary>
-    /// Draws the stack of images in the canvas at the given opacity.
+    /// Shows the stack's images in turn, one at a time, each fading in: progress (0 to 1) is how far
+    /// through the round the stack starts, so stacks given different values turn out of step. The
+    /// stack itself stays fully visible.
     /// </summary>
-    public void ApplyOpacity(Canvas stack, double opacity)
+    public void ApplyOpacity(Canvas stack, double progress)
     {
-        stack.Opacity = opacity;
+        ImageAnimationState state = new ImageAnimationState();
+        state.FrameCount = stack.Children.Count;
+        state.Frames = new Image[state.FrameCount];
+        for (int i = 0; i < state.FrameCount; i++)
+        {
+            state.Frames[i] = (Image)stack.Children[i];
+        }
+        state.Progress = progress;
+        state.FadeAnimation = new DoubleAnimation { From = 0, To = 1, Duration = new Duration(TimeSpan.FromSeconds(0.5)) };
+        Storyboard.SetTargetProperty(state.FadeAnimation, new PropertyPath(UIElement.OpacityProperty));
+        state.Story = new Storyboard();
+        state.Story.Children.Add(state.FadeAnimation);
+        DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(2) };
+        timer.Tick += state.ShowNext;
+        state.ShowNext(timer, EventArgs.Empty);
+        timer.Start();
     }
 
     #region Animation
@@ -126,6 +144,23 @@ public sealed class ResourceLoader
 
         public ImageAnimationState()
         {
+        }
+
+        /// <summary>
+        /// Fades in the frame that Progress points at, hides the others, and moves Progress on to
+        /// the next frame.
+        /// </summary>
+        public void ShowNext(object sender, EventArgs e)
+        {
+            FrameIndex = (int)Math.Round(Progress * FrameCount) % FrameCount;
+            for (int i = 0; i < FrameCount; i++)
+            {
+                Frames[i].Opacity = 0;
+            }
+            Story.Stop();
+            Storyboard.SetTarget(FadeAnimation, Frames[FrameIndex]);
+            Story.Begin();
+            Progress = (FrameIndex + 1) / (double)FrameCount;
         }
     }
 

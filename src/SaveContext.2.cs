@@ -2,17 +2,43 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
+using System.Text;
 
 public sealed partial class SaveContext
 {
     /// <summary>
-    /// Writes a PDF file of one blank page, size.GetFirst() x size.GetSecond() points (612 x 792 is
-    /// US Letter): the catalog, page tree and page objects, then the cross-reference table and the
+    /// Writes a PDF file of one page, size.GetFirst() x size.GetSecond() points (612 x 792 is US
+    /// Letter), covered by the current cloud drawn at that size in pixels: the catalog, page tree
+    /// and page objects, the image and the page's content, then the cross-reference table and the
     /// trailer. Lines end in "\n", not in the writer's NewLine.
     /// </summary>
     public void ow(StreamWriter writer, Pair2<int, int> size)
     {
-        SaveNode catalog = new SaveNode(1), pages = new SaveNode(2), page = new SaveNode(3);
+        SaveNode catalog = new SaveNode(1), pages = new SaveNode(2), page = new SaveNode(3), image = new SaveNode(4), content = new SaveNode(5);
+        int[] pixels = CloudWorkspace.AppState.RenderPixels(size.GetFirst(), size.GetSecond(), true).Items;
+        byte[] rgb = new byte[pixels.Length * 3];
+        for (int i = 0; i < pixels.Length; i++)
+        {
+            rgb[i * 3] = (byte)(pixels[i] >> 16);
+            rgb[i * 3 + 1] = (byte)(pixels[i] >> 8);
+            rgb[i * 3 + 2] = (byte)pixels[i];
+        }
+        MemoryStream packed = new MemoryStream();
+        using (ZLibStream zlib = new ZLibStream(packed, CompressionLevel.Optimal))
+            zlib.Write(rgb, 0, rgb.Length);
+        image.Payload = packed.ToArray();
+        image.IsCompressed = true;
+        image.Properties.Set("Type", "/XObject");
+        image.Properties.Set("Subtype", "/Image");
+        image.Properties.Set("Width", size.GetFirst());
+        image.Properties.Set("Height", size.GetSecond());
+        image.Properties.Set("ColorSpace", "/DeviceRGB");
+        image.Properties.Set("BitsPerComponent", 8);
+        content.Payload = Encoding.ASCII.GetBytes("q " + size.GetFirst() + " 0 0 " + size.GetSecond() + " 0 0 cm /Im0 Do Q");
+        PropertyBag resources = new PropertyBag(), images = new PropertyBag();
+        images.Set("Im0", image);
+        resources.Set("XObject", images);
         catalog.Properties.Set("Type", "/Catalog");
         catalog.Properties.Set("Pages", pages);
         pages.Properties.Set("Type", "/Pages");
@@ -21,8 +47,9 @@ public sealed partial class SaveContext
         page.Properties.Set("Type", "/Page");
         page.Properties.Set("Parent", pages);
         page.Properties.Set("MediaBox", "[0 0 " + size.GetFirst() + " " + size.GetSecond() + "]");
-        page.Properties.Set("Resources", new PropertyBag());
-        SaveNode[] nodes = { catalog, pages, page };
+        page.Properties.Set("Resources", resources);
+        page.Properties.Set("Contents", content);
+        SaveNode[] nodes = { catalog, pages, page, image, content };
         writer.Flush();
         long start = writer.BaseStream.Position;
         writer.Write("%PDF-1.4\n");

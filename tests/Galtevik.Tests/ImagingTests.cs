@@ -57,6 +57,19 @@ public class ImagingTests
         Assert.Equal(0, pixels[1 * 10 + 1]);
         Assert.Equal(36, System.Array.FindAll(pixels, p => p != 0).Length);
     }
+
+    // The copy panel's stacks (Galtevik_View.xaml.cs:432-461) hold one thumbnail turned four ways.
+    [Fact]
+    public void ThumbnailStackStaysVisibleAndShowsOneTurnAtATimeFromTheProgressGiven()
+    {
+        var stack = new System.Windows.Controls.Canvas();
+        for (int i = 0; i < 4; i++) stack.Children.Add(new System.Windows.Controls.Image());
+        new ResourceLoader().ApplyOpacity(stack, 0.5);
+        Assert.Equal(1, stack.Opacity);
+        Assert.Equal(new double[] { 0, 0, 1, 0 }, System.Linq.Enumerable.Select(stack.Children, c => c.Opacity));
+        System.Windows.Deployment.Current.Dispatcher.Run();
+        Assert.Equal(new double[] { 0, 0, 0, 1 }, System.Linq.Enumerable.Select(stack.Children, c => c.Opacity));
+    }
 }
 
 public class ParsingTests

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -99,5 +100,58 @@ public class WorkspaceJobsTests : IDisposable
         Assert.False(grid.InShape(0, d.GetPixelHeight() - 1));
         Assert.Equal(7, d.GetTiles().Count(a => a.Location.HasValue));
         Assert.True(Cells(d).All(c => grid.InShape(c.X, c.Y)));
+    }
+
+    // The page hands the document its LayoutRoot (CloudEditorPage.2.cs:479); printing and the zoom
+    // box work on MainCanvas.
+    [Fact]
+    public void CloudStandsOnThePagesMainCanvas()
+    {
+        Cloud();
+        var page = (Galtevik.MainPage)Application.Current.RootVisual;
+        var d = new CloudWorkspace((Grid)page.FindName("LayoutRoot"), new CloudSize("1:1", 700, 700), 1);
+        Assert.Same(page.FindName("MainCanvas"), d.GetItemCollection().Parent);
+    }
+
+    [Fact]
+    public void PdfPageDrawsTheCloudsImageAtThePageSize()
+    {
+        var d = Cloud();
+        var pdf = new MemoryStream();
+        new SaveContext().ow(new StreamWriter(pdf), new Pair2<int, int>(612, 792));
+        byte[] bytes = pdf.ToArray();
+        string text = Encoding.Latin1.GetString(bytes);
+        Assert.Contains("612 0 0 792 0 0 cm /Im0 Do", text);
+        int start = text.IndexOf("stream\n") + 7;
+        var rgb = new MemoryStream();
+        new ZLibStream(new MemoryStream(bytes, start, bytes.Length - start), CompressionMode.Decompress).CopyTo(rgb);
+        Assert.Equal(d.RenderPixels(612, 792, true).Items.SelectMany(p => new[] { (byte)(p >> 16), (byte)(p >> 8), (byte)p }), rgb.ToArray());
+    }
+
+    // What PageView.Serialize (whose view needs the page) wrote for the one-word cloud "cloud" in
+    // the theme "Saved", background #102030 and words #FF8000, which the store does not hold.
+    const string SavedCloud = "VFYAAfxfyCuRAnHjW8lBwTy1Obk0uT3KVeN3AZUpxV37ljDRcRrBaxvBcSncjUH6vnIt8rV7RwnVqXZJFubBmnZYMBL84cGwkYJxY1tJQUE6OTIuNTpCT11qeIGUsvMVM1ZkTnWawvAUQniq3A1Df7zuMXK2AECK1CZ0yBZuxhZ10jKY9FrALpgIcN5VykLANLIwtjjAQcxW3nECljDAWvSWNNiKL9ZyKsGEJtGKQfu7cTHxuX1HCtGicUMb6cGZeVU3IzMhvaqVg3dhVVFGQTYuMTI2QEBKVWZ0hC0yNTtHSVVidYebpsHa9hgwUnygw+oRQnGj2wlBgbr6M4nzO3nTE1+08lBmwRp22DCS/F/IK5ECceNbyUHBOrY3rjW6QtBU4nUKlzC9WvWTN9F1IcZxFr5xItaQQPq8dzT316qGPgiecUIW8MCadFY0GArvwamWgXNhUUpBOzsxMTE5PUdfaneGiZSpwNb1EjJYdJrI7xxDbaLVC0d5tfk2dLcPVp/qN4bXKmbBGnbYMJI=";
+
+    [Fact]
+    public void SavedCloudKeepsAThemeThatIsNotInTheStoreAndDataThatIsNoSavedCloudIsRefused()
+    {
+        var d = Cloud();
+        Assert.True(Run(done => d.LoadTheme(Convert.FromBase64String(SavedCloud), null, done)));
+        Assert.Equal("Saved", d.GetPalette().name);
+        Assert.Equal("#FF102030", d.GetTint().ToHex8());
+        Assert.Equal("FFFF8000", d.GetPalette().colors[0].ToCode());
+        Assert.False(Run(done => d.LoadTheme(new byte[40], null, done)));
+        Assert.Equal(new[] { "cloud" }, d.GetTiles().Where(a => a.Location.HasValue).Select(a => a.Text));
+        Assert.Equal("Saved", d.GetPalette().name);
+    }
+
+    // The preview card copies 60 x 60 pixels (CloudEditorPage.4.cs:888-889) from a wide cloud.
+    [Fact]
+    public void PreviewCardLayoutHasTheSizeItAsksFor()
+    {
+        var d = Cloud();
+        d.GetScaleMode(new Triple<int, int, int>(800, 500, 96));
+        var card = d.CreateLayout(new Pair2<int, int>(60, 60), false, AngleSetting.None, d.GetTint(), false, false).GetFirst();
+        Assert.Equal((60, 60, 3600), (card.Offset, card.Count, card.Items.Length));
     }
 }
