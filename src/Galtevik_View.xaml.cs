@@ -432,8 +432,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // The four rotations are stacked in the order 0, 270, 90, 180 inside a 200x200 clipped
             // canvas. The clip keeps a wide rotated image from spilling past the button.
             var ddd = GetCanvas(new Image[] { Back_0, Back_270, Back_90, Back_180 });
-            // The own-background stack is drawn at half opacity, while the white stack below uses
-            // 0.
+            // The own-background stack starts its round of turns half-way, while the white stack
+            // below starts at 0.
             pFactory.ApplyOpacity(ddd, 0.5);
             Canvas c = new Canvas();
             c.Width = 200;
