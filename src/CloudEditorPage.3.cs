@@ -191,7 +191,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // The argument must be exactly "width,height" with two integers, for example
             // "800,600". Any other form, or a document that is not ready, falls through to the
             // failure reply.
-            if (document.IsReady() && argument != null)
+            if (document.Validate() && argument != null)
             {
                 string[] parts = argument.Split(',');
                 int width, height;

@@ -707,8 +707,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void FinishLoading()
         {
-            Page.document.GetPage().Opacity = 1.0;
-            Page.document.GetPage().Opacity = 1.0;
+            Page.document.GetBackdropElement().Opacity = 1.0;
+            Page.document.GetBackdropElement().Opacity = 1.0;
             Page.RenderPreview();
             Page.FitToView();
             CloudEditorPage.Instance.Reset();

@@ -18,7 +18,7 @@ public sealed class PageView
     private IViewActions host;
     public ColorPalette Layout;
     public VisualKit.ArgbColor Tint;
-    public double Opacity;
+    public byte Opacity;
     public int Dpi;
     public SvgPath Margins;
     public bool Selected;
