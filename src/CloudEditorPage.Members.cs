@@ -253,8 +253,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
     #region Options
     /// <summary>
     /// The layout options, checked and committed as GetPrimaryFlags does the text options: the word
-    /// count asks for new words, the layout settings for a new layout, the colour settings and the
-    /// theme preference for a new theme, the font preference for a new font.
+    /// count asks for new words, the layout settings for a new layout, the theme preference for a new
+    /// theme, the font preference for a new font. The colour settings ask for nothing more: every
+    /// layout picks the colours anew.
     /// </summary>
     private List<FilterFlag> GetSecondaryFlags()
     {
@@ -267,7 +268,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             flags.Add(FilterFlag.Layout);
         }
-        if (CommitChange(document.GetColorVariation()) | CommitChange(document.GetBackgroundOpacity()) | CommitChange(document.GetUseSourceColor()) | CommitChange(document.GetUseCustomBackground()) | CommitChange(document.ThemePreference))
+        document.GetColorVariation().Commit();
+        document.GetBackgroundOpacity().Commit();
+        document.GetUseSourceColor().Commit();
+        document.GetUseCustomBackground().Commit();
+        if (CommitChange(document.ThemePreference))
         {
             flags.Add(FilterFlag.Theme);
         }
@@ -289,15 +294,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
     }
 
     /// <summary>
-    /// Switches every on/off option of the options menu to the same state; Apply then asks for the
-    /// new cloud.
+    /// Puts every option of the options menu back: to its initial value when enabled, else to its
+    /// value at the last Accept, which drops the edits since then. Apply then asks for the new cloud.
     /// </summary>
     private void SetOptionsState(bool enabled)
     {
-        foreach (ObservableValue<bool> option in new ObservableValue<bool>[] { document.Punctuations.IsEnabled, document.Numbers, document.RemoveCommonWords, document.CombineRelatedWords, document.CombineIdenticalWords, document.NormalizeFrequency.IsEnabled, document.ApplyNonLatinHeuristics, document.GetHardBoundary(), document.GetUseSourceColor(), document.GetUseCustomBackground(), document.IsShapeStored() })
-        {
-            option.SetValue(enabled);
-        }
+        document.ResetFlag(enabled);
     }
     #endregion
 

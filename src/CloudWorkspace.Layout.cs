@@ -290,12 +290,13 @@ public sealed partial class CloudWorkspace
 	/// <summary>
 	/// Places the words that have no place, the largest first; then, when replication is allowed,
 	/// up to GetDejavu() rounds of smaller copies go into the gaps that are left. Copies from an
-	/// earlier layout are dropped first.
+	/// earlier layout are dropped first, and each word starts from its own size.
 	/// </summary>
 	private void Arrange()
 	{
 		Array.Resize(ref tiles, tiles.Length - copies);
 		copies = 0;
+		for (int i = 0; i < tiles.Length; i++) tiles[i].FontSize = sizes[i];
 		grid.Arrange();
 		if (!allowReplication.GetValue()) return;
 		List<Animator> all = new List<Animator>(tiles);

@@ -9,7 +9,7 @@ using System.Windows.Media;
 /// <summary>
 /// The document: the words (Animator tiles) on their canvas, the shape, theme, fonts and angle, the
 /// options that the page binds, and the layout that places the words in the shape. IsReady() is
-/// its busy flag: true while a layout runs or while actions are switched off (SetEnabled(false)).
+/// its busy flag, true while a layout runs; the on/off switch (SetEnabled) has its own reader.
 /// </summary>
 public sealed partial class CloudWorkspace : IViewActions
 {
@@ -73,6 +73,8 @@ public sealed partial class CloudWorkspace : IViewActions
 	private ViewMode viewMode = ViewMode.Normal;
 	private bool busy, enabled = true, alternate, shapeShown, invert;
 	private int copies;
+	/// <summary>The words' own sizes, as SetLayout got them; Place may shrink a word to fit it.</summary>
+	private int[] sizes;
 	private Action<string> statusShown, errorShown, logged, progressShown;
 	private Action<bool, bool> flagsChanged;
 	private Action redrawn;
@@ -114,17 +116,17 @@ public sealed partial class CloudWorkspace : IViewActions
 		Add("AllowReplication", allowReplication);
 		Add("ThemePreference", ThemePreference);
 		Add("FontPreference", FontPreference);
-		settings["CustomBackgroundColor"] = new Setting { Get = () => Hex(backgroundColor), Set = s => backgroundColor.SetValue(ParseColor(s)), Reset = backgroundColor.Reset, Commit = backgroundColor.Commit };
+		settings["CustomBackgroundColor"] = new Setting { Get = () => Hex(backgroundColor), Set = s => backgroundColor.SetValue(ParseColor(s)), Reset = backgroundColor.Reset, Commit = backgroundColor.Commit, Revert = () => backgroundColor.SetValue(backgroundColor.CommittedValue()) };
 		backgroundColor.AddValueChanged(ApplyBackground);
 		useCustomBackground.AddValueChanged(ApplyBackground);
 		backgroundOpacity.AddValueChanged(ApplyBackground);
 		Resize();
 	}
 
-	/// <summary>True while a layout runs or while actions are switched off; callers refuse work then.</summary>
+	/// <summary>True while a layout runs; callers refuse work then.</summary>
 	public bool IsReady()
 	{
-		return busy || !enabled;
+		return busy;
 	}
 
 	/// <summary>The image-shape handlers check only the on/off switch, not the busy flag.</summary>
@@ -149,7 +151,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	{
 		public Func<string> Get;
 		public Action<string> Set;
-		public Action Reset, Commit;
+		public Action Reset, Commit, Revert;
 	}
 
 	/// <summary>Reads and writes the choices of a switch or an enum by their names.</summary>
@@ -237,7 +239,7 @@ public sealed partial class CloudWorkspace : IViewActions
 
 	private void Add<T>(string name, ObservableValue<T> value, Func<string, T> parse) where T : IComparable
 	{
-		settings[name] = new Setting { Get = () => Convert.ToString(value.GetValue(), CultureInfo.InvariantCulture), Set = s => value.SetValue(parse(s)), Reset = value.Reset, Commit = value.Commit };
+		settings[name] = new Setting { Get = () => Convert.ToString(value.GetValue(), CultureInfo.InvariantCulture), Set = s => value.SetValue(parse(s)), Reset = value.Reset, Commit = value.Commit, Revert = () => value.SetValue(value.CommittedValue()) };
 	}
 
 	private void Add<T>(string name, ObservableChoice<T> choice) where T : IComparable
@@ -314,11 +316,12 @@ public sealed partial class CloudWorkspace : IViewActions
 		ApplySettings(values, done);
 	}
 
-	/// <summary>With reset set, every option goes back to its initial value.</summary>
+	/// <summary>With reset set, every option goes back to its initial value, else to its last committed one.</summary>
 	public void ResetFlag(bool reset)
 	{
-		if (reset)
-			foreach (Setting s in settings.Values) s.Reset();
+		foreach (Setting s in settings.Values)
+			if (reset) s.Reset();
+			else s.Revert();
 	}
 
 	/// <summary>Whether a cloud counts as made; false lets the start load the default one.</summary>
@@ -560,6 +563,7 @@ public sealed partial class CloudWorkspace : IViewActions
 		ClearTiles();
 		this.tiles = tiles;
 		copies = 0;
+		sizes = Array.ConvertAll(tiles, a => a.FontSize);
 		foreach (Animator a in tiles) a.Host = this;
 	}
 
@@ -594,11 +598,12 @@ public sealed partial class CloudWorkspace : IViewActions
 		if (redrawn != null) redrawn();
 	}
 
-	/// <summary>A selector for each word of the cloud, for the skip list.</summary>
+	/// <summary>A selector for each word of the cloud, once however many copies it has, for the skip list.</summary>
 	public List<SkipWordSelector> GetSkipWords()
 	{
 		SkipWordSelector.SkipWordSelectors = new List<SkipWordSelector>();
-		foreach (Animator a in GetTilesFiltered(tiles, true)) new SkipWordSelector(a.Text);
+		foreach (Animator a in GetTilesFiltered(tiles, true))
+			if (!SkipWordSelector.SkipWordSelectors.Exists(s => s.Key == a.Text)) new SkipWordSelector(a.Text);
 		return SkipWordSelector.SkipWordSelectors;
 	}
 	#endregion

@@ -100,4 +100,28 @@ public class WorkspaceJobsTests : IDisposable
         Assert.Equal(7, d.GetTiles().Count(a => a.Location.HasValue));
         Assert.True(Cells(d).All(c => grid.InShape(c.X, c.Y)));
     }
+
+    // A word that finds no place shrinks; the next layout starts from its own size again.
+    [Fact]
+    public void EachLayoutStartsFromTheWordsOwnSizes()
+    {
+        var d = Cloud();
+        var square = d.GetCurrentShape();
+        var sizes = d.GetTiles().Select(a => a.FontSize).ToArray();
+        var small = SvgPath.Create("V", null, SvgPath.ShapeKind.Path, 1, "M0 0L100 0L50 100Z", null, true);
+        Assert.True(Run(done => d.Generate(new CloudWorkspace.GenerationRequest { Shape = small, AspectRatio = new CloudSize("1:1", 150, 150) }, done, FilterFlag.Shape)));
+        Assert.True(d.GetTiles().Select(a => a.FontSize).Sum() < sizes.Sum());
+        Assert.True(Run(done => d.Generate(new CloudWorkspace.GenerationRequest { Shape = square, AspectRatio = new CloudSize("1:1", 700, 700) }, done, FilterFlag.Shape)));
+        Assert.Equal(sizes, d.GetTiles().Select(a => a.FontSize));
+    }
+
+    [Fact]
+    public void SkipListHoldsEachWordOnceWhenCopiesFillTheShape()
+    {
+        var d = Cloud();
+        d.IsShapeStored().SetValue(true);
+        Assert.True(Run(done => d.Generate((CloudWorkspace.GenerationRequest)null, done, FilterFlag.Layout)));
+        Assert.True(d.GetTiles().Length > 7);
+        Assert.Equal(new[] { "cloud", "font", "page", "shape", "test", "vector", "words" }, d.GetSkipWords().Select(s => s.Key).OrderBy(t => t));
+    }
 }

@@ -41,4 +41,37 @@ public class WorkspaceOptionsTests
         Assert.False(document.Emphasis.IsModified());
         Assert.Throws<System.FormatException>(() => document.ApplySettings(new System.Collections.Generic.Dictionary<string, object> { { "Emphasis", "lots" } }, null));
     }
+
+    // The options menu's Reset (SetOptionsState(false)) and EnableOptions (SetOptionsState(true)).
+    [Fact]
+    public void ResetPutsEveryOptionBackToItsCommittedValueAndEnableToItsInitialOne()
+    {
+        CloudWorkspace document = NewDocument();
+        document.Emphasis.SetValue(120);
+        document.Numbers.SetValue(true);
+        document.Emphasis.Commit();
+        document.Numbers.Commit();
+        document.Emphasis.SetValue(150);
+        document.TitleText.SetValue("fern");
+        document.ResetFlag(false);
+        Assert.Equal(120, document.Emphasis.GetValue());
+        Assert.True(document.Numbers.GetValue());
+        Assert.Equal(string.Empty, document.TitleText.GetValue());
+        document.ResetFlag(true);
+        Assert.Equal(100, document.Emphasis.GetValue());
+        Assert.False(document.Numbers.GetValue());
+    }
+
+    // Script command A37 switches the document off; the busy flag, which drops script commands,
+    // stays clear so that the "on" word still gets through.
+    [Fact]
+    public void SwitchedOffDocumentIsNotBusy()
+    {
+        CloudWorkspace document = NewDocument();
+        document.SetEnabled(false);
+        Assert.True(CloudWorkspace.IsForceActionsStoped());
+        Assert.False(document.IsReady());
+        document.SetEnabled(true);
+        Assert.False(CloudWorkspace.IsForceActionsStoped());
+    }
 }
