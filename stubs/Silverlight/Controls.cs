@@ -208,11 +208,13 @@ namespace System.Windows.Controls {
 
 		public event TextChangedEventHandler TextChanged;
 
+		/// <summary>As in Silverlight, only a real change raises TextChanged, later, from the dispatcher's queue.</summary>
 		public string Text {
 			get { return text; }
 			set {
+				if (text == (value ?? string.Empty)) return;
 				text = value ?? string.Empty;
-				if (TextChanged != null) TextChanged(this, new TextChangedEventArgs());
+				Dispatcher.BeginInvoke(() => { if (TextChanged != null) TextChanged(this, new TextChangedEventArgs()); });
 			}
 		}
 

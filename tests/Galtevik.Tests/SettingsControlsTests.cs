@@ -25,10 +25,24 @@ public class SettingsControlsTests
         var setting = new ObservableValue<string>("a");
         var box = new BoundTextBox(setting, 100).GetTextBox();
         Assert.Equal("a", box.Text);
-        // Typing sets the value, whose change writes the committed text back into the box.
+        // Typing sets the value, once the queued TextChanged runs, whose change writes the
+        // committed text back into the box.
         box.Text = "b";
+        System.Windows.Deployment.Current.Dispatcher.Run();
         Assert.Equal("a", box.Text);
         Assert.Equal("a", setting.GetValue());
+    }
+
+    // As script command A7 sets and commits FrequencyModifier while the page's box is bound to it.
+    [Fact]
+    public void SettingSetWhileItsBoxIsBoundKeepsItsValue()
+    {
+        var setting = new ObservableValue<string>(string.Empty);
+        new BoundTextBox(setting, 100).GetTextBox();
+        setting.SetValue("fern:7");
+        setting.Commit();
+        System.Windows.Deployment.Current.Dispatcher.Run();
+        Assert.Equal("fern:7", setting.GetValue());
     }
 
     [Fact]
