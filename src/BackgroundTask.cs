@@ -8,7 +8,6 @@ using System.Windows.Controls;
 /// given) is filled and the finish callback learns whether the work ran without an error.
 /// </summary>
 public sealed class BackgroundTask {
-    public readonly string Name;
     /// <summary>
     /// The progress bar that shows this task.
     /// </summary>
@@ -17,7 +16,6 @@ public sealed class BackgroundTask {
     private readonly BackgroundWorker worker = new BackgroundWorker();
 
     public BackgroundTask(string name, Action<BackgroundTask, DoWorkEventArgs> work, Action<BackgroundTask, bool> finished, bool start) {
-        Name = name;
         worker.DoWork += (sender, e) => work(this, e);
         worker.RunWorkerCompleted += (sender, e) => Deployment.Current.Dispatcher.BeginInvoke(() => {
             if (brs != null) brs.Value = brs.Maximum;

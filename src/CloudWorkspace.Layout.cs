@@ -373,7 +373,7 @@ public sealed partial class CloudWorkspace
 				if (contrast && Math.Abs(Luma(c) - Luma(bg)) < 64) c = Luma(bg) < 128 ? Colors.White : Colors.Black;
 				DrawWord(pixels, w, h, a, s, ox, oy, c);
 			}
-		return new LayoutResult<ArraySlice, VisualKit.TransformBuilder, Pair2<int, int>, VisualKit.DoubleRect>(new ArraySlice(pixels, w, h), new VisualKit.TransformBuilder().Scale((float)s, (float)s).Translate((float)ox, (float)oy), new Pair2<int, int>(w, h), area);
+		return new LayoutResult<ArraySlice, VisualKit.TransformBuilder, Pair2<int, int>, VisualKit.DoubleRect>(new ArraySlice(pixels, w, h));
 	}
 
 	private static byte Mix(byte channel, AngleSetting? backdrop)

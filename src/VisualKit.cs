@@ -59,11 +59,6 @@ public static partial class VisualKit
 			return Alpha << 24 | Red << 16 | Green << 8 | Blue;
 		}
 
-		public void SetValue(ArgbColor color)
-		{
-			this = color;
-		}
-
 		/// <summary>"#RRGGBB", opaque orange gives "#FF8000".</summary>
 		public string ToHex6()
 		{
@@ -84,16 +79,6 @@ public static partial class VisualKit
 		public static bool operator !=(ArgbColor a, ArgbColor b)
 		{
 			return !(a == b);
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is ArgbColor && (ArgbColor)obj == this;
-		}
-
-		public override int GetHashCode()
-		{
-			return ToArgbInt();
 		}
 
 		public static explicit operator Color(ArgbColor c)
@@ -171,11 +156,6 @@ public static partial class VisualKit
 		public double GetTop() { return Top; }
 		public double GetRight() { return Left + Width; }
 		public double GetBottom() { return Top + Height; }
-
-		public static explicit operator Rect(DoubleRect r)
-		{
-			return new Rect(r.Left, r.Top, r.Width, r.Height);
-		}
 
 		public static explicit operator DoubleRect(Rect r)
 		{

@@ -18,7 +18,7 @@ namespace System.Windows.Media.Animation {
 	public interface IEasingFunction {
 	}
 
-	public enum EasingMode { EaseOut, EaseIn, EaseInOut }
+	public enum EasingMode { EaseOut, EaseIn }
 
 	public abstract class EasingFunctionBase : DependencyObject, IEasingFunction {
 		public EasingMode EasingMode { get; set; }

@@ -3,7 +3,7 @@
 using System;
 
 namespace System.Windows.Automation {
-	public enum ToggleState { Off, On, Indeterminate }
+	public enum ToggleState { }
 }
 
 namespace System.Windows.Automation.Peers {
@@ -13,6 +13,5 @@ namespace System.Windows.Automation.Peers {
 
 namespace System.Windows.Automation.Provider {
 	public interface IInvokeProvider {
-		void Invoke();
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for Silverlight's System.Windows.Browser: the browser page that hosts the plug-in.
 // The host stand-in (stubs/Host) sets the page address (HtmlPage.Document.DocumentUri, whose query
-// gives QueryString) and the script side (HtmlPage.Window.EvalHandler, ScriptObject functions);
-// Navigate records the address (HtmlPage.Window.NavigatedUri) and opens nothing.
+// gives QueryString) and the script side (ScriptObject functions); Navigate opens nothing and Eval
+// runs no script.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -40,14 +40,10 @@ namespace System.Windows.Browser {
 	}
 
 	public sealed class HtmlWindow {
-		public Uri NavigatedUri { get; private set; }
-		public string NavigatedTarget { get; private set; }
-		public Func<string, object> EvalHandler { get; set; }
+		public void Navigate(Uri navigateToUri, string target) { }
 
-		public void Navigate(Uri navigateToUri, string target) { NavigatedUri = navigateToUri; NavigatedTarget = target; }
-
-		/// <summary>Hands the script to the host's EvalHandler; null when the host gave none.</summary>
-		public object Eval(string code) { return EvalHandler == null ? null : EvalHandler(code); }
+		/// <summary>There is no script engine: the answer is null.</summary>
+		public object Eval(string code) { return null; }
 	}
 
 	/// <summary>A script function: InvokeSelf calls the delegate the host stand-in gave it.</summary>

@@ -8,14 +8,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Browser;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media;
 
 namespace System.Windows.Controls {
 	public enum Orientation { Vertical, Horizontal }
-	public enum SelectionMode { Single, Multiple, Extended }
+	public enum SelectionMode { Single, Multiple }
 
 	public sealed class UIElementCollection : PresentationFrameworkCollection<UIElement> {
 		internal UIElementCollection() { }
@@ -111,7 +110,6 @@ namespace System.Windows.Controls {
 	public class Control : FrameworkElement {
 		private static Control focused;
 		public Brush Background { get; set; }
-		public Brush BorderBrush { get; set; }
 		public Thickness BorderThickness { get; set; }
 		public FontFamily FontFamily { get; set; }
 		public double FontSize { get; set; } = 11;
@@ -160,15 +158,9 @@ namespace System.Windows.Controls {
 	public class CheckBox : Primitives.ToggleButton {
 	}
 
-	/// <summary>A click navigates the page to NavigateUri (recorded by HtmlPage.Window).</summary>
 	public class HyperlinkButton : Primitives.ButtonBase {
 		public Uri NavigateUri { get; set; }
 		public string TargetName { get; set; }
-
-		public override void OnClick() {
-			base.OnClick();
-			if (NavigateUri != null) HtmlPage.Window.Navigate(NavigateUri, TargetName);
-		}
 	}
 
 	public class ItemsControl : Control {
@@ -278,11 +270,6 @@ namespace System.Windows.Controls.Primitives {
 
 	public class ToggleButton : ButtonBase {
 		public bool? IsChecked { get; set; } = false;
-
-		public override void OnClick() {
-			IsChecked = IsChecked != true;
-			base.OnClick();
-		}
 	}
 
 	public abstract class Selector : ItemsControl {

@@ -8,10 +8,9 @@ namespace System.Windows.Media.Imaging {
 		public int PixelHeight { get; internal set; }
 	}
 
-	/// <summary>Keeps its address; nothing is downloaded, so the size stays 0.</summary>
+	/// <summary>Nothing is downloaded, so the size stays 0.</summary>
 	public sealed class BitmapImage : BitmapSource {
-		public BitmapImage(Uri uriSource) { UriSource = uriSource; }
-		public Uri UriSource { get; set; }
+		public BitmapImage(Uri uriSource) { }
 	}
 
 	public sealed class WriteableBitmap : BitmapSource {

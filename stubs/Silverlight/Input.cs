@@ -8,7 +8,6 @@ namespace System.Windows.Input {
 	public enum Key { None = 0, Enter = 3, Shift = 4, Escape = 8, F = 35, O = 44, S = 48, T = 49 }
 
 	public class KeyEventArgs : RoutedEventArgs {
-		public KeyEventArgs(Key key) { Key = key; }
 		public Key Key { get; private set; }
 	}
 

@@ -20,10 +20,6 @@ namespace System.Windows.Media {
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
 		public override bool Equals(object o) { return o is Color c && c == this; }
 		public override int GetHashCode() { return (A << 24) | (R << 16) | (G << 8) | B; }
-
-		public override string ToString() {
-			return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
-		}
 	}
 
 	public sealed class Colors {
@@ -46,7 +42,6 @@ namespace System.Windows.Media {
 	}
 
 	public sealed class SolidColorBrush : Brush {
-		public SolidColorBrush() { }
 		public SolidColorBrush(Color color) { Color = color; }
 		public Color Color { get; set; }
 	}

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 namespace System.Windows.Messaging {
-	public enum ReceiverNameScope { Domain, Global }
+	public enum ReceiverNameScope { Global }
 
 	public sealed class MessageReceivedEventArgs : EventArgs {
 		internal MessageReceivedEventArgs(string message) { Message = message; }

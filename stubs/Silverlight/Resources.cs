@@ -6,10 +6,8 @@ namespace System.Windows.Resources {
 	public class StreamResourceInfo {
 		public StreamResourceInfo(Stream stream, string contentType) {
 			Stream = stream;
-			ContentType = contentType;
 		}
 
 		public Stream Stream { get; private set; }
-		public string ContentType { get; private set; }
 	}
 }

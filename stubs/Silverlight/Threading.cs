@@ -20,20 +20,13 @@ namespace System.Windows.Threading {
 			return new DispatcherOperation();
 		}
 
-		public DispatcherOperation BeginInvoke(Delegate d, params object[] args) {
-			return BeginInvoke(() => d.DynamicInvoke(args));
-		}
-
 		public bool CheckAccess() {
 			return true;
 		}
 
 		/// <summary>Gives each started timer one tick, then runs the queue until it is empty.</summary>
 		public void Run() {
-			foreach (DispatcherTimer timer in Timers.ToArray()) {
-				DispatcherTimer t = timer;
-				BeginInvoke(() => { if (t.IsEnabled) t.OnTick(); });
-			}
+			foreach (DispatcherTimer timer in Timers.ToArray()) BeginInvoke(timer.OnTick);
 			while (true) {
 				Action next;
 				lock (queue) {
@@ -47,17 +40,10 @@ namespace System.Windows.Threading {
 
 	public class DispatcherTimer {
 		public TimeSpan Interval { get; set; }
-		public bool IsEnabled { get; private set; }
 		public event EventHandler Tick;
 
 		public void Start() {
-			IsEnabled = true;
 			if (!Dispatcher.Current.Timers.Contains(this)) Dispatcher.Current.Timers.Add(this);
-		}
-
-		public void Stop() {
-			IsEnabled = false;
-			Dispatcher.Current.Timers.Remove(this);
 		}
 
 		internal void OnTick() {

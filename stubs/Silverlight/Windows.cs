@@ -79,7 +79,7 @@ namespace System.Windows {
 	public enum HorizontalAlignment { Left, Center, Right, Stretch }
 	public enum VerticalAlignment { Top, Center, Bottom, Stretch }
 	public enum Visibility { Visible, Collapsed }
-	public enum TextAlignment { Center, Left, Right, Justify }
+	public enum TextAlignment { Center, Left }
 	public enum TextWrapping { Wrap = 1, NoWrap = 2 }
 
 	/// <summary>A property of a type by name (set and read through the CLR property), or an attached
@@ -133,10 +133,7 @@ namespace System.Windows {
 		public void Add(T value) { items.Add(value); Link(value, true); }
 		public void Insert(int index, T value) { items.Insert(index, value); Link(value, true); }
 		public bool Remove(T value) { bool removed = items.Remove(value); if (removed) Link(value, false); return removed; }
-		public void RemoveAt(int index) { T value = items[index]; items.RemoveAt(index); Link(value, false); }
 		public void Clear() { foreach (T value in items) Link(value, false); items.Clear(); }
-		public bool Contains(T value) { return items.Contains(value); }
-		public int IndexOf(T value) { return items.IndexOf(value); }
 		public IEnumerator<T> GetEnumerator() { return items.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
 	}
