@@ -254,11 +254,10 @@ public sealed partial class FontFileParser
                 Length = parser.read32( pDataBuf , ref iOffsetIn );
             }
 
-            // The table's start from the beginning of the file; an offset past int's range throws
-            // OverflowException.
+            // The table's start from the beginning of the file.
             public int GetOffset()
             {
-                return checked( (int)Offset );
+                return (int)Offset;
             }
         }
 

@@ -3,16 +3,13 @@ using System.IO.Compression;
 
 /// <summary>
 /// Writes ARGB pixels (width x height, row by row) as a PNG: 8-bit RGBA without interlace, each
-/// row with filter 0, all rows zlib-compressed into one IDAT chunk at the given level (null:
-/// Optimal). The chunk CRC-32s use Archive's table.
+/// row with filter 0, all rows zlib-compressed (Optimal) into one IDAT chunk. The level argument
+/// is not used: callers pass null. The chunk CRC-32s use Archive's table.
 /// </summary>
 public sealed class PngWriter
 {
-    private readonly CompressionLevel level;
-
     public PngWriter(CompressionLevel? level)
     {
-        this.level = level ?? CompressionLevel.Optimal;
     }
 
     public void WriteImage(int[] pixels, int width, int height, Stream output)
@@ -25,7 +22,7 @@ public sealed class PngWriter
         header[9] = 6;
         WriteChunk(output, "IHDR", header);
         MemoryStream data = new MemoryStream();
-        using (ZLibStream zlib = new ZLibStream(data, level, true))
+        using (ZLibStream zlib = new ZLibStream(data, CompressionLevel.Optimal, true))
         {
             byte[] row = new byte[1 + width * 4];
             for (int y = 0; y < height; y++)

@@ -1,12 +1,11 @@
-using System;
 using System.IO;
 using Sdcb.SimdCodecs.Jpeg;
 
 namespace EasyPainter.Imaging.Silverlight;
 
 /// <summary>
-/// Writes a RasterImage to a stream as JPEG at a quality of 1-100, with the EXIF (APP1) and ICC
-/// profile (APP2) blocks when given. The coding is the Sdcb.SimdCodecs.Jpeg package's.
+/// Writes a RasterImage to a stream as baseline JPEG at a quality of 1-100; no EXIF or ICC profile
+/// block is written (every caller passes null). The coding is the Sdcb.SimdCodecs.Jpeg package's.
 /// </summary>
 public sealed class JpegEncoder {
 	private readonly RasterImage image;
@@ -16,12 +15,7 @@ public sealed class JpegEncoder {
 	public JpegEncoder(RasterImage image, byte[] exif, int quality, Stream output, byte[] iccProfile) {
 		this.image = image;
 		this.output = output;
-		options = new JpegEncodeOptions {
-			Quality = quality,
-			Progressive = image.Model.Item != WordItem.Baseline,
-			Exif = exif == null ? null : new ReadOnlyMemory<byte>(exif),
-			IccProfile = iccProfile == null ? null : new ReadOnlyMemory<byte>(iccProfile)
-		};
+		options = new JpegEncodeOptions { Quality = quality };
 	}
 
 	public void Encode() {

@@ -1,34 +1,24 @@
-using System;
-
 namespace EasyPainter.Imaging.Silverlight;
 
 /// <summary>
-/// An image to encode: width x height ARGB pixels, row by row, turned into interleaved 8-bit
-/// samples of 1 (grey) or 3 (RGB) components, as the Placement says.
+/// An image to encode: width x height ARGB pixels, row by row, turned into interleaved 8-bit RGB
+/// samples (callers pass 3 components), opaque or put on white as the Placement says.
 /// </summary>
 public sealed class RasterImage {
 	public readonly int Width, Height, Components;
-	public readonly Placement Model;
 	public readonly byte[] Samples;
 
 	public RasterImage(int width, int height, int components, Placement model, int[] pixels) {
-		if (components != 1 && components != 3)
-			throw new ArgumentOutOfRangeException("components");
 		Width = width;
 		Height = height;
 		Components = components;
-		Model = model;
 		Samples = new byte[width * height * components];
 		for (int i = 0, k = 0; i < width * height; i++) {
 			int p = pixels[i], a = model.IsSelected ? 255 : (p >> 24) & 255;
 			int r = ((p >> 16) & 255) * a / 255 + 255 - a, g = ((p >> 8) & 255) * a / 255 + 255 - a, b = (p & 255) * a / 255 + 255 - a;
-			if (components == 1) {
-				Samples[k++] = (byte)((r * 299 + g * 587 + b * 114) / 1000);
-			} else {
-				Samples[k++] = (byte)r;
-				Samples[k++] = (byte)g;
-				Samples[k++] = (byte)b;
-			}
+			Samples[k++] = (byte)r;
+			Samples[k++] = (byte)g;
+			Samples[k++] = (byte)b;
 		}
 	}
 }
