@@ -46,13 +46,14 @@ public static class Host
         return 0;
     }
 
-    /// <summary>Runs a step and then the dispatcher queue; an exception the program does not
-    /// catch is printed with its stack, as the plug-in reports it, and the host goes on.</summary>
+    /// <summary>Runs a step on the dispatcher queue (the UI thread, as the browser calls the
+    /// plug-in), with what it queues and the background work it starts; an exception the program
+    /// does not catch is printed with its stack, as the plug-in reports it, and the host goes on.</summary>
     static void Run(Action step)
     {
         try
         {
-            step();
+            Deployment.Current.Dispatcher.BeginInvoke(step);
             Deployment.Current.Dispatcher.Run();
         }
         catch (Exception e)

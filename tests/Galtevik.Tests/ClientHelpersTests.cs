@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
 using System.Windows;
 using System.Windows.Browser;
 using Xunit;
@@ -56,5 +57,22 @@ public class ClientHelpersTests
     public void AngleNamesComeFromTheLocalizedLabels(string text, Galtevik.AngleType angle)
     {
         Assert.Equal(angle, ClientHelpers.ParseAngleType(text));
+    }
+
+    // A background task started on the UI thread, as a page handler starts it; the test's thread
+    // runs the queue, so it is the UI thread.
+    [Fact]
+    public void BackgroundWorkHandsItsStepToTheUiThreadAndTheRunEndsWithTheTaskFinished()
+    {
+        Thread worker = null, handed = null, finished = null;
+        Deployment.Current.Dispatcher.BeginInvoke(() => new BackgroundTask("fetch", (task, e) =>
+        {
+            worker = Thread.CurrentThread;
+            ClientHelpers.InvokeOnUiThreadAndWait(() => handed = Thread.CurrentThread);
+        }, (task, ok) => { if (ok) finished = Thread.CurrentThread; }, true));
+        Deployment.Current.Dispatcher.Run();
+        Assert.NotSame(Thread.CurrentThread, worker);
+        Assert.Same(Thread.CurrentThread, handed);
+        Assert.Same(Thread.CurrentThread, finished);
     }
 }
