@@ -11,14 +11,14 @@ public sealed class BackgroundTask {
     /// <summary>
     /// The progress bar that shows this task.
     /// </summary>
-    public ProgressBar brs;
+    public ProgressBar ProgressBar;
 
     private readonly BackgroundWorker worker = new BackgroundWorker();
 
     public BackgroundTask(string name, Action<BackgroundTask, DoWorkEventArgs> work, Action<BackgroundTask, bool> finished, bool start) {
         worker.DoWork += (sender, e) => work(this, e);
         worker.RunWorkerCompleted += (sender, e) => Deployment.Current.Dispatcher.BeginInvoke(() => {
-            if (brs != null) brs.Value = brs.Maximum;
+            if (ProgressBar != null) ProgressBar.Value = ProgressBar.Maximum;
             if (finished != null) finished(this, e.Error == null && !e.Cancelled);
         });
         if (start) worker.RunWorkerAsync();

@@ -491,7 +491,7 @@ public sealed partial class CloudEditorPage
                 // Keys are lower-cased, and normalized when CombineRelatedWords is set, before registering
                 // so spelling variants count as one word.
                 string s1 = s.Key.ToLower();
-                string s2 = (bool)CloudWorkspace.AppState.CombineRelatedWords ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(s1) : s1;
+                string s2 = (bool)CloudWorkspace.AppState.CombineRelatedWords ? SyncGate.WordNormalizer.Stem(s1) : s1;
                 // Only a key registered for the first time counts as new, so accepting the same
                 // skips twice asks for no new cloud.
                 if (UniqueKeyRegistry.GetInstance().TryRegister(s2))

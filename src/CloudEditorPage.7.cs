@@ -311,7 +311,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 		ShowMessage (StringTable.Get (-1126979685), true);
 		BackgroundTask d = new BackgroundTask (StringTable.Get (-1126979662), e.LoadPalette, null, true);
-		d.brs = progressBar;
+		d.ProgressBar = progressBar;
 	}
 
 	void ColourLoversRespinButton_Click (object sender, RoutedEventArgs e)

@@ -126,7 +126,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             context.Loader = Command;
             context.Percent = percent;
             // Blocks the worker until the UI thread has applied this progress value.
-            ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.arc));
+            ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.ShowProgress));
         }
 
         internal sealed partial class ImageLoadContext
@@ -245,7 +245,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             RemoteLoadContext context = new RemoteLoadContext();
             context.Owner = this;
             context.Percent = percent;
-            ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.arf));
+            ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.ShowProgress));
         }
 
         internal sealed partial class RemoteLoadContext
@@ -401,7 +401,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // the view action starts, so the callback can find both.
             Page.templatesByName.Add(id, context.Request);
             Page.document.GetPage().State = context.Request;
-            Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Action(context.avl));
+            Page.document.GetPage().PrepareLicenceSvg(new Action(context.SendRequestKey));
         }
 
         public void UploadStream(bool success)
@@ -561,7 +561,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void Generate()
         {
-            string markup = Context.Page.document.GetPage().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.GetFirst(), Size.GetSecond()));
+            string markup = Context.Page.document.GetPage().ExportSvg(new Pair2<int, int>(Size.GetFirst(), Size.GetSecond()));
             Context.OnDone(true, markup);
         }
     }
@@ -689,7 +689,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             // The parsed groups are handed to the UI thread, and the worker waits until they have
             // been applied.
-            ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.avo));
+            ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.ShowPalettes));
         }
 
         internal sealed partial class XmlParseContext
@@ -733,7 +733,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         public void ApplyTitle()
         {
             Page.strokeText.Text = Title;
-            Page.HandleFilterChanged(Page.importPanel.beu());
+            Page.HandleFilterChanged(Page.importPanel.GetSelectedTab());
         }
     }
 
@@ -783,15 +783,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             if (ExportAsText)
             {
-                writer.Write(Size.Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Pair2<int, int>(Size.Width, Size.Height)));
+                writer.Write(Size.Page.document.GetPage().ExportText(new Pair2<int, int>(Size.Width, Size.Height)));
             }
             else if (ExportAsMarkup)
             {
-                writer.Write(Size.Page.document.GetPage().__naaba637744b6c8098f25dfa1(new Pair2<int, int>(Size.Width, Size.Height)));
+                writer.Write(Size.Page.document.GetPage().ExportSvg(new Pair2<int, int>(Size.Width, Size.Height)));
             }
             else if (ExportAsXml)
             {
-                writer.Write(Size.Page.document.GetPage().__nd07dab0f0ded94aba52f0bbe(new Pair2<int, int>(Size.Width, Size.Height)));
+                writer.Write(Size.Page.document.GetPage().ExportXml(new Pair2<int, int>(Size.Width, Size.Height)));
             }
             else if (ExportAsPdf)
             {
@@ -800,7 +800,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             else if (ExportAsImage)
             {
-                writer.Write(Size.Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Pair2<int, int>(Size.Width, Size.Height), false));
+                writer.Write(Size.Page.document.GetPage().ExportHtml(new Pair2<int, int>(Size.Width, Size.Height), false));
             }
             // Closes both the writer and the stream after writing, including when no format flag
             // was set.
@@ -834,7 +834,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             isBusy = true;
             StatusText.Text = StringTable.Get(-1126971456);
             StatusText.Foreground = new SolidColorBrush(Colors.Red);
-            Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Action<string>(OnShareLinkCreated), null, false);
+            Page.document.GetPage().PostShareLink(new Action<string>(OnShareLinkCreated), null, false);
         }
 
         public void RequestShareLink(HyperlinkButton link)
@@ -850,7 +850,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             isBusy = true;
             StatusText.Text = StringTable.Get(-1126971456);
             StatusText.Foreground = new SolidColorBrush(Colors.Red);
-            Page.document.GetPage().__n73fbabf71f7bac68f88466e5(new Action<string>(OnEmbedLinkCreated), null, true);
+            Page.document.GetPage().PostShareLink(new Action<string>(OnEmbedLinkCreated), null, true);
         }
 
         public void OnShareLinkCreated(string link)

@@ -79,7 +79,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         CommandState command = new CommandState();
         command.Page = this;
         command.imageName = inputText.Text.Trim();
-        new BackgroundTask(command.imageName, command.FetchImage, NoOpItemCallback, true).brs = progressBar;
+        new BackgroundTask(command.imageName, command.FetchImage, NoOpItemCallback, true).ProgressBar = progressBar;
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         load.Command = new CommandState();
         load.Command.Page = this;
         load.Command.imageName = load.ImageName = inputText.Text.Trim();
-        new BackgroundTask(load.ImageName, load.DownloadImage, NoOpSelectionCallback, true).brs = progressBar;
+        new BackgroundTask(load.ImageName, load.DownloadImage, NoOpSelectionCallback, true).ProgressBar = progressBar;
     }
 
     internal void LoadEnterTextButton_Click(object sender, RoutedEventArgs e)
@@ -393,7 +393,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         internal sealed partial class ImageLoadContext
         {
-            public void arc()
+            public void ShowProgress()
             {
                 Loader.Page.progressBar.Value = Percent;
             }
@@ -404,7 +404,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         internal sealed partial class RemoteLoadContext
         {
-            public void arf()
+            public void ShowProgress()
             {
                 Owner.Page.progressBar.Value = Percent;
             }
@@ -419,7 +419,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             /// The request is ready: its key goes to the page script (an event named like the
             /// licence tab), which uploads it under that key.
             /// </summary>
-            public void avl()
+            public void SendRequestKey()
             {
                 Owner.Page.CreateInstances(StringTable.Get(-1126970513), Request.requestId);
             }
@@ -433,7 +433,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             /// <summary>
             /// The found palettes replace the listed rows, each drawn in the current mode.
             /// </summary>
-            public void avo()
+            public void ShowPalettes()
             {
                 Owner.Page.optionsStack.Children.Clear();
                 foreach (ColorScheme scheme in ColorGroups)

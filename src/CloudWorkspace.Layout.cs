@@ -198,7 +198,7 @@ public sealed partial class CloudWorkspace
 	{
 		string lower = word.ToLower();
 		if (RemoveCommonWords.GetValue() && CommonWords.Contains(" " + lower + " ")) return;
-		if (UniqueKeyRegistry.GetInstance().IsRegistered(CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(lower) : lower)) return;
+		if (UniqueKeyRegistry.GetInstance().IsRegistered(CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.Stem(lower) : lower)) return;
 		string key = Key(word);
 		if (!count.ContainsKey(key))
 		{
@@ -212,7 +212,7 @@ public sealed partial class CloudWorkspace
 	private string Key(string word)
 	{
 		string key = CombineIdenticalWords.GetValue() ? word.ToLower() : word;
-		return CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(key) : key;
+		return CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.Stem(key) : key;
 	}
 
 	/// <summary>

@@ -445,26 +445,26 @@ public sealed class PageView
     }
 
     /// <summary>The placed words as text, a line each: word, x, y, font size, angle, colour, font (tab-separated, fitted into size).</summary>
-    public string __n73fbabf71f7bac68f88466e5(Pair2<int, int> size)
+    public string ExportText(Pair2<int, int> size)
     {
         return this.Words(size, string.Empty, "{0}\t{1:0.#}\t{2:0.#}\t{3:0.#}\t{4}\t{5}\t{6}\n", string.Empty, false);
     }
 
     /// <summary>The exporter's HTML of the cloud, its div only; twoColor draws all words in the theme's first colour.</summary>
-    public string __n73fbabf71f7bac68f88466e5(Pair2<int, int> size, bool twoColor)
+    public string ExportHtml(Pair2<int, int> size, bool twoColor)
     {
         return this.host.GetExporter().Export(size, twoColor);
     }
 
     /// <summary>The placed words as SVG (the licence panel's SVG button writes the same markup).</summary>
-    public string __naaba637744b6c8098f25dfa1(Pair2<int, int> size)
+    public string ExportSvg(Pair2<int, int> size)
     {
         return this.Words(size, "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"{0}\" height=\"{1}\"><rect width=\"100%\" height=\"100%\" fill=\"{2}\"/>",
             "<text x=\"{1:0.#}\" y=\"{2:0.#}\" font-family=\"{6}\" font-size=\"{3:0.#}\" fill=\"{5}\" text-anchor=\"middle\" dominant-baseline=\"central\" transform=\"rotate({4} {1:0.#} {2:0.#})\">{0}</text>", "</svg>", true);
     }
 
     /// <summary>The placed words as XML: one word element each under a cloud element.</summary>
-    public string __nd07dab0f0ded94aba52f0bbe(Pair2<int, int> size)
+    public string ExportXml(Pair2<int, int> size)
     {
         return this.Words(size, "<cloud width=\"{0}\" height=\"{1}\" background=\"{2}\">", "<word text=\"{0}\" x=\"{1:0.#}\" y=\"{2:0.#}\" size=\"{3:0.#}\" angle=\"{4}\" color=\"{5}\" font=\"{6}\"/>", "</cloud>", true);
     }
@@ -492,9 +492,9 @@ public sealed class PageView
     /// The licence step: the SVG of this design at its own size goes into the save request in
     /// State, whose FileName the licence panel's SVG button writes out; then done runs.
     /// </summary>
-    public void __n73fbabf71f7bac68f88466e5(Action done)
+    public void PrepareLicenceSvg(Action done)
     {
-        this.State.FileName = this.__naaba637744b6c8098f25dfa1(new Pair2<int, int>(this.Frame.GetWidth(), this.Frame.GetHeight()));
+        this.State.FileName = this.ExportSvg(new Pair2<int, int>(this.Frame.GetWidth(), this.Frame.GetHeight()));
         done();
     }
 
@@ -503,7 +503,7 @@ public sealed class PageView
     /// embedded when embed) and hands the server's answer to done as the link; null when the post
     /// fails or the answer is empty.
     /// </summary>
-    public void __n73fbabf71f7bac68f88466e5(Action<string> done, Dictionary<string, string> headers, bool embed)
+    public void PostShareLink(Action<string> done, Dictionary<string, string> headers, bool embed)
     {
         try
         {

@@ -6,7 +6,7 @@ public sealed partial class SyncGate {
     /// Snowball stem, so "connected" and "connection" both give "connect".
     /// </summary>
     public static class WordNormalizer {
-        public static string __ne21a6c19ac712d1f911e51bc(string word) {
+        public static string Stem(string word) {
             EnglishStemmer stemmer = new EnglishStemmer();
             stemmer.SetCurrent(word);
             stemmer.Stem();

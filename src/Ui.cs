@@ -33,7 +33,7 @@ public sealed class CollapsibleMenu
     /// <summary>
     /// The selected tab of the menu's tab strip; null for a menu without one.
     /// </summary>
-    public string beu()
+    public string GetSelectedTab()
     {
         return m_tabStrip == null ? null : m_tabStrip.SelectedTag;
     }
