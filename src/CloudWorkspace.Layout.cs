@@ -198,7 +198,7 @@ public sealed partial class CloudWorkspace
 	{
 		string lower = word.ToLower();
 		if (RemoveCommonWords.GetValue() && CommonWords.Contains(" " + lower + " ")) return;
-		if (UniqueKeyRegistry.GetInstance().IsRegistered(CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(lower) : lower)) return;
+		if (UniqueKeyRegistry.GetInstance().IsRegistered(CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.Stem(lower) : lower)) return;
 		string key = Key(word);
 		if (!count.ContainsKey(key))
 		{
@@ -212,7 +212,7 @@ public sealed partial class CloudWorkspace
 	private string Key(string word)
 	{
 		string key = CombineIdenticalWords.GetValue() ? word.ToLower() : word;
-		return CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.__ne21a6c19ac712d1f911e51bc(key) : key;
+		return CombineRelatedWords.GetValue() ? SyncGate.WordNormalizer.Stem(key) : key;
 	}
 
 	/// <summary>
@@ -374,7 +374,7 @@ public sealed partial class CloudWorkspace
 				if (contrast && Math.Abs(Luma(c) - Luma(bg)) < 64) c = Luma(bg) < 128 ? Colors.White : Colors.Black;
 				DrawWord(pixels, w, h, a, s, ox, oy, c);
 			}
-		return new LayoutResult<ArraySlice, VisualKit.TransformBuilder, Pair2<int, int>, VisualKit.DoubleRect>(new ArraySlice(pixels, w, h), new VisualKit.TransformBuilder().Scale((float)s, (float)s).Translate((float)ox, (float)oy), new Pair2<int, int>(w, h), area);
+		return new LayoutResult<ArraySlice, VisualKit.TransformBuilder, Pair2<int, int>, VisualKit.DoubleRect>(new ArraySlice(pixels, w, h));
 	}
 
 	private static byte Mix(byte channel, AngleSetting? backdrop)
