@@ -5,10 +5,6 @@ public sealed partial class ZipDirectoryReader {
     private Stream stream;
     private List<Archive.ZipEntry> entries;
 
-    public ZipDirectoryReader(Stream stream) {
-        this.stream = stream;
-    }
-
     private List<Archive.ZipEntry> ReadCentralDirectory() {
         return Archive.Open(stream, FileAccess.Read).ReadEntries();
     }

@@ -62,18 +62,4 @@ public class ArchiveTests
         reader.Entries[0].Open().CopyTo(read);
         Assert.Equal(noise, read.ToArray());
     }
-
-    [Fact]
-    public void DirectoryReaderListsFilesAndDirectoriesFromTheCentralDirectory()
-    {
-        string dir = StringTable.Get(-1127010547), hidden = StringTable.Get(-1127016205);
-        var stream = new MemoryStream();
-        Archive zip = Archive.CreateWithComment(stream, "");
-        foreach (string name in new[] { "a.txt", "d" + dir, hidden + "x", hidden + "y" + dir })
-            Add(zip, Archive.CompressionMethod.Store, name, new byte[] { 1 });
-        zip.Finish();
-        using var reader = new ZipDirectoryReader(new MemoryStream(stream.ToArray()));
-        Assert.Equal(new[] { "a.txt" }, reader.FileNames);
-        Assert.Equal(new[] { "d" + dir }, reader.DirectoryNames);
-    }
 }

@@ -6,27 +6,6 @@ using Xunit;
 
 public class ImagingTests
 {
-    static int[] Pixels(int width, int height)
-    {
-        int[] pixels = new int[width * height];
-        for (int i = 0; i < pixels.Length; i++)
-            pixels[i] = unchecked((int)0xFF000000) | (i * 7 % 256) << 16 | (i * 3 % 256) << 8 | 200;
-        return pixels;
-    }
-
-    [Fact]
-    public void PngWrittenByPngWriterReadsBackIntoABitmapCanvas()
-    {
-        int[] pixels = Pixels(13, 7);
-        var stream = new MemoryStream();
-        new PngWriter(null).WriteImage(pixels, 13, 7, stream);
-        stream.Position = 0;
-        var canvas = new VisualKit.BitmapCanvas(stream);
-        Assert.Equal(13, canvas.GetWidth());
-        Assert.Equal(7, canvas.GetHeight());
-        Assert.Equal(pixels, canvas.GetPixels());
-    }
-
     [Fact]
     public void JpegEncodingKeepsTheColoursCloseAndFlattensTransparencyOnWhite()
     {

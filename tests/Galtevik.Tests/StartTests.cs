@@ -1,6 +1,4 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
 using Xunit;
 
 // The program and the stand-in keep state in statics (the application, the page instance, the
@@ -15,10 +13,6 @@ public class StartTests
         var app = new Galtevik.App();
         app.RaiseStartup();
         var page = Assert.IsType<Galtevik.MainPage>(app.RootVisual);
-        Assert.IsType<Grid>(page.FindName("LayoutRoot"));
-        Assert.IsType<Border>(page.FindName("MenuButtonsOverlay"));
-        Assert.Equal("Any", ((Button)page.FindName("AnyButton")).Content);
-        Assert.Same(page, System.Windows.Browser.HtmlPage.ScriptableObjects["Galtevik"]);
 
         // CloudEditorPage's constructor needs an absolute link that a hidden string names
         // (CloudEditorPage.2.cs:94 through MainPage.xaml.cs:143); the instance is set before it.

@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Resources;
 using Xunit;
 
 public class WorkspaceJobsTests : IDisposable
@@ -22,7 +24,7 @@ public class WorkspaceJobsTests : IDisposable
     // The page's constructor stops at a hidden link after setting CloudEditorPage.Instance, which
     // the registries call back into; the font is added as CloudWorkspace.AddFont adds an SVG font.
     // Level words keep the spiral searches short.
-    static CloudWorkspace Cloud()
+    static CloudWorkspace Cloud(string text = Text)
     {
         if (CloudEditorPage.Instance == null)
         {
@@ -35,7 +37,7 @@ public class WorkspaceJobsTests : IDisposable
         registry.SetActiveGroup(registry.FindSingleGroup("Box"));
         var document = new CloudWorkspace(new Grid(), new CloudSize("1:1", 700, 700), 1);
         document.ApplyAngle(Galtevik.AngleType.Horizontal, true);
-        Assert.True(Run(done => document.Generate(Text, done)));
+        Assert.True(Run(done => document.Generate(text, done)));
         return document;
     }
 
@@ -48,6 +50,19 @@ public class WorkspaceJobsTests : IDisposable
         var p = a.GetFirstPlacement();
         return p.GetRows().SelectMany(r => Enumerable.Range(r.Red, r.Blue).Select(x => ((int)a.Location.Value.X - p.GetOffsetX() + x, (int)a.Location.Value.Y - p.GetOffsetY() + r.Green)));
     }).ToArray();
+
+    // Each finished layout takes a snapshot of the design (PageHistory.Open, from
+    // PageInitializer.FinishLoading). The snapshot hands itself to the document, then updates the
+    // licence panel, which the page binds after its stop, and throws there.
+    static PageView Snapshot(CloudWorkspace d)
+    {
+        Assert.Throws<NullReferenceException>(() => PageHistory.Instance().Open(d));
+        return d.GetPage();
+    }
+
+    static (string Text, PointD? Place, int Colour)[] Words(CloudWorkspace d) => d.GetTiles().Select(a => (a.Text, a.Location, a.Color.ToArgbInt())).OrderBy(w => w.Text).ToArray();
+
+    static bool InTheme(ColorPalette theme, Animator a) => theme.colors.Any(c => c.ToColor().ToArgbInt() == a.Color.ToArgbInt());
 
     [Fact]
     public void TextMakesACloudWhoseWordsLieOnTheCanvasWithoutOverlapping()
@@ -99,5 +114,175 @@ public class WorkspaceJobsTests : IDisposable
         Assert.False(grid.InShape(0, d.GetPixelHeight() - 1));
         Assert.Equal(7, d.GetTiles().Count(a => a.Location.HasValue));
         Assert.True(Cells(d).All(c => grid.InShape(c.X, c.Y)));
+    }
+
+    // Script commands A4 and A5, as the respin buttons call them.
+    [Fact]
+    public void ColourRespinRecoloursTheWordsInPlaceAndLayoutRespinMovesThem()
+    {
+        var d = Cloud();
+        var before = Words(d);
+        Assert.True(Run(done => d.Respin(CloudWorkspace.RespinMode.Color, null, done, FilterFlag.None)));
+        var recoloured = Words(d);
+        Assert.Equal(before.Select(w => (w.Text, w.Place)), recoloured.Select(w => (w.Text, w.Place)));
+        Assert.NotEqual(before.Select(w => w.Colour), recoloured.Select(w => w.Colour));
+        Assert.True(Run(done => d.Respin(CloudWorkspace.RespinMode.Layout, null, done, FilterFlag.Layout)));
+        Assert.True(Words(d).Zip(before).Count(w => !w.First.Place.Equals(w.Second.Place)) > before.Length / 2);
+    }
+
+    // Script command A6 with the theme locked (A18).
+    [Fact]
+    public void RespinOfAllKeepsALockedTheme()
+    {
+        var d = Cloud();
+        d.GetColorVariation().SetValue(0);
+        var theme = d.GetPalette();
+        d.ThemeLocked = true;
+        Assert.True(Run(done => d.Respin(CloudWorkspace.RespinMode.All, null, done, FilterFlag.Theme, FilterFlag.Auto, FilterFlag.Words)));
+        Assert.Same(theme, d.GetPalette());
+        Assert.All(d.GetTiles(), a => Assert.True(InTheme(theme, a)));
+    }
+
+    // As CloudEditorPage.SetAngle applies the orientation and lays the words out again.
+    [Fact]
+    public void VerticalOrientationTurnsEveryPlacedWord()
+    {
+        var d = Cloud();
+        d.ApplyAngle(Galtevik.AngleType.Vertical, true);
+        Assert.True(Run(done => d.Generate((CloudWorkspace.GenerationRequest)null, done, FilterFlag.Angle)));
+        var placed = d.GetTiles().Where(a => a.Location.HasValue).ToArray();
+        Assert.NotEmpty(placed);
+        Assert.All(placed, a => Assert.Equal(270, a.Rotation));
+        Assert.All(placed, a => Assert.True(a.GetFirstPlacement().GetRows().Length > a.GetFirstPlacement().GetRows().Max(r => r.Blue)));
+    }
+
+    // Script command A24.
+    [Fact]
+    public void WeightedWordsAreSizedByWeightAndAWeightOfZeroIsLeftOut()
+    {
+        var d = Cloud();
+        var weights = (System.Collections.Generic.Dictionary<string, object>)new JsonParser().Parse("{\"harbour\":9,\"lantern\":3,\"pebble\":0}");
+        Assert.True(Run(done => d.LoadWords(weights, done)));
+        var size = d.GetTiles().ToDictionary(a => a.Text, a => a.FontSize);
+        Assert.Equal(new[] { "harbour", "lantern" }, size.Keys.OrderBy(t => t));
+        Assert.True(size["harbour"] > 2 * size["lantern"]);
+    }
+
+    // The skip list as RefreshDataContext fills it; accepting registers the skipped words and asks
+    // for the words anew, as SkipWordsMenuAcceptButton_Click does.
+    [Fact]
+    public void SkippedWordLeavesTheCloud()
+    {
+        var d = Cloud("amber amber amber basalt basalt cobalt");
+        d.GetSkipWords().Single(s => s.Key == "basalt").ToggleStatus();
+        foreach (var s in SkipWordSelector.SkipWordSelectors.Where(s => s.Status == SkipWordSelector.EnumSkipStatus.Skipped))
+            UniqueKeyRegistry.GetInstance().TryRegister(s.Key.ToLower());
+        Assert.True(Run(done => d.Generate(new CloudWorkspace.GenerationRequest { Text = d.SourceText }, done, FilterFlag.Words)));
+        Assert.Equal(new[] { "amber", "cobalt" }, d.GetTiles().Select(a => a.Text).OrderBy(t => t));
+    }
+
+    // Script commands A14 and A15.
+    [Fact]
+    public void ColourInversionPaintsTheShapeInTheThemeAndTheWordsInTheBackground()
+    {
+        var d = Cloud();
+        int background = d.GetTint().ToArgbInt(), theme = d.GetPalette().colors[0].ToColor().ToArgbInt();
+        int Share(int colour) => d.RenderPixels(700, 700, true).Items.Count(p => p == colour);
+        d.SetMode(true);
+        Assert.All(d.GetTiles(), a => Assert.Equal(background, a.Color.ToArgbInt()));
+        Assert.True(Share(theme) > 700 * 700 / 2);
+        d.SetMode(false);
+        Assert.DoesNotContain(d.GetTiles(), a => a.Color.ToArgbInt() == background);
+        Assert.True(Share(background) > 700 * 700 / 2);
+    }
+
+    // A theme button of the theme menu, then a palette imported as script command A35 imports it.
+    [Fact]
+    public void ChosenOrImportedThemeColoursEveryWord()
+    {
+        var d = Cloud();
+        d.GetColorVariation().SetValue(0);
+        string Hidden(int id) => StringTable.Get(id);
+        var scheme = CloudEditorPage.ColorScheme.Parse(Hidden(-1126979648) + "harbour" + Hidden(-1126998009) + Hidden(-1126979628) + "101010" + Hidden(-1126979590) + "C03020" + Hidden(-1126979590) + "20C030" + Hidden(-1126979599));
+        PaletteStore.GetInstance().Register(scheme.ToPalette(CloudEditorPage.ColorScheme.LayoutMode.Full));
+        foreach (var theme in new[] { PaletteStore.GetInstance().Entries.First(p => p != d.GetPalette()), PaletteStore.GetInstance().FindEntry("harbour", false) })
+        {
+            Assert.True(Run(done => d.Generate(new CloudWorkspace.GenerationRequest { Palette = theme, UsePalette = true }, done, FilterFlag.Theme)));
+            Assert.Same(theme, d.GetPalette());
+            Assert.All(d.GetTiles(), a => Assert.True(InTheme(theme, a)));
+        }
+    }
+
+    // Fonts added as the font menu's "add font" button adds them, then chosen by name as script
+    // command A3 and the font list's buttons choose a group.
+    [Fact]
+    public void EachAddedFontChosenByNameIsTheFontOfEveryWord()
+    {
+        var d = Cloud();
+        string[] names = { "Slab", "Stencil" };
+        foreach (string name in names)
+        {
+            OpenFileDialog.PickedFile = Path.GetTempFileName();
+            File.WriteAllText(OpenFileDialog.PickedFile, Font.Replace("Box", name));
+            d.OpenFontFiles();
+            File.Delete(OpenFileDialog.PickedFile);
+        }
+        OpenFileDialog.PickedFile = null;
+        foreach (string name in names)
+        {
+            var group = EntryRegistry.GetInstance().FindSingleGroup(name);
+            Assert.True(Run(done => d.Respin(CloudWorkspace.RespinMode.Font, new CloudWorkspace.GenerationRequest { FontGroup = group }, done, FilterFlag.Font)));
+            Assert.All(d.GetTiles(), a => Assert.Equal(name, a.Context.GetName()));
+        }
+    }
+
+    // As CreateWordShape makes a shape of a typed word, here in the vector font's text path (the
+    // word shape's own font list holds installed fonts, whose text the stand-in does not draw).
+    [Fact]
+    public void WordShapeKeepsTheWordsInsideItsLetters()
+    {
+        var d = Cloud();
+        var letters = new VisualKit.PathIcon("II", new VectorFont(Font), VisualKit.ArgbColor.Black, 400);
+        var shape = SvgPath.Create("II", null, SvgPath.ShapeKind.Text, 1, letters, null, (VisualKit.DoubleRect)ShapeCatalog.MeasureBounds(letters), false);
+        Assert.True(Run(done => d.Generate(new CloudWorkspace.GenerationRequest { Shape = shape, AspectRatio = shape.GetAspectRatio() }, done, FilterFlag.Shape, FilterFlag.Layout)));
+        var grid = d.GetGrid();
+        Assert.False(grid.InShape(d.GetPixelWidth() / 2, d.GetPixelHeight() / 2));
+        Assert.True(grid.InShape(d.GetPixelWidth() / 4, d.GetPixelHeight() / 2));
+        Assert.NotEmpty(Cells(d));
+        Assert.True(Cells(d).All(c => grid.InShape(c.X, c.Y)));
+    }
+
+    // The views that the export menu writes (ExportWriter), of the snapshot that each finished
+    // layout takes (PageInitializer.FinishLoading).
+    [Fact]
+    public void TextSvgAndXmlExportsHoldEveryPlacedWord()
+    {
+        var d = Cloud();
+        var view = Snapshot(d);
+        var size = new Pair2<int, int>(350, 350);
+        var placed = d.GetTiles().Where(a => a.Location.HasValue).Select(a => a.Text).OrderBy(t => t).ToArray();
+        Assert.Equal(placed, view.__n73fbabf71f7bac68f88466e5(size).Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Split('\t')[0]).OrderBy(t => t));
+        Assert.Equal(placed, Regex.Matches(view.__naaba637744b6c8098f25dfa1(size), ">([^<]*)</text>").Select(m => m.Groups[1].Value).OrderBy(t => t));
+        Assert.Equal(placed, Regex.Matches(view.__nd07dab0f0ded94aba52f0bbe(size), "<word text=\"([^\"]*)\"").Select(m => m.Groups[1].Value).OrderBy(t => t));
+    }
+
+    // Saved as the app export saves it into the app package (WriteSignedStream; an empty package
+    // here), opened as PageInitState.OnResourceRead opens a cloud file into a new page's document.
+    [Fact]
+    public void SavedCloudOpensWithTheSameWordsPlacesAndColours()
+    {
+        var d = Cloud();
+        var package = new MemoryStream();
+        Archive.CreateWithComment(package, "").Finish();
+        var file = new MemoryStream();
+        file.Write(package.ToArray());
+        Snapshot(d).SaveArchive(file, true);
+        var archive = new StreamResourceInfo(new MemoryStream(file.ToArray()), null);
+        Stream manifest = Application.GetResourceStream(archive, new Uri(StringTable.Get(-1127018559), UriKind.Relative)).Stream;
+        byte[] bytes = new byte[manifest.Length];
+        manifest.ReadExactly(bytes);
+        var opened = new CloudWorkspace(new Grid(), new CloudSize("1:1", 700, 700), 2);
+        Assert.True(Run(done => opened.LoadTheme(bytes, new VisualKit.StreamResourceHolder(archive), done)));
+        Assert.Equal(Words(d), Words(opened));
     }
 }
