@@ -191,23 +191,6 @@ public class WorkspaceJobsTests : IDisposable
         Assert.Equal(d.RenderPixels(612, 792, true).Items.SelectMany(p => new[] { (byte)(p >> 16), (byte)(p >> 8), (byte)p }), rgb.ToArray());
     }
 
-    // What PageView.Serialize (whose view needs the page) wrote for the one-word cloud "cloud" in
-    // the theme "Saved", background #102030 and words #FF8000, which the store does not hold.
-    const string SavedCloud = "VFYAAfxfyCuRAnHjW8lBwTy1Obk0uT3KVeN3AZUpxV37ljDRcRrBaxvBcSncjUH6vnIt8rV7RwnVqXZJFubBmnZYMBL84cGwkYJxY1tJQUE6OTIuNTpCT11qeIGUsvMVM1ZkTnWawvAUQniq3A1Df7zuMXK2AECK1CZ0yBZuxhZ10jKY9FrALpgIcN5VykLANLIwtjjAQcxW3nECljDAWvSWNNiKL9ZyKsGEJtGKQfu7cTHxuX1HCtGicUMb6cGZeVU3IzMhvaqVg3dhVVFGQTYuMTI2QEBKVWZ0hC0yNTtHSVVidYebpsHa9hgwUnygw+oRQnGj2wlBgbr6M4nzO3nTE1+08lBmwRp22DCS/F/IK5ECceNbyUHBOrY3rjW6QtBU4nUKlzC9WvWTN9F1IcZxFr5xItaQQPq8dzT316qGPgiecUIW8MCadFY0GArvwamWgXNhUUpBOzsxMTE5PUdfaneGiZSpwNb1EjJYdJrI7xxDbaLVC0d5tfk2dLcPVp/qN4bXKmbBGnbYMJI=";
-
-    [Fact]
-    public void SavedCloudKeepsAThemeThatIsNotInTheStoreAndDataThatIsNoSavedCloudIsRefused()
-    {
-        var d = Cloud();
-        Assert.True(Run(done => d.LoadTheme(Convert.FromBase64String(SavedCloud), null, done)));
-        Assert.Equal("Saved", d.GetPalette().name);
-        Assert.Equal("#FF102030", d.GetTint().ToHex8());
-        Assert.Equal("FFFF8000", d.GetPalette().colors[0].ToCode());
-        Assert.False(Run(done => d.LoadTheme(new byte[40], null, done)));
-        Assert.Equal(new[] { "cloud" }, d.GetTiles().Where(a => a.Location.HasValue).Select(a => a.Text));
-        Assert.Equal("Saved", d.GetPalette().name);
-    }
-
     // The preview card copies 60 x 60 pixels (CloudEditorPage.4.cs:888-889) from a wide cloud.
     [Fact]
     public void PreviewCardLayoutHasTheSizeItAsksFor()
@@ -394,10 +377,13 @@ public class WorkspaceJobsTests : IDisposable
 
     // Saved as the app export saves it into the app package (WriteSignedStream; an empty package
     // here), opened as PageInitState.OnResourceRead opens a cloud file into a new page's document.
+    // Its theme, background #102030 and words #FF8000, is not in the store of the page that opens it.
     [Fact]
-    public void SavedCloudOpensWithTheSameWordsPlacesAndColours()
+    public void SavedCloudOpensWithTheSameWordsPlacesColoursAndThemeAndDataThatIsNoSavedCloudIsRefused()
     {
         var d = Cloud();
+        var theme = new ColorPalette("Saved", PaletteStore.PaletteKind.Mixed, 0xFF102030, 0xFFFF8000);
+        Assert.True(Run(done => d.Generate(new CloudWorkspace.GenerationRequest { Palette = theme, UsePalette = true }, done, FilterFlag.Theme)));
         var package = new MemoryStream();
         Archive.CreateWithComment(package, "").Finish();
         var file = new MemoryStream();
@@ -409,6 +395,9 @@ public class WorkspaceJobsTests : IDisposable
         manifest.ReadExactly(bytes);
         var opened = new CloudWorkspace(new Grid(), new CloudSize("1:1", 700, 700), 2);
         Assert.True(Run(done => opened.LoadTheme(bytes, new VisualKit.StreamResourceHolder(archive), done)));
+        Assert.Equal(Words(d), Words(opened));
+        Assert.Equal(("Saved", "#FF102030", "FFFF8000"), (opened.GetPalette().name, opened.GetTint().ToHex8(), opened.GetPalette().colors[0].ToCode()));
+        Assert.False(Run(done => opened.LoadTheme(new byte[40], null, done)));
         Assert.Equal(Words(d), Words(opened));
     }
 }
