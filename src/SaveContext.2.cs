@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using EasyPainter.Imaging.Silverlight;
 
 public sealed partial class SaveContext
 {
@@ -16,14 +17,7 @@ public sealed partial class SaveContext
     public void ow(StreamWriter writer, Pair2<int, int> size)
     {
         SaveNode catalog = new SaveNode(1), pages = new SaveNode(2), page = new SaveNode(3), image = new SaveNode(4), content = new SaveNode(5);
-        int[] pixels = CloudWorkspace.AppState.RenderPixels(size.GetFirst(), size.GetSecond(), true).Items;
-        byte[] rgb = new byte[pixels.Length * 3];
-        for (int i = 0; i < pixels.Length; i++)
-        {
-            rgb[i * 3] = (byte)(pixels[i] >> 16);
-            rgb[i * 3 + 1] = (byte)(pixels[i] >> 8);
-            rgb[i * 3 + 2] = (byte)pixels[i];
-        }
+        byte[] rgb = new RasterImage(size.GetFirst(), size.GetSecond(), 3, new Placement { Item = WordItem.Baseline, IsSelected = true }, CloudWorkspace.AppState.RenderPixels(size.GetFirst(), size.GetSecond(), true).Items).Samples;
         MemoryStream packed = new MemoryStream();
         using (ZLibStream zlib = new ZLibStream(packed, CompressionLevel.Optimal))
             zlib.Write(rgb, 0, rgb.Length);
