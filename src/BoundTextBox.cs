@@ -29,8 +29,7 @@ public sealed class BoundTextBox
 
         v.AddValueChanged(new Action<object>((object sender) =>
         {
-            // Setting Text raises TextChanged, which calls SetValue again with the committed text.
-            GetTextBox().Text = v.CommittedValue();
+            GetTextBox().Text = v.GetValue();
         }));
     }
 

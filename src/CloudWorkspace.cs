@@ -53,6 +53,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	private readonly Dictionary<string, string> attributes = new Dictionary<string, string>();
 	private readonly List<Animator[]> tileHistory = new List<Animator[]>();
 	private readonly Grid root, host = new Grid();
+	private readonly Panel view;
 	private readonly Canvas canvas = new Canvas();
 	private readonly Border backdrop = new Border();
 	private readonly ScaleTransform zoom = new ScaleTransform();
@@ -92,7 +93,9 @@ public sealed partial class CloudWorkspace : IViewActions
 		host.Children.Add(canvas);
 		host.RenderTransform = zoom;
 		// On the page's main canvas, which printing, FitToView and the zoom box work on.
-		(root.FindName("MainCanvas") as Panel ?? root).Children.Add(host);
+		view = root.FindName("MainCanvas") as Panel ?? root;
+		view.Children.Add(host);
+		view.SizeChanged += (sender, e) => ApplyZoom();
 		Add("Punctuations", Punctuations.IsEnabled);
 		Add("PunctuationsExcept", Punctuations.ExceptText);
 		Add("Numbers", Numbers);
@@ -367,7 +370,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	/// <summary>Expanded shows the cloud at its pixel size; Normal uses the scale given by SetScale, or fits the view.</summary>
 	private void ApplyZoom()
 	{
-		double fit = root.ActualWidth > 0 && root.ActualHeight > 0 ? Math.Min(root.ActualWidth / W, root.ActualHeight / H) : 1;
+		double fit = view.ActualWidth > 0 && view.ActualHeight > 0 ? Math.Min(view.ActualWidth / W, view.ActualHeight / H) : 1;
 		zoom.ScaleX = zoom.ScaleY = viewMode == ViewMode.Expanded ? 1 : userScale > 0 ? userScale : fit;
 	}
 

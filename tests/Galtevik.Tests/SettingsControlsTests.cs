@@ -20,17 +20,18 @@ public class SettingsControlsTests
     }
 
     [Fact]
-    public void TextBoxShowsTheCommittedValue()
+    public void TextTypedIntoAnOptionsBoxIsItsValueAndResetShowsTheCommittedValueAgain()
     {
-        var setting = new ObservableValue<string>("a");
-        var box = new BoundTextBox(setting, 100).GetTextBox();
-        Assert.Equal("a", box.Text);
-        // Typing sets the value, once the queued TextChanged runs, whose change writes the
-        // committed text back into the box.
-        box.Text = "b";
+        var document = new CloudWorkspace(new System.Windows.Controls.Grid(), new CloudSize("1:1", 700, 700), 1);
+        var box = new BoundTextBox(document.TitleText, 100).GetTextBox();
+        box.Text = "moss:9";
         System.Windows.Deployment.Current.Dispatcher.Run();
-        Assert.Equal("a", box.Text);
-        Assert.Equal("a", setting.GetValue());
+        Assert.Equal("moss:9", document.TitleText.GetValue());
+        Assert.Equal("moss:9", box.Text);
+        document.ResetFlag(false);
+        System.Windows.Deployment.Current.Dispatcher.Run();
+        Assert.Equal(string.Empty, box.Text);
+        Assert.Equal(string.Empty, document.TitleText.GetValue());
     }
 
     // As script command A7 sets and commits FrequencyModifier while the page's box is bound to it.
