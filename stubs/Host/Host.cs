@@ -36,10 +36,10 @@ public static class Host
         });
 
         string line;
+        int n = 0;
         while (page != null && (line = Console.ReadLine()) != null)
         {
             string[] parts = line.Split('\t', 2);
-            int n = 0;
             Run(() => page.Call(parts[0], parts.Length > 1 ? parts[1] : "", "state" + n++,
                 new ScriptObject(result => { Console.WriteLine("onComplete: " + string.Join("\t", result)); return null; })));
         }
