@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Windows;
 using System.Windows.Controls;
 
 /// <summary>
@@ -17,10 +16,11 @@ public sealed class BackgroundTask {
 
     public BackgroundTask(string name, Action<BackgroundTask, DoWorkEventArgs> work, Action<BackgroundTask, bool> finished, bool start) {
         worker.DoWork += (sender, e) => work(this, e);
-        worker.RunWorkerCompleted += (sender, e) => Deployment.Current.Dispatcher.BeginInvoke(() => {
+        // Started from the UI thread, the worker raises RunWorkerCompleted there.
+        worker.RunWorkerCompleted += (sender, e) => {
             if (ProgressBar != null) ProgressBar.Value = ProgressBar.Maximum;
             if (finished != null) finished(this, e.Error == null && !e.Cancelled);
-        });
+        };
         if (start) worker.RunWorkerAsync();
     }
 }

@@ -816,10 +816,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
     #region ---- License panel ----
     internal void TopLicenseMenuButton_Click(object sender, RoutedEventArgs e)
     {
+        OpenColorPanelTab(StringTable.Get(-1126970513));
+    }
+
+    private void OpenColorPanelTab(string tab)
+    {
         // When the colour panel is already open on another tab, the first call closes it and the
         // second reopens it, so the tab switch below lands on a freshly shown panel. When it is
         // already on this tab, the single call in the else branch closes it.
-        if (GetLeftBorder() == colorPanel.GetBorder() && FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).SelectedTag != StringTable.Get(-1126970513))
+        if (GetLeftBorder() == colorPanel.GetBorder() && FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).SelectedTag != tab)
         {
             SelectItem(colorPanel.GetBorder());
             SelectItem(colorPanel.GetBorder());
@@ -829,7 +834,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             SelectItem(colorPanel.GetBorder());
         }
 
-        FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).Select(StringTable.Get(-1126970513));
+        FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).Select(tab);
     }
 
     internal void LicenseMenuButton_Click(object sender, RoutedEventArgs e)

@@ -33,7 +33,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         foreach (string function in SharedUrls)
         {
-            HtmlPage.Window.Eval(function + "(" + ClientHelpers.ToJsonString(eventName) + "," + ClientHelpers.ToJsonString(message) + ")");
+            ClientHelpers.EvalScript(function + "(" + ClientHelpers.ToJsonString(eventName) + "," + ClientHelpers.ToJsonString(message) + ")");
         }
     }
     #endregion
@@ -60,7 +60,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             return;
         }
-        using (StreamReader reader = new StreamReader(dialog.File.OpenRead()))
+        using (StreamReader reader = new StreamReader(ClientHelpers.ReadSelectedFile(dialog).GetSecond()))
         {
             LoadFromText(reader.ReadToEnd(), true);
         }
@@ -166,13 +166,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     internal void SaveAsImageButton_Click(object sender, RoutedEventArgs e)
     {
-        string tab = StringTable.Get(-1126970533);
-        if (GetLeftBorder() == colorPanel.GetBorder() && FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).SelectedTag != tab)
-        {
-            SelectItem(colorPanel.GetBorder());
-        }
-        SelectItem(colorPanel.GetBorder());
-        FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).Select(tab);
+        OpenColorPanelTab(StringTable.Get(-1126970533));
     }
 
     internal void FontLockButton_Click(object sender, RoutedEventArgs e)

@@ -17,7 +17,7 @@ public sealed partial class CloudWorkspace
 	/// <summary>New words from text; the rest of the design stays.</summary>
 	public void LoadWords(string text, Action<bool, string> done)
 	{
-		Generate(new GenerationRequest { Text = text }, done, FilterFlag.Words);
+		Generate(text, done);
 	}
 
 	/// <summary>New words with their weights (numbers, or numbers as text) by word.</summary>

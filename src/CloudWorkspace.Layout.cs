@@ -294,8 +294,7 @@ public sealed partial class CloudWorkspace
 	/// </summary>
 	private void Arrange()
 	{
-		Array.Resize(ref tiles, tiles.Length - copies);
-		copies = 0;
+		Array.Resize(ref tiles, sizes.Length);
 		for (int i = 0; i < tiles.Length; i++) tiles[i].FontSize = sizes[i];
 		grid.Arrange();
 		if (!allowReplication.GetValue()) return;
@@ -307,7 +306,6 @@ public sealed partial class CloudWorkspace
 				copy.SetRotation(a.Rotation);
 				if (grid.Place(copy, false)) all.Add(copy);
 			}
-		copies = all.Count - tiles.Length;
 		tiles = all.ToArray();
 		grid.UpdateBounds();
 	}
@@ -325,11 +323,6 @@ public sealed partial class CloudWorkspace
 		if (maxPixels > 0) high = Math.Min(high, Math.Sqrt(maxPixels / W / H));
 		double s = high < double.MaxValue ? high : low > 0 ? low : 1;
 		return new Pair2<int, int>(Math.Max(1, (int)Math.Round(W * s)), Math.Max(1, (int)Math.Round(H * s)));
-	}
-
-	public Pair2<int, int> ComputePoint(int minWidth, int minHeight, int minPixels, int maxWidth, int maxHeight, int maxPixels)
-	{
-		return ComputePoint((double)minWidth, minHeight, minPixels, maxWidth, maxHeight, maxPixels);
 	}
 
 	/// <summary>The cloud drawn to exactly width x height, opaque or over the background's own opacity.</summary>
@@ -359,7 +352,8 @@ public sealed partial class CloudWorkspace
 		for (int i = 0; i < pixels.Length; i++) pixels[i] = fill;
 		if (invert || shapeShown)
 		{
-			Color shapeColor = (Color)CurrentImage().GetSecond();
+			grid.Ensure();
+			Color shapeColor = (Color)ShapeColor();
 			for (int y = 0; y < h; y++)
 				for (int x = 0; x < w; x++)
 				{
@@ -434,10 +428,16 @@ public sealed partial class CloudWorkspace
 	/// The shape at the canvas size and its colour: the theme's first colour, opaque with colour
 	/// inversion, faint when the shape is shown, else clear.
 	/// </summary>
+	/// <summary>The shape's colour: the palette's first colour, or white.</summary>
+	private VisualKit.ArgbColor ShapeColor()
+	{
+		return palette != null && palette.colors.Length > 0 ? palette.colors[0].ToColor() : VisualKit.ArgbColor.White;
+	}
+
 	public Pair2<VisualKit.BitmapCanvas, VisualKit.ArgbColor> CurrentImage()
 	{
 		grid.Ensure();
-		VisualKit.ArgbColor c = palette != null && palette.colors.Length > 0 ? palette.colors[0].ToColor() : VisualKit.ArgbColor.White;
+		VisualKit.ArgbColor c = ShapeColor();
 		int fill = (invert ? 255 : shapeShown ? 64 : 0) << 24 | c.Red << 16 | c.Green << 8 | c.Blue;
 		VisualKit.BitmapCanvas bitmap = new VisualKit.BitmapCanvas(W, H);
 		int[] pixels = bitmap.GetPixels();

@@ -73,7 +73,6 @@ public sealed partial class CloudWorkspace : IViewActions
 	private double userScale;
 	private ViewMode viewMode = ViewMode.Normal;
 	private bool busy, enabled = true, alternate, shapeShown, invert;
-	private int copies;
 	/// <summary>The words' own sizes, as SetLayout got them; Place may shrink a word to fit it.</summary>
 	private int[] sizes;
 	private Action<string> statusShown, errorShown, logged, progressShown;
@@ -566,7 +565,6 @@ public sealed partial class CloudWorkspace : IViewActions
 	{
 		ClearTiles();
 		this.tiles = tiles;
-		copies = 0;
 		sizes = Array.ConvertAll(tiles, a => a.FontSize);
 		foreach (Animator a in tiles) a.Host = this;
 	}
@@ -621,7 +619,7 @@ public sealed partial class CloudWorkspace : IViewActions
 		uint v;
 		if ((h.Length != 6 && h.Length != 8) || !uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v)) return false;
 		if (h.Length == 6) v |= 0xFF000000;
-		color = (VisualKit.ArgbColor)Color.FromArgb((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+		color = new VisualKit.ArgbColor(unchecked((int)v));
 		return true;
 	}
 

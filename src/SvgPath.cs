@@ -16,15 +16,11 @@ public sealed partial class SvgPath {
     }
 
     /// <summary>
-    /// The label shown after the shape's title: its reduced aspect ratio, written as
-    /// GetAspectRatio names it (200 x 100 bounds give 2 and 1).
+    /// The label shown after the shape's title: its reduced aspect ratio, as GetAspectRatio names
+    /// it (200 x 100 bounds give 2 and 1).
     /// </summary>
     public string GetSourceLabel() {
-        double dAspect = Bounds.Width / Bounds.Height;
-        int ratioX = Bounds.Width > Bounds.Height ? (int)(100d * dAspect) : 100;
-        int ratioY = Bounds.Width > Bounds.Height ? 100 : (int)(100d / dAspect);
-        int gcd = Gcd(ratioX, ratioY);
-        return (ratioX / gcd).ToString() + StringTable.Get(-1127018841) + (ratioY / gcd).ToString();
+        return GetAspectRatio().GetUnit();
     }
 
     /// <summary>

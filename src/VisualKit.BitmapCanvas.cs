@@ -76,8 +76,7 @@ public static partial class VisualKit
 			{
 				// Premultiplied as Silverlight's decoder leaves them: half-transparent white is
 				// 0x80808080.
-				int alpha = rgba[j + 3];
-				pixels[i] = alpha << 24 | rgba[j] * alpha / 255 << 16 | rgba[j + 1] * alpha / 255 << 8 | rgba[j + 2] * alpha / 255;
+				pixels[i] = Premultiply(Color.FromArgb(rgba[j + 3], rgba[j], rgba[j + 1], rgba[j + 2]));
 			}
 			return new PixelGrid { Width = decoded.Width, Height = decoded.Height, Pixels = pixels };
 		}

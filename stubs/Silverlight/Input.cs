@@ -59,10 +59,9 @@ namespace System.Windows.Input {
 	}
 
 	public struct StylusPoint {
-		public StylusPoint(double x, double y) : this() { X = x; Y = y; PressureFactor = 0.5f; }
+		public StylusPoint(double x, double y) : this() { X = x; Y = y; }
 		public double X { get; set; }
 		public double Y { get; set; }
-		public float PressureFactor { get; set; }
 	}
 
 	public sealed class StylusPointCollection : PresentationFrameworkCollection<StylusPoint> {

@@ -124,8 +124,7 @@ namespace System.Windows {
 		internal DependencyObject Owner;
 
 		private void Link(T item, bool on) {
-			UIElement e = item as UIElement;
-			if (Owner != null && e != null) e.parent = on ? Owner : (e.parent == Owner ? null : e.parent);
+			if (Owner != null) UIElement.Adopt(Owner, on ? null : (object)item, on ? (object)item : null);
 		}
 
 		public int Count { get { return items.Count; } }
