@@ -23,7 +23,7 @@ public sealed class Archive : IDisposable
     private List<ZipEntry> files = new List<ZipEntry>();
     // the base stream of the archive
     private Stream zipStream;
-    // the archive comment, set when the archive is created for writing
+    // the archive comment, set when the archive is created for writing or read from an existing one
     private string comment = string.Empty;
     // the central directory bytes read from an existing archive
     private byte[] centralDirBytes;
@@ -130,7 +130,7 @@ public sealed class Archive : IDisposable
     /// </summary>
     public void Finish()
     {
-        if (this.fileAccess != FileAccess.Read)
+        if (this.fileAccess != FileAccess.Read && zipStream != null)
         {
             // cd start offset
             uint cdOffset = (uint)this.zipStream.Position;
@@ -229,6 +229,7 @@ public sealed class Archive : IDisposable
     uint GetFileOffset(uint headerOffset)
     {
         byte[] extraData = new byte[2];
+        long position = zipStream.Position;
         // get filename length
         zipStream.Seek(headerOffset + 26, SeekOrigin.Begin);
         zipStream.Read(extraData, 0, 2);
@@ -236,6 +237,7 @@ public sealed class Archive : IDisposable
         // get extra field length
         zipStream.Read(extraData, 0, 2);
         ushort extraLen = BitConverter.ToUInt16(extraData, 0);
+        zipStream.Position = position;
         // file offset = header size + file name len + extra len + head offset
         return (uint)(30 + filenameLen + extraLen + (long)headerOffset);
     }
@@ -274,7 +276,7 @@ public sealed class Archive : IDisposable
         Stream logicalZipStream;
 
         startPos = zipStream.Position;
-        long sourceStreamPosition = stream.Position;
+        long sourceStreamPosition = stream.CanSeek ? stream.Position : 0;
 
         // compress if specified
         if (entry.Method == CompressionMethod.Store)
@@ -296,7 +298,7 @@ public sealed class Archive : IDisposable
                 for (uint n = 0; n < readBytes; ++n)
                     entry.Crc32 = CrcTable[(entry.Crc32 ^ inData[n]) & 0xFF] ^ (entry.Crc32 >> 8);
             }
-        } while (readBytes == (long)inData.Length);
+        } while (readBytes > 0);
 
         // flush and end encoder
         logicalZipStream.Flush();
@@ -444,6 +446,7 @@ public sealed class Archive : IDisposable
                     }
 
                     this.pathDisk = total_entries;
+                    this.comment = unicodeEncoding.GetString(br.ReadBytes(commentSize));
 
                     // allocate and read [central dir]
                     this.centralDirBytes = new byte[cenDirSize];

@@ -168,7 +168,7 @@ public sealed class IsolatedStorageCache
         {
             if (CloudWorkspace.ProgressTracker.IsBitmap(originalKey, true))
             {
-                EnsureDirectory(StoreSeparator + dir, StorageLocation.APPLICATION);
+                EnsureDirectory(StoreSeparator + dir, type);
                 string[] keys = store.GetFileNames(StoreSeparator + dir + "/*");
                 foreach (string fileName in keys)
                 {
@@ -181,17 +181,18 @@ public sealed class IsolatedStorageCache
             if (store.AvailableFreeSpace < stream.Length) return;
         }
 
+        IsolatedStorageFileStream file = null;
         try
         {
-            EnsureDirectory(StoreSeparator + dir, StorageLocation.APPLICATION);
+            EnsureDirectory(StoreSeparator + dir, type);
             string path = StoreSeparator + dir + StoreSeparator + originalKey;
 
-            IsolatedStorageFileStream file = store.CreateFile(path);
+            file = store.CreateFile(path);
 
             if (file == null) throw new Exception();
 
             // Rewinds before copying and again afterwards so the caller can reread the stream. Any
-            // failure while writing is swallowed.
+            // failure while writing is swallowed, and the part written is closed and deleted.
             stream.Seek(0, SeekOrigin.Begin);
             int sz = 1024 * 1024;
             byte[] buf = new byte[sz];
@@ -204,7 +205,14 @@ public sealed class IsolatedStorageCache
             stream.Seek(0, SeekOrigin.Begin);
             file.Close();
         }
-        catch (Exception) { }
+        catch (Exception)
+        {
+            if (file != null)
+            {
+                file.Close();
+                store.DeleteFile(StoreSeparator + dir + StoreSeparator + originalKey);
+            }
+        }
     }
 
     private Stream OpenStoreFile(string path, StorageLocation type)

@@ -26,8 +26,10 @@ public class ArchiveTests
         var stream = new MemoryStream();
         stream.Write(first.ToArray());
         Archive appended = Archive.Open(stream, FileAccess.ReadWrite);
+        Assert.Single(appended.ReadEntries());
         Add(appended, Archive.CompressionMethod.Store, "b.bin", new byte[] { 1, 2, 3 });
         appended.Finish();
+        appended.Dispose();
         byte[] bytes = stream.ToArray();
 
         var entries = Archive.Open(new MemoryStream(bytes), FileAccess.Read).ReadEntries();
@@ -36,6 +38,7 @@ public class ArchiveTests
         Assert.True(entries[0].CompressedSize < entries[0].UncompressedSize);
         Assert.Equal(Stamp, entries[1].LastModified);
         using var reader = new ZipArchive(new MemoryStream(bytes), ZipArchiveMode.Read);
+        Assert.Equal("c", reader.Comment);
         var read = new MemoryStream();
         reader.GetEntry("dir/a.txt").Open().CopyTo(read);
         Assert.Equal(text, read.ToArray());
@@ -57,6 +60,25 @@ public class ArchiveTests
         var entry = Archive.Open(new MemoryStream(stream.ToArray()), FileAccess.Read).ReadEntries().Single();
         Assert.Equal(expected, entry.Method);
         Assert.Equal(disable, entry.CompressedSize > entry.UncompressedSize);
+        using var reader = new ZipArchive(new MemoryStream(stream.ToArray()), ZipArchiveMode.Read);
+        var read = new MemoryStream();
+        reader.Entries[0].Open().CopyTo(read);
+        Assert.Equal(noise, read.ToArray());
+    }
+
+    [Fact]
+    public void EntryFromAStreamThatReadsInPartsIsWhole()
+    {
+        byte[] noise = new byte[40000];
+        new Random(5).NextBytes(noise);
+        var packed = new MemoryStream();
+        using (var gzip = new GZipStream(packed, CompressionMode.Compress, true))
+            gzip.Write(noise);
+        packed.Position = 0;
+        var stream = new MemoryStream();
+        Archive zip = Archive.CreateWithComment(stream, "");
+        zip.AddEntry(Archive.CompressionMethod.Store, "n.bin", new GZipStream(packed, CompressionMode.Decompress), Stamp, null);
+        zip.Finish();
         using var reader = new ZipArchive(new MemoryStream(stream.ToArray()), ZipArchiveMode.Read);
         var read = new MemoryStream();
         reader.Entries[0].Open().CopyTo(read);
