@@ -80,12 +80,12 @@ public sealed partial class FontFileParser
 
                 for( int iContour = 0 ; iContour < iContourCount ; iContour++ )
                 {
-                    int iStart = iContour != 0 ? EndPoints[ iContour - 1 ] : 0;
+                    int iStart = iContour != 0 ? EndPoints[ iContour - 1 ] + 1 : 0;
                     int iEnd = EndPoints[ iContour ];
 
-                    // Each contour must span more than one point past the previous end, otherwise
+                    // Each contour must hold at least one point past the previous end, otherwise
                     // parsing throws.
-                    if( iStart >= iEnd )
+                    if( iStart > iEnd )
                         throw new Exception();
 
                     // Bits 64 and 128 mark contour start and end points.

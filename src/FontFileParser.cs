@@ -28,9 +28,9 @@ public sealed partial class FontFileParser
          * ***/
         ushort read16( byte[] pDataBuf , ref int iOffsetIn )
         {
-            // Reads big-endian by filling the scratch buffer in reverse; near the end of the data
+            // Reads big-endian by filling the scratch buffer in reverse; past the end of the data
             // it returns 0 without advancing the offset.
-            if( iOffsetIn+2 >= pDataBuf.Length ) {
+            if( iOffsetIn+2 > pDataBuf.Length ) {
                 m_2bytes[1] = m_2bytes[0] = 0;
             } else {
                 m_2bytes[1] = pDataBuf[iOffsetIn++];
@@ -45,7 +45,7 @@ public sealed partial class FontFileParser
          * ***/
         short read16s( byte[] pDataBuf , ref int iOffsetIn )
         {
-            if( iOffsetIn+2 >= pDataBuf.Length ) {
+            if( iOffsetIn+2 > pDataBuf.Length ) {
                 m_2bytes[1] = m_2bytes[0] = 0;
             } else {
                 m_2bytes[1] = pDataBuf[iOffsetIn++];
@@ -57,9 +57,7 @@ public sealed partial class FontFileParser
 
         char read8c( byte[] pDataBuf , ref int iOffsetIn )
         {
-            // Bounds test is one byte stricter than read8u, so the final byte of the buffer is
-            // never returned here.
-            if( iOffsetIn+1 >= pDataBuf.Length )
+            if( iOffsetIn+1 > pDataBuf.Length )
                 return (char)0;
 
             return (char)( pDataBuf[ iOffsetIn++ ] );
@@ -79,7 +77,7 @@ public sealed partial class FontFileParser
         uint read32( byte[] pDataBuf , ref int iOffsetIn )
         {
             // Big-endian 32-bit read; bytes 0x00 0x01 0x00 0x02 give 65538.
-            if( iOffsetIn+4 >= pDataBuf.Length ) {
+            if( iOffsetIn+4 > pDataBuf.Length ) {
                 m_2bytes[0] = m_2bytes[1] = m_2bytes[2] = m_2bytes[3] = 0;
             } else {
                 m_2bytes[3] = pDataBuf[ iOffsetIn++ ];
@@ -96,7 +94,7 @@ public sealed partial class FontFileParser
          * ***/
         int read32i( byte[] pDataBuf , ref int iOffsetIn )
         {
-            if( iOffsetIn+4 >= pDataBuf.Length ) {
+            if( iOffsetIn+4 > pDataBuf.Length ) {
                 m_2bytes[0] = m_2bytes[1] = m_2bytes[2] = m_2bytes[3] = 0;
             } else {
                 m_2bytes[3] = pDataBuf[ iOffsetIn++ ];
@@ -110,13 +108,14 @@ public sealed partial class FontFileParser
 
         string GetFontName( Stream pOffsetFile )
         {
-            // The whole stream is read into memory, so its length must fit in an int.
+            // The whole stream is read into memory from its start, so its length must fit in an int.
             if( pOffsetFile == null || pOffsetFile.Length == 0 ) return null;
 
             int iDataLength = (int)( pOffsetFile.Length ) , iOffset = 0;
             byte[] pDataBuf = new byte[( iDataLength )];
 
-            pOffsetFile.Read( pDataBuf , 0 , iDataLength );
+            pOffsetFile.Position = 0;
+            pOffsetFile.ReadExactly( pDataBuf , 0 , iDataLength );
 
             TableDirectory tHeader = default( TableDirectory );
             tHeader.Read( this , pDataBuf , ref iOffset );

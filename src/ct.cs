@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
@@ -41,26 +42,26 @@ public sealed partial class VectorFont
             namePath = (depth == 1) ? elementName : namePath + '/' + elementName;
             if(namePath == "svg/font")
             {
-              var defaultAdvX = double.Parse(reader.GetAttribute("horiz-adv-x"));
+              var defaultAdvX = double.Parse(reader.GetAttribute("horiz-adv-x"), CultureInfo.InvariantCulture);
               svgFile.defaultAdvance = defaultAdvX;
               svgFile.familyName = reader.GetAttribute("id");
             }
             else if(namePath == "svg/font/font-face")
             {
-              var unitsPerEm = double.Parse(reader.GetAttribute("units-per-em"));
+              var unitsPerEm = double.Parse(reader.GetAttribute("units-per-em"), CultureInfo.InvariantCulture);
               var ascent = reader.GetAttribute("ascent"); //nullable
               var descent = reader.GetAttribute("descent"); //nullable
               svgFile.metrics.emSize = unitsPerEm;
               svgFile.metrics.displayName = reader.GetAttribute("font-family");
               svgFile.metrics.tag = reader.GetAttribute(StringTable.Get(-1127006292));
-              svgFile.metrics.baseline = (ascent == null) ? null : (double?)double.Parse(ascent);
-              svgFile.metrics.descent = (descent == null) ? null : (double?)double.Parse(descent);
+              svgFile.metrics.baseline = (ascent == null) ? null : (double?)double.Parse(ascent, CultureInfo.InvariantCulture);
+              svgFile.metrics.descent = (descent == null) ? null : (double?)double.Parse(descent, CultureInfo.InvariantCulture);
               svgFile.metrics.notes = reader.GetAttribute("font-stretch");
             }
             else if(namePath == "svg/font/missing-glyph")
             {
               var advX = reader.GetAttribute("horiz-adv-x"); //nullable
-              svgFile.defaultGlyph.advance = (advX == null) ? null : (double?)double.Parse(advX);
+              svgFile.defaultGlyph.advance = (advX == null) ? null : (double?)double.Parse(advX, CultureInfo.InvariantCulture);
               svgFile.defaultGlyph.pathData = reader.GetAttribute("d");
             }
             else if(namePath == "svg/font/glyph")
@@ -76,7 +77,7 @@ public sealed partial class VectorFont
                 {
                   character = glyph,
                   name = reader.GetAttribute(StringTable.Get(-1127006438)),
-                  advance = (advX == null) ? null : (double?)double.Parse(advX),
+                  advance = (advX == null) ? null : (double?)double.Parse(advX, CultureInfo.InvariantCulture),
                   pathData = reader.GetAttribute("d"),
                 };
                 // When two glyphs share a first character, the first one in the file wins.
