@@ -69,7 +69,7 @@ public sealed class PageView
         if (this.host.GetTiles() == null)
         {
             // With no tiles, no thumbnail or border is built. Render then does nothing, and
-            // CollectResources and BuildManifest cannot iterate a null array.
+            // CollectResources and BuildManifest find no tiles.
             this.pages = null;
         }
         else
@@ -200,7 +200,7 @@ public sealed class PageView
         stream.Seek((long) 0L, SeekOrigin.Begin);
         file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018559), stream, view.Created, null);
         stream.Close();
-        Dictionary<string, GlyphSpec> obj2 = this.CollectResources();
+        Dictionary<string, GlyphSpec> obj2 = view.CollectResources();
         Dictionary<string, GlyphSpec>.Enumerator enumerator = obj2.GetEnumerator();
         while (enumerator.MoveNext())
         {
@@ -274,7 +274,7 @@ public sealed class PageView
     public Dictionary<string, GlyphSpec> CollectResources()
     {
         Dictionary<string, GlyphSpec> dictionary = new Dictionary<string, GlyphSpec>();
-        foreach (PageData page in this.pages)
+        foreach (PageData page in this.pages ?? new PageData[0])
         {
             GlyphSpec spec = page.Resource;
             if (!dictionary.ContainsKey(spec.GetName()))
@@ -338,7 +338,7 @@ public sealed class PageView
                 str3 = str3 + StringTable.Get(-1127018995) + spec.typeface.Family.ToString() + StringTable.Get(-1127018761);
             }
         }
-        foreach (PageData page in this.pages)
+        foreach (PageData page in this.pages ?? new PageData[0])
         {
             // Each tile line holds title, offsets, rank, scale, accent, weight and resource name.
             // The note is appended only when present.

@@ -62,6 +62,17 @@ public class WorkspaceJobsTests : IDisposable
         return d.GetPage();
     }
 
+    // The snapshot saved into an empty app package, as the app export saves it.
+    static StreamResourceInfo Saved(PageView view)
+    {
+        var package = new MemoryStream();
+        Archive.CreateWithComment(package, "").Finish();
+        var file = new MemoryStream();
+        file.Write(package.ToArray());
+        view.SaveArchive(file, true);
+        return new StreamResourceInfo(new MemoryStream(file.ToArray()), null);
+    }
+
     static (string Text, PointD? Place, int Colour)[] Words(CloudWorkspace d) => d.GetTiles().Select(a => (a.Text, a.Location, a.Color.ToArgbInt())).OrderBy(w => w.Text).ToArray();
 
     static bool InTheme(ColorPalette theme, Animator a) => theme.colors.Any(c => c.ToColor().ToArgbInt() == a.Color.ToArgbInt());
@@ -384,12 +395,7 @@ public class WorkspaceJobsTests : IDisposable
         var d = Cloud();
         var theme = new ColorPalette("Saved", PaletteStore.PaletteKind.Mixed, 0xFF102030, 0xFFFF8000);
         Assert.True(Run(done => d.Generate(new CloudWorkspace.GenerationRequest { Palette = theme, UsePalette = true }, done, FilterFlag.Theme)));
-        var package = new MemoryStream();
-        Archive.CreateWithComment(package, "").Finish();
-        var file = new MemoryStream();
-        file.Write(package.ToArray());
-        Snapshot(d).SaveArchive(file, true);
-        var archive = new StreamResourceInfo(new MemoryStream(file.ToArray()), null);
+        var archive = Saved(Snapshot(d));
         Stream manifest = Application.GetResourceStream(archive, new Uri(StringTable.Get(-1127018559), UriKind.Relative)).Stream;
         byte[] bytes = new byte[manifest.Length];
         manifest.ReadExactly(bytes);
@@ -399,5 +405,30 @@ public class WorkspaceJobsTests : IDisposable
         Assert.Equal(("Saved", "#FF102030", "FFFF8000"), (opened.GetPalette().name, opened.GetTint().ToHex8(), opened.GetPalette().colors[0].ToCode()));
         Assert.False(Run(done => opened.LoadTheme(new byte[40], null, done)));
         Assert.Equal(Words(d), Words(opened));
+    }
+
+    // The save writes the document's current snapshot (SaveArchive); the fonts it stores are that
+    // snapshot's too, also when an older snapshot is asked to save.
+    [Fact]
+    public void SaveStoresTheFontsOfTheSnapshotItWrites()
+    {
+        var d = Cloud();
+        var older = Snapshot(d);
+        string slab = Font.Replace("Box", "Slab");
+        EntryRegistry.GetInstance().TryAddEntry(new GlyphSpec(null, Encoding.UTF8.GetBytes(slab), null, false, new VectorFont(slab)));
+        Assert.True(Run(done => d.Respin(CloudWorkspace.RespinMode.Font, new CloudWorkspace.GenerationRequest { FontGroup = EntryRegistry.GetInstance().FindSingleGroup("Slab") }, done, FilterFlag.Font)));
+        string label = Snapshot(d).CollectResources()["Slab"].label;
+        Assert.NotNull(Application.GetResourceStream(Saved(older), new Uri(StringTable.Get(-1127018750) + label, UriKind.Relative)));
+    }
+
+    // A snapshot of a design that has no words yet (PageView keeps no tiles) saves its settings.
+    [Fact]
+    public void SnapshotOfADesignWithoutWordsSaves()
+    {
+        Cloud();
+        var d = new CloudWorkspace(new Grid(), new CloudSize("1:1", 700, 700), 2);
+        d.SetImageSource(new ColorPalette("Saved", PaletteStore.PaletteKind.Mixed, 0xFF102030, 0xFFFF8000));
+        Assert.Throws<NullReferenceException>(() => new PageView(d));
+        Assert.NotNull(Application.GetResourceStream(Saved(d.GetPage()), new Uri(StringTable.Get(-1127018559), UriKind.Relative)));
     }
 }
