@@ -490,11 +490,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             if (titleValue != null)
             {
-                title = FrameworkExtensions.CastOrThrow<string>(titleValue);
+                title = titleValue as string;
+                if (title == null) valid = false;
             }
             if (altTitleValue != null)
             {
-                altTitle = FrameworkExtensions.CastOrThrow<string>(altTitleValue);
+                altTitle = altTitleValue as string;
+                if (altTitle == null) valid = false;
             }
             // Exactly one of title and alternate title must be present.
             if (title == null && altTitle == null)
@@ -513,7 +515,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 {
                     secondNumber = (int)secondNumberValue;
                 }
-                else if (!int.TryParse(FrameworkExtensions.CastOrThrow<string>(secondNumberValue), out secondNumber))
+                else if (!int.TryParse(secondNumberValue as string, out secondNumber))
                 {
                     valid = false;
                 }
@@ -524,24 +526,25 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 {
                     firstNumber = (int)firstNumberValue;
                 }
-                else if (!int.TryParse(FrameworkExtensions.CastOrThrow<string>(firstNumberValue), out firstNumber))
+                else if (!int.TryParse(firstNumberValue as string, out firstNumber))
                 {
                     valid = false;
                 }
             }
             if (firstTextValue != null)
             {
-                firstText = FrameworkExtensions.CastOrThrow<string>(firstTextValue);
+                firstText = firstTextValue as string;
             }
             if (secondTextValue != null)
             {
-                secondText = FrameworkExtensions.CastOrThrow<string>(secondTextValue);
+                secondText = secondTextValue as string;
+                if (secondText == null) valid = false;
             }
             if (publicValue != null)
             {
                 // The design is public only when the value equals one specific string; any other
                 // string means private.
-                isPublic = FrameworkExtensions.CastOrThrow<string>(publicValue) == StringTable.Get(-1127009827);
+                isPublic = (publicValue as string) == StringTable.Get(-1127009827);
             }
 
             if (!valid)
@@ -551,7 +554,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
 
             string key = FrameworkExtensions.NotNull<object>(keyValue) as string,
-                uploadTitle = FrameworkExtensions.NotNull<object>(titleValue) as string;
+                uploadTitle = FrameworkExtensions.NotNull<object>(title ?? altTitle) as string;
 
             // The key must name a prepared save request. Unknown keys fail, and the key is echoed
             // in the message.

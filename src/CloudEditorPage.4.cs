@@ -316,13 +316,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
     /// <summary>
     /// Shows r0 as the right-hand panel, hiding the previous one and its companion border first.
-    /// Null only hides. When a left panel is open, ToggleDetailPanel is run first.
+    /// Null only hides. When a left panel is open, it is closed first.
     /// </summary>
     public void SetDetailPanel(Border r0)
     {
         if (GetLeftBorder() != null)
         {
-            ToggleDetailPanel();
+            SelectItem(GetLeftBorder());
         }
 
         if (GetRightBorder() != null)

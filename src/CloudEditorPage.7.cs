@@ -78,8 +78,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		}
 
 		// When no pixel was kept the bounds are still at their start values, and the method
-		// returns without building a shape or invoking the callback.
+		// returns without building a shape, telling the callback it failed.
 		if (xmin > xmax) {
+			if (callback != null) {
+				callback (false, StringTable.Get (-1126980638));
+			}
 			return;
 		}
 
@@ -537,7 +540,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			// A trailing copy of the suffix is removed before the new text is joined, so the
 			// suffix appears only at the end.
 			statusText.Text = statusText.Text.Length > 0 && statusText.Text.Substring (statusText.Text.Length - 1, 1) == StringTable.Get (-1127007305) ? statusText.Text.Substring (0, statusText.Text.Length - 1) : statusText.Text;
-			statusText.Text = "\r\n" + DateTime.Now.ToLongTimeString () + StringTable.Get (-1126998036) + statusText.Text + msg + StringTable.Get (-1127007305);
+			statusText.Text = statusText.Text + "\r\n" + DateTime.Now.ToLongTimeString () + StringTable.Get (-1126998036) + msg + StringTable.Get (-1127007305);
 
 			// Layout is updated first so that ScrollToBottom sees the new text height.
 			statusText.UpdateLayout ();
@@ -728,8 +731,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				int result = iVal | 0x00FF0000;
 				if (result != iVal) {
 					mImg [i] = result;
-					// Each entry holds the index and the new value; Redo writes these values back.
-					changes.Add (new Pair2<int, int> (i, mImg [i]));
+					// Each entry holds the index and the bits the stroke changed; Undo and Redo flip
+					// them again.
+					changes.Add (new Pair2<int, int> (i, mImg [i] ^ iVal));
 				}
 			} else if ((iVal & unchecked((int) 0xFF000000)) == 0) {
 				int result = 0;
@@ -747,7 +751,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 					break;
 				}
 				mImg [i] = result | (iVal & 0x00FF0000);
-				changes.Add (new Pair2<int, int> (i, mImg [i]));
+				changes.Add (new Pair2<int, int> (i, mImg [i] ^ iVal));
 			}
 		}
 
@@ -820,9 +824,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 
 		foreach (var elem in changes) {
-			// Undo sets every touched pixel back to fully transparent rather than to its earlier
-			// value, so ApplyImageShape falls back to the original image there.
-			mImg [elem.GetFirst ()] = 0x00000000;
+			// Flipping the changed bits again gives every touched pixel back its earlier value.
+			mImg [elem.GetFirst ()] ^= elem.GetSecond ();
 		}
 
 		((WriteableBitmap) blankImage.Source).Invalidate ();
@@ -845,7 +848,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
 
 		foreach (var elem in changes) {
-			mImg [elem.GetFirst ()] = elem.GetSecond ();
+			mImg [elem.GetFirst ()] ^= elem.GetSecond ();
 		}
 
 		((WriteableBitmap) blankImage.Source).Invalidate ();

@@ -282,7 +282,10 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 			if (e.Error != null) {
 				throw new System.Exception(StringTable.Get(-1126972870));
 			}
-			string content = new System.IO.StreamReader(e.Result).ReadToEnd();
+			string content;
+			using (System.IO.StreamReader reader = new System.IO.StreamReader(e.Result)) {
+				content = reader.ReadToEnd();
+			}
 			System.Collections.Generic.Stack<Pair2<string, string>> steps = this.ParseNavigationPath(content);
 			// The no-op delegate is created once and cached, so later loads reuse it.
 			if (saveCompleted == null) {
@@ -680,6 +683,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 			byte[] data = new byte[stream.Length];
 			int length = (int)stream.Length;
 			stream.Read(data, 0, length);
+			stream.Close();
 			Owner.document.LoadTheme(data, new VisualKit.StreamResourceHolder(package), null);
 		}
 	}

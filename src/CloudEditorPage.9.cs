@@ -543,13 +543,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
 
         /// <summary>
-        /// Always reports success, whatever the restore result was.
+        /// Passes the restore result on.
         /// </summary>
         public void OnRestoreCompleted(bool success, string message)
         {
             if (OnRestored != null)
             {
-                OnRestored(true, StringTable.Get(-1126973008));
+                OnRestored(success, message);
             }
         }
     }

@@ -34,6 +34,6 @@ public class StartTests : IDisposable
         Assert.Throws<UriFormatException>(() => ((Galtevik.MainPage)app.RootVisual).RaiseLoaded());
         CloudEditorPage.Instance.ShowNotice("first");
         CloudEditorPage.Instance.ShowMessage("second", true);
-        Assert.Matches("first.+second", ((TextBlock)CloudEditorPage.Instance.RootGrid.FindName("MainMessage")).Text);
+        Assert.Matches("first[^\n]*\n[^\n]*second", ((TextBlock)CloudEditorPage.Instance.RootGrid.FindName("MainMessage")).Text);
     }
 }
