@@ -331,7 +331,7 @@ public sealed partial class Animator
 			for (int j = 0; j < count; j++)
 			{
 				int tokenLength = array[j].Text.Length;
-				int needed = ((lineLength != 0) ? 0 : 1) + tokenLength;
+				int needed = ((lineLength != 0) ? 1 : 0) + tokenLength;
 				if (lineLength + needed <= limit)
 				{
 					if (j == 0 || array[j - 1].Kind != WordToken.WordBreakKind.ForcedBreak)
@@ -367,7 +367,7 @@ public sealed partial class Animator
 		for (int k = 0; k < count; k++)
 		{
 			int tokenLength = array[k].Text.Length;
-			int needed = ((currentLength != 0) ? 0 : 1) + tokenLength;
+			int needed = ((currentLength != 0) ? 1 : 0) + tokenLength;
 			if (currentLength + needed <= bestWidth)
 			{
 				if (k == 0 || array[k - 1].Kind != WordToken.WordBreakKind.ForcedBreak)

@@ -133,7 +133,7 @@ public sealed class ClientHelpers
             return;
         }
 
-        var waitEvent = new ManualResetEvent(false);
+        using var waitEvent = new ManualResetEvent(false);
         BeginOnUiThread(() =>
         {
             action();
@@ -158,7 +158,7 @@ public sealed class ClientHelpers
         }
 
         T value = default(T);
-        var waitEvent = new ManualResetEvent(false);
+        using var waitEvent = new ManualResetEvent(false);
         BeginOnUiThread(() =>
         {
             value = func();
@@ -305,7 +305,7 @@ public sealed class ClientHelpers
         for (int i = 0; i < len; i += 1)
         {
             char cx = c[i];
-            if ((cx == '\\') || (cx == '"') || (cx == '>'))
+            if ((cx == '\\') || (cx == '"'))
             {
                 sb.Append('\\');
                 sb.Append(cx);
@@ -330,7 +330,7 @@ public sealed class ClientHelpers
             {
                 sb.Append("\\r");
             }
-            else if (cx < ' ')
+            else if (cx < ' ' || cx == '>')
             {
                 String t;
 

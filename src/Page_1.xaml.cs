@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -165,8 +166,8 @@ public sealed partial class SvgPath
     private static bool IsNumber(string szChunk)
     {
         float f;
-        // Parsing uses the current culture, so the decimal separator depends on the locale.
-        return float.TryParse(szChunk, out f);
+        // Numbers are read as ReadFloats reads them, with a decimal point whatever the locale.
+        return float.TryParse(szChunk, NumberStyles.Float, CultureInfo.InvariantCulture, out f);
     }
 
     private static void Touch(Point2 pt, ref float xMin, ref float yMin, ref float xMax, ref float yMax)
@@ -192,8 +193,8 @@ public sealed partial class SvgPath
         float f;
         while ((szChunk = psr.ReadTokenString()) != null)
         {
-            if (float.TryParse(szChunk, out f))
-                szChunk = ((float)Math.Round((double)f)).ToString();
+            if (float.TryParse(szChunk, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+                szChunk = ((float)Math.Round((double)f)).ToString(CultureInfo.InvariantCulture);
             if (szResult == null)
                 szResult = szChunk;
             else
@@ -261,7 +262,7 @@ public sealed partial class SvgPath
                 }
                 atPrev = new Point2(rgfData[0], rgfData[1]);
                 pw.Append(StringTable.Get(-1127016027));
-                pw.Append(atPrev.X.ToString() + " " + atPrev.Y.ToString());
+                pw.Append(atPrev.X.ToString(CultureInfo.InvariantCulture) + " " + atPrev.Y.ToString(CultureInfo.InvariantCulture));
 
                 while (true)
                 {
@@ -280,7 +281,7 @@ public sealed partial class SvgPath
                     Point2 ptFrom = atPrev;
                     atPrev = new Point2(rgfData[0], rgfData[1]);
                     pw.Append(StringTable.Get(-1127016003));
-                    pw.Append((atPrev.X - ptFrom.X).ToString() + " " + (atPrev.Y - ptFrom.Y).ToString());
+                    pw.Append((atPrev.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (atPrev.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
                     cPrev = cCommand;
                     ptControl = new Point2(float.MaxValue, float.MaxValue);
                 }
@@ -314,9 +315,9 @@ public sealed partial class SvgPath
                     Point2 ptThis2 = new Point2(rgfData[2], rgfData[3]);
                     atPrev = new Point2(rgfData[4], rgfData[5]);
                     pw.Append(StringTable.Get(-1127016011));
-                    pw.Append(" " + (ptThis1.X - ptFrom.X).ToString() + " " + (ptThis1.Y - ptFrom.Y).ToString());
-                    pw.Append(" " + (ptThis2.X - ptFrom.X).ToString() + " " + (ptThis2.Y - ptFrom.Y).ToString());
-                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString() + " " + (atPrev.Y - ptFrom.Y).ToString());
+                    pw.Append(" " + (ptThis1.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (ptThis1.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (ptThis2.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (ptThis2.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (atPrev.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
                     cPrev = cCommand;
                     ptControl = ptThis2;
                 }
@@ -345,12 +346,14 @@ public sealed partial class SvgPath
                     Point2 ptFrom = atPrev;
                     Point2 ptThis1 = new Point2(rgfData[0], rgfData[1]);
                     atPrev = new Point2(rgfData[2], rgfData[3]);
+                    // A quadratic segment is written as the same curve in cubic form: each control
+                    // point lies two thirds of the way from an end point to the quadratic one.
+                    Point2 A = new Point2((ptFrom.X + 2f * ptThis1.X) / 3f, (ptFrom.Y + 2f * ptThis1.Y) / 3f);
+                    Point2 B = new Point2((atPrev.X + 2f * ptThis1.X) / 3f, (atPrev.Y + 2f * ptThis1.Y) / 3f);
                     pw.Append(StringTable.Get(-1127016011));
-                    pw.Append(" " + (ptThis1.X - ptFrom.X).ToString() + " " + (ptThis1.Y - ptFrom.Y).ToString());
-                    // A quadratic segment is written as a cubic with both control points on the
-                    // quadratic control point.
-                    pw.Append(" " + (ptThis1.X - ptFrom.X).ToString() + " " + (ptThis1.Y - ptFrom.Y).ToString());
-                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString() + " " + (atPrev.Y - ptFrom.Y).ToString());
+                    pw.Append(" " + (A.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (A.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (B.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (B.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (atPrev.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
                     cPrev = cCommand;
                     ptControl = ptThis1;
                 }
@@ -389,9 +392,9 @@ public sealed partial class SvgPath
                     Point2 B = new Point2(rgfData[0], rgfData[1]);
                     atPrev = new Point2(rgfData[2], rgfData[3]);
                     pw.Append(StringTable.Get(-1127016011));
-                    pw.Append(" " + (A.X - ptFrom.X).ToString() + " " + (A.Y - ptFrom.Y).ToString());
-                    pw.Append(" " + (B.X - ptFrom.X).ToString() + " " + (B.Y - ptFrom.Y).ToString());
-                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString() + " " + (atPrev.Y - ptFrom.Y).ToString());
+                    pw.Append(" " + (A.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (A.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (B.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (B.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (atPrev.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
                     cPrev = cCommand;
                     ptControl = B;
                 }
@@ -421,10 +424,12 @@ public sealed partial class SvgPath
                     else
                         atCC = atPrev;
                     atPrev = new Point2(rgfData[0], rgfData[1]);
+                    Point2 A = new Point2((ptFrom.X + 2f * atCC.X) / 3f, (ptFrom.Y + 2f * atCC.Y) / 3f);
+                    Point2 B = new Point2((atPrev.X + 2f * atCC.X) / 3f, (atPrev.Y + 2f * atCC.Y) / 3f);
                     pw.Append(StringTable.Get(-1127016011));
-                    pw.Append(" " + (atCC.X - ptFrom.X).ToString() + " " + (atCC.Y - ptFrom.Y).ToString());
-                    pw.Append(" " + (atCC.X - ptFrom.X).ToString() + " " + (atCC.Y - ptFrom.Y).ToString());
-                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString() + " " + (atPrev.Y - ptFrom.Y).ToString());
+                    pw.Append(" " + (A.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (A.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (B.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (B.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
+                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (atPrev.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
                     cPrev = cCommand;
                     ptControl = atCC;
                 }
@@ -453,7 +458,7 @@ public sealed partial class SvgPath
                     Point2 ptFrom = atPrev;
                     atPrev = new Point2(rgfData[0], rgfData[1]);
                     pw.Append(StringTable.Get(-1127016003));
-                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString() + " " + (atPrev.Y - ptFrom.Y).ToString());
+                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (atPrev.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
                     cPrev = cCommand;
                     ptControl = new Point2(float.MaxValue, float.MaxValue);
                 }
@@ -475,7 +480,7 @@ public sealed partial class SvgPath
                     Point2 ptFrom = atPrev;
                     atPrev = new Point2(bIsHorizontal ? rgfData[0] : atPrev.X, bIsHorizontal ? atPrev.Y : rgfData[0]);
                     pw.Append(StringTable.Get(-1127016003));
-                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString() + " " + (atPrev.Y - ptFrom.Y).ToString());
+                    pw.Append(" " + (atPrev.X - ptFrom.X).ToString(CultureInfo.InvariantCulture) + " " + (atPrev.Y - ptFrom.Y).ToString(CultureInfo.InvariantCulture));
                     cPrev = cCommand;
                     ptControl = new Point2(float.MaxValue, float.MaxValue);
                 }
@@ -747,8 +752,8 @@ public sealed partial class SvgPath
                 float dHeightRadius = rgfData[1];
                 float dRotation = rgfData[2];
                 bool bIsLargeArc = rgfData[3] == 1;
-                // A sweep flag of 1 maps to Counterclockwise.
-                SweepDirection sweepdir = rgfData[4] == 1 ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;
+                // A sweep flag of 1 maps to Clockwise, the positive-angle direction with Y pointing down.
+                SweepDirection sweepdir = rgfData[4] == 1 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise;
 
                 if (bIsRelative)
                 {
@@ -862,7 +867,7 @@ public sealed partial class SvgPath
                 }
                 atPrev = new Point2(rgd2[0], rgd2[1]);
                 Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
-                sb.Append(atPrev.X + " " + atPrev.Y + StringTable.Get(-1127016000));
+                sb.Append(FormattableString.Invariant($"{atPrev.X} {atPrev.Y}") + StringTable.Get(-1127016000));
                 while (true)
                 {
                     szChunk = psr.PeekTokenChunk();
@@ -877,7 +882,7 @@ public sealed partial class SvgPath
                     }
                     atPrev = new Point2(rgd2[0], rgd2[1]);
                     Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
-                    sb.Append(atPrev.X + " " + atPrev.Y + StringTable.Get(-1127015975));
+                    sb.Append(FormattableString.Invariant($"{atPrev.X} {atPrev.Y}") + StringTable.Get(-1127015975));
 
                     cPrevSegmentType = cCommand;
                     ptControl = new Point2(float.MaxValue, float.MaxValue);
@@ -910,7 +915,7 @@ public sealed partial class SvgPath
                     Touch(ptThis2, ref xMin, ref yMin, ref xMax, ref yMax);
                     Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
 
-                    sb.Append(ptThis1.X + " " + ptThis1.Y + " " + ptThis2.X + " " + ptThis2.Y + " " + atPrev.X + " " + atPrev.Y + StringTable.Get(-1127015954));
+                    sb.Append(FormattableString.Invariant($"{ptThis1.X} {ptThis1.Y} {ptThis2.X} {ptThis2.Y} {atPrev.X} {atPrev.Y}") + StringTable.Get(-1127015954));
 
                     cPrevSegmentType = cCommand;
                     ptControl = ptThis2;
@@ -934,14 +939,18 @@ public sealed partial class SvgPath
                         rgd2[3] += atPrev.Y;
                     }
 
+                    Point2 ptFrom = atPrev;
                     Point2 ptThis1 = new Point2(rgd2[0], rgd2[1]);
                     atPrev = new Point2(rgd2[2], rgd2[3]);
 
                     Touch(ptThis1, ref xMin, ref yMin, ref xMax, ref yMax);
                     Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
 
-                    // The quadratic control point is repeated to write a cubic segment.
-                    sb.Append(ptThis1.X + " " + ptThis1.Y + " " + ptThis1.X + " " + ptThis1.Y + " " + atPrev.X + " " + atPrev.Y + StringTable.Get(-1127015954));
+                    // A cubic segment with each control point two thirds of the way from an end
+                    // point to the quadratic control point draws the same curve.
+                    Point2 A = new Point2((ptFrom.X + 2f * ptThis1.X) / 3f, (ptFrom.Y + 2f * ptThis1.Y) / 3f);
+                    Point2 B = new Point2((atPrev.X + 2f * ptThis1.X) / 3f, (atPrev.Y + 2f * ptThis1.Y) / 3f);
+                    sb.Append(FormattableString.Invariant($"{A.X} {A.Y} {B.X} {B.Y} {atPrev.X} {atPrev.Y}") + StringTable.Get(-1127015954));
                     cPrevSegmentType = cCommand;
                     ptControl = ptThis1;
                 }
@@ -976,7 +985,7 @@ public sealed partial class SvgPath
                     Touch(B, ref xMin, ref yMin, ref xMax, ref yMax);
                     Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
 
-                    sb.Append(A.X + " " + A.Y + " " + B.X + " " + B.Y + " " + atPrev.X + " " + atPrev.Y + StringTable.Get(-1127015954));
+                    sb.Append(FormattableString.Invariant($"{A.X} {A.Y} {B.X} {B.Y} {atPrev.X} {atPrev.Y}") + StringTable.Get(-1127015954));
                     cPrevSegmentType = cCommand;
                     ptControl = B;
                 }
@@ -1002,12 +1011,15 @@ public sealed partial class SvgPath
                         atCC = new Point2(2f * atPrev.X - ptControl.X, 2f * atPrev.Y - ptControl.Y);
                     else
                         atCC = atPrev;
+                    Point2 ptFrom = atPrev;
                     atPrev = new Point2(rgd2[0], rgd2[1]);
 
                     Touch(atCC, ref xMin, ref yMin, ref xMax, ref yMax);
                     Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
 
-                    sb.Append(atCC.X + " " + atCC.Y + " " + atCC.X + " " + atCC.Y + " " + atPrev.X + " " + atPrev.Y + StringTable.Get(-1127015954));
+                    Point2 A = new Point2((ptFrom.X + 2f * atCC.X) / 3f, (ptFrom.Y + 2f * atCC.Y) / 3f);
+                    Point2 B = new Point2((atPrev.X + 2f * atCC.X) / 3f, (atPrev.Y + 2f * atCC.Y) / 3f);
+                    sb.Append(FormattableString.Invariant($"{A.X} {A.Y} {B.X} {B.Y} {atPrev.X} {atPrev.Y}") + StringTable.Get(-1127015954));
                     cPrevSegmentType = cCommand;
                     ptControl = atCC;
                 }
@@ -1047,7 +1059,7 @@ public sealed partial class SvgPath
                     }
                     atPrev = new Point2(rgd2[0], rgd2[1]);
                     Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
-                    sb.Append(atPrev.X + " " + atPrev.Y + StringTable.Get(-1127015975));
+                    sb.Append(FormattableString.Invariant($"{atPrev.X} {atPrev.Y}") + StringTable.Get(-1127015975));
 
                     cPrevSegmentType = cCommand;
                     ptControl = new Point2(float.MaxValue, float.MaxValue);
@@ -1069,7 +1081,7 @@ public sealed partial class SvgPath
 
                     atPrev = new Point2(bIsHorizontal ? rgd2[0] : atPrev.X, bIsHorizontal ? atPrev.Y : rgd2[0]);
                     Touch(atPrev, ref xMin, ref yMin, ref xMax, ref yMax);
-                    sb.Append(atPrev.X + " " + atPrev.Y + StringTable.Get(-1127015975));
+                    sb.Append(FormattableString.Invariant($"{atPrev.X} {atPrev.Y}") + StringTable.Get(-1127015975));
 
                     cPrevSegmentType = cCommand;
                     ptControl = new Point2(float.MaxValue, float.MaxValue);

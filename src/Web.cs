@@ -25,8 +25,8 @@ public sealed class ImageUploader
                 request.Headers[kvp.Key] = kvp.Value;
         request.PostMultipart(postData, (iar) =>
         {
-            var response = (HttpWebResponse)request.EndGetResponse(iar);
-            var reader = new StreamReader(response.GetResponseStream());
+            using var response = (HttpWebResponse)request.EndGetResponse(iar);
+            using var reader = new StreamReader(response.GetResponseStream());
             onResponse(reader.ReadToEnd());
         });
     }

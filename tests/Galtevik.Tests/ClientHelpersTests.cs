@@ -21,12 +21,13 @@ public class ClientHelpersTests
 
     [Theory]
     [InlineData(null, "\"\"")]
-    [InlineData("a\"b\\c>", "\"a\\\"b\\\\c\\>\"")]
+    [InlineData("a\"b\\c>", "\"a\\\"b\\\\c\\u003E\"")]
     [InlineData("\b\t\n\f\r", "\"\\b\\t\\n\\f\\r\"")]
     [InlineData("\u0001x", "\"\\u0001x\"")]
     public void JsonStringsEscapeQuotesControlsAndClosingBrackets(string text, string json)
     {
         Assert.Equal(json, ClientHelpers.ToJsonString(text));
+        Assert.Equal(text ?? string.Empty, System.Text.Json.JsonSerializer.Deserialize<string>(json));
     }
 
     [Fact]

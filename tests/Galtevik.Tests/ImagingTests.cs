@@ -81,5 +81,30 @@ public class ParsingTests
         Assert.Single(figures);
         Assert.Equal(10, bounds.Width, 3);
         Assert.InRange(bounds.Height, 10, 15.1);
+        // Sweep flag 1 runs the arc the positive way, through (5, 15) below the square.
+        var canvas = new VisualKit.BitmapCanvas(20, 20);
+        canvas.Render(new System.Windows.Shapes.Path { Data = new PathGeometry { Figures = figures }, Fill = new SolidColorBrush(Colors.Red) }, null);
+        Assert.NotEqual(0, canvas.GetPixels()[13 * 20 + 5]);
+    }
+
+    [Fact]
+    public void SvgPathRewritingKeepsQuadraticCurvesAndWritesInvariantNumbers()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            VisualKit.DoubleRect bounds;
+            string path = SvgPath.NormalizePath("M0.5 0Q30.5 30 60.5 0 .5 30 .5 0", out bounds);
+            Assert.StartsWith("0.5 0", path);
+            Assert.Contains("20.5 20 40.5 20 60.5 0", path);
+            Assert.Contains("20.5 20 0.5 20 0.5 0", path);
+            Assert.Contains(" 20 20 40 20 60 0", SvgPath.ToAbsolutePath("M1 1Q31 -29 61 1"));
+            Assert.Equal("M2 2", SvgPath.CompactPathData("M1.6 2"));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 }
