@@ -18,7 +18,7 @@ public sealed partial class CloudEditorPage {
     public sealed partial class ColorScheme {
         /// <summary>
         /// How ToPalette picks the background. The ColourLovers background buttons set the k-named
-        /// modes (CloudEditorPage.2.cs:176-182 with Galtevik.xaml): kWebsafe is the Auto button,
+        /// modes (CloudEditorPage.Constructor.cs:176-182 with Galtevik.xaml): kWebsafe is the Auto button,
         /// kColourLovers Black, kCoffeeLark White, k30 Darkest, k3dPastels Brightest, kGrandeur
         /// Farthest and kTrends First. Full takes the scheme as listed, background first.
         /// </summary>
@@ -36,7 +36,7 @@ public sealed partial class CloudEditorPage {
 
         /// <summary>
         /// Reads a scheme back from the text that ColourLoversRespinButton_Click writes for one
-        /// (CloudEditorPage.7.cs): name, colours in hex with the background first, then title, note
+        /// (CloudEditorPage.ImageShape.cs): name, colours in hex with the background first, then title, note
         /// and source. Null when the text has no colour list or a colour that is not hex.
         /// </summary>
         public static ColorScheme Parse(string text) {

@@ -54,7 +54,7 @@ public enum ColourLoversSource {
 
 /// <summary>
 /// What a generation request changes. The values are bits: a request that sets shape, angle, font
-/// and palette passes 8, 16, 128 and 256 (CloudEditorPage.9.cs).
+/// and palette passes 8, 16, 128 and 256 (CloudEditorPage.Contexts.cs).
 /// </summary>
 [Flags]
 public enum FilterFlag {

@@ -19,7 +19,7 @@ public class StartTests : IDisposable
         var page = Assert.IsType<Galtevik.MainPage>(app.RootVisual);
 
         // CloudEditorPage's constructor needs an absolute link that a hidden string names
-        // (CloudEditorPage.2.cs:94 through MainPage.xaml.cs:143); the instance is set before it.
+        // (CloudEditorPage.Constructor.cs:94 through CloudEditorPage.Panels.cs:143); the instance is set before it.
         Assert.Throws<UriFormatException>(() => page.RaiseLoaded());
         Assert.NotNull(CloudEditorPage.Instance);
     }

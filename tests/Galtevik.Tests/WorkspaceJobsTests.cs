@@ -176,7 +176,7 @@ public class WorkspaceJobsTests : IDisposable
         Assert.False(ok);
     }
 
-    // The page hands the document its LayoutRoot (CloudEditorPage.2.cs:479); printing and the zoom
+    // The page hands the document its LayoutRoot (CloudEditorPage.Constructor.cs:479); printing and the zoom
     // box work on MainCanvas.
     [Fact]
     public void CloudStandsOnThePagesMainCanvas()
@@ -202,7 +202,7 @@ public class WorkspaceJobsTests : IDisposable
         Assert.Equal(d.RenderPixels(612, 792, true).Items.SelectMany(p => new[] { (byte)(p >> 16), (byte)(p >> 8), (byte)p }), rgb.ToArray());
     }
 
-    // The preview card copies 60 x 60 pixels (CloudEditorPage.4.cs:888-889) from a wide cloud.
+    // The preview card copies 60 x 60 pixels (CloudEditorPage.ToolbarHandlers.cs:888-889) from a wide cloud.
     [Fact]
     public void PreviewCardLayoutHasTheSizeItAsksFor()
     {

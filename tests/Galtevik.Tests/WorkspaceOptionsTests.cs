@@ -6,7 +6,7 @@ public class WorkspaceOptionsTests
 {
     static CloudWorkspace NewDocument()
     {
-        // As CloudEditorPage.2.cs:479 creates it.
+        // As CloudEditorPage.Constructor.cs:479 creates it.
         return new CloudWorkspace(new Grid(), new CloudSize("1:1", 700, 700), 1);
     }
 
