@@ -22,7 +22,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         templatesByName = new Dictionary<string, SaveRequest>();
         isBlurred = true;
         originalBitmap = new BitmapImage(new Uri(StringTable.Get(-1126971525), UriKind.Relative));
-        lockedIcon = new BitmapImage(new Uri(StringTable.Get(-1126971775), UriKind.Relative));
+        unlockedIcon = new BitmapImage(new Uri(StringTable.Get(-1126971775), UriKind.Relative));
         SharedUrls = new List<string>();
         zoomLevel = 1d;
         recentFiles = new List<string>();
@@ -56,21 +56,21 @@ public sealed partial class CloudEditorPage : IRenderHost2
         borderHost = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126971672), page.ShapeMenuContent, null);
         fontBorder = page.MessageBorder;
         statusText = page.MainMessage;
-        colorBorder = page.MainMessageBorder;
+        mainMessageBorder = page.MainMessageBorder;
         redoButton2 = page.ChangeShapeButton;
-        orientationPanel = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126971655), page.ThemeMenuContent, null);
+        themeMenu = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126971655), page.ThemeMenuContent, null);
         zoomInButton = page.RespinThemeButton;
         zoomOutButton = page.ThemeLockButton;
-        sizePanel = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126971898), page.OrientationMenuContent, null);
+        orientationMenu = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126971898), page.OrientationMenuContent, null);
         resetButton = page.RespinOrientationButton;
         rotateButton = page.OrientationLockButton;
-        cancelButton = page.AnyButton;
-        flipButton = page.HorizontalButton;
-        randomButton = page.VerticalButton;
-        applyButton = page.OrthogonalButton;
+        anyButton = page.AnyButton;
+        horizontalButton = page.HorizontalButton;
+        verticalButton = page.VerticalButton;
+        orthogonalButton = page.OrthogonalButton;
         countText = page.MessageTextBlock;
-        leftStack = page.ThemeMenuStackPanel;
-        contentGrid = page.ThemeMenuAddButtonGrid;
+        themeStack = page.ThemeMenuStackPanel;
+        themeAddButtonGrid = page.ThemeMenuAddButtonGrid;
         gridHost = page.FontMenuAddButtonGrid;
         filterPanel = page.FontMenuStackPanel;
         itemRows = page.HistoryScrollViewerStackPanel;
@@ -105,7 +105,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         previewPanel = new CollapsibleMenu(viralHost, true, StringTable.Get(-1126970393), page.ViralMenuContent, null);
         sidePanel = new CollapsibleMenu(viralHost, true, StringTable.Get(-1126970612), page.TweetableMenuContent, null);
         toolbarPanel = new CollapsibleMenu(viralHost, true, StringTable.Get(-1126970579), page.FacebookPostableMenuContent, null);
-        fontPanel = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970549), page.LoadMenuContent, null);
+        loadMenu = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970549), page.LoadMenuContent, null);
 
         // Entries with a null element still show a tab; HandleTabSelected receives the selected
         // tab's name.
@@ -120,7 +120,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         saveTabs.AddSelectionListener(new Action<string>(HandleTabSelected));
         // The tab strip goes into the menu too, so the menu can reach the tabs as well as their
         // root grid.
-        colorPanel = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970710), saveTabs.GetRootGrid(), saveTabs);
+        saveMenu = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970710), saveTabs.GetRootGrid(), saveTabs);
 
         TabStrip optionTabs = new TabStrip(new Pair2<string, FrameworkElement>[] {
             new Pair2<string, FrameworkElement>(StringTable.Get(-1126970694), page.WordOptionMenuContent),
@@ -155,22 +155,22 @@ public sealed partial class CloudEditorPage : IRenderHost2
         optionButtonsPanel.HorizontalAlignment = HorizontalAlignment.Right;
         // The options menu stacks the tab strip above a right-aligned row of apply, disable and
         // enable buttons.
-        maskPanel = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970625),
+        optionsMenu = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970625),
             FrameworkExtensions.AddChildren<StackPanel>(optionsPanel, new FrameworkElement[] {
                 optionTabs.GetRootGrid(),
                 FrameworkExtensions.AddChildren<StackPanel>(optionButtonsPanel, new FrameworkElement[] { applyOptionsButton, disableOptionsButton, enableOptionsButton })
             }), optionTabs);
 
-        logoImage = page.ThemeLockImage;
+        themeLockImage = page.ThemeLockImage;
         fontLockImage = page.FontLockImage;
-        backgroundImage2 = page.OrientationLockImage;
-        wordPanel = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970867), page.SkipWordsMenuContent, null);
+        orientationLockImage = page.OrientationLockImage;
+        skipWordsMenu = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970867), page.SkipWordsMenuContent, null);
         inputBox = page.AddWordShapeTextBox;
         effectPanel = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970857), page.AddWordShapeMenuContent, null);
         progressBar = page.MainProgressBar;
         fontSizeBox = page.ColourLoversManualTextBox;
         fontNameBox = page.ColourLoversSearchTextBox;
-        paletteHost = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970845), page.ColourLoversMenuContent, null);
+        colourLoversMenu = new CollapsibleMenu(RootGrid, false, StringTable.Get(-1126970845), page.ColourLoversMenuContent, null);
         optionsStack = page.ColourLoversResultStackPanel;
         actionStack = page.ColourLoversBackgroundStackPanel;
         boldButton = page.ColourLoversAutoButton;
@@ -205,15 +205,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
         inkPresenter = page.AddImageShapeCommitInkPresenter;
         undoButton = page.AddImageShapeBrushUndoButton;
         redoButton = page.AddImageShapeBrushRedoButton;
-        shapeNameBox = page.SaveToWebNameTextBox;
-        shapeXBox = page.SaveToWebTitleTextBox;
-        shapeYBox = page.SaveToWebCommentTextBox;
+        saveToWebNameBox = page.SaveToWebNameTextBox;
+        saveToWebTitleBox = page.SaveToWebTitleTextBox;
+        saveToWebCommentBox = page.SaveToWebCommentTextBox;
         previewBoxOne = page.SaveToWebThumbnailTextBox;
         previewBoxTwo = page.SaveToWebCompleteURLTextBox;
         previewBoxThree = page.SaveToWebPlayerOnlyURLTextBox;
         previewBoxFour = page.SaveToWebIFrameTextBox;
         previewStatus = page.SaveToWebMessageTextBlock;
-        lockAspectBox = page.SaveToWebPrivateCheckBox;
+        saveToWebPrivateBox = page.SaveToWebPrivateCheckBox;
         overlayGrid = page.ColourLoversContainerGrid;
         zoomText = page.RichZoomVisibilityTextBlock;
         zoomFitButton = page.SaveAsHtmlCloudImageButton;
@@ -227,7 +227,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         exportButton = page.SaveAsHtmlCloudTwoHtmlButton;
         printButton = page.LoadTextButton;
         shareButton = page.SaveButton;
-        importButton = page.ZazzleTeaserButton;
+        zazzleTeaserButton = page.ZazzleTeaserButton;
         headerBorder = page.ZazzleMenuContent;
         footerBorder = page.TweetableMenuContent;
         sideBorder = page.FacebookPostableMenuContent;
@@ -314,8 +314,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         string assemblyName = GetType().Assembly.ToString().Substring(0, GetType().Assembly.ToString().IndexOf(','));
         using (Stream stream = Application.GetResourceStream(new Uri(StringTable.Get(-1127010547) + assemblyName + StringTable.Get(-1126971101), UriKind.Relative)).Stream) {
             VisualKit.BitmapCanvas source = new VisualKit.BitmapCanvas(stream);
-            overlayTab = new VisualKit.BitmapCanvas(source);
-            int[] pixels = overlayTab.Buffer.Pixels;
+            lockedIcon = new VisualKit.BitmapCanvas(source);
+            int[] pixels = lockedIcon.Buffer.Pixels;
             // For each pixel of the copied overlay, anything not fully opaque becomes 0 (fully
             // transparent). Opaque pixels move halfway toward white: a channel of 100 becomes 255
             // - (155 >> 1) = 178, and 255 stays 255. Pixels do not depend on each other, so the
@@ -341,7 +341,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             // The pixel buffer was edited directly, so the bitmap has to be invalidated before the
             // change shows.
-            overlayTab.Invalidate();
+            lockedIcon.Invalidate();
         }
 
         // Three nested elements, each with its own effect. The outer border gets pendingBackdrop,

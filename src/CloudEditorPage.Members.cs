@@ -41,7 +41,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     #region Loading
     internal void LoadButton_Click(object sender, RoutedEventArgs e)
     {
-        SelectItem(fontPanel.GetBorder());
+        SelectItem(loadMenu.GetBorder());
     }
 
     /// <summary>
@@ -158,7 +158,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
     internal void OptionButton_Click(object sender, RoutedEventArgs e)
     {
-        SelectItem(maskPanel.GetBorder());
+        SelectItem(optionsMenu.GetBorder());
     }
 
     /// <summary>
@@ -180,7 +180,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     internal void ToggleFontLock(Action<bool, string> r0)
     {
         document.FontLocked = !document.FontLocked;
-        fontLockImage.Source = document.FontLocked ? overlayTab.Bitmap : (ImageSource)lockedIcon;
+        fontLockImage.Source = document.FontLocked ? lockedIcon.Bitmap : (ImageSource)unlockedIcon;
         if (r0 != null)
         {
             r0(true, document.FontLocked ? StringTable.Get(-1126965406) : StringTable.Get(-1126965421));
@@ -323,7 +323,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     public void RenderPreview()
     {
         ArraySlice pixels = CreatePreviewBitmap();
-        FrameworkExtensions.CastOrThrow<Image>(importButton.Content).Source = new VisualKit.BitmapCanvas(pixels.Items, pixels.Offset, pixels.Count).Bitmap;
+        FrameworkExtensions.CastOrThrow<Image>(zazzleTeaserButton.Content).Source = new VisualKit.BitmapCanvas(pixels.Items, pixels.Offset, pixels.Count).Bitmap;
     }
 
     /// <summary>

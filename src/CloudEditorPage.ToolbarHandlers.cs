@@ -142,14 +142,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
             return;
         }
 
-        // Two clicks less than 300 ms apart also flip colorBorder. The background view toggles on
+        // Two clicks less than 300 ms apart also flip mainMessageBorder. The background view toggles on
         // every click either way.
         bool vDoubleClick = (DateTime.Now.Subtract(lastUpdated)).TotalMilliseconds < 300;
         lastUpdated = DateTime.Now;
 
         if (vDoubleClick)
         {
-            colorBorder.Visibility = colorBorder.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
+            mainMessageBorder.Visibility = mainMessageBorder.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
         }
 
         ApplyBackground(BackgroundSettings.Toggle);
@@ -163,7 +163,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             return;
         }
 
-        SelectItem(wordPanel.GetBorder());
+        SelectItem(skipWordsMenu.GetBorder());
         wordList.DataContext = document.GetSkipWords();
     }
 
@@ -192,7 +192,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     internal void ThemePickButton_Click(object sender, RoutedEventArgs e)
     {
         PaletteStore.GetInstance();
-        SelectItem(orientationPanel.GetBorder());
+        SelectItem(themeMenu.GetBorder());
     }
 
     internal void ThemeLockButton_Click(object sender, RoutedEventArgs e)
@@ -210,11 +210,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         if (document.ThemeLocked)
         {
-            logoImage.Source = overlayTab.Bitmap;
+            themeLockImage.Source = lockedIcon.Bitmap;
         }
         else
         {
-            logoImage.Source = lockedIcon;
+            themeLockImage.Source = unlockedIcon;
         }
 
         if (r0 != null)
@@ -280,7 +280,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             switch (r1)
             {
                 case Key.T:
-                    SelectItem(orientationPanel.GetBorder());
+                    SelectItem(themeMenu.GetBorder());
                     break;
 
                 case Key.F:
@@ -292,7 +292,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     break;
 
                 case Key.O:
-                    SelectItem(sizePanel.GetBorder());
+                    SelectItem(orientationMenu.GetBorder());
                     break;
             }
         }
@@ -392,7 +392,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
     internal void OrientationButton_Click(object sender, RoutedEventArgs e)
     {
-        SelectItem(sizePanel.GetBorder());
+        SelectItem(orientationMenu.GetBorder());
     }
 
     internal void OrientationLockButton_Click(object sender, RoutedEventArgs e)
@@ -406,11 +406,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         if (document.OrientationLocked)
         {
-            backgroundImage2.Source = overlayTab.Bitmap;
+            orientationLockImage.Source = lockedIcon.Bitmap;
         }
         else
         {
-            backgroundImage2.Source = lockedIcon;
+            orientationLockImage.Source = unlockedIcon;
         }
 
         if (r0 != null)
@@ -424,25 +424,25 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     internal void OrientationMenuButton_Click(object sender, RoutedEventArgs e)
     {
-        if (sender == cancelButton)
+        if (sender == anyButton)
         {
             SetAngle(Galtevik.AngleType.Any, null);
             return;
         }
 
-        if (sender == flipButton)
+        if (sender == horizontalButton)
         {
             SetAngle(Galtevik.AngleType.Horizontal, null);
             return;
         }
 
-        if (sender == randomButton)
+        if (sender == verticalButton)
         {
             SetAngle(Galtevik.AngleType.Vertical, null);
             return;
         }
 
-        if (sender == applyButton)
+        if (sender == orthogonalButton)
         {
             SetAngle(Galtevik.AngleType.Orthogonal, null);
             return;
@@ -659,9 +659,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         previewStatus.Text = StringTable.Get(-1126965820);
 
-        String vTitle = VisualKit.Sanitize(shapeXBox.Text);
-        String vDescription = VisualKit.Sanitize(shapeNameBox.Text);
-        String vKeywords = VisualKit.Sanitize(shapeYBox.Text);
+        String vTitle = VisualKit.Sanitize(saveToWebTitleBox.Text);
+        String vDescription = VisualKit.Sanitize(saveToWebNameBox.Text);
+        String vKeywords = VisualKit.Sanitize(saveToWebCommentBox.Text);
 
         // Each text field is cut to at most 140 characters after sanitising. The hash below and
         // the post data then see the same values.
@@ -674,7 +674,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         vResult.OnResult = new Action<String>(UpdateFieldPreviews);
 
-        Boolean vShowUrl = lockAspectBox.IsChecked.Value;
+        Boolean vShowUrl = saveToWebPrivateBox.IsChecked.Value;
 
         // calculate hash code
         vResult.Key = 0;
@@ -824,17 +824,17 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // When the colour panel is already open on another tab, the first call closes it and the
         // second reopens it, so the tab switch below lands on a freshly shown panel. When it is
         // already on this tab, the single call in the else branch closes it.
-        if (GetLeftBorder() == colorPanel.GetBorder() && FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).SelectedTag != tab)
+        if (GetLeftBorder() == saveMenu.GetBorder() && FrameworkExtensions.NotNull(saveMenu.GetTabStrip()).SelectedTag != tab)
         {
-            SelectItem(colorPanel.GetBorder());
-            SelectItem(colorPanel.GetBorder());
+            SelectItem(saveMenu.GetBorder());
+            SelectItem(saveMenu.GetBorder());
         }
         else
         {
-            SelectItem(colorPanel.GetBorder());
+            SelectItem(saveMenu.GetBorder());
         }
 
-        FrameworkExtensions.NotNull(colorPanel.GetTabStrip()).Select(tab);
+        FrameworkExtensions.NotNull(saveMenu.GetTabStrip()).Select(tab);
     }
 
     internal void LicenseMenuButton_Click(object sender, RoutedEventArgs e)
@@ -954,7 +954,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         Button vButton = new Button { HorizontalAlignment = HorizontalAlignment.Stretch, Style = (Style)Application.Current.Resources[r0 == null ? StringTable.Get(-1127008098) : StringTable.Get(-1126966247)], HorizontalContentAlignment = HorizontalAlignment.Left, Tag = r0, Visibility = Visibility.Visible };
 
         // A null palette produces a single button that opens the palette editor and focuses the
-        // name box. It is added to contentGrid rather than to the sorted list.
+        // name box. It is added to themeAddButtonGrid rather than to the sorted list.
         if (r0 == null)
         {
             vButton.Content = StringTable.Get(-1126966260);
@@ -966,12 +966,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
                         return;
                     }
 
-                    SelectItem(paletteHost.GetBorder());
+                    SelectItem(colourLoversMenu.GetBorder());
                     fontNameBox.SelectAll();
                     ((Control)fontNameBox).Focus();
                 };
 
-            contentGrid.Children.Add(vButton);
+            themeAddButtonGrid.Children.Add(vButton);
             vButton.Margin = new Thickness(5);
 
             return;
@@ -994,16 +994,16 @@ public sealed partial class CloudEditorPage : IRenderHost2
         r0.host.actionButton = vButton;
 
         // Inserts the button before the first existing palette that does not sort before r0,
-        // keeping leftStack ordered. Int32.MaxValue marks that an insert happened; otherwise the
+        // keeping themeStack ordered. Int32.MaxValue marks that an insert happened; otherwise the
         // button is appended at the end. Every child must be a Button tagged with a ColorPalette,
         // or the cast throws.
         var vInsertIndex = 0;
-        foreach (UIElement vChild in leftStack.Children)
+        foreach (UIElement vChild in themeStack.Children)
         {
             FrameworkExtensions.CastOrThrow<Button>(vChild);
             if (r0.CompareTo(FrameworkExtensions.CastOrThrow<ColorPalette>(FrameworkExtensions.CastOrThrow<Button>(vChild).Tag)) <= 0)
             {
-                leftStack.Children.Insert(vInsertIndex, vButton);
+                themeStack.Children.Insert(vInsertIndex, vButton);
                 vInsertIndex = Int32.MaxValue;
                 break;
             }
@@ -1012,7 +1012,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
 
         if (vInsertIndex != Int32.MaxValue)
-            leftStack.Children.Add(vButton);
+            themeStack.Children.Add(vButton);
     }
 
     #endregion

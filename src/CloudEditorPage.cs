@@ -20,14 +20,14 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     private Dictionary<string, SaveRequest> templatesByName;
     private Canvas mainCanvas;
     private TextBlock statusText;
-    private CollapsibleMenu fontPanel;
-    private CollapsibleMenu colorPanel;
+    private CollapsibleMenu loadMenu;
+    private CollapsibleMenu saveMenu;
     private CollapsibleMenu borderHost;
-    private CollapsibleMenu maskPanel;
-    private CollapsibleMenu sizePanel;
-    private CollapsibleMenu orientationPanel;
+    private CollapsibleMenu optionsMenu;
+    private CollapsibleMenu orientationMenu;
+    private CollapsibleMenu themeMenu;
     private CollapsibleMenu fontPopup;
-    private CollapsibleMenu wordPanel;
+    private CollapsibleMenu skipWordsMenu;
     private CollapsibleMenu effectPanel;
     private CollapsibleMenu exportPanel;
     private CollapsibleMenu importPanel;
@@ -35,8 +35,8 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     public CollapsibleMenu sidePanel;
     public CollapsibleMenu toolbarPanel;
     private Border fontBorder;
-    private Border colorBorder;
-    private CollapsibleMenu paletteHost;
+    private Border mainMessageBorder;
+    private CollapsibleMenu colourLoversMenu;
     private CollapsibleMenu maskHost;
     private TextBox inputText;
     private TextBox enterTextBox;
@@ -50,28 +50,28 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     private Button zoomOutButton;
     private Button resetButton;
     private Button rotateButton;
-    private Button flipButton;
-    private Button randomButton;
-    private Button applyButton;
-    private Button cancelButton;
+    private Button horizontalButton;
+    private Button verticalButton;
+    private Button orthogonalButton;
+    private Button anyButton;
     /// <summary>
     /// Public so that code outside the page can reach the root layout grid directly.
     /// </summary>
     public Grid RootGrid;
     private Grid buttonGrid;
-    private StackPanel leftStack;
+    private StackPanel themeStack;
     private StackPanel filterPanel;
     private StackPanel itemRows;
     private StackPanel bottomStack;
-    private Grid contentGrid;
+    private Grid themeAddButtonGrid;
     private Grid gridHost;
     private ContentPresenter documentPresenter;
     private ContentPresenter fontPresenter;
     private ContentPresenter colorPresenter;
     private ContentPresenter shapePresenter;
     private ContentPresenter maskPresenter;
-    private Image logoImage;
-    private Image backgroundImage2;
+    private Image themeLockImage;
+    private Image orientationLockImage;
     private Image fontLockImage;
     private ListBox wordList;
     private TextBlock countText;
@@ -112,16 +112,16 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     private VisualKit.BitmapCanvas inkBuffer;
     private Button undoButton;
     private Button redoButton;
-    private TextBox shapeNameBox;
-    private TextBox shapeXBox;
-    private TextBox shapeYBox;
+    private TextBox saveToWebNameBox;
+    private TextBox saveToWebTitleBox;
+    private TextBox saveToWebCommentBox;
     private TextBox previewBoxOne;
     private TextBox previewBoxTwo;
     private TextBox previewBoxThree;
     private TextBox previewBoxFour;
     private TextBlock previewStatus;
     private Button shapeResetButton;
-    private CheckBox lockAspectBox;
+    private CheckBox saveToWebPrivateBox;
     private Grid overlayGrid;
     private Button clearButton;
     /// <summary>
@@ -141,7 +141,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     private Button exportButton;
     public Button printButton;
     public Button shareButton;
-    private Button importButton;
+    private Button zazzleTeaserButton;
     private Border headerBorder;
     private Border footerBorder;
     private Border sideBorder;
@@ -162,8 +162,8 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     private Image baseImage;
     private bool isBlurred;
     private BitmapImage originalBitmap;
-    private BitmapImage lockedIcon;
-    private VisualKit.BitmapCanvas overlayTab;
+    private BitmapImage unlockedIcon;
+    private VisualKit.BitmapCanvas lockedIcon;
     private Image backgroundImage;
     /// <summary>
     /// This list is public and can be changed by any code holding the page, not only through this
