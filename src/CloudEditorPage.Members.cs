@@ -166,7 +166,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     internal void SaveAsImageButton_Click(object sender, RoutedEventArgs e)
     {
-        OpenColorPanelTab(StringTable.Get(-1126970533));
+        OpenSaveMenuTab(StringTable.Get(-1126970533));
     }
 
     internal void FontLockButton_Click(object sender, RoutedEventArgs e)

@@ -602,21 +602,21 @@ public sealed partial class CloudEditorPage : IRenderHost2
         vResult.Page = this;
 
         Int32 vCount = 0;
-        Boolean vIsContainSystemFilter = false;
-        Boolean vIsContainColor = false;
+        Boolean vHasDataResource = false;
+        Boolean vHasInlineResource = false;
 
         foreach (KeyValuePair<String, GlyphSpec> vItem in document.GetPage().CollectResources())
         {
             vCount++;
 
             if (vItem.Value.kind == GlyphSpec.SourceKind.Data)
-                vIsContainSystemFilter = true;
+                vHasDataResource = true;
 
             if (vItem.Value.isInline)
-                vIsContainColor = true;
+                vHasInlineResource = true;
         }
 
-        if (vIsContainSystemFilter || vIsContainColor)
+        if (vHasDataResource || vHasInlineResource)
         {
             previewStatus.Text = StringTable.Get(-1126965653);
             return;
@@ -737,7 +737,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         Int32 vIndex = vName.ToLower().IndexOf(StringTable.Get(-1127018841));
         vRequest.Randomize = vPrefix == StringTable.Get(-1126966136);
-        Boolean vSvgMode = vPrefix == StringTable.Get(-1126966144) || vPrefix == StringTable.Get(-1126966120);
+        Boolean vPngMode = vPrefix == StringTable.Get(-1126966144) || vPrefix == StringTable.Get(-1126966120);
         vRequest.HasAngle = vPrefix == StringTable.Get(-1126966120);
         vRequest.useSize = vIndex != -1;
 
@@ -763,7 +763,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             return;
         }
 
-        if (vSvgMode)
+        if (vPngMode)
         {
             document.SavePng(vGetStream, vDone);
             return;
@@ -816,12 +816,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
     #region ---- License panel ----
     internal void TopLicenseMenuButton_Click(object sender, RoutedEventArgs e)
     {
-        OpenColorPanelTab(StringTable.Get(-1126970513));
+        OpenSaveMenuTab(StringTable.Get(-1126970513));
     }
 
-    private void OpenColorPanelTab(string tab)
+    private void OpenSaveMenuTab(string tab)
     {
-        // When the colour panel is already open on another tab, the first call closes it and the
+        // When the save menu is already open on another tab, the first call closes it and the
         // second reopens it, so the tab switch below lands on a freshly shown panel. When it is
         // already on this tab, the single call in the else branch closes it.
         if (GetLeftBorder() == saveMenu.GetBorder() && FrameworkExtensions.NotNull(saveMenu.GetTabStrip()).SelectedTag != tab)
@@ -891,8 +891,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
     public void ShowPreviewCard(String r0)
     {
         ArraySlice vBitmap = CloudWorkspace.AppState.CreateLayout(new Pair2<Int32, Int32>(60, 60), false, AngleSetting.None, CloudWorkspace.AppState.GetTint(), false, false).GetFirst();
-        VisualKit.BitmapCanvas vJpg = new VisualKit.BitmapCanvas(vBitmap.Items, 60, 60);
-        previewImage.Source = vJpg.Bitmap;
+        VisualKit.BitmapCanvas vCanvas = new VisualKit.BitmapCanvas(vBitmap.Items, 60, 60);
+        previewImage.Source = vCanvas.Bitmap;
         footerText.Text = r0;
 
         SetDetailPanel(previewPanel.GetBorder());
@@ -928,8 +928,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // r0 is dereferenced here before the null check in the text below, so this method needs a
         // non-null palette.
-        Image vViewbox = r0.RenderSwatch(10, 10, 3, 3);
-        vPanel.Children.Add(vViewbox);
+        Image vSwatch = r0.RenderSwatch(10, 10, 3, 3);
+        vPanel.Children.Add(vSwatch);
 
         vPanel.Children.Add(new TextBlock
         {
@@ -939,7 +939,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             Padding = new Thickness(3, 0, 3, 0)
         });
 
-        vResult.Tag = vViewbox;
+        vResult.Tag = vSwatch;
 
         return vResult;
     }
