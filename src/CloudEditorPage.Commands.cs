@@ -179,7 +179,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 object parsed = new JsonParser().Parse(argument);
                 System.Collections.Generic.Dictionary<string, object> options = FrameworkExtensions.CastOrThrow<System.Collections.Generic.Dictionary<string, object>>(parsed);
-                document.LoadSettings2(options, (UIntProvider)null, done);
+                document.LoadSettings2(options, null, done);
             }
             catch (System.Exception)
             {
@@ -370,7 +370,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     System.Windows.Shapes.Path pathElement = newPath;
                     pathElement.Data = geometry;
 
-                    SvgPath customShape = SvgPath.Create(shapeName, (string)null, SvgPath.ShapeKind.Path, 1d, new VisualKit.ElementWrapper(pathElement, null), null, bounds, false);
+                    SvgPath customShape = SvgPath.Create(shapeName, null, SvgPath.ShapeKind.Path, 1d, new VisualKit.ElementWrapper(pathElement, null), null, bounds, false);
                     if (customShape == null) throw new System.Exception();
                     // The new shape is added to the shared catalog, so later lookups by name can
                     // find it.

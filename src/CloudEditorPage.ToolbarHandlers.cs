@@ -968,7 +968,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
                     SelectItem(colourLoversMenu.GetBorder());
                     fontNameBox.SelectAll();
-                    ((Control)fontNameBox).Focus();
+                    fontNameBox.Focus();
                 };
 
             themeAddButtonGrid.Children.Add(vButton);
