@@ -363,14 +363,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     // With EvenOdd, a figure nested inside another figure is left unfilled, so
                     // inner outlines become holes.
                     newGeometry.FillRule = FillRule.EvenOdd;
-                    PathGeometry geometry = newGeometry;
                     System.Windows.Shapes.Path newPath = new System.Windows.Shapes.Path();
                     // A solid fill makes the whole outline area count as covered.
                     newPath.Fill = new SolidColorBrush(Colors.Black);
-                    System.Windows.Shapes.Path pathElement = newPath;
-                    pathElement.Data = geometry;
+                    newPath.Data = newGeometry;
 
-                    SvgPath customShape = SvgPath.Create(shapeName, null, SvgPath.ShapeKind.Path, 1d, new VisualKit.ElementWrapper(pathElement, null), null, bounds, false);
+                    SvgPath customShape = SvgPath.Create(shapeName, null, SvgPath.ShapeKind.Path, 1d, new VisualKit.ElementWrapper(newPath, null), null, bounds, false);
                     if (customShape == null) throw new System.Exception();
                     // The new shape is added to the shared catalog, so later lookups by name can
                     // find it.

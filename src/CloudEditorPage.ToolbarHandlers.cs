@@ -924,14 +924,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
         vResult.Orientation = Orientation.Horizontal;
         vResult.HorizontalAlignment = HorizontalAlignment.Left;
 
-        var vPanel = vResult;
-
         // r0 is dereferenced here before the null check in the text below, so this method needs a
         // non-null palette.
         Image vSwatch = r0.RenderSwatch(10, 10, 3, 3);
-        vPanel.Children.Add(vSwatch);
+        vResult.Children.Add(vSwatch);
 
-        vPanel.Children.Add(new TextBlock
+        vResult.Children.Add(new TextBlock
         {
             Text = r0 == null ? StringTable.Get(-1126966260) : r0.name,
             Style = (Style)Application.Current.Resources[StringTable.Get(-1127008002)],
