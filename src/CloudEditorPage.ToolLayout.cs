@@ -106,18 +106,17 @@ public sealed partial class CloudEditorPage : IRenderHost2
         context.Page = this;
 
         string buttonString = (context.Mode == ToggleMode.Toggle) ? StringTable.Get(-1126966147) : StringTable.Get(-1126966185);
-        Button mouseLeftAcceptanceButton = new Button();
-        mouseLeftAcceptanceButton.HorizontalAlignment = HorizontalAlignment.Stretch;
-        mouseLeftAcceptanceButton.Style = (Style)Application.Current.Resources[StringTable.Get(-1127008098)];
-        mouseLeftAcceptanceButton.HorizontalContentAlignment = HorizontalAlignment.Center;
-        mouseLeftAcceptanceButton.VerticalAlignment = VerticalAlignment.Center;
+        Button button = new Button();
+        button.HorizontalAlignment = HorizontalAlignment.Stretch;
+        button.Style = (Style)Application.Current.Resources[StringTable.Get(-1127008098)];
+        button.HorizontalContentAlignment = HorizontalAlignment.Center;
+        button.VerticalAlignment = VerticalAlignment.Center;
         TextBlock t = new TextBlock();
         t.Text = buttonString;
         t.Style = (Style)Application.Current.Resources[StringTable.Get(-1127008002)];
 
-        mouseLeftAcceptanceButton.Content = t;
-        mouseLeftAcceptanceButton.Margin = new Thickness(4);
-        Button button = mouseLeftAcceptanceButton;
+        button.Content = t;
+        button.Margin = new Thickness(4);
         button.Click += context.UpdateButtonStates;
         button.Margin = new Thickness(2);
         button.SetValue(Grid.ColumnProperty, 0);
@@ -137,17 +136,17 @@ public sealed partial class CloudEditorPage : IRenderHost2
         outerGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
         outerGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Auto) });
 
-        Button fontAcceptDisplayLeft, fontAcceptDisplayRight;
-        fontAcceptDisplayLeft = BuildModeButton(ToggleMode.Toggle);
-        fontAcceptDisplayRight = BuildModeButton(ToggleMode.Show);
+        Button toggleModeButton, showModeButton;
+        toggleModeButton = BuildModeButton(ToggleMode.Toggle);
+        showModeButton = BuildModeButton(ToggleMode.Show);
 
         StackPanel modeContainer = new StackPanel()
         {
             Orientation = Orientation.Vertical
         };
         FrameworkExtensions.AddChildren<StackPanel>(
-            FrameworkExtensions.AddChildren<StackPanel>(modeContainer, new FrameworkElement[] { fontAcceptDisplayLeft }),
-            new FrameworkElement[] { fontAcceptDisplayRight });
+            FrameworkExtensions.AddChildren<StackPanel>(modeContainer, new FrameworkElement[] { toggleModeButton }),
+            new FrameworkElement[] { showModeButton });
         modeContainer.Margin = new Thickness(2);
         modeContainer.SetValue(Grid.ColumnProperty, 0);
         outerGrid.Children.Add(modeContainer);
@@ -279,23 +278,23 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         bottomStack.Opacity = 1;
 
-        string fontDirectoryString = document.GetCurrentShape().GetSourceLabel();
+        string sourceLabel = document.GetCurrentShape().GetSourceLabel();
 
         // Each presenter's Tag caches what it currently shows, so content is rebuilt only when the
         // shape, angle label or active group changes.
         if (documentPresenter.Tag != (object)document.GetCurrentShape())
         {
             documentPresenter.Tag = document.GetCurrentShape();
-            documentPresenter.Content = BuildEntryPanel(document.GetCurrentShape(), null, false, false, fontDirectoryString);
+            documentPresenter.Content = BuildEntryPanel(document.GetCurrentShape(), null, false, false, sourceLabel);
         }
 
-        String languageString = FrameworkExtensions.ToLabel(document.GetAngleType());
-        if ((String)shapePresenter.Tag != languageString)
+        String angleLabel = FrameworkExtensions.ToLabel(document.GetAngleType());
+        if ((String)shapePresenter.Tag != angleLabel)
         {
-            shapePresenter.Tag = languageString;
+            shapePresenter.Tag = angleLabel;
             ContentPresenter c = shapePresenter;
             TextBlock t = new TextBlock();
-            t.Text = languageString + StringTable.Get(-1126980649);
+            t.Text = angleLabel + StringTable.Get(-1126980649);
             t.FontSize = 12;
             t.VerticalAlignment = VerticalAlignment.Center;
             c.Content = t;
@@ -341,7 +340,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     }
 
 
-    StackPanel BuildEntryPanel(SvgPath a_font, string a_defaultText, bool a_isImage, bool a_isFirstPanel, string a_languageString)
+    StackPanel BuildEntryPanel(SvgPath a_font, string a_defaultText, bool a_isImage, bool a_isFirstPanel, string a_sourceLabel)
     {
 
         StackPanel panel = new StackPanel()
@@ -377,8 +376,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // When a_defaultText is null, a_font must be non-null here, because the earlier
             // condition guarantees it.
             string processedString = a_defaultText != null ? a_defaultText : a_font.Title;
-            if (a_languageString != null)
-                processedString = processedString + StringTable.Get(-1126997448) + a_languageString + StringTable.Get(-1126997455);
+            if (a_sourceLabel != null)
+                processedString = processedString + StringTable.Get(-1126997448) + a_sourceLabel + StringTable.Get(-1126997455);
 
 
             TextBlock text = new TextBlock();
@@ -524,9 +523,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // Per-axis factors come from the rounded sizes, not scale_coefficient, so the rendered
         // image fills the new bitmap exactly.
-        double mat1 = (double)finalX / (double)resultDecoder.GetWidth();
-        double mat2 = (double)finalY / (double)resultDecoder.GetHeight();
-        decoder.Bitmap.Render(new Image() { Source = resultDecoder.Bitmap }, new ScaleTransform() { ScaleX = mat1, ScaleY = mat2 });
+        double scaleX = (double)finalX / (double)resultDecoder.GetWidth();
+        double scaleY = (double)finalY / (double)resultDecoder.GetHeight();
+        decoder.Bitmap.Render(new Image() { Source = resultDecoder.Bitmap }, new ScaleTransform() { ScaleX = scaleX, ScaleY = scaleY });
         decoder.Invalidate();
 
         WriteableBitmap image = decoder.Bitmap;
