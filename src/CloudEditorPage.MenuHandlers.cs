@@ -414,16 +414,16 @@ public sealed partial class CloudEditorPage
     /// <returns></returns>
     private List<FilterFlag> GetPrimaryFlags()
     {
-        bool a = document.Punctuations.IsModified();
-        bool b = document.Numbers.IsModified();
-        bool c = document.RemoveCommonWords.IsModified();
-        bool e = document.CombineRelatedWords.IsModified();
-        bool g = document.CombineIdenticalWords.IsModified();
-        bool i = document.ApplyNonLatinHeuristics.IsModified();
-        bool j = document.TitleText.IsModified();
+        bool punctuationsChanged = document.Punctuations.IsModified();
+        bool numbersChanged = document.Numbers.IsModified();
+        bool commonWordsChanged = document.RemoveCommonWords.IsModified();
+        bool relatedWordsChanged = document.CombineRelatedWords.IsModified();
+        bool identicalWordsChanged = document.CombineIdenticalWords.IsModified();
+        bool nonLatinChanged = document.ApplyNonLatinHeuristics.IsModified();
+        bool titleChanged = document.TitleText.IsModified();
         // This result is not used, so a change to FileNameFormat alone never triggers a new cloud.
         document.FileNameFormat.IsModified();
-        bool r = document.NormalizeFrequency.IsModified();
+        bool frequencyChanged = document.NormalizeFrequency.IsModified();
 
         // All change checks are read before any commit, since committing would reset what they
         // report.
@@ -439,7 +439,7 @@ public sealed partial class CloudEditorPage
 
         // The text and words flags follow the same change test, so both are always added together
         // or not at all.
-        bool changed = a || r || b || c || e || g || j || i;
+        bool changed = punctuationsChanged || frequencyChanged || numbersChanged || commonWordsChanged || relatedWordsChanged || identicalWordsChanged || titleChanged || nonLatinChanged;
         bool wordsChanged = changed;
 
         List<FilterFlag> flags = new List<FilterFlag>();
