@@ -122,7 +122,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             this.overlayBorder.Visibility = Visibility.Visible;
             this.ZoomControl.Enable();
-            this.SelectItem((Border)null);
+            this.SelectItem(null);
         }
         // The glass over the canvas takes the mouse for panning only while zooming is enabled.
         FrameworkExtensions.CastOrThrow<Border>(this.RootGrid.FindName("MainCanvasGlass")).Visibility = this.overlayBorder.Visibility;
@@ -160,7 +160,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
         // With a document of 800x600 the aspect is 1.333. A request of 1000x1000 with neither flag
         // set goes to the last branch and becomes 1000x750.
-        double aspect = (double)this.document.GetCanvasSize().Width / (double)this.document.GetCanvasSize().Height;
+        double aspect = this.document.GetCanvasSize().Width / this.document.GetCanvasSize().Height;
         if (keepHeight)
         {
             // Height is fixed, so width is capped at height*aspect. At 1.333, a request of
@@ -385,7 +385,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         int leftColumn = 0, rightColumn = 1;
         // Thumbnails are 150 high, with the width following the document's aspect. An 800x600
         // document gives a width of 200.
-        int width = (int)Math.Round(150d * (double)this.document.GetCanvasSize().Width / (double)this.document.GetCanvasSize().Height);
+        int width = (int)Math.Round(150d * this.document.GetCanvasSize().Width / this.document.GetCanvasSize().Height);
         bool isWhiteBack = clrBack == VisualKit.ArgbColor.White;
         // A white background needs no separate own version. A background that is not dark also
         // gets a white version.

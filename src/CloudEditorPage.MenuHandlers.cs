@@ -405,7 +405,7 @@ public sealed partial class CloudEditorPage
         CloudWorkspace workspace = document;
         CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
         request.Text = document.SourceText;
-        workspace.Generate(request, (Action<bool, string>)null, combinedFlags.ToArray());
+        workspace.Generate(request, null, combinedFlags.ToArray());
     }
 
     /// <summary>
@@ -509,7 +509,7 @@ public sealed partial class CloudEditorPage
             CloudWorkspace workspace = document;
             CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
             request.Text = document.SourceText;
-            workspace.Generate(request, (Action<bool, string>)null, new FilterFlag[] { FilterFlag.Words });
+            workspace.Generate(request, null, new FilterFlag[] { FilterFlag.Words });
         }
     }
 
@@ -692,7 +692,7 @@ public sealed partial class CloudEditorPage
             Font = FrameworkExtensions.CastOrThrow<GlyphSpec>(Item.Tag).typeface;
         }
         VisualKit.TextLabel f = new VisualKit.TextLabel(Word, Font, FontWeights.Normal, 400, VisualKit.ArgbColor.Black, null);
-        System.Windows.Rect r = (System.Windows.Rect)ShapeCatalog.MeasureBounds(f);
+        System.Windows.Rect r = ShapeCatalog.MeasureBounds(f);
 
         string wordContentInXml = StringTable.Get(-1126998009) + Regex.Replace(Word.TrimEnd(), StringTable.Get(-1126981015), StringTable.Get(-1126997491)) + StringTable.Get(-1126998009);
         SvgPath shape = SvgPath.Create(wordContentInXml, null, SvgPath.ShapeKind.Text, 1, f, null, (VisualKit.DoubleRect)r, false);

@@ -254,7 +254,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     private void ApplyToggle(Button a_button, ToggleMode a_which)
     {
 
-        GlyphSpec font = GetLayerOf(FrameworkExtensions.CastOrThrow<Button>(a_button));
+        GlyphSpec font = GetLayerOf(a_button);
 
         switch (a_which)
         {
@@ -485,7 +485,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 red = Math.Max(0, Math.Min(255, (int)Math.Round(degree * red + inverse * 255)));
                 green = Math.Max(0, Math.Min(255, (int)Math.Round(degree * green + inverse * 255)));
                 blue = Math.Max(0, Math.Min(255, (int)Math.Round(degree * blue + inverse * 255)));
-                pixel = unchecked((Int32)(((UInt32)(UInt32)0xFF) << 24) | (red << 16) | (green << 8) | blue);
+                pixel = unchecked((Int32)(((UInt32)0xFF) << 24) | (red << 16) | (green << 8) | blue);
                 decoder.Buffer.Pixels[i] = pixel;
             }
 
