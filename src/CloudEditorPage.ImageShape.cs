@@ -285,8 +285,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		ThemeBuildJob e = new ThemeBuildJob ();
 		e.Page = this;
 		e.SourceUrl = StringTable.Get (-1126981445);
-		ColourLoversSource c = a;
-		switch (c) {
+		switch (a) {
 		case ColourLoversSource.kPaged:
 			// The offset is used and then moved on by 50, so each paged search fetches the next
 			// block.

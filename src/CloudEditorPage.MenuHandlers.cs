@@ -456,14 +456,12 @@ public sealed partial class CloudEditorPage
 
     internal void DisableOptions()
     {
-        bool enabled = false;
-        SetOptionsState(enabled);
+        SetOptionsState(false);
     }
 
     internal void EnableOptions()
     {
-        bool enabled = true;
-        SetOptionsState(enabled);
+        SetOptionsState(true);
     }
 
     /// <summary>
@@ -707,10 +705,9 @@ public sealed partial class CloudEditorPage
             CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
             request.Shape = shape;
             request.AspectRatio = shape.GetAspectRatio();
-            Action<bool, string> d = delegateAfterAdd;
             // delegateAfterAdd is passed on as the completion callback; the accept button gives
             // null.
-            workspace.Generate(request, d, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Layout });
+            workspace.Generate(request, delegateAfterAdd, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Layout });
         }
     }
 

@@ -247,8 +247,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         if (font.GetCount() != 1)
             throw new Exception();
 
-        GlyphSpec entry = font.GetEntryAt(0);
-        return entry;
+        return font.GetEntryAt(0);
     }
 
     private void ApplyToggle(Button a_button, ToggleMode a_which)
