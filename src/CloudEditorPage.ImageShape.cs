@@ -152,24 +152,23 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 	public void AddImageShapeImageBorderBorder_SizeChanged (object sender, SizeChangedEventArgs e) 
 	{
-		Border a = FrameworkExtensions.CastOrThrow<Border> (sender);
-		UIElement a1 = a;
-		RectangleGeometry a2 = new RectangleGeometry ();
-		a2.Rect = new Rect (0, 0, e.NewSize.Width, e.NewSize.Height);
+		Border border = FrameworkExtensions.CastOrThrow<Border> (sender);
+		RectangleGeometry clip = new RectangleGeometry ();
+		clip.Rect = new Rect (0, 0, e.NewSize.Width, e.NewSize.Height);
 		// The clip follows the border's new size so its content cannot draw outside it.
-		a1.Clip = a2;
+		border.Clip = clip;
 	}
 	#endregion Create and display function
 	#region ColourLovers
 	/// <summary>
 	/// Only '0'-'9' and lowercase 'a'-'f' map to 0-15 here.
 	/// </summary>
-	int HexDigitValue (char a) 
+	int HexDigitValue (char c) 
 	{
-		if (a >= 48 && a <= 57) {
-			return a - 48;
+		if (c >= 48 && c <= 57) {
+			return c - 48;
 		} else {
-			return a - 97 + 10;
+			return c - 97 + 10;
 		}
 	}
 
@@ -177,16 +176,16 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	/// At most six digits are accepted, so the result fits in 24 bits; "ff8000" gives 0xFF8000. An
 	/// empty string returns true with 0.
 	/// </summary>
-	static bool TryParseHex (string a, out uint b) 
+	static bool TryParseHex (string text, out uint value) 
 	{
-		b = 0;
-		if (a.Length > 6) {
+		value = 0;
+		if (text.Length > 6) {
 			return false;
 		}
 
-		for (int i = 0; i < a.Length; i++) {
-			b <<= 4;
-			char ch = a [i];
+		for (int i = 0; i < text.Length; i++) {
+			value <<= 4;
+			char ch = text [i];
 			int val;
 			if (ch >= 48 && ch <= 57) {
 				val = ch - 48;
@@ -197,7 +196,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			} else {
 				return false;
 			}
-			b += (uint) val;
+			value += (uint) val;
 		}
 		return true;
 	}
@@ -217,9 +216,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		if (fontSizeBox.Text == null || fontSizeBox.Text.Trim () == string.Empty) {
 			return false;
 		}
-		string a = fontSizeBox.Text;
-		ColorScheme b = ColorScheme.Parse (a);
-		optionsStack.Children.Add (BuildPaletteRow (b));
+		string text = fontSizeBox.Text;
+		ColorScheme scheme = ColorScheme.Parse (text);
+		optionsStack.Children.Add (BuildPaletteRow (scheme));
 		return true;
 	}
 
@@ -278,48 +277,48 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 	}
 
-	internal void RunSearch (ColourLoversSource a)
+	internal void RunSearch (ColourLoversSource source)
 	{
-		string b;
+		string keyword;
 
-		ThemeBuildJob e = new ThemeBuildJob ();
-		e.Page = this;
-		e.SourceUrl = StringTable.Get (-1126981445);
-		switch (a) {
+		ThemeBuildJob job = new ThemeBuildJob ();
+		job.Page = this;
+		job.SourceUrl = StringTable.Get (-1126981445);
+		switch (source) {
 		case ColourLoversSource.kPaged:
 			// The offset is used and then moved on by 50, so each paged search fetches the next
 			// block.
-			e.SourceUrl += StringTable.Get (-1126981398) + pageOffset.ToString ();
+			job.SourceUrl += StringTable.Get (-1126981398) + pageOffset.ToString ();
 			pageOffset += 50;
 			break;
 		case ColourLoversSource.kPopular:
-			e.SourceUrl += StringTable.Get (-1126981627);
+			job.SourceUrl += StringTable.Get (-1126981627);
 			break;
 		case ColourLoversSource.kKeyword:
 			// An empty keyword returns before any status message or request.
 			if (fontNameBox.Text == null || fontNameBox.Text.Trim () == string.Empty) {
 				return;
 			}
-			b = fontNameBox.Text;
+			keyword = fontNameBox.Text;
 			// Only CR, LF and tab are trimmed here; leading and trailing spaces stay in the
 			// keyword.
-			b = b.Trim (new char[] {'\r', '\n', '\t'});					
-			b = ClientHelpers.EncodeUrl (b);
-			e.SourceUrl += StringTable.Get (-1126981590) + b + StringTable.Get (-1126981573);
+			keyword = keyword.Trim (new char[] {'\r', '\n', '\t'});					
+			keyword = ClientHelpers.EncodeUrl (keyword);
+			job.SourceUrl += StringTable.Get (-1126981590) + keyword + StringTable.Get (-1126981573);
 			break;
 		default:
 			throw new Exception (StringTable.Get (-1126981532));
 		}
 
 		ShowMessage (StringTable.Get (-1126979685), true);
-		BackgroundTask d = new BackgroundTask (StringTable.Get (-1126979662), e.LoadPalette, null, true);
-		d.ProgressBar = progressBar;
+		BackgroundTask task = new BackgroundTask (StringTable.Get (-1126979662), job.LoadPalette, null, true);
+		task.ProgressBar = progressBar;
 	}
 
 	void ColourLoversRespinButton_Click (object sender, RoutedEventArgs e)
 	{
-		ColorScheme b = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);
-		ColorPalette col = b.ToPalette (paletteState);
+		ColorScheme scheme = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);
+		ColorPalette col = scheme.ToPalette (paletteState);
 		if (document.IsReady ()) {
 			return;
 		}
@@ -337,7 +336,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 				}
 			}
 			themeText += StringTable.Get (-1126979599);
-			themeText = themeText + StringTable.Get (-1126979833) + b.SourceTitle + StringTable.Get (-1126995838) + b.SourceNote + StringTable.Get (-1126979794) + b.SourceName + StringTable.Get (-1126979807);
+			themeText = themeText + StringTable.Get (-1126979833) + scheme.SourceTitle + StringTable.Get (-1126995838) + scheme.SourceNote + StringTable.Get (-1126979794) + scheme.SourceName + StringTable.Get (-1126979807);
 			fontSizeBox.Text = themeText;
 		}
 		CloudWorkspace.AppState.Generate (new CloudWorkspace.GenerationRequest () { Palette = col, UsePalette = true}, null, new FilterFlag[] { FilterFlag.Theme });
@@ -352,8 +351,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	{
 		// The dimmed opacity marks a palette that has already been registered.
 		FrameworkExtensions.CastOrThrow<Button> (sender).Opacity = 0.2;
-		ColorScheme b = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);		
-		ColorPalette col = b.ToPalette (paletteState);
+		ColorScheme scheme = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);		
+		ColorPalette col = scheme.ToPalette (paletteState);
 		PaletteStore.GetInstance ().Register (col);
 	}
 
