@@ -303,24 +303,24 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         int start, end;
         start = 0;
-        var params2 = new List<string>();
-        var parts = ";";
+        var entries = new List<string>();
+        var separator = ";";
 
         // Splits on every ";" with no escaping, so an argument cannot itself contain ";". An empty
         // script still yields one empty entry.
-        while ((end = encodedScript.IndexOf(parts, start)) != -1)
+        while ((end = encodedScript.IndexOf(separator, start)) != -1)
         {
-            string parameter2 = encodedScript.Substring(start, end - start);
-            params2.Add(parameter2);
-            start = end + parts.Length;
+            string entry = encodedScript.Substring(start, end - start);
+            entries.Add(entry);
+            start = end + separator.Length;
         }
 
-        params2.Add(encodedScript.Substring(start));
+        entries.Add(encodedScript.Substring(start));
 
         string curStr = null;
         var pairs = new List<Pair2<string, string>>();
         // Entries are paired in order as name then argument. "a;1;b;2" gives (a,1) and (b,2).
-        foreach (var str in params2)
+        foreach (var str in entries)
         {
             if (curStr == null)
             {
