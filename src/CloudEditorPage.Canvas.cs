@@ -431,17 +431,17 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             // The four rotations are stacked in the order 0, 270, 90, 180 inside a 200x200 clipped
             // canvas. The clip keeps a wide rotated image from spilling past the button.
-            var ddd = GetCanvas(new Image[] { Back_0, Back_270, Back_90, Back_180 });
+            var ownStack = GetCanvas(new Image[] { Back_0, Back_270, Back_90, Back_180 });
             // The own-background stack starts its round of turns half-way, while the white stack
             // below starts at 0.
-            pFactory.ApplyOpacity(ddd, 0.5);
+            pFactory.ApplyOpacity(ownStack, 0.5);
             Canvas c = new Canvas();
             c.Width = 200;
             c.Height = 200;
             c.Clip = new RectangleGeometry() { Rect = new Rect(0, 0, 200, 200) };
-            Canvas c1 = FrameworkExtensions.AddChildren(c, new FrameworkElement[] { ddd });
+            Canvas c1 = FrameworkExtensions.AddChildren(c, new FrameworkElement[] { ownStack });
 
-            var c2 = new HyperlinkButton()
+            var ownButton = new HyperlinkButton()
                      {
                          HorizontalAlignment = HorizontalAlignment.Center,
                          Style = (Style)Application.Current.Resources["CloudButtonStyle"],
@@ -451,7 +451,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                          NavigateUri = linkPanel.MessageChannel.GetChannelUri()
                      };
             // Column, then row 1. Row 0 holds the header that spans both columns.
-            linkPanel.ShareLink = FrameworkExtensions.WithProperty(FrameworkExtensions.WithProperty(c2, Grid.ColumnProperty, rightColumn), Grid.RowProperty, 1);
+            linkPanel.ShareLink = FrameworkExtensions.WithProperty(FrameworkExtensions.WithProperty(ownButton, Grid.ColumnProperty, rightColumn), Grid.RowProperty, 1);
             linkPanel.ShareLink.Click += new RoutedEventHandler(linkPanel.OnShareClicked);
         }
 
@@ -459,15 +459,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             LinkButtonClickHandler clickHandler = new LinkButtonClickHandler();
             clickHandler.Owner = linkPanel;
-            var eee = GetCanvas(new Image[] { White_0, White_270, White_90, White_180 });
-            pFactory.ApplyOpacity(eee, 0d);
+            var whiteStack = GetCanvas(new Image[] { White_0, White_270, White_90, White_180 });
+            pFactory.ApplyOpacity(whiteStack, 0d);
             Canvas d = new Canvas();
             d.Width = 200;
             d.Height = 200;
             d.Clip = new RectangleGeometry() { Rect = new Rect(0, 0, 200, 200) };
-            Canvas d1 = FrameworkExtensions.AddChildren(d, new FrameworkElement[] { eee });
+            Canvas d1 = FrameworkExtensions.AddChildren(d, new FrameworkElement[] { whiteStack });
 
-            var d2 = new HyperlinkButton()
+            var whiteButton = new HyperlinkButton()
                      {
                          HorizontalAlignment = HorizontalAlignment.Center,
                          Style = (Style)Application.Current.Resources["CloudButtonStyle"],
@@ -476,7 +476,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                          TargetName = "_blank",
                          NavigateUri = linkPanel.SecondaryChannel.GetChannelUri()
                      };
-            linkPanel.EmbedLink = FrameworkExtensions.WithProperty(FrameworkExtensions.WithProperty(d2, Grid.ColumnProperty, leftColumn), Grid.RowProperty, 1);
+            linkPanel.EmbedLink = FrameworkExtensions.WithProperty(FrameworkExtensions.WithProperty(whiteButton, Grid.ColumnProperty, leftColumn), Grid.RowProperty, 1);
             // The white thumbnail's click goes through a separate handler object that passes the
             // button on to RequestShareLink.
             clickHandler.OnClick = new Action<HyperlinkButton>(linkPanel.RequestShareLink);
