@@ -405,7 +405,7 @@ public sealed partial class CloudEditorPage
         CloudWorkspace workspace = document;
         CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
         request.Text = document.SourceText;
-        workspace.Generate(request, (Action<bool, string>)null, combinedFlags.ToArray());
+        workspace.Generate(request, null, combinedFlags.ToArray());
     }
 
     /// <summary>
@@ -414,16 +414,16 @@ public sealed partial class CloudEditorPage
     /// <returns></returns>
     private List<FilterFlag> GetPrimaryFlags()
     {
-        bool a = document.Punctuations.IsModified();
-        bool b = document.Numbers.IsModified();
-        bool c = document.RemoveCommonWords.IsModified();
-        bool e = document.CombineRelatedWords.IsModified();
-        bool g = document.CombineIdenticalWords.IsModified();
-        bool i = document.ApplyNonLatinHeuristics.IsModified();
-        bool j = document.TitleText.IsModified();
+        bool punctuationsChanged = document.Punctuations.IsModified();
+        bool numbersChanged = document.Numbers.IsModified();
+        bool commonWordsChanged = document.RemoveCommonWords.IsModified();
+        bool relatedWordsChanged = document.CombineRelatedWords.IsModified();
+        bool identicalWordsChanged = document.CombineIdenticalWords.IsModified();
+        bool nonLatinChanged = document.ApplyNonLatinHeuristics.IsModified();
+        bool titleChanged = document.TitleText.IsModified();
         // This result is not used, so a change to FileNameFormat alone never triggers a new cloud.
         document.FileNameFormat.IsModified();
-        bool r = document.NormalizeFrequency.IsModified();
+        bool frequencyChanged = document.NormalizeFrequency.IsModified();
 
         // All change checks are read before any commit, since committing would reset what they
         // report.
@@ -439,7 +439,7 @@ public sealed partial class CloudEditorPage
 
         // The text and words flags follow the same change test, so both are always added together
         // or not at all.
-        bool changed = a || r || b || c || e || g || j || i;
+        bool changed = punctuationsChanged || frequencyChanged || numbersChanged || commonWordsChanged || relatedWordsChanged || identicalWordsChanged || titleChanged || nonLatinChanged;
         bool wordsChanged = changed;
 
         List<FilterFlag> flags = new List<FilterFlag>();
@@ -456,14 +456,12 @@ public sealed partial class CloudEditorPage
 
     internal void DisableOptions()
     {
-        bool enabled = false;
-        SetOptionsState(enabled);
+        SetOptionsState(false);
     }
 
     internal void EnableOptions()
     {
-        bool enabled = true;
-        SetOptionsState(enabled);
+        SetOptionsState(true);
     }
 
     /// <summary>
@@ -509,7 +507,7 @@ public sealed partial class CloudEditorPage
             CloudWorkspace workspace = document;
             CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
             request.Text = document.SourceText;
-            workspace.Generate(request, (Action<bool, string>)null, new FilterFlag[] { FilterFlag.Words });
+            workspace.Generate(request, null, new FilterFlag[] { FilterFlag.Words });
         }
     }
 
@@ -692,7 +690,7 @@ public sealed partial class CloudEditorPage
             Font = FrameworkExtensions.CastOrThrow<GlyphSpec>(Item.Tag).typeface;
         }
         VisualKit.TextLabel f = new VisualKit.TextLabel(Word, Font, FontWeights.Normal, 400, VisualKit.ArgbColor.Black, null);
-        System.Windows.Rect r = (System.Windows.Rect)ShapeCatalog.MeasureBounds(f);
+        System.Windows.Rect r = ShapeCatalog.MeasureBounds(f);
 
         string wordContentInXml = StringTable.Get(-1126998009) + Regex.Replace(Word.TrimEnd(), StringTable.Get(-1126981015), StringTable.Get(-1126997491)) + StringTable.Get(-1126998009);
         SvgPath shape = SvgPath.Create(wordContentInXml, null, SvgPath.ShapeKind.Text, 1, f, null, (VisualKit.DoubleRect)r, false);
@@ -707,10 +705,9 @@ public sealed partial class CloudEditorPage
             CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
             request.Shape = shape;
             request.AspectRatio = shape.GetAspectRatio();
-            Action<bool, string> d = delegateAfterAdd;
             // delegateAfterAdd is passed on as the completion callback; the accept button gives
             // null.
-            workspace.Generate(request, d, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Layout });
+            workspace.Generate(request, delegateAfterAdd, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Layout });
         }
     }
 
