@@ -24,21 +24,21 @@ public sealed class FontSizeQueue
 	/// True while a processing chain is scheduled or running; guards against starting a second
 	/// chain.
 	/// </summary>
-	private bool _isFree;
+	private bool _isRunning;
 	
-	public void Enqueue(FrameworkElement element, VisualKit.FontSettings text, double desiredHeight) 
+	public void Enqueue(FrameworkElement element, VisualKit.FontSettings settings, double desiredHeight) 
 	{
-		_queue.Enqueue(new FontSizeRequest{Element = element, Formatter = text, TargetHeight = desiredHeight});
-        if (_isFree == false)
+		_queue.Enqueue(new FontSizeRequest{Element = element, Formatter = settings, TargetHeight = desiredHeight});
+        if (_isRunning == false)
         {
-            _isFree = true;
-            ClientHelpers.BeginOnUiThread(AnimateWithCallback);
+            _isRunning = true;
+            ClientHelpers.BeginOnUiThread(ProcessNext);
         }
 	}
 
-	private void AnimateWithCallback() 
+	private void ProcessNext() 
 	{
-        if (_isFree == false) throw new Exception();
+        if (_isRunning == false) throw new Exception();
         if (_queue.Count != 0)
         {
             FontSizeRequest param = _queue.Dequeue();
@@ -56,12 +56,12 @@ public sealed class FontSizeQueue
         // Clearing the flag only on an empty queue lets the next Enqueue start a new chain.
         if (_queue.Count == 0)
         {
-            _isFree = false;
+            _isRunning = false;
             return;
         }
         else
         {
-            ClientHelpers.BeginOnUiThread(AnimateWithCallback);
+            ClientHelpers.BeginOnUiThread(ProcessNext);
         }
 	}
 
