@@ -11,7 +11,7 @@ public sealed class EntryGroup
     /// <summary>
     /// Font entries of the group
     /// </summary>
-    private GlyphSpec[] mSubPrograms;
+    private GlyphSpec[] mEntries;
 
     /// <summary>
     /// Indicates whether this group stands for all fonts
@@ -57,11 +57,11 @@ public sealed class EntryGroup
         if (entries != null)
         {
             // The array is copied, so later changes to the caller's array do not change the group.
-            this.mSubPrograms = FrameworkExtensions.CastOrThrow<GlyphSpec[]>(entries.Clone());
+            this.mEntries = FrameworkExtensions.CastOrThrow<GlyphSpec[]>(entries.Clone());
         }
         else
         {
-            this.mSubPrograms = null;
+            this.mEntries = null;
         }
     }
 
@@ -199,7 +199,7 @@ public sealed class EntryGroup
     public int GetCount()
     {
         // Throws if the group was built with null entries.
-        return this.mSubPrograms.Length;
+        return this.mEntries.Length;
     }
 
     /// <summary>
@@ -208,7 +208,7 @@ public sealed class EntryGroup
     /// <param name="i">entry number</param>
     public GlyphSpec GetEntryAt(int i)
     {
-        return this.mSubPrograms[i];
+        return this.mEntries[i];
     }
 
     /// <summary>
@@ -250,7 +250,7 @@ public sealed class EntryGroup
 
         // Returns null for a group with no entries.
         string strFontNameCollection = null;
-        foreach (GlyphSpec font in this.mSubPrograms)
+        foreach (GlyphSpec font in this.mEntries)
         {
             if (strFontNameCollection == null)
             {
@@ -276,7 +276,7 @@ public sealed class EntryGroup
         }
 
         StackPanel strPanel = new StackPanel() { Orientation = Orientation.Horizontal };
-        foreach (GlyphSpec sub in this.mSubPrograms)
+        foreach (GlyphSpec sub in this.mEntries)
         {
             // Black means the font has a source or has neither a source nor data, blue means it is
             // inline, and red means it has data but no source name.
@@ -348,7 +348,7 @@ public sealed class EntryGroup
     public GlyphSpec PickEntry(System.Random r)
     {
         // A group without entries draws from the whole registry instead.
-        if (this.mSubPrograms == null || this.mSubPrograms.Length == 0)
+        if (this.mEntries == null || this.mEntries.Length == 0)
         {
             List<GlyphSpec> temp = EntryRegistry.GetInstance().Entries;
             if (temp == null)
@@ -367,7 +367,7 @@ public sealed class EntryGroup
         }
         else
         {
-            return this.mSubPrograms[r.Next() % this.mSubPrograms.Length];
+            return this.mEntries[r.Next() % this.mEntries.Length];
         }
     }
 }
