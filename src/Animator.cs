@@ -440,8 +440,7 @@ public sealed partial class Animator
 	{
 		// Ten percent of the size, rounded and clamped to 1..2. For example, 12 gives 1, 15 gives
 		// 2 (1.5 rounds to even), and 30 gives 2.
-		int step = Math.Max(1, Math.Min(2, (int)Math.Round(size * 0.1)));
-		return step;
+		return Math.Max(1, Math.Min(2, (int)Math.Round(size * 0.1)));
 	}
 
 	public void BuildLayout()
@@ -676,8 +675,7 @@ public sealed partial class Animator
 
 	public bool TrySetLocation(PointD? location, bool updateGrid)
 	{
-		bool returndata = this.SetLocation(location, updateGrid);
-		return returndata;
+		return this.SetLocation(location, updateGrid);
 	}
 
 	public bool SetLocation(PointD? location, bool updateGrid)

@@ -166,8 +166,7 @@ public sealed class EntryGroup
             }
         }
 
-        EntryGroup ret = new EntryGroup(name, null, arr);
-        return ret;
+        return new EntryGroup(name, null, arr);
     }
 
     /// <summary>

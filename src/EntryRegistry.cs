@@ -171,9 +171,7 @@ public sealed partial class EntryRegistry
 
         // The first font that resolved becomes the representative. For names {"A","X","B"} where X
         // is unknown, the group holds [A, B] and its representative is A.
-        EntryGroup group = new EntryGroup(name, subs[0], subs.ToArray());
-
-        return group;
+        return new EntryGroup(name, subs[0], subs.ToArray());
     }
 
     /// <summary>
@@ -313,9 +311,8 @@ public sealed partial class EntryRegistry
     /// <param name="r">random object if available</param>
     public void ChooseGroup(SelectionMode choice, System.Random r)
     {
-        SelectionMode choice2 = choice;
         // Modes One to Three take a random sample of that many fonts; any mode not listed throws.
-        switch (choice2)
+        switch (choice)
         {
             // All fonts
             case SelectionMode.All:
