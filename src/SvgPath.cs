@@ -27,7 +27,7 @@ public sealed partial class SvgPath
     private SvgPath(string szName, string szDisplayName, ShapeKind bfcBase, double dMaxEdge, string szPath, VisualKit.DoubleRect? rcFixed, bool bClosed)
     {
         // Ids come from a static counter and grow with every construction, including fallbacks.
-        Id = rgIndex++;
+        Id = nextId++;
 
         // Give the desired values of name and display names, default to one another if not provided.
         Name = szName;
@@ -66,7 +66,7 @@ public sealed partial class SvgPath
     /// <param name="bClosed">true if the path is closed.</param>
     private SvgPath(string szName, string szDisplayName, ShapeKind bfcBase, double dMaxEdge, Point[] rgpt, VisualKit.DoubleRect rcBounds, bool bClosed)
     {
-        Id = rgIndex++;
+        Id = nextId++;
 
         if (rgpt == null || rgpt.Length == 0)
             throw new Exception("SVG path string is empty.");
@@ -128,7 +128,7 @@ public sealed partial class SvgPath
     /// <param name="bClosed">true if the path is closed.</param>
     private SvgPath(string szName, string szDisplayName, ShapeKind bfcBase, double dMaxEdge, VisualKit.IRenderable rShape, VisualKit.IRenderable rMask, VisualKit.DoubleRect rcBounds, bool bClosed)
     {
-        Id = rgIndex++;
+        Id = nextId++;
 
         // Give the desired values of name and display names, default to one another if not provided.
         Name = szName;
@@ -145,7 +145,7 @@ public sealed partial class SvgPath
 
     #region MemberData
 
-    static int rgIndex = 0;
+    static int nextId = 0;
 
     public string Name;
     public string Title;
