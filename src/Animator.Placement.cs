@@ -29,7 +29,7 @@ public sealed partial class Animator
 	{
 		/// <summary>
 		/// Draws the angle-0 placement turned by angle about its offset into a new bitmap, whose size
-		/// it leaves in startX/startY and whose centre, where the offset lands, in anchorX/anchorY.
+		/// it leaves in bitmapWidth/bitmapHeight and whose centre, where the offset lands, in anchorX/anchorY.
 		/// The turn is clockwise on the screen, as the word's grids turn (ApplyRotation). The bitmap
 		/// holds the turned availableWidth × availableHeight box: a 40×10 box at 90 gives 10×40.
 		/// </summary>
@@ -38,11 +38,11 @@ public sealed partial class Animator
 			double radians = this.angle * Math.PI / 180, cos = Math.Cos(radians), sin = Math.Sin(radians);
 			// The small margin keeps a quarter turn's rounding error (cos 90° is about 6e-17) from
 			// adding a pixel.
-			this.startX = (int)Math.Ceiling(Math.Abs(this.availableWidth * cos) + Math.Abs(this.availableHeight * sin) - 1e-9);
-			this.startY = (int)Math.Ceiling(Math.Abs(this.availableWidth * sin) + Math.Abs(this.availableHeight * cos) - 1e-9);
-			this.anchorX = this.startX / 2;
-			this.anchorY = this.startY / 2;
-			this.bitmap = new VisualKit.BitmapCanvas(this.startX, this.startY);
+			this.bitmapWidth = (int)Math.Ceiling(Math.Abs(this.availableWidth * cos) + Math.Abs(this.availableHeight * sin) - 1e-9);
+			this.bitmapHeight = (int)Math.Ceiling(Math.Abs(this.availableWidth * sin) + Math.Abs(this.availableHeight * cos) - 1e-9);
+			this.anchorX = this.bitmapWidth / 2;
+			this.anchorY = this.bitmapHeight / 2;
+			this.bitmap = new VisualKit.BitmapCanvas(this.bitmapWidth, this.bitmapHeight);
 			// The horizontal runs are spread back into a mask wide and high enough for every run.
 			int sourceWidth = 0, sourceHeight = 0;
 			foreach (Rgb run in this.placement.GetRows())
@@ -59,9 +59,9 @@ public sealed partial class Animator
 				}
 			}
 			int[] pixels = this.bitmap.GetPixels();
-			for (this.cursorY = 0; this.cursorY < this.startY; this.cursorY++)
+			for (this.cursorY = 0; this.cursorY < this.bitmapHeight; this.cursorY++)
 			{
-				for (this.cursorX = 0; this.cursorX < this.startX; this.cursorX++)
+				for (this.cursorX = 0; this.cursorX < this.bitmapWidth; this.cursorX++)
 				{
 					// Each pixel centre is turned back onto the source, relative to the two centres.
 					double dx = this.cursorX + 0.5 - this.anchorX, dy = this.cursorY + 0.5 - this.anchorY;
@@ -69,7 +69,7 @@ public sealed partial class Animator
 					int y = (int)Math.Floor(this.placement.GetOffsetY() - dx * sin + dy * cos);
 					if (x >= 0 && y >= 0 && x < sourceWidth && y < sourceHeight && mask[y * sourceWidth + x])
 					{
-						pixels[this.cursorY * this.startX + this.cursorX] = -1;
+						pixels[this.cursorY * this.bitmapWidth + this.cursorX] = -1;
 					}
 				}
 			}

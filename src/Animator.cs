@@ -130,15 +130,15 @@ public sealed partial class Animator
 		context.bitmap = null;
 		context.cursorX = 0;
 		context.cursorY = 0;
-		context.startX = 0;
-		context.startY = 0;
+		context.bitmapWidth = 0;
+		context.bitmapHeight = 0;
 		context.anchorX = 0;
 		context.anchorY = 0;
 		// Rendering has to happen on the UI thread, so this call blocks until it is done. Render
-		// leaves the bitmap size in startX/startY and the offset in anchorX/anchorY.
+		// leaves the bitmap size in bitmapWidth/bitmapHeight and the offset in anchorX/anchorY.
 		ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.Render));
-		int renderWidth = context.startX;
-		int renderHeight = context.startY;
+		int renderWidth = context.bitmapWidth;
+		int renderHeight = context.bitmapHeight;
 		PlacementResult result = BuildPlacement(context.angle, context.bitmap.GetPixels(), renderWidth, renderHeight, out minX, out maxX, out minY, out maxY);
 		result.SetOffset(context.anchorX, context.anchorY);
 		return result;
@@ -989,8 +989,8 @@ public sealed partial class Animator
 		public VisualKit.BitmapCanvas bitmap;
 		public int cursorX;
 		public int cursorY;
-		public int startX;
-		public int startY;
+		public int bitmapWidth;
+		public int bitmapHeight;
 		public int anchorX;
 		public int anchorY;
 		public Animator owner;
