@@ -623,11 +623,11 @@ public sealed partial class Animator
 	{
 		if (this.Grids.Count > 0)
 		{
-			foreach (var writtenStrokes in this.Grids)
+			foreach (var grid in this.Grids)
 			{
-				if (writtenStrokes.Parent != null)
+				if (grid.Parent != null)
 				{
-					(writtenStrokes.Parent as Canvas).Children.Remove(writtenStrokes);
+					(grid.Parent as Canvas).Children.Remove(grid);
 				}
 			}
 			this.Grids.Clear();
@@ -645,7 +645,7 @@ public sealed partial class Animator
 		}
 		else
 		{
-			var writeToHere = this.Location.Value;
+			var location = this.Location.Value;
 			if (this.Outline == null)
 			{
 				throw new Exception();
@@ -666,10 +666,10 @@ public sealed partial class Animator
 			}
 			// Location is the centre of the word. The grids rotate about their centre, so rotation
 			// keeps the word on that point.
-			this.Outline.SetValue(Canvas.LeftProperty, (double)(writeToHere.X - this.Width / 2));
-			this.Outline.SetValue(Canvas.TopProperty, (double)(writeToHere.Y - this.Height / 2));
-			this.Overlay.SetValue(Canvas.LeftProperty, (double)(writeToHere.X - this.Width / 2));
-			this.Overlay.SetValue(Canvas.TopProperty, (double)(writeToHere.Y - this.Height / 2));
+			this.Outline.SetValue(Canvas.LeftProperty, (double)(location.X - this.Width / 2));
+			this.Outline.SetValue(Canvas.TopProperty, (double)(location.Y - this.Height / 2));
+			this.Overlay.SetValue(Canvas.LeftProperty, (double)(location.X - this.Width / 2));
+			this.Overlay.SetValue(Canvas.TopProperty, (double)(location.Y - this.Height / 2));
 		}
 	}
 
@@ -695,14 +695,14 @@ public sealed partial class Animator
 		}
 		// Past the early exits the result is always true. The old grid entry is removed before the
 		// new one is added.
-		bool alreadyWrote = false;
+		bool changed = false;
 		if (this.Location.HasValue)
 		{
 			if (updateGrid)
 			{
 				this.Host.GetGrid().RemoveTile(this, this.Location.Value.X, this.Location.Value.Y);
 			}
-			alreadyWrote = true;
+			changed = true;
 		}
 		if (!location.HasValue)
 		{
@@ -715,11 +715,11 @@ public sealed partial class Animator
 		}
 		else
 		{
-			PointD writeHere = location.Value;
+			PointD newLocation = location.Value;
 			this.Location = new PointD
 			{
-				X = writeHere.X,
-				Y = writeHere.Y
+				X = newLocation.X,
+				Y = newLocation.Y
 			};
 			// The layout must exist before AddTile so that Width, Height and the placement are
 			// available.
@@ -729,11 +729,11 @@ public sealed partial class Animator
 			}
 			if (updateGrid)
 			{
-				this.Host.GetGrid().AddTile(this, writeHere.X, writeHere.Y);
+				this.Host.GetGrid().AddTile(this, newLocation.X, newLocation.Y);
 			}
-			alreadyWrote = true;
+			changed = true;
 		}
-		return alreadyWrote;
+		return changed;
 	}
 
 	public int PickAngle(Galtevik.AngleType angleType, Random rnd)
@@ -777,9 +777,9 @@ public sealed partial class Animator
 	{
 		// This only records the angle and reports whether it changed. ApplyRotation updates the
 		// visuals.
-		bool returndata = this.Rotation != rotation;
+		bool changed = this.Rotation != rotation;
 		this.Rotation = rotation;
-		return returndata;
+		return changed;
 	}
 
 	public void ApplyRotation()
@@ -821,20 +821,20 @@ public sealed partial class Animator
 		}
 		if (this.Placements[0].GetAngle() != r)
 		{
-			PlacementResult foundNoteForOther = null;
+			PlacementResult cached = null;
 			foreach (PlacementResult previous in this.Placements)
 			{
 				if (previous.GetAngle() == r)
 				{
-					foundNoteForOther = previous;
+					cached = previous;
 					break;
 				}
 			}
-			if (foundNoteForOther != null)
+			if (cached != null)
 			{
-				this.Placements.Remove(foundNoteForOther);
-				this.Placements.Insert(0, foundNoteForOther);
-				return foundNoteForOther;
+				this.Placements.Remove(cached);
+				this.Placements.Insert(0, cached);
+				return cached;
 			}
 		}
 		int width = this.Width;
@@ -852,8 +852,8 @@ public sealed partial class Animator
 	{
 		// The sender's Tag is the Animator passed as tag to GetOrCreateOutline. Hover only acts in
 		// Browse mode, and dragging only in Edit mode.
-		Animator textNode = (sender as FrameworkElement).Tag as Animator;
-		if (textNode.Host.GetLayoutMode() == LayoutMode.Browse && this.Host.GetTile() == textNode)
+		Animator tile = (sender as FrameworkElement).Tag as Animator;
+		if (tile.Host.GetLayoutMode() == LayoutMode.Browse && this.Host.GetTile() == tile)
 		{
 			this.Host.GetTile().Hide();
 		}
