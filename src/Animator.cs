@@ -575,7 +575,7 @@ public sealed partial class Animator
 		canvasBlock.Width = this.Width;
 		canvasBlock.Height = this.Height;
 		canvasBlock.CornerRadius = new CornerRadius(delim);
-		canvasBlock.Background = (Brush)VisualKit.ArgbColor.ClearBrush;
+		canvasBlock.Background = VisualKit.ArgbColor.ClearBrush;
 		this.Outline.Children.Add(canvasBlock);
 		if (textBlock.Parent != null)
 		{
@@ -605,7 +605,7 @@ public sealed partial class Animator
 		canvasBlock2.Width = this.Width;
 		canvasBlock2.Height = this.Height;
 		canvasBlock2.CornerRadius = new CornerRadius(delim);
-		canvasBlock2.Background = (Brush)VisualKit.ArgbColor.ClearBrush;
+		canvasBlock2.Background = VisualKit.ArgbColor.ClearBrush;
 		this.Overlay.Children.Add(canvasBlock2);
 		this.Overlay.Children.Add(newBlock);
 		newBlock.Margin = new Thickness(margin - minX, margin - minY, offsetRight, offsetBottom);
