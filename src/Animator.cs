@@ -429,7 +429,7 @@ public sealed partial class Animator
 		VectorFont font = (this.Context == null ? null : this.Context.font);
 		// The layout is rebuilt only when the typeface, font or font size differ from the last
 		// build.
-		if (this.renderCache == null || !VisualKit.FontSettings.AreEqual(typeface, this.renderCache.Style) || (object)this.renderCache.Frame != (object)font || this.renderCache.Size != this.FontSize)
+		if (this.renderCache == null || !VisualKit.FontSettings.AreEqual(typeface, this.renderCache.Typeface) || (object)this.renderCache.Font != (object)font || this.renderCache.Size != this.FontSize)
 		{
 			ClientHelpers.InvokeOnUiThreadAndWait(new Action(this.RebuildLayout));
 		}
@@ -517,8 +517,8 @@ public sealed partial class Animator
 		ClientHelpers.DilateBitmask(baseBuffer, this.Width, this.Height, step, step);
 		CacheKey key = new CacheKey();
 		key.Surface = this.GetOutline();
-		key.Style = typeface;
-		key.Frame = font;
+		key.Typeface = typeface;
+		key.Font = font;
 		key.Size = this.FontSize;
 		this.renderCache = key;
 		int minX, maxX, minY, maxY;
@@ -1001,8 +1001,8 @@ public sealed partial class Animator
 	private sealed class CacheKey
 	{
 		public VisualKit.IRenderable Surface;
-		public VisualKit.FontSettings Style;
-		public VectorFont Frame;
+		public VisualKit.FontSettings Typeface;
+		public VectorFont Font;
 		public int Size;
 	}
 
