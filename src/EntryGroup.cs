@@ -26,7 +26,7 @@ public sealed class EntryGroup
     /// <summary>
     /// Representative font entry
     /// </summary>
-    private GlyphSpec mChosenFont;
+    private GlyphSpec mRepresentative;
 
     /// <summary>
     /// Text block used to measure the line height
@@ -46,11 +46,11 @@ public sealed class EntryGroup
         this.SetName(name);
         if (representative != null)
         {
-            this.SetChosenFont(representative);
+            this.SetRepresentative(representative);
         }
         else
         {
-            this.SetChosenFont(new GlyphSpec(null, null, new VisualKit.FontSettings(
+            this.SetRepresentative(new GlyphSpec(null, null, new VisualKit.FontSettings(
                 new FontFamily(StringTable.Get(-1127020308))), false, null));
         }
 
@@ -223,16 +223,16 @@ public sealed class EntryGroup
     /// </summary>
     public GlyphSpec GetRepresentative()
     {
-        return this.mChosenFont;
+        return this.mRepresentative;
     }
 
     /// <summary>
     /// Sets the representative font entry
     /// </summary>
     /// <param name="font">representative font entry</param>
-    private void SetChosenFont(GlyphSpec font)
+    private void SetRepresentative(GlyphSpec font)
     {
-        this.mChosenFont = font;
+        this.mRepresentative = font;
     }
 
     /// <summary>
