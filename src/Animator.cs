@@ -527,7 +527,6 @@ public sealed partial class Animator
 		// The padding is an eighth of the smaller ink side, at least 2. For example, 80×24 ink
 		// gives a padding of 3. The same value rounds the border corners.
 		int newborder = Math.Max(2, Math.Min(maxX - minX + 1, maxY - minY + 1) / 8);
-		int delim = newborder;
 		minX -= newborder;
 		maxX += newborder;
 		minY -= newborder;
@@ -574,7 +573,7 @@ public sealed partial class Animator
 		Border canvasBlock = new Border();
 		canvasBlock.Width = this.Width;
 		canvasBlock.Height = this.Height;
-		canvasBlock.CornerRadius = new CornerRadius(delim);
+		canvasBlock.CornerRadius = new CornerRadius(newborder);
 		canvasBlock.Background = VisualKit.ArgbColor.ClearBrush;
 		this.Outline.Children.Add(canvasBlock);
 		if (textBlock.Parent != null)
@@ -604,7 +603,7 @@ public sealed partial class Animator
 		Border canvasBlock2 = new Border();
 		canvasBlock2.Width = this.Width;
 		canvasBlock2.Height = this.Height;
-		canvasBlock2.CornerRadius = new CornerRadius(delim);
+		canvasBlock2.CornerRadius = new CornerRadius(newborder);
 		canvasBlock2.Background = VisualKit.ArgbColor.ClearBrush;
 		this.Overlay.Children.Add(canvasBlock2);
 		this.Overlay.Children.Add(newBlock);
