@@ -470,7 +470,7 @@ public sealed partial class Animator
 		int textWidth = (int)Math.Ceiling(this.GetOutline().ActualWidth);
 		int textHeight = (int)Math.Ceiling(this.GetOutline().ActualHeight);
 		int margin = Math.Min(10, this.FontSize);
-		VisualKit.BitmapCanvas writeBuffer = null;
+		VisualKit.BitmapCanvas bitmap = null;
 		int[] baseBuffer = null;
 		bool needsResize;
 		// The text is drawn with a margin. If any pixel on the border is set, the ink may be
@@ -479,10 +479,10 @@ public sealed partial class Animator
 		{
 			this.Width = textWidth + 2 * margin;
 			this.Height = textHeight + 2 * margin;
-			writeBuffer = new VisualKit.BitmapCanvas(this.Width, this.Height);
-			this.GetOutline().DrawTo(writeBuffer, new VisualKit.TransformBuilder().Translate((float)margin, (float)margin), true);
+			bitmap = new VisualKit.BitmapCanvas(this.Width, this.Height);
+			this.GetOutline().DrawTo(bitmap, new VisualKit.TransformBuilder().Translate((float)margin, (float)margin), true);
 			needsResize = false;
-			baseBuffer = writeBuffer.GetPixels();
+			baseBuffer = bitmap.GetPixels();
 			for (int i = 0, k = 0; i < this.Height; i++, k += this.Width)
 			{
 				if (baseBuffer[k] != 0)
@@ -586,8 +586,8 @@ public sealed partial class Animator
 		// This shifts the text so its ink sits inside the padded box. The text was drawn at
 		// margin, and the box starts at minX/minY.
 		textBlock.Margin = new Thickness(margin - minX, margin - minY, offsetRight, offsetBottom);
-		VisualKit.IRenderable writeToThis = GetOrCreateOutline(null, this.Text, this.Color, (float)this.FontSize, typeface, font, this);
-		FrameworkElement newBlock = writeToThis.FrameworkElement;
+		VisualKit.IRenderable overlayOutline = GetOrCreateOutline(null, this.Text, this.Color, (float)this.FontSize, typeface, font, this);
+		FrameworkElement newBlock = overlayOutline.FrameworkElement;
 		if (this.Overlay != null)
 		{
 			this.Grids.Add(this.Overlay);
