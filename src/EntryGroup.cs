@@ -303,11 +303,11 @@ public sealed class EntryGroup
 
             if (sub.HasFont())
             {
-                VisualKit.IDirtyRenderable cont = Animator.GetOrCreateOutline(null, sub.GetName(), (VisualKit.ArgbColor)color,
+                VisualKit.IDirtyRenderable outline = Animator.GetOrCreateOutline(null, sub.GetName(), (VisualKit.ArgbColor)color,
                     14f, null, sub.font, null);
 
                 // The first item has no left padding, so the strip starts flush.
-                Border border = new Border() { Padding = new Thickness(isFirst ? 0 : 3, 0, 3, 0), Child = cont.FrameworkElement };
+                Border border = new Border() { Padding = new Thickness(isFirst ? 0 : 3, 0, 3, 0), Child = outline.FrameworkElement };
                 FrameworkExtensions.AddChildren(strPanel, new FrameworkElement[] { border });
             }
             else
