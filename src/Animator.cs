@@ -130,15 +130,15 @@ public sealed partial class Animator
 		context.bitmap = null;
 		context.cursorX = 0;
 		context.cursorY = 0;
-		context.startX = 0;
-		context.startY = 0;
+		context.bitmapWidth = 0;
+		context.bitmapHeight = 0;
 		context.anchorX = 0;
 		context.anchorY = 0;
 		// Rendering has to happen on the UI thread, so this call blocks until it is done. Render
-		// leaves the bitmap size in startX/startY and the offset in anchorX/anchorY.
+		// leaves the bitmap size in bitmapWidth/bitmapHeight and the offset in anchorX/anchorY.
 		ClientHelpers.InvokeOnUiThreadAndWait(new Action(context.Render));
-		int renderWidth = context.startX;
-		int renderHeight = context.startY;
+		int renderWidth = context.bitmapWidth;
+		int renderHeight = context.bitmapHeight;
 		PlacementResult result = BuildPlacement(context.angle, context.bitmap.GetPixels(), renderWidth, renderHeight, out minX, out maxX, out minY, out maxY);
 		result.SetOffset(context.anchorX, context.anchorY);
 		return result;
@@ -429,7 +429,7 @@ public sealed partial class Animator
 		VectorFont font = (this.Context == null ? null : this.Context.font);
 		// The layout is rebuilt only when the typeface, font or font size differ from the last
 		// build.
-		if (this.renderCache == null || !VisualKit.FontSettings.AreEqual(typeface, this.renderCache.Style) || (object)this.renderCache.Frame != (object)font || this.renderCache.Size != this.FontSize)
+		if (this.renderCache == null || !VisualKit.FontSettings.AreEqual(typeface, this.renderCache.Typeface) || (object)this.renderCache.Font != (object)font || this.renderCache.Size != this.FontSize)
 		{
 			ClientHelpers.InvokeOnUiThreadAndWait(new Action(this.RebuildLayout));
 		}
@@ -440,8 +440,7 @@ public sealed partial class Animator
 	{
 		// Ten percent of the size, rounded and clamped to 1..2. For example, 12 gives 1, 15 gives
 		// 2 (1.5 rounds to even), and 30 gives 2.
-		int step = Math.Max(1, Math.Min(2, (int)Math.Round(size * 0.1)));
-		return step;
+		return Math.Max(1, Math.Min(2, (int)Math.Round(size * 0.1)));
 	}
 
 	public void BuildLayout()
@@ -471,7 +470,7 @@ public sealed partial class Animator
 		int textWidth = (int)Math.Ceiling(this.GetOutline().ActualWidth);
 		int textHeight = (int)Math.Ceiling(this.GetOutline().ActualHeight);
 		int margin = Math.Min(10, this.FontSize);
-		VisualKit.BitmapCanvas writeBuffer = null;
+		VisualKit.BitmapCanvas bitmap = null;
 		int[] baseBuffer = null;
 		bool needsResize;
 		// The text is drawn with a margin. If any pixel on the border is set, the ink may be
@@ -480,10 +479,10 @@ public sealed partial class Animator
 		{
 			this.Width = textWidth + 2 * margin;
 			this.Height = textHeight + 2 * margin;
-			writeBuffer = new VisualKit.BitmapCanvas(this.Width, this.Height);
-			this.GetOutline().DrawTo(writeBuffer, new VisualKit.TransformBuilder().Translate((float)margin, (float)margin), true);
+			bitmap = new VisualKit.BitmapCanvas(this.Width, this.Height);
+			this.GetOutline().DrawTo(bitmap, new VisualKit.TransformBuilder().Translate((float)margin, (float)margin), true);
 			needsResize = false;
-			baseBuffer = writeBuffer.GetPixels();
+			baseBuffer = bitmap.GetPixels();
 			for (int i = 0, k = 0; i < this.Height; i++, k += this.Width)
 			{
 				if (baseBuffer[k] != 0)
@@ -518,8 +517,8 @@ public sealed partial class Animator
 		ClientHelpers.DilateBitmask(baseBuffer, this.Width, this.Height, step, step);
 		CacheKey key = new CacheKey();
 		key.Surface = this.GetOutline();
-		key.Style = typeface;
-		key.Frame = font;
+		key.Typeface = typeface;
+		key.Font = font;
 		key.Size = this.FontSize;
 		this.renderCache = key;
 		int minX, maxX, minY, maxY;
@@ -528,7 +527,6 @@ public sealed partial class Animator
 		// The padding is an eighth of the smaller ink side, at least 2. For example, 80×24 ink
 		// gives a padding of 3. The same value rounds the border corners.
 		int newborder = Math.Max(2, Math.Min(maxX - minX + 1, maxY - minY + 1) / 8);
-		int delim = newborder;
 		minX -= newborder;
 		maxX += newborder;
 		minY -= newborder;
@@ -575,8 +573,8 @@ public sealed partial class Animator
 		Border canvasBlock = new Border();
 		canvasBlock.Width = this.Width;
 		canvasBlock.Height = this.Height;
-		canvasBlock.CornerRadius = new CornerRadius(delim);
-		canvasBlock.Background = (Brush)VisualKit.ArgbColor.ClearBrush;
+		canvasBlock.CornerRadius = new CornerRadius(newborder);
+		canvasBlock.Background = VisualKit.ArgbColor.ClearBrush;
 		this.Outline.Children.Add(canvasBlock);
 		if (textBlock.Parent != null)
 		{
@@ -588,8 +586,8 @@ public sealed partial class Animator
 		// This shifts the text so its ink sits inside the padded box. The text was drawn at
 		// margin, and the box starts at minX/minY.
 		textBlock.Margin = new Thickness(margin - minX, margin - minY, offsetRight, offsetBottom);
-		VisualKit.IRenderable writeToThis = GetOrCreateOutline(null, this.Text, this.Color, (float)this.FontSize, typeface, font, this);
-		FrameworkElement newBlock = writeToThis.FrameworkElement;
+		VisualKit.IRenderable overlayOutline = GetOrCreateOutline(null, this.Text, this.Color, (float)this.FontSize, typeface, font, this);
+		FrameworkElement newBlock = overlayOutline.FrameworkElement;
 		if (this.Overlay != null)
 		{
 			this.Grids.Add(this.Overlay);
@@ -605,8 +603,8 @@ public sealed partial class Animator
 		Border canvasBlock2 = new Border();
 		canvasBlock2.Width = this.Width;
 		canvasBlock2.Height = this.Height;
-		canvasBlock2.CornerRadius = new CornerRadius(delim);
-		canvasBlock2.Background = (Brush)VisualKit.ArgbColor.ClearBrush;
+		canvasBlock2.CornerRadius = new CornerRadius(newborder);
+		canvasBlock2.Background = VisualKit.ArgbColor.ClearBrush;
 		this.Overlay.Children.Add(canvasBlock2);
 		this.Overlay.Children.Add(newBlock);
 		newBlock.Margin = new Thickness(margin - minX, margin - minY, offsetRight, offsetBottom);
@@ -624,11 +622,11 @@ public sealed partial class Animator
 	{
 		if (this.Grids.Count > 0)
 		{
-			foreach (var writtenStrokes in this.Grids)
+			foreach (var grid in this.Grids)
 			{
-				if (writtenStrokes.Parent != null)
+				if (grid.Parent != null)
 				{
-					(writtenStrokes.Parent as Canvas).Children.Remove(writtenStrokes);
+					(grid.Parent as Canvas).Children.Remove(grid);
 				}
 			}
 			this.Grids.Clear();
@@ -646,7 +644,7 @@ public sealed partial class Animator
 		}
 		else
 		{
-			var writeToHere = this.Location.Value;
+			var location = this.Location.Value;
 			if (this.Outline == null)
 			{
 				throw new Exception();
@@ -667,17 +665,16 @@ public sealed partial class Animator
 			}
 			// Location is the centre of the word. The grids rotate about their centre, so rotation
 			// keeps the word on that point.
-			this.Outline.SetValue(Canvas.LeftProperty, (double)(writeToHere.X - this.Width / 2));
-			this.Outline.SetValue(Canvas.TopProperty, (double)(writeToHere.Y - this.Height / 2));
-			this.Overlay.SetValue(Canvas.LeftProperty, (double)(writeToHere.X - this.Width / 2));
-			this.Overlay.SetValue(Canvas.TopProperty, (double)(writeToHere.Y - this.Height / 2));
+			this.Outline.SetValue(Canvas.LeftProperty, (double)(location.X - this.Width / 2));
+			this.Outline.SetValue(Canvas.TopProperty, (double)(location.Y - this.Height / 2));
+			this.Overlay.SetValue(Canvas.LeftProperty, (double)(location.X - this.Width / 2));
+			this.Overlay.SetValue(Canvas.TopProperty, (double)(location.Y - this.Height / 2));
 		}
 	}
 
 	public bool TrySetLocation(PointD? location, bool updateGrid)
 	{
-		bool returndata = this.SetLocation(location, updateGrid);
-		return returndata;
+		return this.SetLocation(location, updateGrid);
 	}
 
 	public bool SetLocation(PointD? location, bool updateGrid)
@@ -697,14 +694,14 @@ public sealed partial class Animator
 		}
 		// Past the early exits the result is always true. The old grid entry is removed before the
 		// new one is added.
-		bool alreadyWrote = false;
+		bool changed = false;
 		if (this.Location.HasValue)
 		{
 			if (updateGrid)
 			{
 				this.Host.GetGrid().RemoveTile(this, this.Location.Value.X, this.Location.Value.Y);
 			}
-			alreadyWrote = true;
+			changed = true;
 		}
 		if (!location.HasValue)
 		{
@@ -717,11 +714,11 @@ public sealed partial class Animator
 		}
 		else
 		{
-			PointD writeHere = location.Value;
+			PointD newLocation = location.Value;
 			this.Location = new PointD
 			{
-				X = writeHere.X,
-				Y = writeHere.Y
+				X = newLocation.X,
+				Y = newLocation.Y
 			};
 			// The layout must exist before AddTile so that Width, Height and the placement are
 			// available.
@@ -731,11 +728,11 @@ public sealed partial class Animator
 			}
 			if (updateGrid)
 			{
-				this.Host.GetGrid().AddTile(this, writeHere.X, writeHere.Y);
+				this.Host.GetGrid().AddTile(this, newLocation.X, newLocation.Y);
 			}
-			alreadyWrote = true;
+			changed = true;
 		}
-		return alreadyWrote;
+		return changed;
 	}
 
 	public int PickAngle(Galtevik.AngleType angleType, Random rnd)
@@ -779,9 +776,9 @@ public sealed partial class Animator
 	{
 		// This only records the angle and reports whether it changed. ApplyRotation updates the
 		// visuals.
-		bool returndata = this.Rotation != rotation;
+		bool changed = this.Rotation != rotation;
 		this.Rotation = rotation;
-		return returndata;
+		return changed;
 	}
 
 	public void ApplyRotation()
@@ -823,20 +820,20 @@ public sealed partial class Animator
 		}
 		if (this.Placements[0].GetAngle() != r)
 		{
-			PlacementResult foundNoteForOther = null;
+			PlacementResult cached = null;
 			foreach (PlacementResult previous in this.Placements)
 			{
 				if (previous.GetAngle() == r)
 				{
-					foundNoteForOther = previous;
+					cached = previous;
 					break;
 				}
 			}
-			if (foundNoteForOther != null)
+			if (cached != null)
 			{
-				this.Placements.Remove(foundNoteForOther);
-				this.Placements.Insert(0, foundNoteForOther);
-				return foundNoteForOther;
+				this.Placements.Remove(cached);
+				this.Placements.Insert(0, cached);
+				return cached;
 			}
 		}
 		int width = this.Width;
@@ -854,8 +851,8 @@ public sealed partial class Animator
 	{
 		// The sender's Tag is the Animator passed as tag to GetOrCreateOutline. Hover only acts in
 		// Browse mode, and dragging only in Edit mode.
-		Animator textNode = (sender as FrameworkElement).Tag as Animator;
-		if (textNode.Host.GetLayoutMode() == LayoutMode.Browse && this.Host.GetTile() == textNode)
+		Animator tile = (sender as FrameworkElement).Tag as Animator;
+		if (tile.Host.GetLayoutMode() == LayoutMode.Browse && this.Host.GetTile() == tile)
 		{
 			this.Host.GetTile().Hide();
 		}
@@ -991,8 +988,8 @@ public sealed partial class Animator
 		public VisualKit.BitmapCanvas bitmap;
 		public int cursorX;
 		public int cursorY;
-		public int startX;
-		public int startY;
+		public int bitmapWidth;
+		public int bitmapHeight;
 		public int anchorX;
 		public int anchorY;
 		public Animator owner;
@@ -1003,8 +1000,8 @@ public sealed partial class Animator
 	private sealed class CacheKey
 	{
 		public VisualKit.IRenderable Surface;
-		public VisualKit.FontSettings Style;
-		public VectorFont Frame;
+		public VisualKit.FontSettings Typeface;
+		public VectorFont Font;
 		public int Size;
 	}
 

@@ -11,7 +11,7 @@ public sealed class EntryGroup
     /// <summary>
     /// Font entries of the group
     /// </summary>
-    private GlyphSpec[] mSubPrograms;
+    private GlyphSpec[] mEntries;
 
     /// <summary>
     /// Indicates whether this group stands for all fonts
@@ -26,7 +26,7 @@ public sealed class EntryGroup
     /// <summary>
     /// Representative font entry
     /// </summary>
-    private GlyphSpec mChosenFont;
+    private GlyphSpec mRepresentative;
 
     /// <summary>
     /// Text block used to measure the line height
@@ -46,22 +46,22 @@ public sealed class EntryGroup
         this.SetName(name);
         if (representative != null)
         {
-            this.SetChosenFont(representative);
+            this.SetRepresentative(representative);
         }
         else
         {
-            this.SetChosenFont(new GlyphSpec(null, null, new VisualKit.FontSettings(
+            this.SetRepresentative(new GlyphSpec(null, null, new VisualKit.FontSettings(
                 new FontFamily(StringTable.Get(-1127020308))), false, null));
         }
 
         if (entries != null)
         {
             // The array is copied, so later changes to the caller's array do not change the group.
-            this.mSubPrograms = FrameworkExtensions.CastOrThrow<GlyphSpec[]>(entries.Clone());
+            this.mEntries = FrameworkExtensions.CastOrThrow<GlyphSpec[]>(entries.Clone());
         }
         else
         {
-            this.mSubPrograms = null;
+            this.mEntries = null;
         }
     }
 
@@ -166,8 +166,7 @@ public sealed class EntryGroup
             }
         }
 
-        EntryGroup ret = new EntryGroup(name, null, arr);
-        return ret;
+        return new EntryGroup(name, null, arr);
     }
 
     /// <summary>
@@ -199,7 +198,7 @@ public sealed class EntryGroup
     public int GetCount()
     {
         // Throws if the group was built with null entries.
-        return this.mSubPrograms.Length;
+        return this.mEntries.Length;
     }
 
     /// <summary>
@@ -208,7 +207,7 @@ public sealed class EntryGroup
     /// <param name="i">entry number</param>
     public GlyphSpec GetEntryAt(int i)
     {
-        return this.mSubPrograms[i];
+        return this.mEntries[i];
     }
 
     /// <summary>
@@ -224,16 +223,16 @@ public sealed class EntryGroup
     /// </summary>
     public GlyphSpec GetRepresentative()
     {
-        return this.mChosenFont;
+        return this.mRepresentative;
     }
 
     /// <summary>
     /// Sets the representative font entry
     /// </summary>
     /// <param name="font">representative font entry</param>
-    private void SetChosenFont(GlyphSpec font)
+    private void SetRepresentative(GlyphSpec font)
     {
-        this.mChosenFont = font;
+        this.mRepresentative = font;
     }
 
     /// <summary>
@@ -250,7 +249,7 @@ public sealed class EntryGroup
 
         // Returns null for a group with no entries.
         string strFontNameCollection = null;
-        foreach (GlyphSpec font in this.mSubPrograms)
+        foreach (GlyphSpec font in this.mEntries)
         {
             if (strFontNameCollection == null)
             {
@@ -276,7 +275,7 @@ public sealed class EntryGroup
         }
 
         StackPanel strPanel = new StackPanel() { Orientation = Orientation.Horizontal };
-        foreach (GlyphSpec sub in this.mSubPrograms)
+        foreach (GlyphSpec sub in this.mEntries)
         {
             // Black means the font has a source or has neither a source nor data, blue means it is
             // inline, and red means it has data but no source name.
@@ -304,11 +303,11 @@ public sealed class EntryGroup
 
             if (sub.HasFont())
             {
-                VisualKit.IDirtyRenderable cont = Animator.GetOrCreateOutline(null, sub.GetName(), (VisualKit.ArgbColor)color,
+                VisualKit.IDirtyRenderable outline = Animator.GetOrCreateOutline(null, sub.GetName(), (VisualKit.ArgbColor)color,
                     14f, null, sub.font, null);
 
                 // The first item has no left padding, so the strip starts flush.
-                Border border = new Border() { Padding = new Thickness(isFirst ? 0 : 3, 0, 3, 0), Child = cont.FrameworkElement };
+                Border border = new Border() { Padding = new Thickness(isFirst ? 0 : 3, 0, 3, 0), Child = outline.FrameworkElement };
                 FrameworkExtensions.AddChildren(strPanel, new FrameworkElement[] { border });
             }
             else
@@ -348,7 +347,7 @@ public sealed class EntryGroup
     public GlyphSpec PickEntry(System.Random r)
     {
         // A group without entries draws from the whole registry instead.
-        if (this.mSubPrograms == null || this.mSubPrograms.Length == 0)
+        if (this.mEntries == null || this.mEntries.Length == 0)
         {
             List<GlyphSpec> temp = EntryRegistry.GetInstance().Entries;
             if (temp == null)
@@ -367,7 +366,7 @@ public sealed class EntryGroup
         }
         else
         {
-            return this.mSubPrograms[r.Next() % this.mSubPrograms.Length];
+            return this.mEntries[r.Next() % this.mEntries.Length];
         }
     }
 }
