@@ -15,7 +15,7 @@ public sealed partial class PaletteStore
     private static PaletteStore instance;
 
     public List<ColorPalette> Entries;
-    private ColorPalette _prevRecentColCon;
+    private ColorPalette _lastPick;
 
     public PaletteStore()
     {
@@ -376,7 +376,7 @@ public sealed partial class PaletteStore
             col = Entries[rng.Next() % Entries.Count];
             // Rejecting the last returned palette means two calls in a row never return the same
             // palette.
-            if (col == _prevRecentColCon)
+            if (col == _lastPick)
             {
                 continue;
             }
@@ -441,7 +441,7 @@ public sealed partial class PaletteStore
         }
         // Only a palette that is actually returned is remembered as the previous pick. Rejected
         // candidates don't affect the next call.
-        _prevRecentColCon = col;
+        _lastPick = col;
         return col;
     }
 
@@ -449,18 +449,18 @@ public sealed partial class PaletteStore
     /// This overload sets the priority explicitly. The three-argument overload leaves whatever
     /// default ColorPalette assigns.
     /// </summary>
-    public ColorPalette AddEntry(string name, PaletteKind method, int style, uint[] cols)
+    public ColorPalette AddEntry(string name, PaletteKind kind, int priority, uint[] cols)
     {
-        ColorPalette c = new ColorPalette(name, method, cols);
-        c.priority = style;
+        ColorPalette c = new ColorPalette(name, kind, cols);
+        c.priority = priority;
         this.Register(c);
 
         return c;
     }
 
-    public ColorPalette AddEntry(string name, PaletteKind method, uint[] cols)
+    public ColorPalette AddEntry(string name, PaletteKind kind, uint[] cols)
     {
-        ColorPalette c = new ColorPalette(name, method, cols);
+        ColorPalette c = new ColorPalette(name, kind, cols);
         this.Register(c);
         return c;
     }
