@@ -19,14 +19,14 @@ public sealed partial class ColorPalette
   public string name;
   public ColorCode[] colors;
   public ColorCode background;
-  public PaletteStore.PaletteKind owner;
+  public PaletteStore.PaletteKind kind;
   public ButtonHost host = new ButtonHost();
 
-  public ColorPalette(string name, PaletteStore.PaletteKind type, params uint[] colors)
+  public ColorPalette(string name, PaletteStore.PaletteKind kind, params uint[] colors)
   {
     if(colors == null || colors.Length < 1) throw new Exception(StringTable.Get(-1127018945));
     this.name = name;
-    this.owner = type;
+    this.kind = kind;
     // The first entry is the background, so only the rest become word colours; a single-entry call
     // leaves no word colours and makes PickColor and PickPair fail.
     this.colors = new ColorCode[colors.Length - 1];

@@ -406,15 +406,15 @@ public sealed partial class PaletteStore
                 // The Primaries filter also accepts Mixed palettes, and Secondaries (below) does
                 // too. Mixed palettes therefore qualify for either kind filter.
                 case ColorFilter.Primaries:
-                    if (col.owner != PaletteKind.Primaries && col.owner != PaletteKind.Mixed)
+                    if (col.kind != PaletteKind.Primaries && col.kind != PaletteKind.Mixed)
                     {
                         continue;
                     }
                     break;
                 case ColorFilter.Secondaries:
-                    if (col.owner != PaletteKind.Secondaries)
+                    if (col.kind != PaletteKind.Secondaries)
                     {
-                        if (col.owner != PaletteKind.Mixed)
+                        if (col.kind != PaletteKind.Mixed)
                         {
                             continue;
                         }
