@@ -28,7 +28,7 @@ public sealed class Archive : IDisposable
     // the central directory bytes read from an existing archive
     private byte[] centralDirBytes;
     // the number of entries read from an existing archive
-    private ushort pathDisk;
+    private ushort existingEntryCount;
     // FileAccess mode for the opened archive
     private FileAccess fileAccess;
     // default encoding for names and comments
@@ -178,9 +178,9 @@ public sealed class Archive : IDisposable
         int index = 0;
         while (index < centralDirBytes.Length)
         {
-            // if itemp is not the signature break out of the loop
-            uint itemp = BitConverter.ToUInt32(centralDirBytes, index);
-            if (itemp != 0x02014B50)
+            // stop at the first record without the central directory signature
+            uint signature = BitConverter.ToUInt32(centralDirBytes, index);
+            if (signature != 0x02014B50)
                 break;
 
             // if the utf8 bit is set, use UTF8 encoding, else the default encoding
@@ -373,8 +373,8 @@ public sealed class Archive : IDisposable
         Encoding encoder = this.UseUtf8Names == true ? Encoding.UTF8 : unicodeEncoding;
         byte[] encodedComment = encoder.GetBytes(comment);
         zipStream.Write(new byte[] { 80, 75, 5, 6, 0, 0, 0, 0 }, 0, 8);
-        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + pathDisk), 0, 2);
-        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + pathDisk), 0, 2);
+        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + existingEntryCount), 0, 2);
+        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + existingEntryCount), 0, 2);
         zipStream.Write(BitConverter.GetBytes(size), 0, 4);
         zipStream.Write(BitConverter.GetBytes(offset), 0, 4);
         zipStream.Write(BitConverter.GetBytes((ushort)encodedComment.Length), 0, 2);
@@ -424,10 +424,10 @@ public sealed class Archive : IDisposable
             do
             {
                 zipStream.Seek(-5, SeekOrigin.Current);
-                uint itemp = br.ReadUInt32();
+                uint signature = br.ReadUInt32();
 
                 // find end of entry signature: [0x06054b50]
-                if (itemp == endOfCentralDirSignature)
+                if (signature == endOfCentralDirSignature)
                 {
                     // skip the disk numbers and the entry count on this disk
                     zipStream.Seek(6, SeekOrigin.Current);
@@ -445,7 +445,7 @@ public sealed class Archive : IDisposable
                         return false;
                     }
 
-                    this.pathDisk = total_entries;
+                    this.existingEntryCount = total_entries;
                     this.comment = unicodeEncoding.GetString(br.ReadBytes(commentSize));
 
                     // allocate and read [central dir]
