@@ -32,7 +32,7 @@ public sealed class Archive : IDisposable
     // FileAccess mode for the opened archive
     private FileAccess fileAccess;
     // default encoding for names and comments
-    private static Encoding unicodeEncoding = Encoding.UTF8;
+    private static Encoding defaultEncoding = Encoding.UTF8;
 
     // CRC32 is an implementation of the standard CRC-32 error-checking algorithm
     // it checks the validity of the uncompressed file contents after the archive entry is decompressed
@@ -199,7 +199,7 @@ public sealed class Archive : IDisposable
 
             // header size
             uint headerSize = (uint)(46 + filenameLen + extraLen + commentsLen);
-            Encoding encoder = isUTF8 == true ? Encoding.UTF8 : unicodeEncoding;
+            Encoding encoder = isUTF8 == true ? Encoding.UTF8 : defaultEncoding;
 
             // create file entry
             ZipEntry entry = new ZipEntry();
@@ -246,7 +246,7 @@ public sealed class Archive : IDisposable
     void WriteFileHeader(ref ZipEntry entry)
     {
         long startPos = zipStream.Position;
-        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : unicodeEncoding;
+        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : defaultEncoding;
         byte[] encodedFilename = encoder.GetBytes(entry.Name);
 
         zipStream.Write(new byte[] { 80, 75, 3, 4, 20, 0 }, 0, 6);
@@ -345,7 +345,7 @@ public sealed class Archive : IDisposable
     // write file headers when finalizing the archive
     void WriteCentralDirRecord(ZipEntry entry)
     {
-        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : unicodeEncoding;
+        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : defaultEncoding;
         byte[] encodedFilename = encoder.GetBytes(entry.Name);
         byte[] encodedComment = encoder.GetBytes(entry.Comment);
 
@@ -370,7 +370,7 @@ public sealed class Archive : IDisposable
     // Writes end-of-central-directory record.
     void WriteEndRecord(uint size, uint offset)
     {
-        Encoding encoder = this.UseUtf8Names == true ? Encoding.UTF8 : unicodeEncoding;
+        Encoding encoder = this.UseUtf8Names == true ? Encoding.UTF8 : defaultEncoding;
         byte[] encodedComment = encoder.GetBytes(comment);
         zipStream.Write(new byte[] { 80, 75, 5, 6, 0, 0, 0, 0 }, 0, 8);
         zipStream.Write(BitConverter.GetBytes((ushort)files.Count + existingEntryCount), 0, 2);
@@ -446,7 +446,7 @@ public sealed class Archive : IDisposable
                     }
 
                     this.existingEntryCount = total_entries;
-                    this.comment = unicodeEncoding.GetString(br.ReadBytes(commentSize));
+                    this.comment = defaultEncoding.GetString(br.ReadBytes(commentSize));
 
                     // allocate and read [central dir]
                     this.centralDirBytes = new byte[cenDirSize];
