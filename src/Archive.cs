@@ -335,10 +335,10 @@ public sealed class Archive : IDisposable
         zipStream.Write(BitConverter.GetBytes((ushort)entry.Method), 0, 2);
         // relative position of the crc-32 dword in the header
         zipStream.Position = entry.HeaderOffset + 14;
-        zipStream.Write(BitConverter.GetBytes((uint)entry.Crc32), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.Crc32), 0, 4);
         // update compressed and file size
-        zipStream.Write(BitConverter.GetBytes((uint)entry.CompressedSize), 0, 4);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.UncompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.CompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.UncompressedSize), 0, 4);
         // reset position
         zipStream.Position = currPos;
     }
@@ -354,8 +354,8 @@ public sealed class Archive : IDisposable
         zipStream.Write(BitConverter.GetBytes((ushort)entry.Method), 0, 2);
         zipStream.Write(BitConverter.GetBytes(DateTimeToDosTime(entry.LastModified)), 0, 4);
         zipStream.Write(BitConverter.GetBytes(entry.Crc32), 0, 4);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.CompressedSize), 0, 4);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.UncompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.CompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.UncompressedSize), 0, 4);
         zipStream.Write(BitConverter.GetBytes((ushort)encodedFilename.Length), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)0), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)encodedComment.Length), 0, 2);
@@ -363,7 +363,7 @@ public sealed class Archive : IDisposable
         zipStream.Write(BitConverter.GetBytes((ushort)0), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)0), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)0x8100), 0, 2);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.HeaderOffset), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.HeaderOffset), 0, 4);
         zipStream.Write(encodedFilename, 0, encodedFilename.Length);
         zipStream.Write(encodedComment, 0, encodedComment.Length);
     }
