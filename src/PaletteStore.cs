@@ -482,8 +482,8 @@ public sealed partial class PaletteStore
             {
                 throw new Exception(StringTable.Get(-1127015898));
             }
-            ((ContentControl)btn).Content = CloudEditorPage.Instance.CreateLayoutPanel(col, true);
-            ((FrameworkElement)btn).Tag = col;
+            btn.Content = CloudEditorPage.Instance.CreateLayoutPanel(col, true);
+            btn.Tag = col;
         }
         else
         {
