@@ -54,9 +54,9 @@ public sealed partial class VectorFont
               svgFile.metrics.emSize = unitsPerEm;
               svgFile.metrics.displayName = reader.GetAttribute("font-family");
               svgFile.metrics.tag = reader.GetAttribute(StringTable.Get(-1127006292));
-              svgFile.metrics.baseline = (ascent == null) ? null : (double?)double.Parse(ascent, CultureInfo.InvariantCulture);
+              svgFile.metrics.ascent = (ascent == null) ? null : (double?)double.Parse(ascent, CultureInfo.InvariantCulture);
               svgFile.metrics.descent = (descent == null) ? null : (double?)double.Parse(descent, CultureInfo.InvariantCulture);
-              svgFile.metrics.notes = reader.GetAttribute("font-stretch");
+              svgFile.metrics.stretch = reader.GetAttribute("font-stretch");
             }
             else if(namePath == "svg/font/missing-glyph")
             {
@@ -131,7 +131,7 @@ public sealed partial class VectorFont
   public double GetScale()
   {
     if(fontData == null) return 0;
-    double ascent = fontData.metrics.baseline.GetValueOrDefault();
+    double ascent = fontData.metrics.ascent.GetValueOrDefault();
     double unitsPerEm = fontData.metrics.emSize;
     // A font with no em size gives 0 instead of dividing by zero; a missing ascent also gives 0.
     if(unitsPerEm == 0) return 0;
@@ -165,7 +165,7 @@ public sealed partial class VectorFont
 
     // Ascent is the distance from the top to the first baseline; each new line moves the baseline
     // down by ascent minus descent, with descent being negative below the baseline.
-    double totalAscents = fontData.metrics.baseline.GetValueOrDefault();
+    double totalAscents = fontData.metrics.ascent.GetValueOrDefault();
     double descent = fontData.metrics.descent.GetValueOrDefault();
     double totalDescents = totalAscents - descent;
     VisualKit.DoublePoint origin = new VisualKit.DoublePoint(0, totalAscents);
@@ -344,9 +344,9 @@ public sealed partial class VectorFont
     internal string displayName;
     internal double emSize;
     internal string tag;
-    internal double? baseline;
+    internal double? ascent;
     internal double? descent;
-    internal string notes;
+    internal string stretch;
   }
 
   internal partial struct Glyph
