@@ -165,10 +165,10 @@ public sealed partial class VectorFont
 
     // Ascent is the distance from the top to the first baseline; each new line moves the baseline
     // down by ascent minus descent, with descent being negative below the baseline.
-    double totalAscents = fontData.metrics.ascent.GetValueOrDefault();
+    double ascent = fontData.metrics.ascent.GetValueOrDefault();
     double descent = fontData.metrics.descent.GetValueOrDefault();
-    double totalDescents = totalAscents - descent;
-    VisualKit.DoublePoint origin = new VisualKit.DoublePoint(0, totalAscents);
+    double lineHeight = ascent - descent;
+    VisualKit.DoublePoint origin = new VisualKit.DoublePoint(0, ascent);
 
     if(addPointCache == null)
     {
@@ -188,7 +188,7 @@ public sealed partial class VectorFont
       {
         lineWidths[line++] = currWidth;
         currWidth = 0;
-        origin.Y += totalDescents;
+        origin.Y += lineHeight;
       }
       else
       {
@@ -202,7 +202,7 @@ public sealed partial class VectorFont
     // The height runs from the top to the last baseline plus the depth below it; with ascent 800,
     // descent -200 and two lines that is 800+1000+200 = 2000.
     VisualKit.DoubleSize rect = new VisualKit.DoubleSize(overallWidth, origin.Y - descent);
-    origin = new VisualKit.DoublePoint(0, totalAscents);
+    origin = new VisualKit.DoublePoint(0, ascent);
     line = 0;
     // Each line is centred horizontally inside the widest line; this second pass must match the
     // first pass so the stored widths line up with the lines.
@@ -212,7 +212,7 @@ public sealed partial class VectorFont
       if(c == '\n')
       {
         origin.X = (overallWidth - lineWidths[line++]) / 2;
-        origin.Y += totalDescents;
+        origin.Y += lineHeight;
       }
       else
       {
