@@ -114,14 +114,13 @@ public sealed partial class ColorPalette
     }
     // Pixel writes are shown only after the bitmap is invalidated.
     bitmap.Invalidate();
-    var image = new Image()
+    return new Image()
     {
       Width = bitmap.GetWidth(),
       Height = bitmap.GetHeight(),
       Source = bitmap.Bitmap,
       Margin = new Thickness(3.0, 0, 3.0, 0),
     };
-    return image;
   }
 
   public partial struct ColorCode

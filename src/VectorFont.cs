@@ -143,8 +143,7 @@ public sealed partial class VectorFont
     // Characters not in the font fall back to the missing-glyph entry, and a missing advance falls
     // back to the font-wide default.
     Glyph data = (fontData.glyphs.ContainsKey(c)) ? fontData.glyphs[c] : fontData.defaultGlyph;
-    double advX = data.advance.GetValueOrDefault(fontData.defaultAdvance);
-    return advX;
+    return data.advance.GetValueOrDefault(fontData.defaultAdvance);
   }
 
   public string GetGlyphPath(char c)
