@@ -8,26 +8,26 @@ public sealed partial class FontFileParser
 
             public void ReadOffsets( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
             {
-                bool bShortFormat = parser.m_maxProfile.MetricDataFormat == 0;
+                bool bShortFormat = parser.m_fontHeader.MetricDataFormat == 0;
                 // Holds LastIndex + 1 offsets, one past the last glyph so each glyph's extent can
                 // be taken from neighbours.
-                Offsets = new ulong[ parser.m_locaHeader.LastIndex + 1 ];
+                Offsets = new ulong[ parser.m_maxProfile.LastIndex + 1 ];
 
                 // Short format stores half offsets, so each value is doubled: stored 120 means
                 // byte offset 240.
                 if( bShortFormat )
                 {
-                    for( int i = 0 ; i <= parser.m_locaHeader.LastIndex ; i++ )
+                    for( int i = 0 ; i <= parser.m_maxProfile.LastIndex ; i++ )
                         Offsets[ i ] = (uint)( 2 * parser.read16( pDataBuf , ref iOffsetIn ) );
                 }
                 else
                 {
-                    for( int i = 0 ; i <= parser.m_locaHeader.LastIndex ; i++ )
+                    for( int i = 0 ; i <= parser.m_maxProfile.LastIndex ; i++ )
                         Offsets[ i ] = parser.read32( pDataBuf , ref iOffsetIn );
                 }
 
                 // Offsets must be non-decreasing; any drop throws.
-                for( int i = 1 ; i <= parser.m_locaHeader.LastIndex ; i++ )
+                for( int i = 1 ; i <= parser.m_maxProfile.LastIndex ; i++ )
                 {
                     if( Offsets[ i - 1 ] > Offsets[ i ] )
                         throw new Exception();
@@ -136,7 +136,7 @@ public sealed partial class FontFileParser
             }
         }
 
-        private struct HeaderTable
+        private struct HorizontalHeaderTable
         {
             public bool IsLoaded;
             public int Version;
@@ -261,7 +261,7 @@ public sealed partial class FontFileParser
             }
         }
 
-        private partial struct MaxProfileTable
+        private partial struct FontHeaderTable
         {
             public bool IsBold;
             public int Ascent;
@@ -311,16 +311,16 @@ public sealed partial class FontFileParser
             }
         }
 
-        private partial struct KerningTable
+        private partial struct HorizontalMetricsTable
         {
             public Pair2<ushort, short>[] Pairs;
 
             // Reads the horizontal metrics: one (advanceWidth, leftSideBearing) pair for each of
-            // the numberOfHMetrics that the horizontal header gave (HeaderTable.ExtraB), so that
-            // header must be read first. The trailing left side bearings are not read.
+            // the numberOfHMetrics that the horizontal header gave (HorizontalHeaderTable.ExtraB), so
+            // that header must be read first. The trailing left side bearings are not read.
             public void Read( FontFileParser parser , byte[] pDataBuf , ref int iOffsetIn )
             {
-                int iCount = (ushort)parser.m_header.ExtraB;
+                int iCount = (ushort)parser.m_horizontalHeader.ExtraB;
                 Pairs = new Pair2<ushort, short>[ iCount ];
                 for( int i = 0 ; i < iCount ; i++ )
                 {
@@ -331,7 +331,7 @@ public sealed partial class FontFileParser
             }
         }
 
-        internal partial struct NameDirectory2
+        internal partial struct CharacterMapIndex
         {
             internal int DataOffset;
             internal ushort RecordSize;
@@ -364,7 +364,7 @@ public sealed partial class FontFileParser
             }
         }
 
-        private partial struct LocaHeader
+        private partial struct MaxProfileTable
         {
             public bool IsSupported;
             public int Reserved;

@@ -5,11 +5,11 @@ using System.Collections.Generic;
 
 public sealed partial class FontFileParser
 {
-        KerningTable m_kerning;
+        HorizontalMetricsTable m_horizontalMetrics;
+        FontHeaderTable m_fontHeader;
+        CharacterMapIndex m_characterMap;
         MaxProfileTable m_maxProfile;
-        NameDirectory2 m_nameDirectory;
-        LocaHeader m_locaHeader;
-        HeaderTable m_header;
+        HorizontalHeaderTable m_horizontalHeader;
         LocaTable m_loca;
         /// <summary>
         /// Scratch buffer shared by every read helper, so one parser instance must not be used from
@@ -141,19 +141,19 @@ public sealed partial class FontFileParser
 
             // Each of these lookups throws KeyNotFoundException if the font lacks that table.
             iTableOffset = lstTable[ StringTable.Get( -1127020527 ) ].GetOffset();
-            m_locaHeader.Read( this , pDataBuf , ref iTableOffset );
-
-            iTableOffset = lstTable[ StringTable.Get( -1127020508 ) ].GetOffset();
-            m_header.ReadHeader( this , pDataBuf , ref iTableOffset );
-
-            iTableOffset = lstTable[ StringTable.Get( -1127020485 ) ].GetOffset();
             m_maxProfile.Read( this , pDataBuf , ref iTableOffset );
 
+            iTableOffset = lstTable[ StringTable.Get( -1127020508 ) ].GetOffset();
+            m_horizontalHeader.ReadHeader( this , pDataBuf , ref iTableOffset );
+
+            iTableOffset = lstTable[ StringTable.Get( -1127020485 ) ].GetOffset();
+            m_fontHeader.Read( this , pDataBuf , ref iTableOffset );
+
             iTableOffset = lstTable[ StringTable.Get( -1127020466 ) ].GetOffset();
-            m_nameDirectory.Read( this , pDataBuf , ref iTableOffset );
+            m_characterMap.Read( this , pDataBuf , ref iTableOffset );
 
             iTableOffset = lstTable[ StringTable.Get( -1127020454 ) ].GetOffset();
-            m_kerning.Read( this , pDataBuf , ref iTableOffset );
+            m_horizontalMetrics.Read( this , pDataBuf , ref iTableOffset );
 
             int iNameTableOffset = lstTable[ "name" ].GetOffset();
             int iNameTableStart = iNameTableOffset;
