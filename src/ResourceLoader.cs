@@ -9,11 +9,11 @@ using System.Windows.Threading;
 
 public sealed class ResourceLoader
 {
-    private VisualKit.BitmapCanvas dictPath;
-    private VisualKit.BitmapCanvas dictSeed2;
-    private VisualKit.BitmapCanvas dictSeed;
-    private VisualKit.BitmapCanvas dictLoading;
-    private VisualKit.BitmapCanvas dictStartPath;
+    private VisualKit.BitmapCanvas pathImage;
+    private VisualKit.BitmapCanvas seed2Image;
+    private VisualKit.BitmapCanvas seedImage;
+    private VisualKit.BitmapCanvas loadingImage;
+    private VisualKit.BitmapCanvas startPathImage;
 
     public ResourceLoader()
     {
@@ -24,23 +24,23 @@ public sealed class ResourceLoader
         // BitmapCanvas must finish reading in its constructor.
         using (Stream stm = System.Windows.Application.GetResourceStream(new Uri("/" + strAssm + ";component/Resources/GaltevikImagePath.xaml", UriKind.Relative)).Stream)
         {
-            this.dictPath = new VisualKit.BitmapCanvas(stm);
+            this.pathImage = new VisualKit.BitmapCanvas(stm);
         }
         using (Stream stm = System.Windows.Application.GetResourceStream(new Uri("/" + strAssm + ";component/Resources/GaltevikImageSeed2.xaml", UriKind.Relative)).Stream)
         {
-            this.dictSeed2 = new VisualKit.BitmapCanvas(stm);
+            this.seed2Image = new VisualKit.BitmapCanvas(stm);
         }
         using (Stream stm = System.Windows.Application.GetResourceStream(new Uri("/" + strAssm + ";component/Resources/GaltevikImageSeed.xaml", UriKind.Relative)).Stream)
         {
-            this.dictSeed = new VisualKit.BitmapCanvas(stm);
+            this.seedImage = new VisualKit.BitmapCanvas(stm);
         }
         using (Stream stm = System.Windows.Application.GetResourceStream(new Uri("/" + strAssm + ";component/Resources/GaltevikImageLoading.xaml", UriKind.Relative)).Stream)
         {
-            this.dictLoading = new VisualKit.BitmapCanvas(stm);
+            this.loadingImage = new VisualKit.BitmapCanvas(stm);
         }
         using (Stream stm = System.Windows.Application.GetResourceStream(new Uri("/" + strAssm + ";component/Resources/GaltevikImageStartPath.xaml", UriKind.Relative)).Stream)
         {
-            this.dictStartPath = new VisualKit.BitmapCanvas(stm);
+            this.startPathImage = new VisualKit.BitmapCanvas(stm);
         }
     }
 
