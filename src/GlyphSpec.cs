@@ -96,26 +96,26 @@ public sealed partial class GlyphSpec
     return str;
   }
 
-  public static Triple<double, int, int> MeasureInk(VisualKit.IDirtyRenderable c, int outsize, int inresolution)
+  public static Triple<double, int, int> MeasureInk(VisualKit.IDirtyRenderable c, int size, int step)
   {
-    c.SetScale((float)outsize);
+    c.SetScale((float)size);
     int w = (int)Math.Ceiling(c.ActualWidth);
     int h = (int)Math.Ceiling(c.ActualHeight);
-    if(inresolution == 0)
+    if(step == 0)
     {
-      inresolution = Animator.ComputeStep(outsize);
+      step = Animator.ComputeStep(size);
     }
     VisualKit.IRenderable dc = c;
-    // A margin of outsize pixels on every side leaves room for the dilation to spread ink without
+    // A margin of size pixels on every side leaves room for the dilation to spread ink without
     // clipping.
-    int imageWidth = w + 2 * outsize;
-    int imageHeight = h + 2 * outsize;
+    int imageWidth = w + 2 * size;
+    int imageHeight = h + 2 * size;
     var bitmap = new VisualKit.BitmapCanvas(imageWidth, imageHeight);
-    dc.DrawTo(bitmap, new VisualKit.TransformBuilder().Translate((float)outsize, (float)outsize), true);
+    dc.DrawTo(bitmap, new VisualKit.TransformBuilder().Translate((float)size, (float)size), true);
     var pixels = bitmap.GetPixels();
     // Dilation widens each inked pixel, so the count below measures ink plus spacing, not the bare
     // glyph area.
-    ClientHelpers.DilateBitmask(pixels, imageWidth, imageHeight, inresolution, inresolution);
+    ClientHelpers.DilateBitmask(pixels, imageWidth, imageHeight, step, step);
     bitmap.GetWidth();
     bitmap.GetHeight();
     var nCount = 0;
@@ -145,9 +145,9 @@ public sealed partial class GlyphSpec
     // When no pixel is inked both extents stay inverted and the size reports as zero.
     int validW = (minX <= maxX) ? (maxX - minX + 1) : 0;
     int validH = (minY <= maxY) ? (maxY - minY + 1) : 0;
-    // Ink is given as a count of pixels divided by outsize squared, so it is independent of the
+    // Ink is given as a count of pixels divided by size squared, so it is independent of the
     // chosen size.
-    return new Triple<double, int, int>((double)nCount/(outsize * outsize), validW, validH);
+    return new Triple<double, int, int>((double)nCount/(size * size), validW, validH);
   }
 }
 
