@@ -28,11 +28,11 @@ public sealed class Archive : IDisposable
     // the central directory bytes read from an existing archive
     private byte[] centralDirBytes;
     // the number of entries read from an existing archive
-    private ushort pathDisk;
+    private ushort existingEntryCount;
     // FileAccess mode for the opened archive
     private FileAccess fileAccess;
     // default encoding for names and comments
-    private static Encoding unicodeEncoding = Encoding.UTF8;
+    private static Encoding defaultEncoding = Encoding.UTF8;
 
     // CRC32 is an implementation of the standard CRC-32 error-checking algorithm
     // it checks the validity of the uncompressed file contents after the archive entry is decompressed
@@ -178,9 +178,9 @@ public sealed class Archive : IDisposable
         int index = 0;
         while (index < centralDirBytes.Length)
         {
-            // if itemp is not the signature break out of the loop
-            uint itemp = BitConverter.ToUInt32(centralDirBytes, index);
-            if (itemp != 0x02014B50)
+            // stop at the first record without the central directory signature
+            uint signature = BitConverter.ToUInt32(centralDirBytes, index);
+            if (signature != 0x02014B50)
                 break;
 
             // if the utf8 bit is set, use UTF8 encoding, else the default encoding
@@ -199,7 +199,7 @@ public sealed class Archive : IDisposable
 
             // header size
             uint headerSize = (uint)(46 + filenameLen + extraLen + commentsLen);
-            Encoding encoder = isUTF8 == true ? Encoding.UTF8 : unicodeEncoding;
+            Encoding encoder = isUTF8 == true ? Encoding.UTF8 : defaultEncoding;
 
             // create file entry
             ZipEntry entry = new ZipEntry();
@@ -246,7 +246,7 @@ public sealed class Archive : IDisposable
     void WriteFileHeader(ref ZipEntry entry)
     {
         long startPos = zipStream.Position;
-        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : unicodeEncoding;
+        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : defaultEncoding;
         byte[] encodedFilename = encoder.GetBytes(entry.Name);
 
         zipStream.Write(new byte[] { 80, 75, 3, 4, 20, 0 }, 0, 6);
@@ -335,17 +335,17 @@ public sealed class Archive : IDisposable
         zipStream.Write(BitConverter.GetBytes((ushort)entry.Method), 0, 2);
         // relative position of the crc-32 dword in the header
         zipStream.Position = entry.HeaderOffset + 14;
-        zipStream.Write(BitConverter.GetBytes((uint)entry.Crc32), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.Crc32), 0, 4);
         // update compressed and file size
-        zipStream.Write(BitConverter.GetBytes((uint)entry.CompressedSize), 0, 4);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.UncompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.CompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.UncompressedSize), 0, 4);
         // reset position
         zipStream.Position = currPos;
     }
     // write file headers when finalizing the archive
     void WriteCentralDirRecord(ZipEntry entry)
     {
-        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : unicodeEncoding;
+        Encoding encoder = entry.IsUtf8 == true ? Encoding.UTF8 : defaultEncoding;
         byte[] encodedFilename = encoder.GetBytes(entry.Name);
         byte[] encodedComment = encoder.GetBytes(entry.Comment);
 
@@ -354,8 +354,8 @@ public sealed class Archive : IDisposable
         zipStream.Write(BitConverter.GetBytes((ushort)entry.Method), 0, 2);
         zipStream.Write(BitConverter.GetBytes(DateTimeToDosTime(entry.LastModified)), 0, 4);
         zipStream.Write(BitConverter.GetBytes(entry.Crc32), 0, 4);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.CompressedSize), 0, 4);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.UncompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.CompressedSize), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.UncompressedSize), 0, 4);
         zipStream.Write(BitConverter.GetBytes((ushort)encodedFilename.Length), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)0), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)encodedComment.Length), 0, 2);
@@ -363,18 +363,18 @@ public sealed class Archive : IDisposable
         zipStream.Write(BitConverter.GetBytes((ushort)0), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)0), 0, 2);
         zipStream.Write(BitConverter.GetBytes((ushort)0x8100), 0, 2);
-        zipStream.Write(BitConverter.GetBytes((uint)entry.HeaderOffset), 0, 4);
+        zipStream.Write(BitConverter.GetBytes(entry.HeaderOffset), 0, 4);
         zipStream.Write(encodedFilename, 0, encodedFilename.Length);
         zipStream.Write(encodedComment, 0, encodedComment.Length);
     }
     // Writes end-of-central-directory record.
     void WriteEndRecord(uint size, uint offset)
     {
-        Encoding encoder = this.UseUtf8Names == true ? Encoding.UTF8 : unicodeEncoding;
+        Encoding encoder = this.UseUtf8Names == true ? Encoding.UTF8 : defaultEncoding;
         byte[] encodedComment = encoder.GetBytes(comment);
         zipStream.Write(new byte[] { 80, 75, 5, 6, 0, 0, 0, 0 }, 0, 8);
-        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + pathDisk), 0, 2);
-        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + pathDisk), 0, 2);
+        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + existingEntryCount), 0, 2);
+        zipStream.Write(BitConverter.GetBytes((ushort)files.Count + existingEntryCount), 0, 2);
         zipStream.Write(BitConverter.GetBytes(size), 0, 4);
         zipStream.Write(BitConverter.GetBytes(offset), 0, 4);
         zipStream.Write(BitConverter.GetBytes((ushort)encodedComment.Length), 0, 2);
@@ -424,10 +424,10 @@ public sealed class Archive : IDisposable
             do
             {
                 zipStream.Seek(-5, SeekOrigin.Current);
-                uint itemp = br.ReadUInt32();
+                uint signature = br.ReadUInt32();
 
                 // find end of entry signature: [0x06054b50]
-                if (itemp == endOfCentralDirSignature)
+                if (signature == endOfCentralDirSignature)
                 {
                     // skip the disk numbers and the entry count on this disk
                     zipStream.Seek(6, SeekOrigin.Current);
@@ -445,8 +445,8 @@ public sealed class Archive : IDisposable
                         return false;
                     }
 
-                    this.pathDisk = total_entries;
-                    this.comment = unicodeEncoding.GetString(br.ReadBytes(commentSize));
+                    this.existingEntryCount = total_entries;
+                    this.comment = defaultEncoding.GetString(br.ReadBytes(commentSize));
 
                     // allocate and read [central dir]
                     this.centralDirBytes = new byte[cenDirSize];

@@ -54,9 +54,9 @@ public sealed partial class VectorFont
               svgFile.metrics.emSize = unitsPerEm;
               svgFile.metrics.displayName = reader.GetAttribute("font-family");
               svgFile.metrics.tag = reader.GetAttribute(StringTable.Get(-1127006292));
-              svgFile.metrics.baseline = (ascent == null) ? null : (double?)double.Parse(ascent, CultureInfo.InvariantCulture);
+              svgFile.metrics.ascent = (ascent == null) ? null : (double?)double.Parse(ascent, CultureInfo.InvariantCulture);
               svgFile.metrics.descent = (descent == null) ? null : (double?)double.Parse(descent, CultureInfo.InvariantCulture);
-              svgFile.metrics.notes = reader.GetAttribute("font-stretch");
+              svgFile.metrics.stretch = reader.GetAttribute("font-stretch");
             }
             else if(namePath == "svg/font/missing-glyph")
             {
@@ -131,7 +131,7 @@ public sealed partial class VectorFont
   public double GetScale()
   {
     if(fontData == null) return 0;
-    double ascent = fontData.metrics.baseline.GetValueOrDefault();
+    double ascent = fontData.metrics.ascent.GetValueOrDefault();
     double unitsPerEm = fontData.metrics.emSize;
     // A font with no em size gives 0 instead of dividing by zero; a missing ascent also gives 0.
     if(unitsPerEm == 0) return 0;
@@ -143,8 +143,7 @@ public sealed partial class VectorFont
     // Characters not in the font fall back to the missing-glyph entry, and a missing advance falls
     // back to the font-wide default.
     Glyph data = (fontData.glyphs.ContainsKey(c)) ? fontData.glyphs[c] : fontData.defaultGlyph;
-    double advX = data.advance.GetValueOrDefault(fontData.defaultAdvance);
-    return advX;
+    return data.advance.GetValueOrDefault(fontData.defaultAdvance);
   }
 
   public string GetGlyphPath(char c)
@@ -165,10 +164,10 @@ public sealed partial class VectorFont
 
     // Ascent is the distance from the top to the first baseline; each new line moves the baseline
     // down by ascent minus descent, with descent being negative below the baseline.
-    double totalAscents = fontData.metrics.baseline.GetValueOrDefault();
+    double ascent = fontData.metrics.ascent.GetValueOrDefault();
     double descent = fontData.metrics.descent.GetValueOrDefault();
-    double totalDescents = totalAscents - descent;
-    VisualKit.DoublePoint origin = new VisualKit.DoublePoint(0, totalAscents);
+    double lineHeight = ascent - descent;
+    VisualKit.DoublePoint origin = new VisualKit.DoublePoint(0, ascent);
 
     if(addPointCache == null)
     {
@@ -188,7 +187,7 @@ public sealed partial class VectorFont
       {
         lineWidths[line++] = currWidth;
         currWidth = 0;
-        origin.Y += totalDescents;
+        origin.Y += lineHeight;
       }
       else
       {
@@ -202,7 +201,7 @@ public sealed partial class VectorFont
     // The height runs from the top to the last baseline plus the depth below it; with ascent 800,
     // descent -200 and two lines that is 800+1000+200 = 2000.
     VisualKit.DoubleSize rect = new VisualKit.DoubleSize(overallWidth, origin.Y - descent);
-    origin = new VisualKit.DoublePoint(0, totalAscents);
+    origin = new VisualKit.DoublePoint(0, ascent);
     line = 0;
     // Each line is centred horizontally inside the widest line; this second pass must match the
     // first pass so the stored widths line up with the lines.
@@ -212,7 +211,7 @@ public sealed partial class VectorFont
       if(c == '\n')
       {
         origin.X = (overallWidth - lineWidths[line++]) / 2;
-        origin.Y += totalDescents;
+        origin.Y += lineHeight;
       }
       else
       {
@@ -344,9 +343,9 @@ public sealed partial class VectorFont
     internal string displayName;
     internal double emSize;
     internal string tag;
-    internal double? baseline;
+    internal double? ascent;
     internal double? descent;
-    internal string notes;
+    internal string stretch;
   }
 
   internal partial struct Glyph
