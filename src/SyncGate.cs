@@ -10,11 +10,11 @@ using System.Security.Permissions;
 
 public sealed partial class SyncGate {
 	public static int ActiveCount;
-	public static af SyncRoot;
+	public static SyncGateLock SyncRoot;
 	public static Dictionary<string, bool> FlagCache;
     static SyncGate() {
         ActiveCount = 0;
-        SyncRoot = new af();
+        SyncRoot = new SyncGateLock();
         FlagCache = null;
     }
     #region Methods

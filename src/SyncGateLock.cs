@@ -1,5 +1,5 @@
 /// <summary>
 /// The object that SyncGate locks on.
 /// </summary>
-public sealed class af {
+public sealed class SyncGateLock {
 }
