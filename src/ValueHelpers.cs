@@ -33,7 +33,7 @@ public sealed class ValueHelpers
     /// <summary>
     /// Shifts right filling with zeros also for negative values
     /// </summary>
-    public static int ArithmeticShiftRight(int value, int shift)
+    public static int LogicalShiftRight(int value, int shift)
     {
         if (value >= 0)
         {
@@ -45,16 +45,16 @@ public sealed class ValueHelpers
         return (value >> shift) + (2 << ~shift);
     }
 
-    public static int ArithmeticShiftRightByLong(int value, long shift)
+    public static int LogicalShiftRightByLong(int value, long shift)
     {
         // The shift amount is truncated to int; C# then uses only its low 5 bits.
-        return ArithmeticShiftRight(value, (int)shift);
+        return LogicalShiftRight(value, (int)shift);
     }
 
     /// <summary>
     /// Shifts right filling with zeros also for negative values
     /// </summary>
-    public static long ArithmeticShiftRightLong(long value, int shift)
+    public static long LogicalShiftRightLong(long value, int shift)
     {
         if (value >= 0L)
         {
@@ -65,9 +65,9 @@ public sealed class ValueHelpers
         return (value >> shift) + (2L << ~shift);
     }
 
-    public static long ArithmeticShiftRightByLongAmount(long value, long shift)
+    public static long LogicalShiftRightByLongAmount(long value, long shift)
     {
-        return ArithmeticShiftRightLong(value, (int)shift);
+        return LogicalShiftRightLong(value, (int)shift);
     }
 
     /// <summary>
