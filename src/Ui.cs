@@ -48,9 +48,9 @@ public sealed class CollapsibleMenu
     /// element can have only one parent, so adding it to a second one would fail. A null content
     /// throws, but only after the title row has been built.
     /// </summary>
-    public CollapsibleMenu(FrameworkElement parent, bool isCompact, string title, FrameworkElement content, TabStrip panel)
+    public CollapsibleMenu(FrameworkElement parent, bool isCompact, string title, FrameworkElement content, TabStrip tabStrip)
     {
-        SetTabStrip(panel);
+        SetTabStrip(tabStrip);
         IsCompact = isCompact;
 
         Button closeBtn;
@@ -174,15 +174,15 @@ public sealed class TabStrip
         StackPanel stackPanel = new StackPanel() { Orientation = System.Windows.Controls.Orientation.Horizontal, Background = new SolidColorBrush(Colors.Gray) };
         GetRootGrid().Children.Add(stackPanel);
 
-        Border firstBorder = null;
-        FrameworkElement firstMenu = null;
+        Border initialBorder = null;
+        FrameworkElement initialMenu = null;
         foreach (Pair2<string, FrameworkElement> kvp in args)
         {
-            Action onSingleIsHitTestVisibleJerk = null;
+            Action fitMaxHeight = null;
 
             string value = kvp.GetFirst();
-            bool collapse = value.StartsWith("$");
-            if (collapse)
+            bool preselected = value.StartsWith("$");
+            if (preselected)
             {
                 value = value.Substring(1);
             }
@@ -225,10 +225,10 @@ public sealed class TabStrip
             }
 
             // A "$" tab replaces any earlier pick, so the last "$" tab wins.
-            if (collapse || firstBorder == null)
+            if (preselected || initialBorder == null)
             {
-                firstBorder = subBorder;
-                firstMenu = menu;
+                initialBorder = subBorder;
+                initialMenu = menu;
             }
 
             if (menu != null)
@@ -236,14 +236,14 @@ public sealed class TabStrip
                 menu.Visibility = Visibility.Visible;
                 // Hidden panels get MaxHeight 0 so they add no height to the shared row. This is
                 // re-evaluated whenever the panel's size changes.
-                onSingleIsHitTestVisibleJerk = () =>
+                fitMaxHeight = () =>
                     {
                         menu.MaxHeight = menu.IsHitTestVisible ? double.PositiveInfinity : 0;
                     };
-                onSingleIsHitTestVisibleJerk();
+                fitMaxHeight();
                 menu.SizeChanged += (sender, args3) =>
                                         {
-                                            onSingleIsHitTestVisibleJerk();
+                                            fitMaxHeight();
                                         };
                 // The panel is detached from its old Grid or StackPanel parent, because an element
                 // can have only one parent.
@@ -262,17 +262,17 @@ public sealed class TabStrip
             m_menus.Add(new Tuple<string, Border, FrameworkElement>(kvp.GetFirst(), subBorder, menu));
         }
 
-        if (firstBorder == null)
+        if (initialBorder == null)
         {
             throw new Exception();
         }
 
-        firstBorder.Background = m_selColor;
-        SelectedTag = (string)firstBorder.Tag;
-        if (firstMenu != null)
+        initialBorder.Background = m_selColor;
+        SelectedTag = (string)initialBorder.Tag;
+        if (initialMenu != null)
         {
-            firstMenu.Opacity = 1;
-            firstMenu.IsHitTestVisible = true;
+            initialMenu.Opacity = 1;
+            initialMenu.IsHitTestVisible = true;
         }
     }
 
@@ -325,10 +325,10 @@ public sealed class TabStrip
     public void Select(string value)
     {
         Tuple<string, Border, FrameworkElement> selectedMenu = new Tuple<string, Border, FrameworkElement>(null, null, null);
-        string valueCollapsed = "$" + value;
+        string prefixedValue = "$" + value;
         foreach (Tuple<string, Border, FrameworkElement> menu in m_menus)
         {
-            if (menu.Item1 == value || menu.Item1 == valueCollapsed)
+            if (menu.Item1 == value || menu.Item1 == prefixedValue)
             {
                 selectedMenu = menu;
                 break;
