@@ -9,7 +9,7 @@ using Galtevik;
 /// </summary>
 public sealed class ChoiceButtons<T> where T : IComparable
 {
-    private ObservableChoice<T> v;
+    private ObservableChoice<T> selector;
     private StackPanel panel;
 
     /// <summary>
@@ -33,12 +33,12 @@ public sealed class ChoiceButtons<T> where T : IComparable
 
     public ObservableChoice<T> GetSelector()
     {
-        return v;
+        return selector;
     }
 
     private void SetSelector(ObservableChoice<T> value)
     {
-        v = value;
+        selector = value;
     }
 
     public StackPanel GetPanel()

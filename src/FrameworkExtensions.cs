@@ -152,16 +152,16 @@ public static partial class FrameworkExtensions
     /// <summary>
     /// Midpoint of the bounds rectangle (BoundsRect), e.g. corners (2,4) and (6,8) give (4,6).
     /// </summary>
-    public static PointD Center(this Animator jcm)
+    public static PointD Center(this Animator animator)
     {
-        return new PointD((jcm.BoundsRect.GetFirst().X + jcm.BoundsRect.GetSecond().X) / 2,
-            (jcm.BoundsRect.GetFirst().Y + jcm.BoundsRect.GetSecond().Y) / 2);
+        return new PointD((animator.BoundsRect.GetFirst().X + animator.BoundsRect.GetSecond().X) / 2,
+            (animator.BoundsRect.GetFirst().Y + animator.BoundsRect.GetSecond().Y) / 2);
     }
     #endregion   
     
-    public static string ToLabel(this Galtevik.AngleType angletype)
+    public static string ToLabel(this Galtevik.AngleType angleType)
     {
-        switch (angletype)
+        switch (angleType)
         {
             case Galtevik.AngleType.Any: return "Any";
             case Galtevik.AngleType.Horizontal: return "Horizontal";

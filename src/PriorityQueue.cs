@@ -33,10 +33,10 @@ public sealed class PriorityQueue<T0, T1>
     /// <summary>
     /// The capacity never drops below 32, even when a smaller value is requested.
     /// </summary>
-    private void Initialize(int initialCapacity, Comparison<T1> comparer)
+    private void Initialize(int initialCapacity, Comparison<T1> comparison)
     {
         this.count = 0;
-        this.comparison = comparer;
+        this.comparison = comparison;
         this.Resize(initialCapacity);
     }
 
@@ -57,24 +57,24 @@ public sealed class PriorityQueue<T0, T1>
 
     private void Resize(int newCapacity)
     {
-        int num = newCapacity;
-        if (num < 0x20)
+        int size = newCapacity;
+        if (size < 0x20)
         {
-            num = 0x20;
+            size = 0x20;
         }
         // Shrinking below the number of stored items throws and leaves the queue unchanged.
-        if (num < this.count)
+        if (size < this.count)
         {
             throw new Exception(StringTable.Get(-1126963232));
         }
-        this.capacity = num;
+        this.capacity = size;
         if (this.items == null)
         {
-            this.items = new Pair2<T0, T1>[num];
+            this.items = new Pair2<T0, T1>[size];
         }
         else
         {
-            Array.Resize<Pair2<T0, T1>>(ref this.items, num);
+            Array.Resize<Pair2<T0, T1>>(ref this.items, size);
         }
     }
 

@@ -12,12 +12,12 @@ public sealed class SliderControl<T> where T : IComparable, IConvertible
     private IFormatProvider formatProvider;
     private Slider sld;
 
-    public SliderControl(NumericSource<T> v, double smallChange, int width)
+    public SliderControl(NumericSource<T> v, double largeChange, int width)
     {
         formatProvider = new CultureInfo("en-US");
         Slider slider = new Slider
         {
-            LargeChange = smallChange,
+            LargeChange = largeChange,
             Minimum = v.Minimum().ToDouble(formatProvider),
             Maximum = v.Maximum().ToDouble(formatProvider),
             Value = v.InitialValue().ToDouble(formatProvider),

@@ -48,20 +48,20 @@ public sealed class ToggleStatus
     private void Update(object o)
     {
         // Each variable's latest value is recorded; the label shows if any recorded value is true.
-        bool compatible = FrameworkExtensions.CastOrThrow<ISubscribable>(o).IsModified();
-        bool failed = false;
+        bool modified = FrameworkExtensions.CastOrThrow<ISubscribable>(o).IsModified();
+        bool anyModified = false;
         for (int i = 0; i < variables.Length; i++)
         {
             if ((object)variables[i].GetFirst() == o)
             {
-                variables[i].SetSecond(compatible);
+                variables[i].SetSecond(modified);
             }
             if (variables[i].GetSecond())
             {
-                failed = true;
+                anyModified = true;
             }
         }
 
-        GetStatusLabel().Opacity = failed ? 1 : 0;
+        GetStatusLabel().Opacity = anyModified ? 1 : 0;
     }
 }
