@@ -87,8 +87,7 @@ public class ObservableValue<T0> : ISubscribable where T0 : IComparable {
     }
 
     public static implicit operator T0(ObservableValue<T0> observable) {
-        T0 value = observable.GetValue();
-        return value;
+        return observable.GetValue();
     }
 
     public T0 CommittedValue() {

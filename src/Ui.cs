@@ -191,11 +191,10 @@ public sealed class TabStrip
             tb.Text = value;
             tb.TextAlignment = System.Windows.TextAlignment.Center;
             tb.Style = (Style)System.Windows.Application.Current.Resources["SubMenuTextPanel"];
-            TextBlock tbTemp = tb;
-            tbTemp.InvalidateArrange();
-            tbTemp.InvalidateMeasure();
+            tb.InvalidateArrange();
+            tb.InvalidateMeasure();
             // Measuring with unbounded size gives the label its natural width before layout.
-            tbTemp.Measure(new Size(Double.MaxValue, Double.MaxValue));
+            tb.Measure(new Size(Double.MaxValue, Double.MaxValue));
 
             Border border = new Border();
             border.Padding = new Thickness(10, 5, 10, 5);
@@ -205,19 +204,18 @@ public sealed class TabStrip
             border.Background = new SolidColorBrush(Color.FromArgb(255, 221, 221, 255));
             border.Child = tb;
             border.Tag = value;
-            Border subBorder = border;
 
             // The handler reads the Tag, which holds the label without "$", and Select matches
             // both forms.
-            subBorder.MouseLeftButtonUp += (sender, args2) =>
+            border.MouseLeftButtonUp += (sender, args2) =>
             {
                 Select(value: ((Border)sender).Tag as string);
             };
 
-            stackPanel.Children.Add(subBorder);
+            stackPanel.Children.Add(border);
 
             FrameworkElement menu = kvp.GetSecond();
-            subBorder.Background = m_grayColor;
+            border.Background = m_grayColor;
             if (menu != null)
             {
                 menu.Opacity = 0;
@@ -227,7 +225,7 @@ public sealed class TabStrip
             // A "$" tab replaces any earlier pick, so the last "$" tab wins.
             if (preselected || initialBorder == null)
             {
-                initialBorder = subBorder;
+                initialBorder = border;
                 initialMenu = menu;
             }
 
@@ -259,7 +257,7 @@ public sealed class TabStrip
                 menu.SetValue(System.Windows.Controls.Grid.RowProperty, 1);
             }
             // The stored key keeps any "$" prefix, and listeners receive this key.
-            m_menus.Add(new Tuple<string, Border, FrameworkElement>(kvp.GetFirst(), subBorder, menu));
+            m_menus.Add(new Tuple<string, Border, FrameworkElement>(kvp.GetFirst(), border, menu));
         }
 
         if (initialBorder == null)
