@@ -52,7 +52,7 @@ public sealed class ToggleStatus
         bool anyModified = false;
         for (int i = 0; i < variables.Length; i++)
         {
-            if ((object)variables[i].GetFirst() == o)
+            if (variables[i].GetFirst() == o)
             {
                 variables[i].SetSecond(modified);
             }
