@@ -199,7 +199,7 @@ public sealed class TabStrip
             Border border = new Border();
             border.Padding = new Thickness(10, 5, 10, 5);
             border.Margin = new Thickness(5, 5, 0, 0);
-            // This start color is the selected color; line 185 overwrites it with gray for every
+            // This start color is the selected color; the gray set below overwrites it for every
             // tab.
             border.Background = new SolidColorBrush(Color.FromArgb(255, 221, 221, 255));
             border.Child = tb;
