@@ -48,9 +48,9 @@ public sealed class CollapsibleMenu
     /// element can have only one parent, so adding it to a second one would fail. A null content
     /// throws, but only after the title row has been built.
     /// </summary>
-    public CollapsibleMenu(FrameworkElement parent, bool isCompact, string title, FrameworkElement content, TabStrip panel)
+    public CollapsibleMenu(FrameworkElement parent, bool isCompact, string title, FrameworkElement content, TabStrip tabStrip)
     {
-        SetTabStrip(panel);
+        SetTabStrip(tabStrip);
         IsCompact = isCompact;
 
         Button closeBtn;
@@ -174,15 +174,15 @@ public sealed class TabStrip
         StackPanel stackPanel = new StackPanel() { Orientation = System.Windows.Controls.Orientation.Horizontal, Background = new SolidColorBrush(Colors.Gray) };
         GetRootGrid().Children.Add(stackPanel);
 
-        Border firstBorder = null;
-        FrameworkElement firstMenu = null;
+        Border initialBorder = null;
+        FrameworkElement initialMenu = null;
         foreach (Pair2<string, FrameworkElement> kvp in args)
         {
-            Action onSingleIsHitTestVisibleJerk = null;
+            Action fitMaxHeight = null;
 
             string value = kvp.GetFirst();
-            bool collapse = value.StartsWith("$");
-            if (collapse)
+            bool preselected = value.StartsWith("$");
+            if (preselected)
             {
                 value = value.Substring(1);
             }
@@ -191,33 +191,31 @@ public sealed class TabStrip
             tb.Text = value;
             tb.TextAlignment = System.Windows.TextAlignment.Center;
             tb.Style = (Style)System.Windows.Application.Current.Resources["SubMenuTextPanel"];
-            TextBlock tbTemp = tb;
-            tbTemp.InvalidateArrange();
-            tbTemp.InvalidateMeasure();
+            tb.InvalidateArrange();
+            tb.InvalidateMeasure();
             // Measuring with unbounded size gives the label its natural width before layout.
-            tbTemp.Measure(new Size(Double.MaxValue, Double.MaxValue));
+            tb.Measure(new Size(Double.MaxValue, Double.MaxValue));
 
             Border border = new Border();
             border.Padding = new Thickness(10, 5, 10, 5);
             border.Margin = new Thickness(5, 5, 0, 0);
-            // This start color is the selected color; line 185 overwrites it with gray for every
+            // This start color is the selected color; the gray set below overwrites it for every
             // tab.
             border.Background = new SolidColorBrush(Color.FromArgb(255, 221, 221, 255));
             border.Child = tb;
             border.Tag = value;
-            Border subBorder = border;
 
             // The handler reads the Tag, which holds the label without "$", and Select matches
             // both forms.
-            subBorder.MouseLeftButtonUp += (sender, args2) =>
+            border.MouseLeftButtonUp += (sender, args2) =>
             {
                 Select(value: ((Border)sender).Tag as string);
             };
 
-            stackPanel.Children.Add(subBorder);
+            stackPanel.Children.Add(border);
 
             FrameworkElement menu = kvp.GetSecond();
-            subBorder.Background = m_grayColor;
+            border.Background = m_grayColor;
             if (menu != null)
             {
                 menu.Opacity = 0;
@@ -225,10 +223,10 @@ public sealed class TabStrip
             }
 
             // A "$" tab replaces any earlier pick, so the last "$" tab wins.
-            if (collapse || firstBorder == null)
+            if (preselected || initialBorder == null)
             {
-                firstBorder = subBorder;
-                firstMenu = menu;
+                initialBorder = border;
+                initialMenu = menu;
             }
 
             if (menu != null)
@@ -236,14 +234,14 @@ public sealed class TabStrip
                 menu.Visibility = Visibility.Visible;
                 // Hidden panels get MaxHeight 0 so they add no height to the shared row. This is
                 // re-evaluated whenever the panel's size changes.
-                onSingleIsHitTestVisibleJerk = () =>
+                fitMaxHeight = () =>
                     {
                         menu.MaxHeight = menu.IsHitTestVisible ? double.PositiveInfinity : 0;
                     };
-                onSingleIsHitTestVisibleJerk();
+                fitMaxHeight();
                 menu.SizeChanged += (sender, args3) =>
                                         {
-                                            onSingleIsHitTestVisibleJerk();
+                                            fitMaxHeight();
                                         };
                 // The panel is detached from its old Grid or StackPanel parent, because an element
                 // can have only one parent.
@@ -259,20 +257,20 @@ public sealed class TabStrip
                 menu.SetValue(System.Windows.Controls.Grid.RowProperty, 1);
             }
             // The stored key keeps any "$" prefix, and listeners receive this key.
-            m_menus.Add(new Tuple<string, Border, FrameworkElement>(kvp.GetFirst(), subBorder, menu));
+            m_menus.Add(new Tuple<string, Border, FrameworkElement>(kvp.GetFirst(), border, menu));
         }
 
-        if (firstBorder == null)
+        if (initialBorder == null)
         {
             throw new Exception();
         }
 
-        firstBorder.Background = m_selColor;
-        SelectedTag = (string)firstBorder.Tag;
-        if (firstMenu != null)
+        initialBorder.Background = m_selColor;
+        SelectedTag = (string)initialBorder.Tag;
+        if (initialMenu != null)
         {
-            firstMenu.Opacity = 1;
-            firstMenu.IsHitTestVisible = true;
+            initialMenu.Opacity = 1;
+            initialMenu.IsHitTestVisible = true;
         }
     }
 
@@ -325,10 +323,10 @@ public sealed class TabStrip
     public void Select(string value)
     {
         Tuple<string, Border, FrameworkElement> selectedMenu = new Tuple<string, Border, FrameworkElement>(null, null, null);
-        string valueCollapsed = "$" + value;
+        string prefixedValue = "$" + value;
         foreach (Tuple<string, Border, FrameworkElement> menu in m_menus)
         {
-            if (menu.Item1 == value || menu.Item1 == valueCollapsed)
+            if (menu.Item1 == value || menu.Item1 == prefixedValue)
             {
                 selectedMenu = menu;
                 break;
