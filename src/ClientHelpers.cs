@@ -109,16 +109,16 @@ public sealed class ClientHelpers
     /// The timer is never stopped and no reference is kept, so the action repeats every interval
     /// for as long as the dispatcher runs.
     /// </summary>
-    public static void StartTimer(int miliseconds, Action action)
+    public static void StartTimer(int milliseconds, Action action)
     {
-        var dispatcher = new DispatcherTimer();
-        dispatcher.Interval = new TimeSpan(0, 0, 0, 0, miliseconds);
-        dispatcher.Tick += (object sender, EventArgs e) =>
+        var timer = new DispatcherTimer();
+        timer.Interval = new TimeSpan(0, 0, 0, 0, milliseconds);
+        timer.Tick += (object sender, EventArgs e) =>
         {
             action();
         };
         
-        dispatcher.Start();
+        timer.Start();
     }
 
     /// <summary>
@@ -177,8 +177,8 @@ public sealed class ClientHelpers
     /// </summary>
     public static void DilateBitmask(int[] a, int width, int height, int bX, int bY)
     {
-        int i;
-        int j;
+        int thresholdX;
+        int thresholdY;
         int x;
         int y;
         int value;
@@ -186,10 +186,10 @@ public sealed class ClientHelpers
         int pos;
         int from;
         int col;
-        int little;
+        int lookAheadLimit;
 
-        i = -bX;
-        j = -bY;
+        thresholdX = -bX;
+        thresholdY = -bY;
 
         x = 0;
         from = 0;
@@ -208,18 +208,18 @@ public sealed class ClientHelpers
             
             // Past this index, the look-ahead at from+bX would fall outside the row, so it is
             // skipped.
-            little = from + width - bX;
+            lookAheadLimit = from + width - bX;
             y = 0;
             while (y < width)
             {
-                if (from < little)
+                if (from < lookAheadLimit)
                 {
                     if (a[from + bX] != 0) col = bX;
                 }
 
                 // col >= -bX means a set cell lies within bX to the left or right, e.g. bX=2 marks
                 // cells up to two columns either side.
-                if (col >= i) a[from] = -1;
+                if (col >= thresholdX) a[from] = -1;
 
                 y++;
                 from++;
@@ -236,7 +236,7 @@ public sealed class ClientHelpers
 
             from = col;
             // Cells at or beyond this index have no row bY below them inside the array.
-            little = from + width * height - width * bY;
+            lookAheadLimit = from + width * height - width * bY;
 
             pos = 0;
             x = 0;
@@ -251,12 +251,12 @@ public sealed class ClientHelpers
             y = 0;
             while (y < height)
             {
-                if (from < little)
+                if (from < lookAheadLimit)
                 {
                     if (a[from + width * bY] != 0) value = bY;
                 }
 
-                if (value >= j) a[from] = -1;
+                if (value >= thresholdY) a[from] = -1;
 
                 y++;
                 from += width;
@@ -292,19 +292,19 @@ public sealed class ClientHelpers
         }
     }
 
-    public static string ToJsonString(string c)
+    public static string ToJsonString(string text)
     {
-        if (c == null || c.Length == 0)
+        if (text == null || text.Length == 0)
         {
             return "\"\"";
         }
 
-        int len = c.Length;
+        int len = text.Length;
         StringBuilder sb = new StringBuilder(len + 4);
         sb.Append('"');
         for (int i = 0; i < len; i += 1)
         {
-            char cx = c[i];
+            char cx = text[i];
             if ((cx == '\\') || (cx == '"'))
             {
                 sb.Append('\\');
