@@ -40,15 +40,15 @@ public sealed class ImageUploader
 
         string id = Guid.NewGuid().ToString().Replace("-", string.Empty).ToLower();
 
-        LocalMessageReceiver inputBox = new LocalMessageReceiver(id, ReceiverNameScope.Global, LocalMessageReceiver.AnyDomain);
-        inputBox.MessageReceived += (sender, e) =>
+        LocalMessageReceiver inbox = new LocalMessageReceiver(id, ReceiverNameScope.Global, LocalMessageReceiver.AnyDomain);
+        inbox.MessageReceived += (sender, e) =>
                 {
                     if (e.Message == "null")
                         onFailure();
                     else
                         onSuccess();
                 };
-        inputBox.Listen();
+        inbox.Listen();
 
         System.Windows.Browser.HtmlPage.Window.Navigate(
             new Uri(baseUrl + "/auth.html?settings="
