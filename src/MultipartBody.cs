@@ -5,7 +5,7 @@ using System.IO;
 public sealed class MultipartBody
 {
     private string boundary;
-    private int bytesLeft;
+    private int length;
     private MemoryStream postData = new MemoryStream();
 
     public MultipartBody(object requestParamsWithMedia, string boundaryStart)
@@ -14,32 +14,32 @@ public sealed class MultipartBody
         WriteAll(requestParamsWithMedia);
     }
 
-    private void AddPostPart(StreamWriter stream, string key, object value)
+    private void AddPostPart(StreamWriter writer, string key, object value)
     {
         if (value != null)
         {
-            ((TextWriter)stream).Write("--");
-            ((TextWriter)stream).WriteLine(boundary);
+            ((TextWriter)writer).Write("--");
+            ((TextWriter)writer).WriteLine(boundary);
             if (value is FileContent)
             {
                 string filename = ((FileContent)value).FileName;
                 byte[] contents = ((FileContent)value).Data;
-                ((TextWriter)stream).WriteLine("Content-Disposition: file; name=\"{0}\"; filename=\"{1}\"",
+                ((TextWriter)writer).WriteLine("Content-Disposition: file; name=\"{0}\"; filename=\"{1}\"",
                                     (object)key, (object)filename);
-                ((TextWriter)stream).WriteLine("Content-Type: content/unknown");
-                ((TextWriter)stream).WriteLine("Content-Length: " + contents.Length);
-                ((TextWriter)stream).WriteLine();
-                ((TextWriter)stream).Flush();
-                Stream binaryStream = stream.BaseStream;
+                ((TextWriter)writer).WriteLine("Content-Type: content/unknown");
+                ((TextWriter)writer).WriteLine("Content-Length: " + contents.Length);
+                ((TextWriter)writer).WriteLine();
+                ((TextWriter)writer).Flush();
+                Stream binaryStream = writer.BaseStream;
                 binaryStream.Write(contents, 0, contents.Length);
                 binaryStream.Flush();
-                ((TextWriter)stream).WriteLine();
+                ((TextWriter)writer).WriteLine();
             }
             else if (value is string)
             {
-                ((TextWriter)stream).WriteLine("Content-Disposition: form-data; name=\"{0}\"", (object)key);
-                ((TextWriter)stream).WriteLine();
-                ((TextWriter)stream).WriteLine((value.ToString()));
+                ((TextWriter)writer).WriteLine("Content-Disposition: form-data; name=\"{0}\"", (object)key);
+                ((TextWriter)writer).WriteLine();
+                ((TextWriter)writer).WriteLine((value.ToString()));
             }
             else
             {
@@ -48,24 +48,24 @@ public sealed class MultipartBody
         }
     }
 
-    public void WriteAll(object PostParams)
+    public void WriteAll(object postParams)
     {
-        StreamWriter stream = new StreamWriter(postData);
-        ((TextWriter)stream).NewLine = "\r\n";
+        StreamWriter writer = new StreamWriter(postData);
+        ((TextWriter)writer).NewLine = "\r\n";
 
-        if (PostParams != null && PostParams is Dictionary<string, object>)
-            foreach (KeyValuePair<string, object> kvp in (PostParams as Dictionary<string, object>))
-                AddPostPart(stream, kvp.Key, kvp.Value);
+        if (postParams != null && postParams is Dictionary<string, object>)
+            foreach (KeyValuePair<string, object> kvp in (postParams as Dictionary<string, object>))
+                AddPostPart(writer, kvp.Key, kvp.Value);
 
-        ((TextWriter)stream).Write("--");
-        ((TextWriter)stream).Write(boundary);
-        ((TextWriter)stream).WriteLine("--");
-        ((TextWriter)stream).Flush();
-        bytesLeft = (int)postData.Length;
+        ((TextWriter)writer).Write("--");
+        ((TextWriter)writer).Write(boundary);
+        ((TextWriter)writer).WriteLine("--");
+        ((TextWriter)writer).Flush();
+        length = (int)postData.Length;
     }
 
 
-    public int GetLength() { return bytesLeft; }
+    public int GetLength() { return length; }
 
     public void CopyTo(Stream contentStream)
     {
