@@ -374,7 +374,7 @@ public sealed class ClientHelpers
     /// </summary>
     public static uint ComputeHashBytes(byte[] bytes, uint? hash)
     {
-        var ret = hash == null ? (uint)2166136261 : hash.Value;
+        var ret = hash == null ? 2166136261 : hash.Value;
         //Compute_FNV_hash
         for (int i = 0; i < bytes.Length; ++i)
         {
@@ -396,7 +396,7 @@ public sealed class ClientHelpers
     /// </summary>
     public static uint ComputeHashText(string text, uint? hash)
     {
-        var ret = hash == null ? (uint)2166136261 : hash.Value;
+        var ret = hash == null ? 2166136261 : hash.Value;
         //Compute_FNV_hash
         for (int i = 0; i < text.Length; ++i)
         {

@@ -18,28 +18,28 @@ public sealed class MultipartBody
     {
         if (value != null)
         {
-            ((TextWriter)writer).Write("--");
-            ((TextWriter)writer).WriteLine(boundary);
+            writer.Write("--");
+            writer.WriteLine(boundary);
             if (value is FileContent)
             {
                 string filename = ((FileContent)value).FileName;
                 byte[] contents = ((FileContent)value).Data;
-                ((TextWriter)writer).WriteLine("Content-Disposition: file; name=\"{0}\"; filename=\"{1}\"",
-                                    (object)key, (object)filename);
-                ((TextWriter)writer).WriteLine("Content-Type: content/unknown");
-                ((TextWriter)writer).WriteLine("Content-Length: " + contents.Length);
-                ((TextWriter)writer).WriteLine();
-                ((TextWriter)writer).Flush();
+                writer.WriteLine("Content-Disposition: file; name=\"{0}\"; filename=\"{1}\"",
+                                    key, filename);
+                writer.WriteLine("Content-Type: content/unknown");
+                writer.WriteLine("Content-Length: " + contents.Length);
+                writer.WriteLine();
+                writer.Flush();
                 Stream binaryStream = writer.BaseStream;
                 binaryStream.Write(contents, 0, contents.Length);
                 binaryStream.Flush();
-                ((TextWriter)writer).WriteLine();
+                writer.WriteLine();
             }
             else if (value is string)
             {
-                ((TextWriter)writer).WriteLine("Content-Disposition: form-data; name=\"{0}\"", (object)key);
-                ((TextWriter)writer).WriteLine();
-                ((TextWriter)writer).WriteLine((value.ToString()));
+                writer.WriteLine("Content-Disposition: form-data; name=\"{0}\"", key);
+                writer.WriteLine();
+                writer.WriteLine(value.ToString());
             }
             else
             {
@@ -51,16 +51,16 @@ public sealed class MultipartBody
     public void WriteAll(object postParams)
     {
         StreamWriter writer = new StreamWriter(postData);
-        ((TextWriter)writer).NewLine = "\r\n";
+        writer.NewLine = "\r\n";
 
         if (postParams != null && postParams is Dictionary<string, object>)
             foreach (KeyValuePair<string, object> kvp in (postParams as Dictionary<string, object>))
                 AddPostPart(writer, kvp.Key, kvp.Value);
 
-        ((TextWriter)writer).Write("--");
-        ((TextWriter)writer).Write(boundary);
-        ((TextWriter)writer).WriteLine("--");
-        ((TextWriter)writer).Flush();
+        writer.Write("--");
+        writer.Write(boundary);
+        writer.WriteLine("--");
+        writer.Flush();
         length = (int)postData.Length;
     }
 
