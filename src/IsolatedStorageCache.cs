@@ -223,8 +223,7 @@ public sealed class IsolatedStorageCache
         if (!store.FileExists(path)) return null;
         try
         {
-            var file = store.OpenFile(path, FileMode.Open, FileAccess.Read);
-            return file;
+            return store.OpenFile(path, FileMode.Open, FileAccess.Read);
         }
         catch
         {
