@@ -253,7 +253,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     private void ApplyToggle(Button a_button, ToggleMode a_which)
     {
 
-        GlyphSpec font = GetLayerOf(a_button);
+        GlyphSpec font = GetLayerOf(FrameworkExtensions.CastOrThrow<Button>(a_button));
 
         switch (a_which)
         {
