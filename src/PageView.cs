@@ -40,13 +40,13 @@ public sealed class PageView
         int num;
         Animator tile;
         PageData item;
-        double num2;
-        double num3;
-        int num4;
-        int num5;
-        float num6;
-        bool flag;
-        int[] numArray2;
+        double widthRatio;
+        double heightRatio;
+        int thumbWidth;
+        int thumbHeight;
+        float scale;
+        bool canvasAttached;
+        int[] pixels;
         Image image;
         Image image2;
         Border border;
@@ -101,43 +101,43 @@ public sealed class PageView
                 this.pages[num] = item;
             }
             // Both ratios compare the host size with the default thumbnail edge, 150.
-            num2 = ((double) this.host.GetPixelWidth()) / ((double) PageHistory.DefaultSize());
-            num3 = ((double) this.host.GetPixelHeight()) / ((double) PageHistory.DefaultSize());
+            widthRatio = ((double) this.host.GetPixelWidth()) / ((double) PageHistory.DefaultSize());
+            heightRatio = ((double) this.host.GetPixelHeight()) / ((double) PageHistory.DefaultSize());
             // The larger ratio fixes the scale, so the whole design fits inside 150x150 with its
             // aspect kept. Example: 600x300 gives ratios 4 and 2, so the thumbnail is 150x75 and
             // the canvas is drawn at 1/4 scale.
-            if (num2 < num3)
+            if (widthRatio < heightRatio)
             {
-                num5 = PageHistory.DefaultSize();
-                num4 = (int) Math.Floor((double) (((double) this.host.GetPixelWidth()) / num3));
+                thumbHeight = PageHistory.DefaultSize();
+                thumbWidth = (int) Math.Floor((double) (((double) this.host.GetPixelWidth()) / heightRatio));
             }
             else
             {
-                num4 = PageHistory.DefaultSize();
-                num5 = (int) Math.Floor((double) (((double) this.host.GetPixelHeight()) / num2));
+                thumbWidth = PageHistory.DefaultSize();
+                thumbHeight = (int) Math.Floor((double) (((double) this.host.GetPixelHeight()) / widthRatio));
             }
-            num6 = (float) Math.Max(num2, num3);
-            this.Surface = new VisualKit.BitmapCanvas(num4, num5);
+            scale = (float) Math.Max(widthRatio, heightRatio);
+            this.Surface = new VisualKit.BitmapCanvas(thumbWidth, thumbHeight);
             // The canvas is taken out of its panel only if it is attached, and put back
             // afterwards. The flag ensures an unattached canvas is never added to the panel.
-            flag = (this.host.GetCanvas() != null) && (this.host.GetCanvas().Parent != null);
-            if (flag)
+            canvasAttached = (this.host.GetCanvas() != null) && (this.host.GetCanvas().Parent != null);
+            if (canvasAttached)
             {
                 this.host.GetItemCollection().Children.Remove(this.host.GetCanvas());
             }
-            numArray2 = this.Surface.GetPixels();
+            pixels = this.Surface.GetPixels();
             // Every pixel is painted with the tint first, so areas the canvas does not cover show
             // the design's tint.
-            ClientHelpers.FillRange<int>(numArray2, 0, this.Surface.GetWidth() * this.Surface.GetHeight(), this.Tint.ToArgbInt());
+            ClientHelpers.FillRange<int>(pixels, 0, this.Surface.GetWidth() * this.Surface.GetHeight(), this.Tint.ToArgbInt());
             this.Surface.Invalidate();
-            this.Surface.Render(this.host.GetCanvas(), new VisualKit.TransformBuilder().Scale(1f / num6, 1f / num6));
-            if (flag)
+            this.Surface.Render(this.host.GetCanvas(), new VisualKit.TransformBuilder().Scale(1f / scale, 1f / scale));
+            if (canvasAttached)
             {
                 this.host.GetItemCollection().Children.Add(this.host.GetCanvas());
             }
             image = new Image();
-            image.Width = num4;
-            image.Height = num5;
+            image.Width = thumbWidth;
+            image.Height = thumbHeight;
             image.Source = this.Surface.Bitmap;
             image.HorizontalAlignment = HorizontalAlignment.Center;
             image.VerticalAlignment = VerticalAlignment.Center;
@@ -154,10 +154,10 @@ public sealed class PageView
             this.Outline.MouseEnter += OnOutlineMouseEnter;
             this.Outline.MouseLeave += delegate (object sender, MouseEventArgs b) {
                 // Leaving the border restores its idle look. A snapshot whose save request is in
-                // the Neon state keeps a thick red outline; all others return to a thin black one.
-                bool flag1 = (this.State != null) && (this.State.State == SaveRequest.SaveState.SUCCESS);
-                int thickness = flag1 ? 5 : 1;
-                Color color = flag1 ? Colors.Red : Colors.Black;
+                // Neon state keeps a thick red outline; all others return to a thin black one.
+                bool saved = (this.State != null) && (this.State.State == SaveRequest.SaveState.SUCCESS);
+                int thickness = saved ? 5 : 1;
+                Color color = saved ? Colors.Red : Colors.Black;
                 (sender as Border).BorderThickness = new Thickness((double) thickness);
                 (sender as Border).BorderBrush = new SolidColorBrush(color);
             };
@@ -200,24 +200,24 @@ public sealed class PageView
         stream.Seek((long) 0L, SeekOrigin.Begin);
         file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018559), stream, view.Created, null);
         stream.Close();
-        Dictionary<string, GlyphSpec> obj2 = view.CollectResources();
-        Dictionary<string, GlyphSpec>.Enumerator enumerator = obj2.GetEnumerator();
+        Dictionary<string, GlyphSpec> resources = view.CollectResources();
+        Dictionary<string, GlyphSpec>.Enumerator enumerator = resources.GetEnumerator();
         while (enumerator.MoveNext())
         {
-            byte[] bufferBase64;
+            byte[] data;
             GlyphSpec spec = enumerator.Current.Value;
             // This condition must match the one in BuildManifest, so every resource the manifest
             // lists as stored has its own entry in the archive.
             if ((spec.kind == GlyphSpec.SourceKind.Data) || (embedAll && (spec.data != null)))
             {
-                bufferBase64 = spec.data;
+                data = spec.data;
                 // A resource chosen for embedding with no bytes stops the save with an exception.
                 // The archive is not closed on this path.
-                if ((bufferBase64 == null) || (bufferBase64.Length == 0))
+                if ((data == null) || (data.Length == 0))
                 {
                     throw new Exception(StringTable.Get(-1127018513));
                 }
-                file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018750) + spec.label, new MemoryStream(bufferBase64), DateTime.Now, null);
+                file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018750) + spec.label, new MemoryStream(data), DateTime.Now, null);
             }
         }
         file.Finish();
@@ -230,41 +230,41 @@ public sealed class PageView
     /// </summary>
     public byte[] Serialize(bool embedAll)
     {
-        string str = this.BuildManifest(embedAll);
+        string manifest = this.BuildManifest(embedAll);
         // The buffer is sized at three bytes per character, enough for the encoded text of
         // characters below U+10000. Only the bytes written are copied out.
-        byte[] array = new byte[str.Length * 3];
-        MemoryStream stream = new MemoryStream(array, true);
+        byte[] buffer = new byte[manifest.Length * 3];
+        MemoryStream stream = new MemoryStream(buffer, true);
         StreamWriter writer = new StreamWriter(stream) {
             NewLine = StringTable.Get(-1127011719)
         };
-        writer.Write(str);
+        writer.Write(manifest);
         writer.Flush();
-        byte[] dst = new byte[stream.Position];
-        Array.Copy(array, 0, dst, 0, (int) stream.Position);
+        byte[] encoded = new byte[stream.Position];
+        Array.Copy(buffer, 0, encoded, 0, (int) stream.Position);
         writer.Close();
-        int num = dst.Length;
+        int length = encoded.Length;
         // Worked example for 8 encoded bytes: 64*3.733 = 238.9, truncated to 238; 238 % 4 = 2; 2 +
         // 8/4 = 4. Writing therefore starts at data slot 4 and wraps to 0 after slot 7.
-        int length = Math.Abs((int) Math.Abs(num * num * 3.733) % (num / 2) + num / 4);
-        byte[] buffer3 = new byte[num + 4];
-        buffer3[0] = 0x54;
-        buffer3[1] = 0x56;
-        buffer3[2] = 0;
-        buffer3[3] = 1;
-        int num5 = length;
-        for (int i = 0; i < num; i++)
+        int start = Math.Abs((int) Math.Abs(length * length * 3.733) % (length / 2) + length / 4);
+        byte[] result = new byte[length + 4];
+        result[0] = 0x54;
+        result[1] = 0x56;
+        result[2] = 0;
+        result[3] = 1;
+        int position = start;
+        for (int i = 0; i < length; i++)
         {
-            int num7 = (i * i) % 0x100;
-            buffer3[num5 + 4] = (byte) ((dst[i] + num7) % 0x100);
-            // The write position wraps to 0 at the data length, so each of the num slots after the
+            int shift = (i * i) % 0x100;
+            result[position + 4] = (byte) ((encoded[i] + shift) % 0x100);
+            // The write position wraps to 0 at the data length, so each of the slots after the
             // header is filled exactly once.
-            if ((num5 = num5 + 1) == num)
+            if ((position = position + 1) == length)
             {
-                num5 = 0;
+                position = 0;
             }
         }
-        return buffer3;
+        return result;
     }
 
     /// <summary>
