@@ -56,7 +56,7 @@ public sealed class PageView
         this.Frame = new CloudSize(this.host.GetCloudSize());
         this.Layout = this.host.GetPalette();
         this.Tint = this.host.GetTint();
-        this.Dpi = (int) this.host.GetDpi();
+        this.Dpi = this.host.GetDpi();
         this.Opacity = (byte) this.host.GetBackgroundOpacity();
         this.Margins = this.host.GetCurrentShape();
         this.Selected = this.host.IsAlternateLayout();
@@ -109,12 +109,12 @@ public sealed class PageView
             if (widthRatio < heightRatio)
             {
                 thumbHeight = PageHistory.DefaultSize();
-                thumbWidth = (int) Math.Floor((double) (((double) this.host.GetPixelWidth()) / heightRatio));
+                thumbWidth = (int) Math.Floor(((double) this.host.GetPixelWidth()) / heightRatio);
             }
             else
             {
                 thumbWidth = PageHistory.DefaultSize();
-                thumbHeight = (int) Math.Floor((double) (((double) this.host.GetPixelHeight()) / widthRatio));
+                thumbHeight = (int) Math.Floor(((double) this.host.GetPixelHeight()) / widthRatio);
             }
             scale = (float) Math.Max(widthRatio, heightRatio);
             this.Surface = new VisualKit.BitmapCanvas(thumbWidth, thumbHeight);
@@ -197,7 +197,7 @@ public sealed class PageView
         new BinaryWriter(stream).Write(view.Serialize(embedAll));
         // The stream is rewound so AddEntry reads the bytes just written rather than starting at
         // the end.
-        stream.Seek((long) 0L, SeekOrigin.Begin);
+        stream.Seek(0L, SeekOrigin.Begin);
         file.AddEntry(Archive.CompressionMethod.Deflate, StringTable.Get(-1127018559), stream, view.Created, null);
         stream.Close();
         Dictionary<string, GlyphSpec> resources = view.CollectResources();
