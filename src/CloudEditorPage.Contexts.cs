@@ -286,7 +286,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             generation.FontGroup = Request.fontName != null ? EntryRegistry.GetInstance().FindSingleGroup(Request.fontName) : null;
             generation.Palette = Request.backgroundName != null ? PaletteStore.GetInstance().FindEntry(Request.backgroundName, false) : null;
             // Four filter flags go with the generation request, with values 8, 16, 128 and 256.
-            FilterFlag[] flags = new FilterFlag[] { (FilterFlag)8, (FilterFlag)16, (FilterFlag)128, (FilterFlag)256 };
+            FilterFlag[] flags = new FilterFlag[] { FilterFlag.Shape, FilterFlag.Angle, FilterFlag.Font, FilterFlag.Theme };
             Request.Page.document.Generate(generation, null, flags);
             Request.Page.HandleCommand(Request.StatusMessage);
         }
@@ -330,7 +330,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             AngleSetting? angle = null;
             if (HasAngle)
             {
-                angle = (AngleSetting)0;
+                angle = AngleSetting.Default;
             }
             return Page.document.CreateLayout(new Pair2<int, int>(Width, Height), false, angle, null, false, true).GetFirst();
         }
@@ -393,7 +393,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             request.title = string.Empty;
             request.ImageBytes = imageBytes;
             request.ThumbnailBytes = previewBytes;
-            request.State = (SaveRequest.SaveState)0;
+            request.State = SaveRequest.SaveState.NOT_ATTEMPTED;
             request.Options = new VisualKit.ArgbColor(Page.document.GetMinimumRank());
             request.PageView = FrameworkExtensions.NotNull<PageView>(Page.document.GetPage());
             context.Request = request;
@@ -453,9 +453,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 // Each row must be a StackPanel whose first child is a Button, otherwise the cast
                 // throws.
                 Button button = FrameworkExtensions.CastOrThrow<Button>(FrameworkExtensions.CastOrThrow<StackPanel>(row).Children[0]);
-                if (Mode == (ToggleMode)0)
+                if (Mode == ToggleMode.Toggle)
                 {
-                    Page.ApplyToggle(button, (ToggleMode)0);
+                    Page.ApplyToggle(button, ToggleMode.Toggle);
                 }
                 else
                 {
@@ -466,18 +466,18 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     }
                 }
             }
-            if (Mode != (ToggleMode)0)
+            if (Mode != ToggleMode.Toggle)
             {
                 foreach (UIElement row in Page.filterPanel.Children)
                 {
                     Button button = FrameworkExtensions.CastOrThrow<Button>(FrameworkExtensions.CastOrThrow<StackPanel>(row).Children[0]);
                     if (anyHidden)
                     {
-                        Page.ApplyToggle(button, (ToggleMode)1);
+                        Page.ApplyToggle(button, ToggleMode.Show);
                     }
                     else
                     {
-                        Page.ApplyToggle(button, (ToggleMode)2);
+                        Page.ApplyToggle(button, ToggleMode.Hide);
                     }
                 }
             }
@@ -500,7 +500,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // An empty response marks the request as failed with state 3.
             if (response == null || response == string.Empty)
             {
-                Request.State = (SaveRequest.SaveState)3;
+                Request.State = SaveRequest.SaveState.ERROR;
                 Context.OnDone(false, StringTable.Get(-1126973055));
                 return;
             }
@@ -509,13 +509,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // Otherwise the save fails and the raw response is added to the message.
             if (!values.ContainsKey(StringTable.Get(-1126973011)) || !values.ContainsKey(StringTable.Get(-1126972994)) || values[StringTable.Get(-1126973011)].ToString() != StringTable.Get(-1126973008))
             {
-                Request.State = (SaveRequest.SaveState)3;
+                Request.State = SaveRequest.SaveState.ERROR;
                 Context.OnDone(false, StringTable.Get(-1126972991) + response);
                 return;
             }
             string key = values[StringTable.Get(-1126972994)].ToString();
             Request.ResultKey = key;
-            Request.State = (SaveRequest.SaveState)2;
+            Request.State = SaveRequest.SaveState.SUCCESS;
             // A red 5-pixel border marks the view whose save succeeded.
             FrameworkExtensions.NotNull<PageView>(Request.PageView).Outline.BorderBrush = new SolidColorBrush(Colors.Red);
             FrameworkExtensions.NotNull<PageView>(Request.PageView).Outline.BorderThickness = new Thickness(5.0);
