@@ -2,7 +2,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 
 	public System.Windows.UIElement CreateProductCard(string product) {
 		CardContext card = new CardContext();
-		card.SourceUrl = product;
+		card.ProductName = product;
 		card.Page = this;
 		double previewWidth = 300;
 		double previewHeight = 300;
@@ -18,7 +18,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		LayoutResult<ArraySlice, VisualKit.TransformBuilder, Pair2<int, int>, VisualKit.DoubleRect> layout = document.CreateLayout(new Pair2<int, int>((int)System.Math.Round(previewWidth), (int)System.Math.Round(previewHeight)), false, new System.Nullable<AngleSetting>(AngleSetting.Light), default(System.Nullable<VisualKit.ArgbColor>), false, false);
 		ArraySlice pixels = layout.GetFirst();
 		VisualKit.BitmapCanvas bitmap = new VisualKit.BitmapCanvas(pixels.Items, pixels.Offset, pixels.Count);
-		if (card.SourceUrl == StringTable.Get(-1127015088)) {
+		if (card.ProductName == StringTable.Get(-1127015088)) {
 			card.TextSuffix = StringTable.Get(-1126979085);
 			card.CounterSuffix = string.Concat(card.TextSuffix, StringTable.Get(-1126979298));
 		} else {
@@ -28,19 +28,19 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		card.isSubmitting = false;
 		// Only two product names are accepted. Any other value throws, after the suffixes have
 		// already been chosen.
-		if (card.SourceUrl != StringTable.Get(-1127015088) && card.SourceUrl != StringTable.Get(-1127015070)) {
+		if (card.ProductName != StringTable.Get(-1127015088) && card.ProductName != StringTable.Get(-1127015070)) {
 			throw new System.Exception();
 		}
 		// The caption name is the product name with its first letter upper-cased. An empty product
 		// name would make Substring throw, but it is already rejected by the check above.
-		card.ResultPrefix = string.Concat(card.SourceUrl.Substring(0, 1).ToUpper(), card.SourceUrl.Substring(1));
+		card.ResultPrefix = string.Concat(card.ProductName.Substring(0, 1).ToUpper(), card.ProductName.Substring(1));
 
 		System.Windows.Controls.StackPanel buttonContent = new System.Windows.Controls.StackPanel();
 		buttonContent.Orientation = System.Windows.Controls.Orientation.Horizontal;
 		System.Windows.Controls.Image icon = new System.Windows.Controls.Image();
 		icon.Width = 50;
 		icon.Height = 50;
-		icon.Source = new System.Windows.Media.Imaging.BitmapImage(new System.Uri(string.Concat(StringTable.Get(-1126979260), card.SourceUrl, StringTable.Get(-1126979246)), System.UriKind.Relative));
+		icon.Source = new System.Windows.Media.Imaging.BitmapImage(new System.Uri(string.Concat(StringTable.Get(-1126979260), card.ProductName, StringTable.Get(-1126979246)), System.UriKind.Relative));
 		FrameworkExtensions.AddChildren<System.Windows.Controls.StackPanel>(buttonContent, new System.Windows.FrameworkElement[] { icon });
 		System.Windows.Controls.TextBlock caption = new System.Windows.Controls.TextBlock();
 		caption.Text = string.Concat(StringTable.Get(-1126979223), card.ResultPrefix);
@@ -79,7 +79,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		card.InputBox = input;
 
 		System.Windows.Controls.TextBlock label = new System.Windows.Controls.TextBlock();
-		label.Text = card.SourceUrl == StringTable.Get(-1127015088) ? StringTable.Get(-1126979383) : StringTable.Get(-1126979393);
+		label.Text = card.ProductName == StringTable.Get(-1127015088) ? StringTable.Get(-1126979383) : StringTable.Get(-1126979393);
 		label.VerticalAlignment = System.Windows.VerticalAlignment.Top;
 		label.TextAlignment = System.Windows.TextAlignment.Left;
 		label.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;

@@ -921,7 +921,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         public TextBlock CharacterCount;
         public Action OnTextChanged;
         public CloudEditorPage Page;
-        public string SourceUrl;
+        public string ProductName;
 
         public void UpdatePreview()
         {
@@ -972,7 +972,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             int pixelWidth = (int)Math.Round(width);
             int pixelHeight = (int)Math.Round(height);
-            ImageUploader.NavigateAndListen(SourceUrl, InputBox.Text.Trim() + TextSuffix, pixelWidth, pixelHeight, new Action(OnUploadComplete), null);
+            ImageUploader.NavigateAndListen(ProductName, InputBox.Text.Trim() + TextSuffix, pixelWidth, pixelHeight, new Action(OnUploadComplete), null);
             isSubmitting = true;
             InputBox.Text = StringTable.Get(-1126971646);
             InputBox.Foreground = new SolidColorBrush(Colors.Red);
