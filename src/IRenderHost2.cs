@@ -9,28 +9,28 @@ using System.Windows.Browser;
 
 public interface IRenderHost2 {
 
-	void ApplyLayout(ColorPalette format);
+	void ApplyLayout(ColorPalette palette);
 
 	/// <summary>
 	/// Builds a panel for the palette; useRanges chooses how the palette entries are laid out.
 	/// </summary>
-	StackPanel CreateLayoutPanel(ColorPalette format, bool useRanges);
+	StackPanel CreateLayoutPanel(ColorPalette palette, bool useRanges);
 
-	void ApplyFont(EntryGroup colorInfo);
+	void ApplyFont(EntryGroup fonts);
 
-	void ApplyShape(GlyphSpec id);
+	void ApplyShape(GlyphSpec font);
 
 	void Reset();
 
-	void AddElement(FrameworkElement statusLink);
+	void AddElement(FrameworkElement element);
 
-	void ApplyColors(SvgPath textInfo);
+	void ApplyColors(SvgPath shape);
 
-	void ApplyBackground(BackgroundSettings info);
+	void ApplyBackground(BackgroundSettings setting);
 
 	/// <summary>
 	/// Writes the rendered image to the given stream and reports the outcome through the callback
 	/// as a success flag and a message.
 	/// </summary>
-	void SaveImage(Stream stream, string fileName, int? fontSize, int? alpha, bool createColorInfo, Action<bool, string> onFix);
+	void SaveImage(Stream stream, string fileName, int? contrast, int? scale, bool completionPing, Action<bool, string> done);
 }
