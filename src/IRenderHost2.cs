@@ -29,8 +29,8 @@ public interface IRenderHost2 {
 	void ApplyBackground(BackgroundSettings setting);
 
 	/// <summary>
-	/// Writes the rendered image to the given stream and reports the outcome through the callback
-	/// as a success flag and a message.
+	/// Reads an image from the stream into the image-shape editor and reports the outcome through
+	/// the callback as a success flag and a message.
 	/// </summary>
 	void SaveImage(Stream stream, string fileName, int? contrast, int? scale, bool completionPing, Action<bool, string> done);
 }
