@@ -248,7 +248,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		// Only the RGB values come from the picked colour. The alpha channel is kept from the
 		// document's current background alpha.
 		System.Windows.Media.Color withAlpha = System.Windows.Media.Color.FromArgb((byte)this.document.GetBackgroundOpacity(), color.R, color.G, color.B);
-		this.document.ResetScaleMode((VisualKit.ArgbColor)withAlpha);
+		this.document.CommitBackgroundColor((VisualKit.ArgbColor)withAlpha);
 		this.document.GetBackgroundColor().SetValue((VisualKit.ArgbColor)withAlpha);
 	}
 

@@ -394,7 +394,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             request.ImageBytes = imageBytes;
             request.ThumbnailBytes = previewBytes;
             request.State = SaveRequest.SaveState.NOT_ATTEMPTED;
-            request.Options = new VisualKit.ArgbColor(Page.document.GetMinimumRank());
+            request.Options = new VisualKit.ArgbColor(Page.document.GetTintArgb());
             request.PageView = FrameworkExtensions.NotNull<PageView>(Page.document.GetPage());
             context.Request = request;
             // The request is registered under its id and attached to the view as its state before

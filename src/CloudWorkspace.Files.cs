@@ -187,7 +187,7 @@ public sealed partial class CloudWorkspace
 					string[] c = v.Split(new string[] { sep }, StringSplitOptions.None);
 					palette = PaletteStore.GetInstance().FindEntry(c[0], false) ?? new ColorPalette(c[0], PaletteStore.PaletteKind.Mixed, Array.ConvertAll(c[1..], delegate (string code) { return uint.Parse(code, NumberStyles.HexNumber); }));
 				}
-				else if (Field(part, -1127018633, out v) && TryParseColor(v, out color)) ResetScaleMode(color);
+				else if (Field(part, -1127018633, out v) && TryParseColor(v, out color)) CommitBackgroundColor(color);
 				else if (Field(part, -1127018849, out v))
 				{
 					string[] f = v.Split(new string[] { sep, StringTable.Get(-1127018841) }, StringSplitOptions.None);

@@ -468,10 +468,10 @@ public sealed partial class CloudWorkspace : IViewActions
 		return (VisualKit.ArgbColor)Color.FromArgb(backgroundOpacity.GetValue(), c.Red, c.Green, c.Blue);
 	}
 
-	public int GetMinimumRank() { return GetTint().ToArgbInt(); }
+	public int GetTintArgb() { return GetTint().ToArgbInt(); }
 
 	/// <summary>Makes the colour the committed background and shows it.</summary>
-	public void ResetScaleMode(VisualKit.ArgbColor background)
+	public void CommitBackgroundColor(VisualKit.ArgbColor background)
 	{
 		backgroundColor.SetValue(background);
 		backgroundColor.Commit();
@@ -531,7 +531,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	public Animator GetTile() { return highlighted; }
 	public void SetTile(Animator tile) { highlighted = tile; }
 	public PageView GetPage() { return page; }
-	public void SetItemCollection(PageView view) { page = view; }
+	public void SetPage(PageView view) { page = view; }
 
 	/// <summary>Restores a snapshot from the history; null (no snapshot there) does nothing.</summary>
 	public void ResetText(PageView view)

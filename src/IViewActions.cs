@@ -41,10 +41,10 @@ public interface IViewActions : IStateChecker {
 	void Redraw();
 	void ApplyAngle(Galtevik.AngleType type, bool asOrientation);
 	void ResetAngleType(Galtevik.AngleType orientation);
-	void ResetScaleMode(VisualKit.ArgbColor background);
+	void CommitBackgroundColor(VisualKit.ArgbColor background);
 	void SetFlags(bool modified, bool addToHistory);
 	void SetImageSource(ColorPalette palette);
-	void SetItemCollection(PageView view);
+	void SetPage(PageView view);
 	void SetLayout(Animator[] tiles);
 	void SetTile(Animator tile);
 	bool Validate();

@@ -171,7 +171,7 @@ public sealed class PageView
             CloudEditorPage.Instance.AddElement(this.Outline);
         }
         // This runs even when there are no tiles, so the host always receives the new view.
-        this.host.SetItemCollection(this);
+        this.host.SetPage(this);
         CloudEditorPage.Instance.ShowFirstStep();
     }
 
@@ -367,7 +367,7 @@ public sealed class PageView
         {
             return;
         }
-        this.host.SetItemCollection(this);
+        this.host.SetPage(this);
         if ((this.State != null) && (this.State.State == SaveRequest.SaveState.SUCCESS))
         {
             CloudEditorPage.Instance.ShowSecondStep();
@@ -383,7 +383,7 @@ public sealed class PageView
         // The alpha comes from the host's current opacity, not the opacity stored in this
         // snapshot.
         Color fromArgb = Color.FromArgb((byte) this.host.GetBackgroundOpacity(), this.Tint.Red, this.Tint.Green, this.Tint.Blue);
-        this.host.ResetScaleMode((VisualKit.ArgbColor) fromArgb);
+        this.host.CommitBackgroundColor((VisualKit.ArgbColor) fromArgb);
         this.host.GetCanvas().Background = new SolidColorBrush((Color) this.host.GetBackgroundColor());
         this.host.SetImageSource(this.Layout);
         this.host.ApplyAngle(this.Rotation, false);
