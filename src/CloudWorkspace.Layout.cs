@@ -424,16 +424,16 @@ public sealed partial class CloudWorkspace
 			}
 	}
 
-	/// <summary>
-	/// The shape at the canvas size and its colour: the theme's first colour, opaque with colour
-	/// inversion, faint when the shape is shown, else clear.
-	/// </summary>
 	/// <summary>The shape's colour: the palette's first colour, or white.</summary>
 	private VisualKit.ArgbColor ShapeColor()
 	{
 		return palette != null && palette.colors.Length > 0 ? palette.colors[0].ToColor() : VisualKit.ArgbColor.White;
 	}
 
+	/// <summary>
+	/// The shape at the canvas size and its colour: the theme's first colour, opaque with colour
+	/// inversion, faint when the shape is shown, else clear.
+	/// </summary>
 	public Pair2<VisualKit.BitmapCanvas, VisualKit.ArgbColor> CurrentImage()
 	{
 		grid.Ensure();
