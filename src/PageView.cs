@@ -16,11 +16,11 @@ using System.Windows.Media;
 public sealed class PageView
 {
     private IViewActions host;
-    public ColorPalette Layout;
+    public ColorPalette Palette;
     public VisualKit.ArgbColor Tint;
     public byte Opacity;
     public int Dpi;
-    public SvgPath Margins;
+    public SvgPath Shape;
     public bool Selected;
     public Galtevik.AngleType Rotation;
     public Galtevik.AngleType Orientation;
@@ -29,7 +29,7 @@ public sealed class PageView
     public Triple<double, double, double> Offsets;
     public DateTime Created;
     public UIElement Content;
-    public EntryGroup Skin;
+    public EntryGroup FontGroup;
     public SaveRequest State;
     public Border Outline;
     private PageData[] pages;
@@ -54,18 +54,18 @@ public sealed class PageView
         this.Created = DateTime.Now;
         this.host = actions;
         this.Frame = new CloudSize(this.host.GetCloudSize());
-        this.Layout = this.host.GetPalette();
+        this.Palette = this.host.GetPalette();
         this.Tint = this.host.GetTint();
         this.Dpi = this.host.GetDpi();
         this.Opacity = (byte) this.host.GetBackgroundOpacity();
-        this.Margins = this.host.GetCurrentShape();
+        this.Shape = this.host.GetCurrentShape();
         this.Selected = this.host.IsAlternateLayout();
         this.Rotation = this.host.GetAngleType();
         this.Orientation = this.host.GetOrientation();
         this.Caption = this.host.GetCaption();
         this.Content = null;
         // The active entry group is captured so that Render can make it active again.
-        this.Skin = EntryRegistry.GetInstance().ActiveGroup;
+        this.FontGroup = EntryRegistry.GetInstance().ActiveGroup;
         if (this.host.GetTiles() == null)
         {
             // With no tiles, no thumbnail or border is built. Render then does nothing, and
@@ -286,13 +286,13 @@ public sealed class PageView
     }
 
     /// <summary>
-    /// Builds the text manifest: orientation, margins, palette, background, frame, caption,
+    /// Builds the text manifest: orientation, shape, palette, background, frame, caption,
     /// attributes, resources, then one line per tile. The order here is the order of the output.
     /// </summary>
     public string BuildManifest(bool embedAll)
     {
         Dictionary<string, GlyphSpec> dictionary = this.CollectResources();
-        VisualKit.ArgbColor background = this.Layout.background.ToColor();
+        VisualKit.ArgbColor background = this.Palette.background.ToColor();
         // Substring(1) drops the first character of the hex form before it is written.
         string path = background.ToHex8().Substring(1);
         ColorPalette.ColorCode data = new ColorPalette.ColorCode(this.host.GetBackgroundColor());
@@ -300,11 +300,11 @@ public sealed class PageView
         string str3 = StringTable.Get(-1127011567);
         str3 = str3 + StringTable.Get(-1127018731);
         str3 = str3 + StringTable.Get(-1127018693) + FrameworkExtensions.ToLabel(this.Orientation) + StringTable.Get(-1127018682);
-        str3 = str3 + StringTable.Get(-1127018657) + this.Margins.Name + StringTable.Get(-1127018682);
+        str3 = str3 + StringTable.Get(-1127018657) + this.Shape.Name + StringTable.Get(-1127018682);
         str3 = str3 + StringTable.Get(-1127018646);
-        str3 = str3 + this.Layout.name;
+        str3 = str3 + this.Palette.name;
         str3 = str3 + StringTable.Get(-1127010547) + path;
-        foreach (ColorPalette.ColorCode data2 in this.Layout.colors)
+        foreach (ColorPalette.ColorCode data2 in this.Palette.colors)
         {
             str3 = str3 + StringTable.Get(-1127010547) + data2.ToCode();
         }
@@ -379,18 +379,18 @@ public sealed class PageView
         // Host options, colours, palette and angles are applied before tiles are rebuilt, so the
         // new tiles are laid out under the restored settings.
         this.host.PrepareRestore();
-        this.host.ApplyOptions(this.Frame, this.Margins, this.Selected, false);
+        this.host.ApplyOptions(this.Frame, this.Shape, this.Selected, false);
         // The alpha comes from the host's current opacity, not the opacity stored in this
         // snapshot.
         Color fromArgb = Color.FromArgb((byte) this.host.GetBackgroundOpacity(), this.Tint.Red, this.Tint.Green, this.Tint.Blue);
         this.host.CommitBackgroundColor((VisualKit.ArgbColor) fromArgb);
         this.host.GetCanvas().Background = new SolidColorBrush((Color) this.host.GetBackgroundColor());
-        this.host.SetImageSource(this.Layout);
+        this.host.SetImageSource(this.Palette);
         this.host.ApplyAngle(this.Rotation, false);
         this.host.ResetAngleType(this.Orientation);
-        if (this.Skin != null)
+        if (this.FontGroup != null)
         {
-            EntryRegistry.GetInstance().SetActiveGroup(this.Skin);
+            EntryRegistry.GetInstance().SetActiveGroup(this.FontGroup);
         }
         Animator[] tiles = new Animator[this.pages.Length];
         int num = 0;
