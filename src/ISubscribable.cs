@@ -8,6 +8,6 @@ public interface ISubscribable {
 	/// <summary>
 	/// Callers should unsubscribe with the same delegate they subscribed.
 	/// </summary>
-	void Subscribe(Action<object> unload);
-	void Unsubscribe(Action<object> unloaded);
+	void Subscribe(Action<object> handler);
+	void Unsubscribe(Action<object> handler);
 }
