@@ -66,12 +66,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             // The last position is read before it is overwritten, so each move pans by the
             // distance since the previous event.
-            VisualKit.DoublePoint previous = this.historyTab;
-            this.historyTab = (VisualKit.DoublePoint)e.GetPosition(this.mainCanvas);
+            VisualKit.DoublePoint previous = this.lastPanPoint;
+            this.lastPanPoint = (VisualKit.DoublePoint)e.GetPosition(this.mainCanvas);
             // Dividing by the scale turns screen pixels into content units. A 30px drag at scale 2
             // pans by 15.
             double scale = this.ZoomControl.Scale();
-            this.ZoomControl.Pan((this.historyTab.X - previous.X) / scale, (this.historyTab.Y - previous.Y) / scale);
+            this.ZoomControl.Pan((this.lastPanPoint.X - previous.X) / scale, (this.lastPanPoint.Y - previous.Y) / scale);
         }
     }
 
@@ -91,7 +91,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         FrameworkExtensions.CastOrThrow<Border>(sender).CaptureMouse();
         // This seeds the reference point, so the first move event pans only by the real drag
         // distance.
-        this.historyTab = (VisualKit.DoublePoint)e.GetPosition(this.mainCanvas);
+        this.lastPanPoint = (VisualKit.DoublePoint)e.GetPosition(this.mainCanvas);
     }
 
     /// <summary>
@@ -100,32 +100,32 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     public void ToggleOverlay(ContentPresenter presenter, OverlayMode mode)
     {
-        if (presenter == null || this.overlayBorder == null)
+        if (presenter == null || this.zoomControlBorder == null)
         {
             return;
         }
         bool shouldToggle = mode == OverlayMode.Toggle
-            || (mode == OverlayMode.Show && this.overlayBorder.Visibility == Visibility.Collapsed)
-            || (mode == OverlayMode.Hide && this.overlayBorder.Visibility == Visibility.Visible);
+            || (mode == OverlayMode.Show && this.zoomControlBorder.Visibility == Visibility.Collapsed)
+            || (mode == OverlayMode.Hide && this.zoomControlBorder.Visibility == Visibility.Visible);
         if (!shouldToggle)
         {
             return;
         }
         // Zooming is enabled only while the overlay is visible, and showing the overlay also
         // clears the current selection.
-        if (this.overlayBorder.Visibility == Visibility.Visible)
+        if (this.zoomControlBorder.Visibility == Visibility.Visible)
         {
-            this.overlayBorder.Visibility = Visibility.Collapsed;
+            this.zoomControlBorder.Visibility = Visibility.Collapsed;
             this.ZoomControl.Disable();
         }
         else
         {
-            this.overlayBorder.Visibility = Visibility.Visible;
+            this.zoomControlBorder.Visibility = Visibility.Visible;
             this.ZoomControl.Enable();
             this.SelectItem(null);
         }
         // The glass over the canvas takes the mouse for panning only while zooming is enabled.
-        FrameworkExtensions.CastOrThrow<Border>(this.RootGrid.FindName("MainCanvasGlass")).Visibility = this.overlayBorder.Visibility;
+        FrameworkExtensions.CastOrThrow<Border>(this.RootGrid.FindName("MainCanvasGlass")).Visibility = this.zoomControlBorder.Visibility;
         // The presenter is flipped rather than set, so it stays in step only if it starts in the
         // opposite state to the overlay.
         presenter.Visibility = presenter.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
@@ -196,14 +196,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
         // A non-zero border means the option button is selected, and it is passed on as a
         // keep-this-side flag.
-        bool isAllowUpScaleX = this.panLeftButton.BorderThickness != new Thickness(0);
-        bool isAllowUpScaleY = this.heightOptionButton.BorderThickness != new Thickness(0);
-        if (!int.TryParse(this.exportNameBox.Text, out context.Width))
+        bool isAllowUpScaleX = this.htmlWidthExactButton.BorderThickness != new Thickness(0);
+        bool isAllowUpScaleY = this.htmlHeightExactButton.BorderThickness != new Thickness(0);
+        if (!int.TryParse(this.htmlWidthBox.Text, out context.Width))
         {
             this.ShowNotice(StringTable.Get(-1126980187));
             return;
         }
-        if (!int.TryParse(this.exportPathBox.Text, out context.Height))
+        if (!int.TryParse(this.htmlHeightBox.Text, out context.Height))
         {
             this.ShowNotice(StringTable.Get(-1126980121));
             return;
@@ -286,15 +286,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             return;
         }
-        bool isAllowUpScaleX = this.panLeftButton.BorderThickness != new Thickness(0);
-        bool isAllowUpScaleY = this.heightOptionButton.BorderThickness != new Thickness(0);
+        bool isAllowUpScaleX = this.htmlWidthExactButton.BorderThickness != new Thickness(0);
+        bool isAllowUpScaleY = this.htmlHeightExactButton.BorderThickness != new Thickness(0);
         int width, height;
-        if (!int.TryParse(this.exportNameBox.Text, out width))
+        if (!int.TryParse(this.htmlWidthBox.Text, out width))
         {
             this.ShowNotice(StringTable.Get(-1126980187));
             return;
         }
-        if (!int.TryParse(this.exportPathBox.Text, out height))
+        if (!int.TryParse(this.htmlHeightBox.Text, out height))
         {
             this.ShowNotice(StringTable.Get(-1126980121));
             return;
@@ -596,7 +596,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         // The detail panel is set first, and the header then gets a fresh preview built from the
         // current document.
-        this.SetDetailPanel(this.maskHost.GetBorder());
-        this.headerBorder.Child = GenerateCompiledCloudImage();
+        this.SetDetailPanel(this.zazzleMenu.GetBorder());
+        this.zazzleMenuContent.Child = GenerateCompiledCloudImage();
     }
 }

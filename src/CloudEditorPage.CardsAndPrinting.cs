@@ -256,16 +256,16 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		// When the mask is enabled, the mask layer is fully opaque and receives input. Otherwise
 		// it is dimmed to 20% and lets clicks through.
 		if (this.document.GetUseCustomBackground().GetValue()) {
-			this.maskPresenter.IsHitTestVisible = true;
-			this.maskPresenter.Opacity = 1;
+			this.colorPickerPresenter.IsHitTestVisible = true;
+			this.colorPickerPresenter.Opacity = 1;
 			return;
 		}
-		this.maskPresenter.IsHitTestVisible = false;
-		this.maskPresenter.Opacity = 0.2;
+		this.colorPickerPresenter.IsHitTestVisible = false;
+		this.colorPickerPresenter.Opacity = 0.2;
 	}
 
 	private void ShowPreviewPanel() {
-		this.overlayBorder.Visibility = System.Windows.Visibility.Collapsed;
+		this.zoomControlBorder.Visibility = System.Windows.Visibility.Collapsed;
 	}
 
 	private void OnTemplateDownloadProgress(object sender, System.Net.DownloadProgressChangedEventArgs e) {
@@ -308,7 +308,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 	}
 
 	private void ClearInputText(bool succeeded, string message) {
-		inputText.Text = string.Empty;
+		webpageTextBox.Text = string.Empty;
 	}
 
 	private static void NoOpNotifyCallback(bool succeeded, string message) {
@@ -322,15 +322,15 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 
 	private void UpdateFieldPreviews(string value) {
 		string cleaned = System.Text.RegularExpressions.Regex.Replace(value, StringTable.Get(-1126979553), string.Empty);
-		previewBoxOne.Text = StringTable.Get(-1126979538) + cleaned;
-		previewBoxTwo.Text = StringTable.Get(-1126979510) + cleaned;
-		previewBoxThree.Text = StringTable.Get(-1126979481) + cleaned;
-		previewBoxFour.Text = StringTable.Get(-1126977659) + cleaned + StringTable.Get(-1126977596);
-		previewStatus.Text = StringTable.Get(-1126977782);
-		previewBoxOne.Opacity = 1;
-		previewBoxTwo.Opacity = 1;
-		previewBoxThree.Opacity = 1;
-		previewBoxFour.Opacity = 1;
+		thumbnailUrlBox.Text = StringTable.Get(-1126979538) + cleaned;
+		completeUrlBox.Text = StringTable.Get(-1126979510) + cleaned;
+		playerOnlyUrlBox.Text = StringTable.Get(-1126979481) + cleaned;
+		iframeBox.Text = StringTable.Get(-1126977659) + cleaned + StringTable.Get(-1126977596);
+		saveToWebMessage.Text = StringTable.Get(-1126977782);
+		thumbnailUrlBox.Opacity = 1;
+		completeUrlBox.Opacity = 1;
+		playerOnlyUrlBox.Opacity = 1;
+		iframeBox.Opacity = 1;
 	}
 
 	private void LogWhenEnabled(bool enabled) {
@@ -364,8 +364,8 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		FontFallbackTable.AddFontFallbacks(EntryRegistry.GetInstance());
 		// The flag is flipped before the loop, so every inline entry and its panel follow the new
 		// state together.
-		isDragging = !isDragging;
-		foreach (System.Windows.UIElement child in filterPanel.Children) {
+		inlineFontsShown = !inlineFontsShown;
+		foreach (System.Windows.UIElement child in fontStack.Children) {
 			System.Windows.Controls.StackPanel panel = FrameworkExtensions.CastOrThrow<System.Windows.Controls.StackPanel>(child);
 			System.Windows.Controls.Button button = FrameworkExtensions.CastOrThrow<System.Windows.Controls.Button>(panel.Tag);
 			EntryGroup entries = FrameworkExtensions.CastOrThrow<EntryGroup>(button.Tag);
@@ -376,18 +376,18 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 			}
 			GlyphSpec glyph = entries.GetEntryAt(0);
 			if (glyph.isInline) {
-				panel.Visibility = isDragging ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-				glyph.isEnabled = isDragging;
+				panel.Visibility = inlineFontsShown ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+				glyph.isEnabled = inlineFontsShown;
 			}
 		}
-		System.Windows.Controls.Grid host = gridHost;
+		System.Windows.Controls.Grid host = fontAddButtonGrid;
 		if (labelFilter == null) {
 			labelFilter = new System.Predicate<System.Windows.Controls.TextBlock>(CloudEditorPage.IsToggleLabel);
 		}
 		// Exactly one text block in the grid is expected to match. The predicate is created once
 		// and cached.
 		System.Windows.Controls.TextBlock toggleLabel = FrameworkExtensions.FindSingleMatching<System.Windows.Controls.TextBlock>(host, labelFilter);
-		toggleLabel.Text = isDragging ? StringTable.Get(-1126977723) : StringTable.Get(-1126980710);
+		toggleLabel.Text = inlineFontsShown ? StringTable.Get(-1126977723) : StringTable.Get(-1126980710);
 	}
 
 	private static bool IsToggleLabel(System.Windows.Controls.TextBlock block) {
@@ -425,13 +425,13 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 	}
 
 	private void ApplyTopTemplate(SvgPath shape) {
-		this.SelectItem(this.exportPanel.GetBorder());
+		this.SelectItem(this.addImageShapeMenu.GetBorder());
 	}
 
 	private void ApplyBottomTemplate(SvgPath shape) {
-		this.SelectItem(this.effectPanel.GetBorder());
-		this.inputBox.SelectAll();
-		this.inputBox.Focus();
+		this.SelectItem(this.addWordShapeMenu.GetBorder());
+		this.addWordShapeTextBox.SelectAll();
+		this.addWordShapeTextBox.Focus();
 	}
 
 	private void QueueDesignSave(SvgPath shape) {
@@ -499,13 +499,13 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 	}
 
 	private void ScrollToBottom() {
-		// While the viewer is collapsed, the scroll is recorded as pending by setting isLoading
+		// While the viewer is collapsed, the scroll is recorded as pending by setting scrollPending
 		// rather than performed. double.MaxValue is clamped to the end of the content.
-		if (scrollViewer.Visibility == System.Windows.Visibility.Collapsed) {
-			isLoading = true;
+		if (historyScrollViewer.Visibility == System.Windows.Visibility.Collapsed) {
+			scrollPending = true;
 			return;
 		}
-		scrollViewer.ScrollToVerticalOffset(double.MaxValue);
+		historyScrollViewer.ScrollToVerticalOffset(double.MaxValue);
 	}
 
 	public sealed class Backdrop : ShaderEffectBase {

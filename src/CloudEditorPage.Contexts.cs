@@ -448,7 +448,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         public void UpdateButtonStates(object sender, RoutedEventArgs e)
         {
             bool anyHidden = false;
-            foreach (UIElement row in Page.filterPanel.Children)
+            foreach (UIElement row in Page.fontStack.Children)
             {
                 // Each row must be a StackPanel whose first child is a Button, otherwise the cast
                 // throws.
@@ -468,7 +468,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             if (Mode != ToggleMode.Toggle)
             {
-                foreach (UIElement row in Page.filterPanel.Children)
+                foreach (UIElement row in Page.fontStack.Children)
                 {
                     Button button = FrameworkExtensions.CastOrThrow<Button>(FrameworkExtensions.CastOrThrow<StackPanel>(row).Children[0]);
                     if (anyHidden)
@@ -533,8 +533,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void ApplySliderValues()
         {
-            Page.opacitySlider.Value = TargetX;
-            Page.angleSlider.Value = TargetY;
+            Page.blurSlider.Value = TargetX;
+            Page.thresholdSlider.Value = TargetY;
         }
 
         public void RestoreSliders()
@@ -732,8 +732,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void ApplyTitle()
         {
-            Page.strokeText.Text = Title;
-            Page.HandleFilterChanged(Page.importPanel.GetSelectedTab());
+            Page.popupMessageText.Text = Title;
+            Page.HandleFilterChanged(Page.popupMessageMenu.GetSelectedTab());
         }
     }
 
@@ -745,13 +745,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         public void ShowStatus()
         {
-            Page.countText.Text = message;
+            Page.messageText.Text = message;
             Page.EnsurePulseStoryboard(isError);
             Page.fadeStoryboard.Stop();
             // Errors stay visible at opacity 0.8, while other messages start the fade.
             if (isError)
             {
-                Page.fontBorder.Opacity = 0.8;
+                Page.messageBorder.Opacity = 0.8;
             }
             else
             {

@@ -32,7 +32,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		bool invert = interiorMode == InteriorMode.kInverted;
 
 		int[] mask = layer.Buffer.Pixels;
-		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
+		int[] mImg = ((WriteableBitmap) commitImage.Source).Pixels;
 		int[] aImg = ((WriteableBitmap) previewImage.Source).Pixels;
 
 		if (mImg.Length != w * h) {
@@ -113,7 +113,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		cropLayer = new VisualKit.BitmapCanvas (w, h);
 		{
 			var context = cropLayer.Bitmap;
-			var img = new Image () {Width = pw, Height = ph, Source = ((WriteableBitmap) iconImage.Source)};
+			var img = new Image () {Width = pw, Height = ph, Source = ((WriteableBitmap) showOriginalImage.Source)};
 			context.Render (img, new TranslateTransform () {
 				X = -xmin, Y = -ymin
 			});
@@ -213,12 +213,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 	internal bool TryAddPaletteColour ()
 	{
-		if (fontSizeBox.Text == null || fontSizeBox.Text.Trim () == string.Empty) {
+		if (colourLoversManualBox.Text == null || colourLoversManualBox.Text.Trim () == string.Empty) {
 			return false;
 		}
-		string text = fontSizeBox.Text;
+		string text = colourLoversManualBox.Text;
 		ColorScheme scheme = ColorScheme.Parse (text);
-		optionsStack.Children.Add (BuildPaletteRow (scheme));
+		colourLoversResultStack.Children.Add (BuildPaletteRow (scheme));
 		return true;
 	}
 
@@ -296,10 +296,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			break;
 		case ColourLoversSource.kKeyword:
 			// An empty keyword returns before any status message or request.
-			if (fontNameBox.Text == null || fontNameBox.Text.Trim () == string.Empty) {
+			if (colourLoversSearchBox.Text == null || colourLoversSearchBox.Text.Trim () == string.Empty) {
 				return;
 			}
-			keyword = fontNameBox.Text;
+			keyword = colourLoversSearchBox.Text;
 			// Only CR, LF and tab are trimmed here; leading and trailing spaces stay in the
 			// keyword.
 			keyword = keyword.Trim (new char[] {'\r', '\n', '\t'});					
@@ -337,7 +337,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			}
 			themeText += StringTable.Get (-1126979599);
 			themeText = themeText + StringTable.Get (-1126979833) + scheme.SourceTitle + StringTable.Get (-1126995838) + scheme.SourceNote + StringTable.Get (-1126979794) + scheme.SourceName + StringTable.Get (-1126979807);
-			fontSizeBox.Text = themeText;
+			colourLoversManualBox.Text = themeText;
 		}
 		CloudWorkspace.AppState.Generate (new CloudWorkspace.GenerationRequest () { Palette = col, UsePalette = true}, null, new FilterFlag[] { FilterFlag.Theme });
 	}
@@ -369,41 +369,41 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 		Thickness c = new Thickness (0);
 		Thickness d = new Thickness (1);
-		boldButton.BorderThickness = c;
-		italicButton.BorderThickness = c;
-		leftButton.BorderThickness = c;
-		centerButton.BorderThickness = c;
-		rightButton.BorderThickness = c;
-		addButton.BorderThickness = c;
-		removeButton.BorderThickness = c;
+		colourLoversAutoButton.BorderThickness = c;
+		colourLoversBlackButton.BorderThickness = c;
+		colourLoversWhiteButton.BorderThickness = c;
+		colourLoversDarkestButton.BorderThickness = c;
+		colourLoversBrightestButton.BorderThickness = c;
+		colourLoversFarthestButton.BorderThickness = c;
+		colourLoversFirstButton.BorderThickness = c;
 		if (b == StringTable.Get (-1126979790)) {
 			paletteState = ColorScheme.LayoutMode.kColourLovers;
-			italicButton.BorderThickness = d;
+			colourLoversBlackButton.BorderThickness = d;
 		} else if (b == StringTable.Get (-1126979770)) {
 			paletteState = ColorScheme.LayoutMode.kCoffeeLark;
-			leftButton.BorderThickness = d;
+			colourLoversWhiteButton.BorderThickness = d;
 		} else if (b == StringTable.Get (-1126979750)) {
 			paletteState = ColorScheme.LayoutMode.k30;
-			centerButton.BorderThickness = d;
+			colourLoversDarkestButton.BorderThickness = d;
 		} else if (b == StringTable.Get (-1126979732)) {
 			paletteState = ColorScheme.LayoutMode.k3dPastels;
-			rightButton.BorderThickness = d;
+			colourLoversBrightestButton.BorderThickness = d;
 		} else if (b == StringTable.Get (-1126979716)) {
 			paletteState = ColorScheme.LayoutMode.kGrandeur;
-			addButton.BorderThickness = d;
+			colourLoversFarthestButton.BorderThickness = d;
 		} else if (b == StringTable.Get (-1126979953)) {
 			paletteState = ColorScheme.LayoutMode.kTrends;
-			removeButton.BorderThickness = d;
+			colourLoversFirstButton.BorderThickness = d;
 		} else if (b == StringTable.Get (-1126979965)) {
 			paletteState = ColorScheme.LayoutMode.kWebsafe;
-			boldButton.BorderThickness = d;
+			colourLoversAutoButton.BorderThickness = d;
 		} else {
 			throw new Exception (StringTable.Get (-1126979946));
 		}
 
 		// Every listed row is redrawn in the new layout mode; each row must be a StackPanel whose
 		// Tag is a Button tagged with a ColorScheme.
-		foreach (UIElement uiElement in optionsStack.Children) {
+		foreach (UIElement uiElement in colourLoversResultStack.Children) {
 			Button button = FrameworkExtensions.CastOrThrow<Button> (FrameworkExtensions.CastOrThrow<StackPanel> (uiElement).Tag);
 			ColorScheme item = FrameworkExtensions.CastOrThrow<ColorScheme> (button.Tag);
 			StackPanel content = CreateLayoutPanel (item.ToPalette (paletteState), true);
@@ -501,7 +501,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			};
 			fadeStoryboard.Children.Add (da);
 			Storyboard.SetTargetProperty (da, new PropertyPath (UIElement.OpacityProperty));
-			Storyboard.SetTarget (da, fontBorder);
+			Storyboard.SetTarget (da, messageBorder);
 		}
 	}
 
@@ -510,7 +510,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		EnsurePulseStoryboard (false);
 		// Stopping first means Begin restarts the fade from 0.8, not from where it was.
 		fadeStoryboard.Stop ();
-		fontBorder.Opacity = 0.8;
+		messageBorder.Opacity = 0.8;
 	}
 
 	internal void MessageBorder_MouseLeave (object sender, RoutedEventArgs e)
@@ -558,8 +558,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		int value;
 		// Only 1 to 1999 is accepted; anything else puts placeholder text in the other box and
 		// leaves the query fields as they were.
-		if (!Int32.TryParse (hexBox.Text, out value) || value <= 0 || value >= 2000) {
-			heightTextBox.Text = StringTable.Get (-1126980033);
+		if (!Int32.TryParse (appWidthBox.Text, out value) || value <= 0 || value >= 2000) {
+			appHeightBox.Text = StringTable.Get (-1126980033);
 			return;
 		}
 
@@ -567,10 +567,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// gives 750.
 		int h = (int) Math.Round ((double) value * document.GetCanvasSize ().Height / document.GetCanvasSize ().Width);
 
-		hexBox.Text = value.ToString ();
-		heightTextBox.Text = h.ToString ();
-		inkWidthBox.Text = BuildQuery (inkOpacityBox.Text, value, h);
-		inkColorBox.Text = BuildUrl (inkOpacityBox.Text, value, h);
+		appWidthBox.Text = value.ToString ();
+		appHeightBox.Text = h.ToString ();
+		appSnippetBox.Text = BuildQuery (appNameBox.Text, value, h);
+		appFullHtmlBox.Text = BuildUrl (appNameBox.Text, value, h);
 	}
 
 	/// <summary>
@@ -594,17 +594,17 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	internal void SaveAsAppHeightTextBox_KeyUp (object sender, KeyEventArgs e)
 	{
 		int value;
-		if (!Int32.TryParse (heightTextBox.Text, out value) || value <= 0 || value >= 2000) {
-			hexBox.Text = StringTable.Get (-1126980033);
+		if (!Int32.TryParse (appHeightBox.Text, out value) || value <= 0 || value >= 2000) {
+			appWidthBox.Text = StringTable.Get (-1126980033);
 			return;
 		}
 
 		int w = (int) Math.Round ((double) value * document.GetCanvasSize ().Width / document.GetCanvasSize ().Height);
 
-		hexBox.Text = w.ToString ();
-		heightTextBox.Text = value.ToString ();
-		inkWidthBox.Text = BuildQuery (inkOpacityBox.Text, w, value);
-		inkColorBox.Text = BuildUrl (inkOpacityBox.Text, w, value);
+		appWidthBox.Text = w.ToString ();
+		appHeightBox.Text = value.ToString ();
+		appSnippetBox.Text = BuildQuery (appNameBox.Text, w, value);
+		appFullHtmlBox.Text = BuildUrl (appNameBox.Text, w, value);
 	}
 
 	/// <summary>
@@ -635,16 +635,16 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	#region Other
 	internal void SkipWordsMenu_KeyDown (object sender, KeyEventArgs e)
 	{
-		// Holding Shift sets isAnimating, and releasing it clears it.
+		// Holding Shift sets isShiftDown, and releasing it clears it.
 		if (e.Key == Key.Shift) {
-			isAnimating = true;
+			isShiftDown = true;
 		}
 	}
 
 	internal void SkipWordsMenu_KeyUp (object sender, KeyEventArgs e)
 	{
 		if (e.Key == Key.Shift) {
-			isAnimating = false;
+			isShiftDown = false;
 		}
 	}
 
@@ -698,7 +698,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		int len = inkBuffer.GetWidth () * inkBuffer.GetHeight ();
 
 		int[] mask = inkBuffer.Buffer.Pixels;
-		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
+		int[] mImg = ((WriteableBitmap) commitImage.Source).Pixels;
 		int[] aImg = ((WriteableBitmap) previewImage.Source).Pixels;
 
 		// The mask, paint and preview arrays are indexed with the same i, so all three must be the
@@ -753,7 +753,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			}
 		}
 
-		((WriteableBitmap) blankImage.Source).Invalidate ();
+		((WriteableBitmap) commitImage.Source).Invalidate ();
 		currentStroke = null;
 		inkPresenter.Strokes.Clear ();
 
@@ -781,14 +781,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
 	{
 		((WriteableBitmap) previewImage.Source).Render (baseImage, null);
 		((WriteableBitmap) previewImage.Source).Invalidate ();
-		iconImage.Visibility = Visibility.Visible;
+		showOriginalImage.Visibility = Visibility.Visible;
 	}
 
 	internal void AddImageShapeBrushShowOriginalButton_MouseLeftButtonUp (object sender, MouseButtonEventArgs e)
 	{
 		((WriteableBitmap) previewImage.Source).Render (blurBorder, null);
 		((WriteableBitmap) previewImage.Source).Invalidate ();
-		iconImage.Visibility = Visibility.Collapsed;
+		showOriginalImage.Visibility = Visibility.Collapsed;
 	}
 
 	/// <summary>
@@ -819,14 +819,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// The same change array moves between the two stacks, so undo and redo can be repeated any
 		// number of times.
 		redoStack.Push (changes);
-		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
+		int[] mImg = ((WriteableBitmap) commitImage.Source).Pixels;
 
 		foreach (var elem in changes) {
 			// Flipping the changed bits again gives every touched pixel back its earlier value.
 			mImg [elem.GetFirst ()] ^= elem.GetSecond ();
 		}
 
-		((WriteableBitmap) blankImage.Source).Invalidate ();
+		((WriteableBitmap) commitImage.Source).Invalidate ();
 		RefreshUndoRedoButtons ();
 		return true;
 	}
@@ -843,13 +843,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
 		// Access the mask data
 		var changes = redoStack.Pop ();
 		undoStack.Push (changes);
-		int[] mImg = ((WriteableBitmap) blankImage.Source).Pixels;
+		int[] mImg = ((WriteableBitmap) commitImage.Source).Pixels;
 
 		foreach (var elem in changes) {
 			mImg [elem.GetFirst ()] ^= elem.GetSecond ();
 		}
 
-		((WriteableBitmap) blankImage.Source).Invalidate ();
+		((WriteableBitmap) commitImage.Source).Invalidate ();
 		RefreshUndoRedoButtons ();
 		return true;
 	}

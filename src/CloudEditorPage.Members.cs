@@ -72,13 +72,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     internal void LoadWebpageButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady() || FrameworkExtensions.IsBlank(inputText.Text.Trim()))
+        if (document.IsReady() || FrameworkExtensions.IsBlank(webpageTextBox.Text.Trim()))
         {
             return;
         }
         CommandState command = new CommandState();
         command.Page = this;
-        command.imageName = inputText.Text.Trim();
+        command.imageName = webpageTextBox.Text.Trim();
         new BackgroundTask(command.imageName, command.FetchImage, NoOpItemCallback, true).ProgressBar = progressBar;
     }
 
@@ -88,14 +88,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     internal void LoadPlayerButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady() || FrameworkExtensions.IsBlank(inputText.Text.Trim()))
+        if (document.IsReady() || FrameworkExtensions.IsBlank(webpageTextBox.Text.Trim()))
         {
             return;
         }
         ImageLoadState load = new ImageLoadState();
         load.Command = new CommandState();
         load.Command.Page = this;
-        load.Command.imageName = load.ImageName = inputText.Text.Trim();
+        load.Command.imageName = load.ImageName = webpageTextBox.Text.Trim();
         new BackgroundTask(load.ImageName, load.DownloadImage, NoOpSelectionCallback, true).ProgressBar = progressBar;
     }
 
@@ -431,10 +431,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             /// </summary>
             public void ShowPalettes()
             {
-                Owner.Page.optionsStack.Children.Clear();
+                Owner.Page.colourLoversResultStack.Children.Clear();
                 foreach (ColorScheme scheme in ColorGroups)
                 {
-                    Owner.Page.optionsStack.Children.Add(Owner.Page.BuildPaletteRow(scheme));
+                    Owner.Page.colourLoversResultStack.Children.Add(Owner.Page.BuildPaletteRow(scheme));
                 }
             }
         }

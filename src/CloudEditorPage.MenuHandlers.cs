@@ -39,19 +39,19 @@ public sealed partial class CloudEditorPage : IRenderHost2
         actionPanel.Children.Add(bottomButton);
         bottomButton.Margin = new Thickness(5);
 
-        Button saveButton = BuildEntryButton(null, StringTable.Get(-1126980795), false, new Action<SvgPath>(QueueDesignSave));
-        this.actionGrid.Children.Add(saveButton);
+        Button showHistoryButton = BuildEntryButton(null, StringTable.Get(-1126980795), false, new Action<SvgPath>(QueueDesignSave));
+        this.actionGrid.Children.Add(showHistoryButton);
         // Save, export and layout take grid columns 0 to 2, stretched to fill them.
-        saveButton.SetValue(Grid.ColumnProperty, 0);
-        saveButton.HorizontalAlignment = HorizontalAlignment.Stretch;
-        saveButton.HorizontalContentAlignment = HorizontalAlignment.Stretch;
-        saveButton.Margin = new Thickness(5);
-        Button exportButton = BuildEntryButton(null, StringTable.Get(-1126980759), false, new Action<SvgPath>(QueueDesignExport));
-        this.actionGrid.Children.Add(exportButton);
-        exportButton.SetValue(Grid.ColumnProperty, 1);
-        exportButton.HorizontalAlignment = HorizontalAlignment.Stretch;
-        exportButton.HorizontalContentAlignment = HorizontalAlignment.Stretch;
-        exportButton.Margin = new Thickness(5);
+        showHistoryButton.SetValue(Grid.ColumnProperty, 0);
+        showHistoryButton.HorizontalAlignment = HorizontalAlignment.Stretch;
+        showHistoryButton.HorizontalContentAlignment = HorizontalAlignment.Stretch;
+        showHistoryButton.Margin = new Thickness(5);
+        Button twoHtmlButton = BuildEntryButton(null, StringTable.Get(-1126980759), false, new Action<SvgPath>(QueueDesignExport));
+        this.actionGrid.Children.Add(twoHtmlButton);
+        twoHtmlButton.SetValue(Grid.ColumnProperty, 1);
+        twoHtmlButton.HorizontalAlignment = HorizontalAlignment.Stretch;
+        twoHtmlButton.HorizontalContentAlignment = HorizontalAlignment.Stretch;
+        twoHtmlButton.Margin = new Thickness(5);
         Button layoutButton = BuildEntryButton(null, StringTable.Get(-1126980979), false, new Action<SvgPath>(this.ToggleLayoutMode));
         this.actionGrid.Children.Add(layoutButton);
         layoutButton.SetValue(Grid.ColumnProperty, 2);
@@ -141,7 +141,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         // A cell's full width is its size plus the margin on both sides, matching the uniform
         // margin set in AddElement.
-        ReflowColumns(e.NewSize.Width, GetCellSize() + 2 * this.dragOffsetY);
+        ReflowColumns(e.NewSize.Width, GetCellSize() + 2 * this.cellMargin);
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
         List<UIElement> elements = new List<UIElement>();
         List<StackPanel> oldStacks = new List<StackPanel>();
-        foreach (UIElement u in itemRows.Children)
+        foreach (UIElement u in historyStack.Children)
         {
             StackPanel s = u as StackPanel;
             if (s == null)
@@ -178,27 +178,27 @@ public sealed partial class CloudEditorPage : IRenderHost2
             s.Children.Clear();
         }
 
-        // dragStartX tracks how many cells were added; if it disagrees with what the rows actually
+        // cellCount tracks how many cells were added; if it disagrees with what the rows actually
         // hold, the layout is out of sync and reflow stops here.
-        if (elements.Count != dragStartX)
+        if (elements.Count != cellCount)
         {
             throw new Exception(StringTable.Get(-1126980888));
         }
 
         // Row count is the element count divided by the column count, rounded up, so 10 items in 4
         // columns need 3 rows.
-        dragStartY = (elements.Count + this.columnCount - 1) / this.columnCount;
+        historyRowCount = (elements.Count + this.columnCount - 1) / this.columnCount;
 
-        // Adds or drops trailing rows so exactly dragStartY rows remain; surviving rows are reused
+        // Adds or drops trailing rows so exactly historyRowCount rows remain; surviving rows are reused
         // in their order.
-        int changes = (dragStartY - oldStacks.Count);
+        int changes = (historyRowCount - oldStacks.Count);
         if (changes > 0)
         {
             for (int i = 0; i < changes; i++)
             {
                 StackPanel s = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
                 oldStacks.Add(s);
-                itemRows.Children.Add(s);
+                historyStack.Children.Add(s);
             }
         }
         else if (changes < 0)
@@ -208,12 +208,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 StackPanel s = oldStacks[oldStacks.Count - 1];
                 oldStacks.RemoveAt(oldStacks.Count - 1);
-                itemRows.Children.Remove(s);
+                historyStack.Children.Remove(s);
             }
         }
 
         int k = 0;
-        for (int i = 0; i < dragStartY; i++)
+        for (int i = 0; i < historyRowCount; i++)
         {
             StackPanel currS = oldStacks[i];
             // The last row may be partly filled; k stops the fill once every element is placed.
@@ -234,24 +234,24 @@ public sealed partial class CloudEditorPage : IRenderHost2
         items.Add(element);
         element.Width = GetCellSize();
         element.Height = GetCellSize();
-        element.Margin = new Thickness((double)this.dragOffsetY);
+        element.Margin = new Thickness((double)this.cellMargin);
 
         // If this is the first row or the last row is full, make one
         StackPanel s;
         // rows times columns equals the cell count only when the last row is full or there are no
         // rows yet, so a fresh row is started.
-        if ((dragStartY * this.columnCount) == dragStartX)
+        if ((historyRowCount * this.columnCount) == cellCount)
         {
-            dragStartY++;
+            historyRowCount++;
             s = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-            itemRows.Children.Add(s);
+            historyStack.Children.Add(s);
         }
 
         // Bumped before the add so ReflowColumns sees a count matching the elements placed.
-        dragStartX++;
+        cellCount++;
 
         // Add the element to the last row
-        s = itemRows.Children[itemRows.Children.Count - 1] as StackPanel;
+        s = historyStack.Children[historyStack.Children.Count - 1] as StackPanel;
         if (s == null)
         {
             throw new Exception(StringTable.Get(-1126981089));
@@ -649,7 +649,7 @@ public sealed partial class CloudEditorPage
     internal void AddWordShapeFontComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
     {
         GlyphSpec f = FrameworkExtensions.CastOrThrow<GlyphSpec>(FrameworkExtensions.CastOrThrow<ComboBoxItem>(FrameworkExtensions.CastOrThrow<ComboBox>(sender).SelectedItem).Tag);
-        f.typeface.ApplyTo(inputBox);
+        f.typeface.ApplyTo(addWordShapeTextBox);
     }
 
     internal void AddWordShapeAcceptButton_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -663,7 +663,7 @@ public sealed partial class CloudEditorPage
     internal void CreateWordShape(Action<bool, string> delegateAfterAdd)
     {
         // Close menu
-        SelectItem(this.borderHost.GetBorder());
+        SelectItem(this.shapeMenu.GetBorder());
 
         if (document.IsReady())
         {
@@ -671,13 +671,13 @@ public sealed partial class CloudEditorPage
         }
 
         // User has not inputted any word
-        if (inputBox.Text == null || inputBox.Text.Trim() == string.Empty)
+        if (addWordShapeTextBox.Text == null || addWordShapeTextBox.Text.Trim() == string.Empty)
         {
             return;
         }
 
         // Clean up on the shape word
-        string Word = inputBox.Text;
+        string Word = addWordShapeTextBox.Text;
         // Only line breaks and tabs are trimmed at the ends; spaces stay until TrimEnd below.
         Word = Word.Trim(new char[] { '\r', '\n', '\t' });
 

@@ -162,9 +162,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
     private void ExpandPanel(System.Action<bool, string> finish)
     {
-        // The isBlurred guard makes a repeated expand do nothing to the layout. Finish is still
+        // The isExpanded guard makes a repeated expand do nothing to the layout. Finish is still
         // reported as successful.
-        if (!isBlurred)
+        if (!isExpanded)
         {
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("FrontSaveCloakWrapper")).Visibility = Visibility.Collapsed;
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("BackCloakWrapper")).Visibility = Visibility.Collapsed;
@@ -176,7 +176,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
             ToggleOverlay(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
 
-            isBlurred = true;
+            isExpanded = true;
         }
 
         if (finish != null)
@@ -249,7 +249,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     {
         // This mirrors ExpandPanel. Wrappers and the share border come back, and PreviewGrid
         // regains its 1px border. Its -1 left margin overlaps the neighbouring edge by one pixel.
-        if (isBlurred)
+        if (isExpanded)
         {
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("FrontSaveCloakWrapper")).Visibility = Visibility.Visible;
             FrameworkExtensions.CastOrThrow<Border>(RootGrid.FindName("BackCloakWrapper")).Visibility = Visibility.Visible;
@@ -261,7 +261,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
             ToggleOverlay(FrameworkExtensions.CastOrNull<ContentPresenter>(RootGrid.FindName("SaveCloak")), OverlayMode.Restore);
 
-            isBlurred = false;
+            isExpanded = false;
         }
 
         if (finish != null)

@@ -127,7 +127,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     public void BuildToolLayout()
     {
         // The tool layout is built only once, while the filter list is still empty.
-        if (filterPanel.Children.Count != 0)
+        if (fontStack.Children.Count != 0)
             return;
 
         Grid outerGrid = new Grid();
@@ -170,7 +170,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         acceptDeclineContainer.SetValue(Grid.ColumnProperty, 2);
         outerGrid.Children.Add(acceptDeclineContainer);
 
-        gridHost.Children.Add(outerGrid);
+        fontAddButtonGrid.Children.Add(outerGrid);
     }
 
     public void ApplyFont(EntryGroup a_font)
@@ -218,14 +218,14 @@ public sealed partial class CloudEditorPage : IRenderHost2
         // The list is kept sorted by CompareItems. The new row goes before the first existing
         // entry that it does not sort after. Int32.MaxValue marks that an insert happened, and
         // otherwise the row is appended.
-        foreach (UIElement child in filterPanel.Children)
+        foreach (UIElement child in fontStack.Children)
         {
             // Each row is a StackPanel whose Tag is the label button, and that button's Tag is its
             // EntryGroup. CastOrThrow fails if any row breaks this shape.
             Button childButton = FrameworkExtensions.CastOrThrow<Button>(FrameworkExtensions.CastOrThrow<StackPanel>(child).Tag);
             if (CompareItems(a_font, FrameworkExtensions.CastOrThrow<EntryGroup>(childButton.Tag)) <= 0)
             {
-                filterPanel.Children.Insert(i, panel);
+                fontStack.Children.Insert(i, panel);
                 i = Int32.MaxValue;
                 break;
             }
@@ -234,7 +234,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
 
         if (i != Int32.MaxValue)
-            filterPanel.Children.Add(panel);
+            fontStack.Children.Add(panel);
     }
 
     public static GlyphSpec GetLayerOf(Button a_button)
@@ -275,23 +275,23 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
     public void Reset()
     {
-        bottomStack.Opacity = 1;
+        summaryStack.Opacity = 1;
 
         string sourceLabel = document.GetCurrentShape().GetSourceLabel();
 
         // Each presenter's Tag caches what it currently shows, so content is rebuilt only when the
         // shape, angle label or active group changes.
-        if (documentPresenter.Tag != (object)document.GetCurrentShape())
+        if (shapeContentPresenter.Tag != (object)document.GetCurrentShape())
         {
-            documentPresenter.Tag = document.GetCurrentShape();
-            documentPresenter.Content = BuildEntryPanel(document.GetCurrentShape(), null, false, false, sourceLabel);
+            shapeContentPresenter.Tag = document.GetCurrentShape();
+            shapeContentPresenter.Content = BuildEntryPanel(document.GetCurrentShape(), null, false, false, sourceLabel);
         }
 
         String angleLabel = FrameworkExtensions.ToLabel(document.GetAngleType());
-        if ((String)shapePresenter.Tag != angleLabel)
+        if ((String)orientationContentPresenter.Tag != angleLabel)
         {
-            shapePresenter.Tag = angleLabel;
-            ContentPresenter c = shapePresenter;
+            orientationContentPresenter.Tag = angleLabel;
+            ContentPresenter c = orientationContentPresenter;
             TextBlock t = new TextBlock();
             t.Text = angleLabel + StringTable.Get(-1126980649);
             t.FontSize = 12;
@@ -307,10 +307,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             fontPresenter.Content = BuildLabelPanel(EntryRegistry.GetInstance().ActiveGroup, null);
         }
 
-        if (colorPresenter.Tag != (object)document.GetPalette())
+        if (themeContentPresenter.Tag != (object)document.GetPalette())
         {
-            colorPresenter.Tag = document.GetPalette();
-            colorPresenter.Content = CreateLayoutPanel(document.GetPalette(), true);
+            themeContentPresenter.Tag = document.GetPalette();
+            themeContentPresenter.Content = CreateLayoutPanel(document.GetPalette(), true);
         }
     }
 
@@ -505,8 +505,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         int defaultContrast = (int)(count / (decoder.GetWidth() * decoder.GetHeight()));
         defaultContrast = Math.Max(10, Math.Min(defaultContrast, 245));
 
-        FrameworkElement scrollViewer = FrameworkExtensions.CastOrThrow<FrameworkElement>(FrameworkExtensions.CastOrThrow<FrameworkElement>(inkPresenter.Parent).Parent);
-        Size frameworkSize = new Size(scrollViewer.Width, scrollViewer.Height);
+        FrameworkElement historyScrollViewer = FrameworkExtensions.CastOrThrow<FrameworkElement>(FrameworkExtensions.CastOrThrow<FrameworkElement>(inkPresenter.Parent).Parent);
+        Size frameworkSize = new Size(historyScrollViewer.Width, historyScrollViewer.Height);
 
         VisualKit.BitmapCanvas resultDecoder = decoder;
         // Cap the working size at about 100,000 pixels, then shrink further so it fits the canvas
@@ -529,13 +529,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         WriteableBitmap image = decoder.Bitmap;
         baseImage.Source = image;
-        iconImage.Source = image;
+        showOriginalImage.Source = image;
 
         // Scale maps a percentage onto 0..20, with 10 when absent. Contrast maps a percentage onto
         // 0..255, with the luminance estimate when absent.
         context.TargetX = scale.HasValue ? (int)(20 * (scale.Value / 100.0)) : 10;
         context.TargetY = contrast.HasValue ? (int)(255 * (contrast.Value / 100.0)) : defaultContrast;
-        SelectItem(exportPanel.GetBorder());
+        SelectItem(addImageShapeMenu.GetBorder());
         // Slider values are applied on a deferred call, after the export panel selection has taken
         // effect.
         ClientHelpers.BeginOnUiThread(new Action(context.ApplySliderValues));
@@ -546,8 +546,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         FrameworkExtensions.CastOrThrow<WriteableBitmap>(previewImage.Source).Render(blurBorder, null);
         FrameworkExtensions.CastOrThrow<WriteableBitmap>(previewImage.Source).Invalidate();
 
-        blankImage.Source = new VisualKit.BitmapCanvas(finalX, finalY).Bitmap;
-        WriteableBitmap unscaledIn = FrameworkExtensions.CastOrThrow<WriteableBitmap>(blankImage.Source);
+        commitImage.Source = new VisualKit.BitmapCanvas(finalX, finalY).Bitmap;
+        WriteableBitmap unscaledIn = FrameworkExtensions.CastOrThrow<WriteableBitmap>(commitImage.Source);
         // Every pixel is set to 0, so the blank image is fully transparent.
         for (int i = unscaledIn.Pixels.Length - 1; i >= 0; --i)
             unscaledIn.Pixels[i] = 0;

@@ -99,27 +99,27 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// </summary>
     public void ApplyBackground(BackgroundSettings r0)
     {
-        if (scrollViewer.Visibility == Visibility.Collapsed)
+        if (historyScrollViewer.Visibility == Visibility.Collapsed)
         {
             if (r0 == BackgroundSettings.Hide)
             {
                 return;
             }
 
-            scrollViewer.Visibility = Visibility.Visible;
-            scrollViewer.IsHitTestVisible = true;
+            historyScrollViewer.Visibility = Visibility.Visible;
+            historyScrollViewer.IsHitTestVisible = true;
 
             // On the first showing, the view scrolls to the end once layout has been updated.
             // Without UpdateLayout, the extent it scrolls to would not yet be measured.
-            if (isLoading)
+            if (scrollPending)
             {
-                isLoading = false;
-                scrollViewer.UpdateLayout();
-                scrollViewer.ScrollToVerticalOffset(Double.MaxValue);
+                scrollPending = false;
+                historyScrollViewer.UpdateLayout();
+                historyScrollViewer.ScrollToVerticalOffset(Double.MaxValue);
             }
 
             mainCanvas.IsHitTestVisible = false;
-            saveButton.Content = StringTable.Get(-1126965385);
+            showHistoryButton.Content = StringTable.Get(-1126965385);
 
             return;
         }
@@ -129,10 +129,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             return;
         }
 
-        scrollViewer.Visibility = Visibility.Collapsed;
-        scrollViewer.IsHitTestVisible = false;
+        historyScrollViewer.Visibility = Visibility.Collapsed;
+        historyScrollViewer.IsHitTestVisible = false;
         mainCanvas.IsHitTestVisible = true;
-        saveButton.Content = StringTable.Get(-1126965604);
+        showHistoryButton.Content = StringTable.Get(-1126965604);
     }
 
     internal void ShowHistoryButton_Click(object sender, RoutedEventArgs e)
@@ -170,7 +170,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     internal void ChangeShapeButton_Click(object sender, RoutedEventArgs e)
     {
         ShapeCatalog.GetInstance();
-        SelectItem(borderHost.GetBorder());
+        SelectItem(shapeMenu.GetBorder());
     }
 
     internal void RespinColorButton_Click(object sender, RoutedEventArgs e)
@@ -288,7 +288,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     break;
 
                 case Key.S:
-                    SelectItem(borderHost.GetBorder());
+                    SelectItem(shapeMenu.GetBorder());
                     break;
 
                 case Key.O:
@@ -579,11 +579,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
     internal void SaveToWebTextBox_TextChanged(object sender, TextChangedEventArgs e)
     {
-        previewStatus.Text = String.Empty;
-        previewBoxOne.Opacity = 0.2;
-        previewBoxTwo.Opacity = 0.2;
-        previewBoxThree.Opacity = 0.2;
-        previewBoxFour.Opacity = 0.2;
+        saveToWebMessage.Text = String.Empty;
+        thumbnailUrlBox.Opacity = 0.2;
+        completeUrlBox.Opacity = 0.2;
+        playerOnlyUrlBox.Opacity = 0.2;
+        iframeBox.Opacity = 0.2;
     }
 
     internal void SaveToWebSubmitButton_Click(object sender, RoutedEventArgs e)
@@ -618,13 +618,13 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         if (vHasDataResource || vHasInlineResource)
         {
-            previewStatus.Text = StringTable.Get(-1126965653);
+            saveToWebMessage.Text = StringTable.Get(-1126965653);
             return;
         }
 
         if (vCount > 3)
         {
-            previewStatus.Text = StringTable.Get(-1126965868);
+            saveToWebMessage.Text = StringTable.Get(-1126965868);
             return;
         }
 
@@ -657,7 +657,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         vXapStream.Flush();
         Byte[] vXap = vXapStream.ToArray();
 
-        previewStatus.Text = StringTable.Get(-1126965820);
+        saveToWebMessage.Text = StringTable.Get(-1126965820);
 
         String vTitle = VisualKit.Sanitize(saveToWebTitleBox.Text);
         String vDescription = VisualKit.Sanitize(saveToWebNameBox.Text);
@@ -691,12 +691,12 @@ public sealed partial class CloudEditorPage : IRenderHost2
         if (glyphNames.ContainsKey(vResult.Key))
         {
             vResult.OnResult(glyphNames[vResult.Key]);
-            previewStatus.Text = StringTable.Get(-1126965808);
+            saveToWebMessage.Text = StringTable.Get(-1126965808);
 
             return;
         }
 
-        previewStatus.Text = String.Empty;
+        saveToWebMessage.Text = String.Empty;
 
         Uri vUri = new Uri(StringTable.Get(-1126966004), UriKind.Absolute);
         Dictionary<String, Object> vPostData = new Dictionary<String, Object>
@@ -965,8 +965,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     }
 
                     SelectItem(colourLoversMenu.GetBorder());
-                    fontNameBox.SelectAll();
-                    fontNameBox.Focus();
+                    colourLoversSearchBox.SelectAll();
+                    colourLoversSearchBox.Focus();
                 };
 
             themeAddButtonGrid.Children.Add(vButton);
