@@ -9,7 +9,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
 using Galtevik.Visuals;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     /// <summary>
     /// Slider values run from 0 to 255. The backdrop parameter gets them scaled to 0..1, and the
@@ -244,11 +244,11 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // the dialog filter.
             string fileName = saveFileDialog.SafeFileName.ToLower();
             exportWriter.ExportAsText = fileName.EndsWith(StringTable.Get(-1126980410));
-            exportWriter.ExportAsMarkup = fileName.EndsWith(StringTable.Get(-1126966073));
+            exportWriter.ExportAsSvg = fileName.EndsWith(StringTable.Get(-1126966073));
             exportWriter.ExportAsXml = fileName.EndsWith(StringTable.Get(-1126980387));
             exportWriter.ExportAsPdf = fileName.EndsWith(StringTable.Get(-1126980400));
-            exportWriter.ExportAsImage = fileName.EndsWith(StringTable.Get(-1126980458)) && fileName.Contains(StringTable.Get(-1126980377));
-            if (exportWriter.ExportAsText || exportWriter.ExportAsMarkup || exportWriter.ExportAsXml || exportWriter.ExportAsPdf || exportWriter.ExportAsImage)
+            exportWriter.ExportAsHtml = fileName.EndsWith(StringTable.Get(-1126980458)) && fileName.Contains(StringTable.Get(-1126980377));
+            if (exportWriter.ExportAsText || exportWriter.ExportAsSvg || exportWriter.ExportAsXml || exportWriter.ExportAsPdf || exportWriter.ExportAsHtml)
             {
                 this.document.GetExporter().Export(new Action(exportWriter.WriteExport));
             }

@@ -1,4 +1,4 @@
-public sealed partial class CloudEditorPage : IRenderHost2 {
+public sealed partial class CloudEditorPage : IEditorPage {
 
 	public System.Windows.UIElement CreateProductCard(string product) {
 		CardContext card = new CardContext();
@@ -418,9 +418,9 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 		}
 		string fileName = dialog.File.Name;
 		// With Multiselect on, only the first chosen file is read. The stream is disposed after
-		// SaveImage returns.
+		// LoadImageShape returns.
 		using (System.IO.Stream stream = dialog.File.OpenRead()) {
-			this.SaveImage(stream, fileName, default(System.Nullable<int>), default(System.Nullable<int>), true, null);
+			this.LoadImageShape(stream, fileName, default(System.Nullable<int>), default(System.Nullable<int>), true, null);
 		}
 	}
 
@@ -684,7 +684,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
 			int length = (int)stream.Length;
 			stream.Read(data, 0, length);
 			stream.Close();
-			Owner.document.LoadTheme(data, new VisualKit.StreamResourceHolder(package), null);
+			Owner.document.LoadCloud(data, new VisualKit.StreamResourceHolder(package), null);
 		}
 	}
 }

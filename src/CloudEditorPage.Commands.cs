@@ -10,7 +10,7 @@ using System.Windows.Automation.Peers;
 using System.Reflection.Emit;
 using System.Windows.Shapes;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
 
     /// <summary>

@@ -11,7 +11,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using EasyPainter.Imaging.Silverlight;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     /// <summary>
     /// Builds the editor page once per app run: wires the page's named controls, reads page and
@@ -27,7 +27,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         zoomLevel = 1d;
         recentFiles = new List<string>();
         isDirty = true;
-        glyphNames = new Dictionary<uint, string>();
+        uploadedResults = new Dictionary<uint, string>();
         cellMargin = 4;
         items = new List<FrameworkElement>();
         paletteState = ColorScheme.LayoutMode.Auto;
@@ -498,9 +498,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 document.SetScale(scale);
         }
         if (initParams.ContainsKey(StringTable.Get(-1126971298)) && initParams[StringTable.Get(-1126971298)].ToLower() == StringTable.Get(-1127009827))
-            document.PrimaryOption = true;
+            document.LogDiagnostics = true;
         if (initParams.ContainsKey(StringTable.Get(-1126971281)) && initParams[StringTable.Get(-1126971281)].ToLower() == StringTable.Get(-1127009827))
-            document.SecondaryOption = true;
+            document.LatestShapeOnly = true;
         // The presence of this key alone triggers the change; its value is never read.
         if (initParams.ContainsKey(StringTable.Get(-1126971266))) {
             document.ResetFlag(true);
@@ -528,15 +528,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
         page.CombineRelatedWordsStar.Content = new ToggleStatus(new ISubscribable[] { document.CombineRelatedWords }).GetStatusLabel();
         page.CombineIdenticalWordsContentPresenter.Content = new ChoiceButtons<bool>(document.CombineIdenticalWords).GetPanel();
         page.CombineIdenticalWordsStar.Content = new ToggleStatus(new ISubscribable[] { document.CombineIdenticalWords }).GetStatusLabel();
-        page.FrequencyModifierContentPresenter.Content = new BoundTextBox(document.TitleText, 100).GetTextBox();
-        page.FrequencyModifierStar.Content = new ToggleStatus(new ISubscribable[] { document.TitleText }).GetStatusLabel();
+        page.FrequencyModifierContentPresenter.Content = new BoundTextBox(document.FrequencyModifier, 100).GetTextBox();
+        page.FrequencyModifierStar.Content = new ToggleStatus(new ISubscribable[] { document.FrequencyModifier }).GetStatusLabel();
         page.NormalizeFrequencyContentPresenter.Content = new ChoiceButtons<bool>(document.NormalizeFrequency.IsEnabled).GetPanel();
         page.NormalizeFrequencySpreadContentPresenter.Content = new BoundTextBox(document.NormalizeFrequency.Spread, 100).GetTextBox();
         page.NormalizeFrequencyStar.Content = new ToggleStatus(new ISubscribable[] { document.NormalizeFrequency }).GetStatusLabel();
         page.ApplyNonLatinHeuristicsContentPresenter.Content = new ChoiceButtons<bool>(document.ApplyNonLatinHeuristics).GetPanel();
         page.ApplyNonLatinHeuristicsStar.Content = new ToggleStatus(new ISubscribable[] { document.ApplyNonLatinHeuristics }).GetStatusLabel();
-        page.DefaultLinkContentPresenter.Content = new BoundTextBox(document.FileNameFormat, 300).GetTextBox();
-        page.DefaultLinkStar.Content = new ToggleStatus(new ISubscribable[] { document.FileNameFormat }).GetStatusLabel();
+        page.DefaultLinkContentPresenter.Content = new BoundTextBox(document.DefaultLink, 300).GetTextBox();
+        page.DefaultLinkStar.Content = new ToggleStatus(new ISubscribable[] { document.DefaultLink }).GetStatusLabel();
 
         // The slider arguments are passed through unchanged per setting: 10 here, 5 for tightness,
         // 25 for background opacity and 1 for dejavu, with 200 for all.
@@ -593,8 +593,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
         page.ScatterValue.Content = new FormattedLabel<int>(document.GetScatter(), offsetCurve).GetLabel();
         page.ScatterValueStar.Content = new ToggleStatus(new ISubscribable[] { document.GetScatter() }).GetStatusLabel();
 
-        page.AllowReplicationContentPresenter.Content = new ChoiceButtons<bool>(document.IsShapeStored()).GetPanel();
-        page.AllowReplicationStar.Content = new ToggleStatus(new ISubscribable[] { document.IsShapeStored() }).GetStatusLabel();
+        page.AllowReplicationContentPresenter.Content = new ChoiceButtons<bool>(document.GetAllowReplication()).GetPanel();
+        page.AllowReplicationStar.Content = new ToggleStatus(new ISubscribable[] { document.GetAllowReplication() }).GetStatusLabel();
         page.ThemePreferenceContentPresenter.Content = new ChoiceButtons<PaletteStore.ColorFilter>(document.ThemePreference).GetPanel();
         page.ThemePreferenceStar.Content = new ToggleStatus(new ISubscribable[] { document.ThemePreference }).GetStatusLabel();
         page.FontPreferenceContentPresenter.Content = new ChoiceButtons<EntryRegistry.SelectionMode>(document.FontPreference).GetPanel();
@@ -619,10 +619,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             prefixes.Add(prefix);
             CloudWorkspace.SourcePrefixes = prefixes;
         }
-        pageState.styleKey = initParams.ContainsKey(StringTable.Get(-1126969443)) ? initParams[StringTable.Get(-1126969443)] : null;
+        pageState.shapeName = initParams.ContainsKey(StringTable.Get(-1126969443)) ? initParams[StringTable.Get(-1126969443)] : null;
         string angleText = initParams.ContainsKey(StringTable.Get(-1126969455)) ? initParams[StringTable.Get(-1126969455)] : null;
         pageState.fontName = initParams.ContainsKey(StringTable.Get(-1126969409)) ? initParams[StringTable.Get(-1126969409)] : null;
-        pageState.backgroundName = initParams.ContainsKey(StringTable.Get(-1126969422)) ? initParams[StringTable.Get(-1126969422)] : null;
+        pageState.paletteName = initParams.ContainsKey(StringTable.Get(-1126969422)) ? initParams[StringTable.Get(-1126969422)] : null;
         // The angle type stays null unless an angle parameter was given.
         pageState.AngleType = null;
         if (angleText != null)
@@ -644,15 +644,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
         ClientHelpers.BeginOnUiThread(new Action(ShowPreviewPanel));
 
         // Registers a fixed set of font shapes, in this order, before any cloud is loaded.
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969402))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969382))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1127021745))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1127020308))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969368))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969350))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969594))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969584))), false, null));
-        ApplyShape(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1127008057))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969402))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969382))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1127021745))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1127020308))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969368))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969350))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969594))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1126969584))), false, null));
+        AddFontEntry(new GlyphSpec(null, null, new VisualKit.FontSettings(new FontFamily(StringTable.Get(-1127008057))), false, null));
 
         // Only one start source is acted on, matching the precedence above. A file name must be an
         // absolute URI, or the Uri constructor throws.

@@ -12,7 +12,7 @@ using System.Windows.Messaging;
 using System.Windows.Resources;
 using System.Xml;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     /// <summary>
     /// Hands a share link from this window to another browser window over Silverlight local
@@ -153,9 +153,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
         public string fileName;
         public string StatusMessage;
         public bool isDefault;
-        public string styleKey;
+        public string shapeName;
         public string fontName;
-        public string backgroundName;
+        public string paletteName;
         public Galtevik.AngleType? AngleType;
         public CloudEditorPage Page;
 
@@ -195,7 +195,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                     }
                     offset += read;
                 }
-                Page.document.LoadTheme(bytes, new VisualKit.StreamResourceHolder(archive), null);
+                Page.document.LoadCloud(bytes, new VisualKit.StreamResourceHolder(archive), null);
             }
             catch (Exception)
             {
@@ -209,7 +209,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             // flag is off.
             if (isDefault && !CloudWorkspace.Loaded)
             {
-                Page.document.LoadTheme((byte[])null, null, null);
+                Page.document.LoadCloud((byte[])null, null, null);
             }
             Page.document.ReportStatus();
         }
@@ -281,10 +281,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
             }
             isSubmitted = true;
             CloudWorkspace.GenerationRequest generation = new CloudWorkspace.GenerationRequest();
-            generation.Shape = ShapeCatalog.GetInstance().FindItem(Request.styleKey);
+            generation.Shape = ShapeCatalog.GetInstance().FindItem(Request.shapeName);
             generation.AngleType = Request.AngleType;
             generation.FontGroup = Request.fontName != null ? EntryRegistry.GetInstance().FindSingleGroup(Request.fontName) : null;
-            generation.Palette = Request.backgroundName != null ? PaletteStore.GetInstance().FindEntry(Request.backgroundName, false) : null;
+            generation.Palette = Request.paletteName != null ? PaletteStore.GetInstance().FindEntry(Request.paletteName, false) : null;
             // Four filter flags go with the generation request, with values 8, 16, 128 and 256.
             FilterFlag[] flags = new FilterFlag[] { FilterFlag.Shape, FilterFlag.Angle, FilterFlag.Font, FilterFlag.Theme };
             Request.Page.document.Generate(generation, null, flags);
@@ -305,7 +305,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             if (result != null && result != string.Empty)
             {
                 OnResult(result);
-                Page.glyphNames.Add(Key, result);
+                Page.uploadedResults.Add(Key, result);
             }
         }
     }
@@ -459,7 +459,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
                 }
                 else
                 {
-                    GlyphSpec layer = GetLayerOf(button);
+                    GlyphSpec layer = GetEntryOf(button);
                     if (!layer.isVisible)
                     {
                         anyHidden = true;
@@ -526,15 +526,15 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
     private sealed class LoadContext
     {
-        public int TargetX;
-        public int TargetY;
+        public int BlurValue;
+        public int ThresholdValue;
         public CloudEditorPage Page;
         public Action<bool, string> OnRestored;
 
         public void ApplySliderValues()
         {
-            Page.blurSlider.Value = TargetX;
-            Page.thresholdSlider.Value = TargetY;
+            Page.blurSlider.Value = BlurValue;
+            Page.thresholdSlider.Value = ThresholdValue;
         }
 
         public void RestoreSliders()
@@ -774,10 +774,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
         public Stream Output;
         public StreamWriter writer;
         public bool ExportAsText;
-        public bool ExportAsMarkup;
+        public bool ExportAsSvg;
         public bool ExportAsXml;
         public bool ExportAsPdf;
-        public bool ExportAsImage;
+        public bool ExportAsHtml;
 
         public void WriteExport()
         {
@@ -785,7 +785,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             {
                 writer.Write(Size.Page.document.GetPage().ExportText(new Pair2<int, int>(Size.Width, Size.Height)));
             }
-            else if (ExportAsMarkup)
+            else if (ExportAsSvg)
             {
                 writer.Write(Size.Page.document.GetPage().ExportSvg(new Pair2<int, int>(Size.Width, Size.Height)));
             }
@@ -796,9 +796,9 @@ public sealed partial class CloudEditorPage : IRenderHost2
             else if (ExportAsPdf)
             {
                 SaveContext document = new SaveContext();
-                document.ow(writer, new Pair2<int, int>(612, 792));
+                document.WritePdf(writer, new Pair2<int, int>(612, 792));
             }
-            else if (ExportAsImage)
+            else if (ExportAsHtml)
             {
                 writer.Write(Size.Page.document.GetPage().ExportHtml(new Pair2<int, int>(Size.Width, Size.Height), false));
             }

@@ -16,7 +16,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
 	public void ApplyImageShape (bool popup, Action<bool, string> callback)
 	{
@@ -323,7 +323,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 			return;
 		}
 
-		if (document.PrimaryOption) {
+		if (document.LogDiagnostics) {
 			string themeText = StringTable.Get (-1126979648) + col.name + StringTable.Get (-1126998009);
 			// Substring(2) drops the two alpha digits of ToCode's output, and the background is
 			// written once, ahead of the other colours.

@@ -13,7 +13,7 @@ using Galtevik.Visuals;
 /// The page members that the other parts call: the XAML handlers that MainPage forwards, the
 /// loading of words and players, the script events, printing and the fit of the canvas.
 /// </summary>
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     #region Script events
     /// <summary>
@@ -258,7 +258,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         {
             flags.Add(FilterFlag.Words);
         }
-        if (CommitChange(document.Emphasis) | CommitChange(document.Tightness) | CommitChange(document.GetDejavu()) | CommitChange(document.GetScatter()) | CommitChange(document.GetHardBoundary()) | CommitChange(document.IsShapeStored()))
+        if (CommitChange(document.Emphasis) | CommitChange(document.Tightness) | CommitChange(document.GetDejavu()) | CommitChange(document.GetScatter()) | CommitChange(document.GetHardBoundary()) | CommitChange(document.GetAllowReplication()))
         {
             flags.Add(FilterFlag.Layout);
         }

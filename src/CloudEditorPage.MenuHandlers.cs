@@ -7,7 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Galtevik;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     #region Dicts
     /// <summary>
@@ -60,7 +60,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         layoutButton.Margin = new Thickness(5);
     }
 
-    public void ApplyColors(SvgPath shape)
+    public void AddShapeButton(SvgPath shape)
     {
         if (shape == null)
         {
@@ -88,7 +88,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // When this check holds, the grid is emptied before the new button goes in, leaving it
         // alone in the grid.
-        if (document.SecondaryOption)
+        if (document.LatestShapeOnly)
         {
             buttonGrid.Children.Clear();
         }
@@ -420,9 +420,9 @@ public sealed partial class CloudEditorPage
         bool relatedWordsChanged = document.CombineRelatedWords.IsModified();
         bool identicalWordsChanged = document.CombineIdenticalWords.IsModified();
         bool nonLatinChanged = document.ApplyNonLatinHeuristics.IsModified();
-        bool titleChanged = document.TitleText.IsModified();
-        // This result is not used, so a change to FileNameFormat alone never triggers a new cloud.
-        document.FileNameFormat.IsModified();
+        bool titleChanged = document.FrequencyModifier.IsModified();
+        // This result is not used, so a change to DefaultLink alone never triggers a new cloud.
+        document.DefaultLink.IsModified();
         bool frequencyChanged = document.NormalizeFrequency.IsModified();
 
         // All change checks are read before any commit, since committing would reset what they
@@ -434,8 +434,8 @@ public sealed partial class CloudEditorPage
         document.CombineRelatedWords.Commit();
         document.CombineIdenticalWords.Commit();
         document.ApplyNonLatinHeuristics.Commit();
-        document.TitleText.Commit();
-        document.FileNameFormat.Commit();
+        document.FrequencyModifier.Commit();
+        document.DefaultLink.Commit();
 
         // The text and words flags follow the same change test, so both are always added together
         // or not at all.
@@ -568,7 +568,7 @@ public sealed partial class CloudEditorPage
     /// <summary>
     /// Add an entry for this font to the font list
     /// </summary>
-    public void ApplyShape(GlyphSpec viewFont)
+    public void AddFontEntry(GlyphSpec viewFont)
     {
         // A font that HasFont accepts is not added to the list.
         if (viewFont.HasFont())

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Galtevik.Visuals;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     public static CloudEditorPage Instance = null;
     private static System.DateTime lastUpdated = DateTime.MinValue;

@@ -11,7 +11,7 @@ using System.Windows.Resources;
 using System.Windows.Browser;
 using System.Windows.Controls.Primitives;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     StackPanel BuildLabelPanel(EntryGroup a_font, string a_defaultText)
     {
@@ -237,7 +237,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
             fontStack.Children.Add(panel);
     }
 
-    public static GlyphSpec GetLayerOf(Button a_button)
+    public static GlyphSpec GetEntryOf(Button a_button)
     {
         // The argument is the toggle button, whose Tag is the label button. That button's Tag must
         // be a group holding exactly one entry.
@@ -253,7 +253,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     private void ApplyToggle(Button a_button, ToggleMode a_which)
     {
 
-        GlyphSpec font = GetLayerOf(FrameworkExtensions.CastOrThrow<Button>(a_button));
+        GlyphSpec font = GetEntryOf(FrameworkExtensions.CastOrThrow<Button>(a_button));
 
         switch (a_which)
         {
@@ -446,7 +446,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         return button;
     }
 
-    public void SaveImage(Stream gifStream, String name, int? contrast, int? scale, bool completionPing, Action<bool, string> handleGif)
+    public void LoadImageShape(Stream gifStream, String name, int? contrast, int? scale, bool completionPing, Action<bool, string> handleGif)
     {
         LoadContext context = new LoadContext();
         context.OnRestored = handleGif;
@@ -533,8 +533,8 @@ public sealed partial class CloudEditorPage : IRenderHost2
 
         // Scale maps a percentage onto 0..20, with 10 when absent. Contrast maps a percentage onto
         // 0..255, with the luminance estimate when absent.
-        context.TargetX = scale.HasValue ? (int)(20 * (scale.Value / 100.0)) : 10;
-        context.TargetY = contrast.HasValue ? (int)(255 * (contrast.Value / 100.0)) : defaultContrast;
+        context.BlurValue = scale.HasValue ? (int)(20 * (scale.Value / 100.0)) : 10;
+        context.ThresholdValue = contrast.HasValue ? (int)(255 * (contrast.Value / 100.0)) : defaultContrast;
         SelectItem(addImageShapeMenu.GetBorder());
         // Slider values are applied on a deferred call, after the export panel selection has taken
         // effect.

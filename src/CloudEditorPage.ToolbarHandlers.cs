@@ -12,7 +12,7 @@ using System.IO;
 using Galtevik;
 using EasyPainter.Imaging.Silverlight;
 
-public sealed partial class CloudEditorPage : IRenderHost2
+public sealed partial class CloudEditorPage : IEditorPage
 {
     /// <summary>
     /// Each respin clears the open panel first, then passes the callback and the filter flags that
@@ -390,7 +390,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
         }
     }
 
-    internal void OrientationButton_Click(object sender, RoutedEventArgs e)
+    internal void OrientationMenuButton_Click(object sender, RoutedEventArgs e)
     {
         SelectItem(orientationMenu.GetBorder());
     }
@@ -422,7 +422,7 @@ public sealed partial class CloudEditorPage : IRenderHost2
     /// <summary>
     /// Senders other than the four known buttons are ignored.
     /// </summary>
-    internal void OrientationMenuButton_Click(object sender, RoutedEventArgs e)
+    internal void OrientationButton_Click(object sender, RoutedEventArgs e)
     {
         if (sender == anyButton)
         {
@@ -687,10 +687,10 @@ public sealed partial class CloudEditorPage : IRenderHost2
         vResult.Key = ClientHelpers.ComputeHashBytes(vImageFile, vResult.Key);
         vResult.Key = ClientHelpers.ComputeHashBytes(vXap, vResult.Key);
 
-        // A key already in glyphNames reuses the stored result instead of uploading again.
-        if (glyphNames.ContainsKey(vResult.Key))
+        // A key already in uploadedResults reuses the stored result instead of uploading again.
+        if (uploadedResults.ContainsKey(vResult.Key))
         {
-            vResult.OnResult(glyphNames[vResult.Key]);
+            vResult.OnResult(uploadedResults[vResult.Key]);
             saveToWebMessage.Text = StringTable.Get(-1126965808);
 
             return;

@@ -9,7 +9,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using Galtevik.Visuals;
 
-public sealed partial class CloudEditorPage : IRenderHost2 {
+public sealed partial class CloudEditorPage : IEditorPage {
     private CloudWorkspace document;
     private ScrollViewer historyScrollViewer;
     private bool scrollPending;
@@ -185,7 +185,7 @@ public sealed partial class CloudEditorPage : IRenderHost2 {
     /// Keyed by unsigned 32-bit values, so each key can hold one name only; setting an existing key
     /// through the indexer replaces its name.
     /// </summary>
-    private Dictionary<uint, string> glyphNames;
+    private Dictionary<uint, string> uploadedResults;
     private bool inlineFontsShown;
     private int cellCount;
     private int historyRowCount;

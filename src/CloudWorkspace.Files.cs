@@ -159,7 +159,7 @@ public sealed partial class CloudWorkspace
 	/// package, and words; words whose fonts are not registered get one from the active group.
 	/// Without data the current words are laid out anew.
 	/// </summary>
-	public void LoadTheme(byte[] data, VisualKit.StreamResourceHolder package, Action<bool, string> done)
+	public void LoadCloud(byte[] data, VisualKit.StreamResourceHolder package, Action<bool, string> done)
 	{
 		if (data == null)
 		{
@@ -268,7 +268,7 @@ public sealed partial class CloudWorkspace
 				foreach (Animator a in d.tiles)
 				{
 					if (!a.Location.HasValue) continue;
-					string word = WebUtility.HtmlEncode(a.Text), link = d.FileNameFormat.GetValue();
+					string word = WebUtility.HtmlEncode(a.Text), link = d.DefaultLink.GetValue();
 					if (link != string.Empty) word = "<a href=\"" + WebUtility.HtmlEncode(link + Uri.EscapeDataString(a.Text)) + "\" style=\"color:inherit;text-decoration:none\">" + word + "</a>";
 					b.AppendFormat(CultureInfo.InvariantCulture, "<span style=\"position:absolute;left:{0:0.#}px;top:{1:0.#}px;white-space:nowrap;font-family:'{2}';font-size:{3:0.#}px;color:{4};transform:translate(-50%,-50%) rotate({5}deg)\">{6}</span>",
 						a.Location.Value.X * s, a.Location.Value.Y * s, WebUtility.HtmlEncode(a.Context.GetName()), a.FontSize * s, Hex(twoColor ? d.palette.colors[0].ToColor() : a.Color), a.Rotation, word);

@@ -84,7 +84,7 @@ public sealed partial class CloudWorkspace
 			}
 			Loaded = true;
 			Tell(statusShown, result);
-			if (PrimaryOption) Tell(logged, result);
+			if (LogDiagnostics) Tell(logged, result);
 			SetFlags(false, true);
 			Notify();
 			foreach (Action job in pending.ToArray()) job();
@@ -162,7 +162,7 @@ public sealed partial class CloudWorkspace
 			foreach (KeyValuePair<string, double> w in weights) Count(count, forms, w.Key, w.Value);
 		else
 			foreach (string w in Tokens(SourceText ?? string.Empty)) Count(count, forms, w, 1);
-		foreach (string m in TitleText.GetValue().Split(new char[] { ',', ';', ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+		foreach (string m in FrequencyModifier.GetValue().Split(new char[] { ',', ';', ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
 		{
 			int colon = m.LastIndexOf(':');
 			double n;

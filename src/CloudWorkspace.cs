@@ -24,9 +24,9 @@ public sealed partial class CloudWorkspace : IViewActions
 	public LayoutOptions Punctuations = new LayoutOptions(true, "'-");
 	public ObservableChoice<bool> Numbers = Choice(false), RemoveCommonWords = Choice(true), CombineRelatedWords = Choice(false), CombineIdenticalWords = Choice(true), ApplyNonLatinHeuristics = Choice(true);
 	/// <summary>Frequency modifiers: "word" makes a word as frequent as the top word, "word:n" gives it n.</summary>
-	public ObservableValue<string> TitleText = new ObservableValue<string>(string.Empty);
+	public ObservableValue<string> FrequencyModifier = new ObservableValue<string>(string.Empty);
 	/// <summary>The default link: each word of an HTML export links to it with the word appended.</summary>
-	public ObservableValue<string> FileNameFormat = new ObservableValue<string>(string.Empty);
+	public ObservableValue<string> DefaultLink = new ObservableValue<string>(string.Empty);
 	public FrequencyOption NormalizeFrequency = new FrequencyOption(false, "2");
 	/// <summary>Percent: 100 makes font size follow the weight linearly, 0 makes all words one size.</summary>
 	public NumericSource<int> Emphasis = new NumericSource<int>(100, 0, 300);
@@ -42,9 +42,9 @@ public sealed partial class CloudWorkspace : IViewActions
 	/// <summary>Locked choices stay when a respin would change them at random.</summary>
 	public bool ThemeLocked, FontLocked, OrientationLocked;
 	/// <summary>The shape menu keeps only the newest shape's button.</summary>
-	public bool SecondaryOption;
+	public bool LatestShapeOnly;
 	/// <summary>Diagnostics: the layout reports its counts to the log, and the page shows theme sources.</summary>
-	public bool PrimaryOption;
+	public bool LogDiagnostics;
 	public LayoutMode Mode = LayoutMode.Browse;
 	/// <summary>The text the words come from; regenerations after option changes start from it.</summary>
 	public string SourceText;
@@ -101,11 +101,11 @@ public sealed partial class CloudWorkspace : IViewActions
 		Add("RemoveCommonWords", RemoveCommonWords);
 		Add("CombineRelatedWords", CombineRelatedWords);
 		Add("CombineIdenticalWords", CombineIdenticalWords);
-		Add("FrequencyModifier", TitleText);
+		Add("FrequencyModifier", FrequencyModifier);
 		Add("NormalizeFrequency", NormalizeFrequency.IsEnabled);
 		Add("NormalizeFrequencySpread", NormalizeFrequency.Spread);
 		Add("ApplyNonLatinHeuristics", ApplyNonLatinHeuristics);
-		Add("DefaultLink", FileNameFormat);
+		Add("DefaultLink", DefaultLink);
 		Add("Emphasis", Emphasis);
 		Add("MaximumWordCount", MaximumWordCount);
 		Add("Tightness", Tightness);
@@ -133,7 +133,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	}
 
 	/// <summary>The image-shape handlers check only the on/off switch, not the busy flag.</summary>
-	public static bool IsForceActionsStoped()
+	public static bool IsForceActionsStopped()
 	{
 		return AppState != null && !AppState.enabled;
 	}
@@ -268,7 +268,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	public ObservableChoice<bool> GetUseSourceColor() { return useSourceColor; }
 	public ObservableChoice<bool> GetUseCustomBackground() { return useCustomBackground; }
 	/// <summary>Whether words may be repeated (smaller, up to GetDejavu() times) to fill the shape.</summary>
-	public ObservableChoice<bool> IsShapeStored() { return allowReplication; }
+	public ObservableChoice<bool> GetAllowReplication() { return allowReplication; }
 	public ColorValue GetBackgroundColor() { return backgroundColor; }
 
 	/// <summary>A colour setting, kept as its 0xAARRGGBB number.</summary>

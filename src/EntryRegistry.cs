@@ -272,7 +272,7 @@ public sealed partial class EntryRegistry
         EntryGroup group = EntryGroup.FromEntry(entry);
         this.Groups.Add(group);
         CloudEditorPage.Instance.ApplyFont(group);
-        CloudEditorPage.Instance.ApplyShape(entry);
+        CloudEditorPage.Instance.AddFontEntry(entry);
 
         // Fired only after the entry, its group and the page updates are in place, so handlers see
         // a complete state.

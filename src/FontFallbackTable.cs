@@ -144,7 +144,7 @@ public sealed class FontFallbackTable
             string text = FrameworkExtensions.CastOrThrow<string>(value);
             // The language list is split on single spaces.
             languages = text.Split(new char[] { ' ' });
-            if (CloudWorkspace.AppState.PrimaryOption)
+            if (CloudWorkspace.AppState.LogDiagnostics)
             {
                 ClientHelpers.EvalScript(StringTable.Get(-1127020123));
             }

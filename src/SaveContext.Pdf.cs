@@ -14,7 +14,7 @@ public sealed partial class SaveContext
     /// and page objects, the image and the page's content, then the cross-reference table and the
     /// trailer. Lines end in "\n", not in the writer's NewLine.
     /// </summary>
-    public void ow(StreamWriter writer, Pair2<int, int> size)
+    public void WritePdf(StreamWriter writer, Pair2<int, int> size)
     {
         SaveNode catalog = new SaveNode(1), pages = new SaveNode(2), page = new SaveNode(3), image = new SaveNode(4), content = new SaveNode(5);
         byte[] rgb = new RasterImage(size.GetFirst(), size.GetSecond(), 3, new Placement { Item = WordItem.Baseline, IsSelected = true }, CloudWorkspace.AppState.RenderPixels(size.GetFirst(), size.GetSecond(), true).Items).Samples;

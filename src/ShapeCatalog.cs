@@ -41,7 +41,7 @@ public sealed class ShapeCatalog {
         }
         group.Items.Add(shape);
         shape.Group = group;
-        CloudEditorPage.Instance.ApplyColors(shape);
+        CloudEditorPage.Instance.AddShapeButton(shape);
     }
 
     /// <summary>

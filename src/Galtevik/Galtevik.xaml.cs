@@ -314,7 +314,7 @@ namespace Galtevik
             {
                 return;
             }
-            UI.OrientationMenuButton_Click(sender, e);
+            UI.OrientationButton_Click(sender, e);
         }
 
         private void OrientationLockButton_Click(object sender, RoutedEventArgs e)
@@ -328,7 +328,7 @@ namespace Galtevik
             {
                 return;
             }
-            UI.OrientationButton_Click(sender, e);
+            UI.OrientationMenuButton_Click(sender, e);
         }
 
         private void SaveAsImageMenuButton_Click(object sender, RoutedEventArgs e)
@@ -562,12 +562,12 @@ namespace Galtevik
         }
 
         /// <summary>
-        /// The image-shape handlers check CloudWorkspace.IsForceActionsStoped instead of the host
+        /// The image-shape handlers check CloudWorkspace.IsForceActionsStopped instead of the host
         /// check, so they follow a separate on/off rule from the rest of the page.
         /// </summary>
         private void AddImageShapeAcceptButton_Click(object sender, RoutedEventArgs e)
         {
-            if (CloudWorkspace.IsForceActionsStoped() == true)
+            if (CloudWorkspace.IsForceActionsStopped() == true)
             {
                 return;
             }
@@ -576,7 +576,7 @@ namespace Galtevik
 
         private void AddImageShapeCancelButton_Click(object sender, RoutedEventArgs e)
         {
-            if (CloudWorkspace.IsForceActionsStoped() == true)
+            if (CloudWorkspace.IsForceActionsStopped() == true)
             {
                 return;
             }
@@ -585,7 +585,7 @@ namespace Galtevik
 
         private void AddImageShapeThresholdSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (CloudWorkspace.IsForceActionsStoped() == true)
+            if (CloudWorkspace.IsForceActionsStopped() == true)
             {
                 return;
             }
@@ -601,7 +601,7 @@ namespace Galtevik
 
         private void AddImageShapeBlurSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (CloudWorkspace.IsForceActionsStoped() == true)
+            if (CloudWorkspace.IsForceActionsStopped() == true)
             {
                 return;
             }
@@ -616,7 +616,7 @@ namespace Galtevik
 
         private void AddImageShapeImageBorderBorder_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            if (CloudWorkspace.IsForceActionsStoped() == true)
+            if (CloudWorkspace.IsForceActionsStopped() == true)
             {
                 return;
             }
@@ -625,7 +625,7 @@ namespace Galtevik
 
         private void OptionMenuColorPicker_ColorSelected(Color c)
         {
-            if (CloudWorkspace.IsForceActionsStoped() == true)
+            if (CloudWorkspace.IsForceActionsStopped() == true)
             {
                 return;
             }

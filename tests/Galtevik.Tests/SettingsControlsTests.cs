@@ -23,15 +23,15 @@ public class SettingsControlsTests
     public void TextTypedIntoAnOptionsBoxIsItsValueAndResetShowsTheCommittedValueAgain()
     {
         var document = new CloudWorkspace(new System.Windows.Controls.Grid(), new CloudSize("1:1", 700, 700), 1);
-        var box = new BoundTextBox(document.TitleText, 100).GetTextBox();
+        var box = new BoundTextBox(document.FrequencyModifier, 100).GetTextBox();
         box.Text = "moss:9";
         System.Windows.Deployment.Current.Dispatcher.Run();
-        Assert.Equal("moss:9", document.TitleText.GetValue());
+        Assert.Equal("moss:9", document.FrequencyModifier.GetValue());
         Assert.Equal("moss:9", box.Text);
         document.ResetFlag(false);
         System.Windows.Deployment.Current.Dispatcher.Run();
         Assert.Equal(string.Empty, box.Text);
-        Assert.Equal(string.Empty, document.TitleText.GetValue());
+        Assert.Equal(string.Empty, document.FrequencyModifier.GetValue());
     }
 
     // As script command A7 sets and commits FrequencyModifier while the page's box is bound to it.

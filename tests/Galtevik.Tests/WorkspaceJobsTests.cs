@@ -165,14 +165,14 @@ public class WorkspaceJobsTests : IDisposable
         Assert.Equal(new[] { back.ToArgbInt(), faint }.OrderBy(v => v), Enumerable.Range(0, hidden.Length).Where(i => hidden[i] == back.ToArgbInt()).Select(i => shown[i]).Distinct().OrderBy(v => v));
     }
 
-    // The image-shape dialog hands the picked file to SaveImage, which reports data that is no
+    // The image-shape dialog hands the picked file to LoadImageShape, which reports data that is no
     // image as a failure.
     [Fact]
     public void PickedFileThatIsNoImageIsReportedAsAFailure()
     {
         Cloud();
         bool? ok = null;
-        CloudEditorPage.Instance.SaveImage(new MemoryStream(Encoding.UTF8.GetBytes(Text)), "words.txt", null, null, true, (success, status) => ok = success);
+        CloudEditorPage.Instance.LoadImageShape(new MemoryStream(Encoding.UTF8.GetBytes(Text)), "words.txt", null, null, true, (success, status) => ok = success);
         Assert.False(ok);
     }
 
@@ -192,7 +192,7 @@ public class WorkspaceJobsTests : IDisposable
     {
         var d = Cloud();
         var pdf = new MemoryStream();
-        new SaveContext().ow(new StreamWriter(pdf), new Pair2<int, int>(612, 792));
+        new SaveContext().WritePdf(new StreamWriter(pdf), new Pair2<int, int>(612, 792));
         byte[] bytes = pdf.ToArray();
         string text = Encoding.Latin1.GetString(bytes);
         Assert.Contains("612 0 0 792 0 0 cm /Im0 Do", text);
@@ -230,7 +230,7 @@ public class WorkspaceJobsTests : IDisposable
     public void SkipListHoldsEachWordOnceWhenCopiesFillTheShape()
     {
         var d = Cloud();
-        d.IsShapeStored().SetValue(true);
+        d.GetAllowReplication().SetValue(true);
         Assert.True(Run(done => d.Generate((CloudWorkspace.GenerationRequest)null, done, FilterFlag.Layout)));
         Assert.True(d.GetTiles().Length > 7);
         Assert.Equal(new[] { "cloud", "font", "page", "shape", "test", "vector", "words" }, d.GetSkipWords().Select(s => s.Key).OrderBy(t => t));
@@ -400,10 +400,10 @@ public class WorkspaceJobsTests : IDisposable
         byte[] bytes = new byte[manifest.Length];
         manifest.ReadExactly(bytes);
         var opened = new CloudWorkspace(new Grid(), new CloudSize("1:1", 700, 700), 2);
-        Assert.True(Run(done => opened.LoadTheme(bytes, new VisualKit.StreamResourceHolder(archive), done)));
+        Assert.True(Run(done => opened.LoadCloud(bytes, new VisualKit.StreamResourceHolder(archive), done)));
         Assert.Equal(Words(d), Words(opened));
         Assert.Equal(("Saved", "#FF102030", "FFFF8000"), (opened.GetPalette().name, opened.GetTint().ToHex8(), opened.GetPalette().colors[0].ToCode()));
-        Assert.False(Run(done => opened.LoadTheme(new byte[40], null, done)));
+        Assert.False(Run(done => opened.LoadCloud(new byte[40], null, done)));
         Assert.Equal(Words(d), Words(opened));
     }
 

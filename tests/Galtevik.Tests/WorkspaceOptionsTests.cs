@@ -52,11 +52,11 @@ public class WorkspaceOptionsTests
         document.Emphasis.Commit();
         document.Numbers.Commit();
         document.Emphasis.SetValue(150);
-        document.TitleText.SetValue("fern");
+        document.FrequencyModifier.SetValue("fern");
         document.ResetFlag(false);
         Assert.Equal(120, document.Emphasis.GetValue());
         Assert.True(document.Numbers.GetValue());
-        Assert.Equal(string.Empty, document.TitleText.GetValue());
+        Assert.Equal(string.Empty, document.FrequencyModifier.GetValue());
         document.ResetFlag(true);
         Assert.Equal(100, document.Emphasis.GetValue());
         Assert.False(document.Numbers.GetValue());
@@ -69,9 +69,9 @@ public class WorkspaceOptionsTests
     {
         CloudWorkspace document = NewDocument();
         document.SetEnabled(false);
-        Assert.True(CloudWorkspace.IsForceActionsStoped());
+        Assert.True(CloudWorkspace.IsForceActionsStopped());
         Assert.False(document.IsReady());
         document.SetEnabled(true);
-        Assert.False(CloudWorkspace.IsForceActionsStoped());
+        Assert.False(CloudWorkspace.IsForceActionsStopped());
     }
 }

@@ -7,7 +7,7 @@ using System.Windows.Threading;
 using System.IO;
 using System.Windows.Browser;
 
-public interface IRenderHost2 {
+public interface IEditorPage {
 
 	void ApplyLayout(ColorPalette palette);
 
@@ -18,13 +18,13 @@ public interface IRenderHost2 {
 
 	void ApplyFont(EntryGroup fonts);
 
-	void ApplyShape(GlyphSpec font);
+	void AddFontEntry(GlyphSpec font);
 
 	void Reset();
 
 	void AddElement(FrameworkElement element);
 
-	void ApplyColors(SvgPath shape);
+	void AddShapeButton(SvgPath shape);
 
 	void ApplyBackground(BackgroundSettings setting);
 
@@ -32,5 +32,5 @@ public interface IRenderHost2 {
 	/// Reads an image from the stream into the image-shape editor and reports the outcome through
 	/// the callback as a success flag and a message.
 	/// </summary>
-	void SaveImage(Stream stream, string fileName, int? contrast, int? scale, bool completionPing, Action<bool, string> done);
+	void LoadImageShape(Stream stream, string fileName, int? contrast, int? scale, bool completionPing, Action<bool, string> done);
 }
