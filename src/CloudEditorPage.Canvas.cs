@@ -190,7 +190,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     {
         ExportContext context = new ExportContext();
         context.Page = this;
-        if (this.document.IsReady())
+        if (this.document.IsBusy())
         {
             return;
         }
@@ -282,7 +282,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// </summary>
     public void SaveAsHtmlCloudImageButton_Click(object sender, RoutedEventArgs e)
     {
-        if (this.document.IsReady())
+        if (this.document.IsBusy())
         {
             return;
         }

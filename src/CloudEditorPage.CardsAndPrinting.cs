@@ -349,16 +349,16 @@ public sealed partial class CloudEditorPage : IEditorPage {
 	}
 
 	private void RequestRefresh(EntryGroup group) {
-		// Each of these handlers does nothing while the document reports IsReady. Font files are
+		// Each of these handlers does nothing while the document reports IsBusy. Font files are
 		// opened only when it does not.
-		if (this.document.IsReady()) {
+		if (this.document.IsBusy()) {
 			return;
 		}
 		this.document.OpenFontFiles();
 	}
 
 	private void ToggleVisibilityAll(EntryGroup group) {
-		if (this.document.IsReady()) {
+		if (this.document.IsBusy()) {
 			return;
 		}
 		FontFallbackTable.AddFontFallbacks(EntryRegistry.GetInstance());
@@ -395,7 +395,7 @@ public sealed partial class CloudEditorPage : IEditorPage {
 	}
 
 	private void ApplyFontGroup(EntryGroup group) {
-		if (this.document.IsReady()) {
+		if (this.document.IsBusy()) {
 			return;
 		}
 		CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();
@@ -437,7 +437,7 @@ public sealed partial class CloudEditorPage : IEditorPage {
 	private void QueueDesignSave(SvgPath shape) {
 		// The selection is cleared even when generation is skipped.
 		this.SelectItem(default(System.Windows.Controls.Border));
-		if (this.document.IsReady()) {
+		if (this.document.IsBusy()) {
 			return;
 		}
 		SvgPath found = ShapeCatalog.GetInstance().FindItem(StringTable.Get(-1127016091));
@@ -449,7 +449,7 @@ public sealed partial class CloudEditorPage : IEditorPage {
 
 	private void QueueDesignExport(SvgPath shape) {
 		this.SelectItem(default(System.Windows.Controls.Border));
-		if (this.document.IsReady()) {
+		if (this.document.IsBusy()) {
 			return;
 		}
 		SvgPath found = ShapeCatalog.GetInstance().FindItem(StringTable.Get(-1127016073));
@@ -469,7 +469,7 @@ public sealed partial class CloudEditorPage : IEditorPage {
 	}
 
 	private void QueueDesignUpdate(SvgPath shape) {
-		if (this.document.IsReady()) {
+		if (this.document.IsBusy()) {
 			return;
 		}
 		CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();

@@ -950,7 +950,7 @@ public sealed partial class CloudEditorPage : IEditorPage
         {
             // Does nothing while the document reports ready. It also does nothing when either
             // dimension is below 10.
-            if (Page.document.IsReady())
+            if (Page.document.IsBusy())
             {
                 return;
             }

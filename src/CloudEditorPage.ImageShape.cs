@@ -135,7 +135,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
 		// A generation request is only sent when a popup was asked for and the document is not
 		// ready; otherwise the callback is told at once that it succeeded.
-		if (popup && !document.IsReady ()) {
+		if (popup && !document.IsBusy ()) {
 			document.Generate (new CloudWorkspace.GenerationRequest () {
 				Shape = tag, AspectRatio = tag.GetAspectRatio ()
 			}, callback, new FilterFlag[] { FilterFlag.Shape, FilterFlag.Aspect });
@@ -203,7 +203,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
 	internal void ColourLoversManualAcceptButton_Click (object sender, RoutedEventArgs e)
 	{
-		if (document.IsReady ()) {
+		if (document.IsBusy ()) {
 			return;
 		}
 		if (!TryAddPaletteColour ()) {
@@ -224,7 +224,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
 	internal void ColourLoversSearchAcceptButton_Click (object sender, RoutedEventArgs e)
 	{
-		if (document.IsReady ()) {
+		if (document.IsBusy ()) {
 			return;
 		}
 
@@ -319,7 +319,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 	{
 		ColorScheme scheme = FrameworkExtensions.CastOrThrow<ColorScheme> (FrameworkExtensions.CastOrThrow<Button> (sender).Tag);
 		ColorPalette col = scheme.ToPalette (paletteState);
-		if (document.IsReady ()) {
+		if (document.IsBusy ()) {
 			return;
 		}
 

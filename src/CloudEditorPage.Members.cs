@@ -49,7 +49,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// </summary>
     internal void LoadFileButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -72,7 +72,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// </summary>
     internal void LoadWebpageButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady() || FrameworkExtensions.IsBlank(webpageTextBox.Text.Trim()))
+        if (document.IsBusy() || FrameworkExtensions.IsBlank(webpageTextBox.Text.Trim()))
         {
             return;
         }
@@ -88,7 +88,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// </summary>
     internal void LoadPlayerButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady() || FrameworkExtensions.IsBlank(webpageTextBox.Text.Trim()))
+        if (document.IsBusy() || FrameworkExtensions.IsBlank(webpageTextBox.Text.Trim()))
         {
             return;
         }
@@ -101,7 +101,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void LoadEnterTextButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -201,7 +201,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// </summary>
     internal void LayoutEditButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -211,7 +211,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void ColourLoversSearchTextBox_KeyUp(object sender, KeyEventArgs e)
     {
-        if (e.Key == Key.Enter && !document.IsReady())
+        if (e.Key == Key.Enter && !document.IsBusy())
         {
             RunSearch(ColourLoversSource.kKeyword);
         }

@@ -469,8 +469,8 @@ public sealed partial class CloudEditorPage
     /// </summary>
     internal void SkipWordsMenuAcceptButton_Click(object sender, System.Windows.RoutedEventArgs e)
     {
-        // When IsReady holds, skip-word changes are ignored and no cloud is requested.
-        if (document.IsReady())
+        // When IsBusy holds, skip-word changes are ignored and no cloud is requested.
+        if (document.IsBusy())
         {
             return;
         }
@@ -516,7 +516,7 @@ public sealed partial class CloudEditorPage
     /// </summary>
     internal void SkipWordsMenuResetButton_Click(object sender, System.Windows.RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -542,7 +542,7 @@ public sealed partial class CloudEditorPage
     /// </summary>
     internal void SkipWordsMenuCancelButton_Click(object sender, System.Windows.RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -665,7 +665,7 @@ public sealed partial class CloudEditorPage
         // Close menu
         SelectItem(this.shapeMenu.GetBorder());
 
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -697,9 +697,9 @@ public sealed partial class CloudEditorPage
 
         ShapeCatalog.GetInstance().AddItem(shape);
 
-        // IsReady is tested again because the shape is stored in the catalog even when no cloud is
+        // IsBusy is tested again because the shape is stored in the catalog even when no cloud is
         // requested.
-        if (!document.IsReady())
+        if (!document.IsBusy())
         {
             CloudWorkspace workspace = document;
             CloudWorkspace.GenerationRequest request = new CloudWorkspace.GenerationRequest();

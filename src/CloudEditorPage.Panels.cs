@@ -45,13 +45,13 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     /// <summary>
     /// True when there is no page instance, when the page has no document, or when the document
-    /// reports IsReady.
+    /// reports IsBusy.
     /// </summary>
     public static bool IsHostUnset()
     {
         return Instance == null
             || Instance.document == null
-            || Instance.document.IsReady();
+            || Instance.document.IsBusy();
     }
 
     public void ShowHost()

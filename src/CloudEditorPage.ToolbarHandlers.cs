@@ -16,11 +16,11 @@ public sealed partial class CloudEditorPage : IEditorPage
 {
     /// <summary>
     /// Each respin clears the open panel first, then passes the callback and the filter flags that
-    /// say which choices change. All of them return without acting when document.IsReady() is true.
+    /// say which choices change. All of them return without acting when document.IsBusy() is true.
     /// </summary>
     internal void RespinAuto(Action<bool, string> r0)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -36,7 +36,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void RespinFont(Action<bool, string> r0, string r1)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -55,7 +55,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void RespinAll(Action<bool, string> r0)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -72,7 +72,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void RespinLayout(Action<bool, string> r0)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -83,7 +83,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void ShowShapeButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -137,7 +137,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void ShowHistoryButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -158,7 +158,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void RefreshDataContext()
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -180,7 +180,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void RespinColor(Action<bool, string> r0)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -202,7 +202,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     /// <summary>
     /// Flips the lock and swaps the icon. The callback, if given, receives true and the message for
-    /// the new state. This runs even when document.IsReady() is true.
+    /// the new state. This runs even when document.IsBusy() is true.
     /// </summary>
     internal void ToggleThemeLock(Action<bool, string> r0)
     {
@@ -230,7 +230,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void RespinTheme(Action<bool, string> r0, string r1)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -252,7 +252,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     public void RefreshBorderFocus(Border r0)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -455,7 +455,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// </summary>
     internal void SetAngle(Galtevik.AngleType r0, Action<bool, string> r1)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -466,7 +466,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     internal void SaveAsAppMenuButton_Click(object sender, RoutedEventArgs e)
     {
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -719,7 +719,7 @@ public sealed partial class CloudEditorPage : IEditorPage
         RenderRequest vRequest = new RenderRequest();
         vRequest.Page = this;
 
-        if (document.IsReady())
+        if (document.IsBusy())
         {
             return;
         }
@@ -959,7 +959,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
             vButton.Click += (n, m) =>
                 {
-                    if (document.IsReady())
+                    if (document.IsBusy())
                     {
                         return;
                     }
@@ -978,7 +978,7 @@ public sealed partial class CloudEditorPage : IEditorPage
         vButton.Content = CreateLayoutPanel(r0, true);
         vButton.Click += (s, b) =>
             {
-                if (document.IsReady())
+                if (document.IsBusy())
                 {
                     return;
                 }

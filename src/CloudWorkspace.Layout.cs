@@ -55,7 +55,7 @@ public sealed partial class CloudWorkspace
 	/// Applies what the request gives, changes what the flags name (Text/Words: the words anew;
 	/// Theme, Font, Angle: a random choice unless locked or given; Shape, Aspect, Layout: new places)
 	/// and lays the cloud out. Colours are picked anew every time. The work runs on the dispatcher;
-	/// IsReady() is true until it has finished and done has been told.
+	/// IsBusy() is true until it has finished and done has been told.
 	/// </summary>
 	public void Generate(GenerationRequest request, Action<bool, string> done, params FilterFlag[] flags)
 	{
@@ -64,7 +64,7 @@ public sealed partial class CloudWorkspace
 
 	private void Start(Func<string> work, Action<bool, string> done)
 	{
-		if (IsReady())
+		if (IsBusy())
 		{
 			if (done != null) done(false, string.Empty);
 			return;

@@ -8,7 +8,7 @@ using System.Windows.Media;
 
 /// <summary>
 /// The document: the words (Animator tiles) on their canvas, the shape, theme, fonts and angle, the
-/// options that the page binds, and the layout that places the words in the shape. IsReady() is
+/// options that the page binds, and the layout that places the words in the shape. IsBusy() is
 /// its busy flag, true while a layout runs; the on/off switch (SetEnabled) has its own reader.
 /// </summary>
 public sealed partial class CloudWorkspace : IViewActions
@@ -127,7 +127,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	}
 
 	/// <summary>True while a layout runs; callers refuse work then.</summary>
-	public bool IsReady()
+	public bool IsBusy()
 	{
 		return busy;
 	}

@@ -3,8 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 
 /// <summary>
-/// Lets callers test readiness before using the object.
+/// Lets callers ask whether the object is busy before using it.
 /// </summary>
 public interface IStateChecker {
-	bool IsReady();
+	bool IsBusy();
 }

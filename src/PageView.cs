@@ -363,7 +363,7 @@ public sealed class PageView
             return;
         }
         IViewActions actions = this.host;
-        if (actions.IsReady())
+        if (actions.IsBusy())
         {
             return;
         }

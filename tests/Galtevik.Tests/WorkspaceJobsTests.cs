@@ -81,7 +81,7 @@ public class WorkspaceJobsTests : IDisposable
     public void TextMakesACloudWhoseWordsLieOnTheCanvasWithoutOverlapping()
     {
         var d = Cloud();
-        Assert.False(d.IsReady());
+        Assert.False(d.IsBusy());
         Assert.Equal(new[] { "cloud", "font", "page", "shape", "test", "vector", "words" }, d.GetTiles().Where(a => a.Location.HasValue).Select(a => a.Text).OrderBy(t => t));
         var cells = Cells(d);
         Assert.Equal(cells.Length, cells.Distinct().Count());

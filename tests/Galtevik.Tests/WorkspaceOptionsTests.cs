@@ -70,7 +70,7 @@ public class WorkspaceOptionsTests
         CloudWorkspace document = NewDocument();
         document.SetEnabled(false);
         Assert.True(CloudWorkspace.IsForceActionsStopped());
-        Assert.False(document.IsReady());
+        Assert.False(document.IsBusy());
         document.SetEnabled(true);
         Assert.False(CloudWorkspace.IsForceActionsStopped());
     }
