@@ -29,7 +29,7 @@ public sealed partial class Animator
 	public int Rotation;
 	public int Area;
 	public int Score;
-	public GlyphSpec Context;
+	public GlyphSpec FontEntry;
 	public string Tooltip;
 	public Pair2<PointD, PointD> BoundsRect;
 	public PointD Anchor;
@@ -390,8 +390,8 @@ public sealed partial class Animator
 
 	public VisualKit.IDirtyRenderable RenderOutline(float scale)
 	{
-		VisualKit.FontSettings typeface = this.Context.typeface;
-		VectorFont font = (this.Context == null ? null : this.Context.font);
+		VisualKit.FontSettings typeface = this.FontEntry.typeface;
+		VectorFont font = (this.FontEntry == null ? null : this.FontEntry.font);
 		this.SetOutline(GetOrCreateOutline(this.GetOutline(), this.Text, this.Color, scale, typeface, font, this));
 		return this.GetOutline();
 	}
@@ -425,8 +425,8 @@ public sealed partial class Animator
 
 	public void EnsureLayout()
 	{
-		VisualKit.FontSettings typeface = this.Context.typeface;
-		VectorFont font = (this.Context == null ? null : this.Context.font);
+		VisualKit.FontSettings typeface = this.FontEntry.typeface;
+		VectorFont font = (this.FontEntry == null ? null : this.FontEntry.font);
 		// The layout is rebuilt only when the typeface, font or font size differ from the last
 		// build.
 		if (this.renderCache == null || !VisualKit.FontSettings.AreEqual(typeface, this.renderCache.Typeface) || (object)this.renderCache.Font != (object)font || this.renderCache.Size != this.FontSize)
@@ -449,8 +449,8 @@ public sealed partial class Animator
 		{
 			this.Placements.Clear();
 		}
-		VisualKit.FontSettings typeface = this.Context.typeface;
-		VectorFont font = (this.Context == null ? null : this.Context.font);
+		VisualKit.FontSettings typeface = this.FontEntry.typeface;
+		VectorFont font = (this.FontEntry == null ? null : this.FontEntry.font);
 		this.SetOutline(GetOrCreateOutline(this.GetOutline(), this.Text, this.Color, (float)this.FontSize, typeface, font, this));
 		FrameworkElement textBlock = this.GetOutline().FrameworkElement;
 		// Dirty() serves as a once-only marker. GetOrCreateOutline may hand back the same

@@ -77,13 +77,13 @@ public sealed partial class CloudEditorPage : IEditorPage
         }
         else if (command == StringTable.Get(-1126969768))
         {
-            document.ResetText(PageHistory.Instance().GoBack());
+            document.RestoreSnapshot(PageHistory.Instance().GoBack());
             Instance.ApplyBackground(BackgroundSettings.Default);
             Instance.ApplyBackground(BackgroundSettings.Default);
         }
         else if (command == StringTable.Get(-1126969754))
         {
-            document.ResetText(PageHistory.Instance().GoForward());
+            document.RestoreSnapshot(PageHistory.Instance().GoForward());
             Instance.ApplyBackground(BackgroundSettings.Default);
             Instance.ApplyBackground(BackgroundSettings.Default);
         }
@@ -116,12 +116,12 @@ public sealed partial class CloudEditorPage : IEditorPage
         }
         else if (command == StringTable.Get(-1126969941))
         {
-            document.SetMode(true);
+            document.SetColorInvert(true);
             RefreshBackgroundAndComplete(done);
         }
         else if (command == StringTable.Get(-1126969935))
         {
-            document.SetMode(false);
+            document.SetColorInvert(false);
             RefreshBackgroundAndComplete(done);
         }
         else if (command == StringTable.Get(-1126969897))
@@ -179,7 +179,7 @@ public sealed partial class CloudEditorPage : IEditorPage
             {
                 object parsed = new JsonParser().Parse(argument);
                 System.Collections.Generic.Dictionary<string, object> options = FrameworkExtensions.CastOrThrow<System.Collections.Generic.Dictionary<string, object>>(parsed);
-                document.LoadSettings2(options, null, done);
+                document.LoadSettings(options, null, done);
             }
             catch (System.Exception)
             {

@@ -23,7 +23,7 @@ public sealed partial class CloudEditorPage : IEditorPage
         isExpanded = true;
         originalBitmap = new BitmapImage(new Uri(StringTable.Get(-1126971525), UriKind.Relative));
         unlockedIcon = new BitmapImage(new Uri(StringTable.Get(-1126971775), UriKind.Relative));
-        SharedUrls = new List<string>();
+        ScriptCallbacks = new List<string>();
         zoomLevel = 1d;
         recentFiles = new List<string>();
         isDirty = true;
@@ -487,7 +487,7 @@ public sealed partial class CloudEditorPage : IEditorPage
             string[] sizeParts = initParams[StringTable.Get(-1126971371)].Split('x');
             int width, height, depth;
             if (sizeParts != null && sizeParts.Length == 3 && int.TryParse(sizeParts[0], out width) && int.TryParse(sizeParts[1], out height) && int.TryParse(sizeParts[2], out depth))
-                document.GetScaleMode(new Triple<int, int, int>(width, height, depth));
+                document.ApplySizeSpec(new Triple<int, int, int>(width, height, depth));
         }
         if (initParams.ContainsKey(StringTable.Get(-1126971356)) && initParams[StringTable.Get(-1126971356)].ToLower() == StringTable.Get(-1127009827))
             document.GetCanvas().Visibility = Visibility.Collapsed;
@@ -503,8 +503,8 @@ public sealed partial class CloudEditorPage : IEditorPage
             document.LatestShapeOnly = true;
         // The presence of this key alone triggers the change; its value is never read.
         if (initParams.ContainsKey(StringTable.Get(-1126971266))) {
-            document.ResetFlag(true);
-            document.SetFlag(false);
+            document.ResetOptions(true);
+            document.SetLoaded(false);
         }
         // These callbacks are registered before the option controls bind to the document's
         // settings.

@@ -116,7 +116,7 @@ public sealed partial class CloudEditorPage : IEditorPage
         /// </summary>
         public void DownloadImage(BackgroundTask task, DoWorkEventArgs e)
         {
-            new ImageFetcher(new Uri(StringTable.Get(-1126973255) + ImageName + StringTable.Get(-1126973225), UriKind.Absolute), new Action<Stream>(Command.Page.RunInBackground), 0, new Action<int>(ReportProgress));
+            new ImageFetcher(new Uri(StringTable.Get(-1126973255) + ImageName + StringTable.Get(-1126973225), UriKind.Absolute), new Action<Stream>(Command.Page.OpenDownloadedPlayer), 0, new Action<int>(ReportProgress));
         }
 
         public void ReportProgress(int percent)
@@ -288,7 +288,7 @@ public sealed partial class CloudEditorPage : IEditorPage
             // Four filter flags go with the generation request, with values 8, 16, 128 and 256.
             FilterFlag[] flags = new FilterFlag[] { FilterFlag.Shape, FilterFlag.Angle, FilterFlag.Font, FilterFlag.Theme };
             Request.Page.document.Generate(generation, null, flags);
-            Request.Page.HandleCommand(Request.StatusMessage);
+            Request.Page.LoadStartText(Request.StatusMessage);
         }
     }
 
@@ -716,7 +716,7 @@ public sealed partial class CloudEditorPage : IEditorPage
             {
                 PageHistory.Instance().Open(Page.document);
             }
-            CloudEditorPage.Instance.CreateInstances(StringTable.Get(-1126972949), StringTable.Get(-1126972934));
+            CloudEditorPage.Instance.RaiseScriptEvent(StringTable.Get(-1126972949), StringTable.Get(-1126972934));
         }
 
         public void RunCallback()
@@ -757,7 +757,7 @@ public sealed partial class CloudEditorPage : IEditorPage
             {
                 Page.fadeStoryboard.Begin();
             }
-            Page.CreateInstances(StringTable.Get(-1126971442), message);
+            Page.RaiseScriptEvent(StringTable.Get(-1126971442), message);
         }
     }
 

@@ -569,8 +569,8 @@ public sealed partial class CloudEditorPage : IEditorPage
 
 		appWidthBox.Text = value.ToString ();
 		appHeightBox.Text = h.ToString ();
-		appSnippetBox.Text = BuildQuery (appNameBox.Text, value, h);
-		appFullHtmlBox.Text = BuildUrl (appNameBox.Text, value, h);
+		appSnippetBox.Text = BuildObjectTag (appNameBox.Text, value, h);
+		appFullHtmlBox.Text = BuildPlayerPage (appNameBox.Text, value, h);
 	}
 
 	/// <summary>
@@ -603,8 +603,8 @@ public sealed partial class CloudEditorPage : IEditorPage
 
 		appWidthBox.Text = w.ToString ();
 		appHeightBox.Text = value.ToString ();
-		appSnippetBox.Text = BuildQuery (appNameBox.Text, w, value);
-		appFullHtmlBox.Text = BuildUrl (appNameBox.Text, w, value);
+		appSnippetBox.Text = BuildObjectTag (appNameBox.Text, w, value);
+		appFullHtmlBox.Text = BuildPlayerPage (appNameBox.Text, w, value);
 	}
 
 	/// <summary>

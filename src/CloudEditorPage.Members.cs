@@ -20,18 +20,18 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// Keeps a script function name given through MainPage.RegisterCallback; every later event is
     /// sent to it.
     /// </summary>
-    public void AddUrl(string function)
+    public void AddScriptCallback(string function)
     {
-        SharedUrls.Add(function);
+        ScriptCallbacks.Add(function);
     }
 
     /// <summary>
     /// Calls each registered script function with the event name and its message, both as JSON
     /// strings.
     /// </summary>
-    public void CreateInstances(string eventName, string message)
+    public void RaiseScriptEvent(string eventName, string message)
     {
-        foreach (string function in SharedUrls)
+        foreach (string function in ScriptCallbacks)
         {
             ClientHelpers.EvalScript(function + "(" + ClientHelpers.ToJsonString(eventName) + "," + ClientHelpers.ToJsonString(message) + ")");
         }
@@ -84,7 +84,7 @@ public sealed partial class CloudEditorPage : IEditorPage
 
     /// <summary>
     /// Downloads the saved player named in the address box from the gallery on a background task
-    /// (ImageLoadState.DownloadImage); RunInBackground then opens it.
+    /// (ImageLoadState.DownloadImage); OpenDownloadedPlayer then opens it.
     /// </summary>
     internal void LoadPlayerButton_Click(object sender, RoutedEventArgs e)
     {
@@ -131,7 +131,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// The start-up text parameter: its words make the first cloud, once the generation that the
     /// start request queued before it has run.
     /// </summary>
-    public void HandleCommand(string text)
+    public void LoadStartText(string text)
     {
         ClientHelpers.BeginOnUiThread(() => LoadFromText(text, true));
     }
@@ -140,7 +140,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// Opens a downloaded player on the UI thread (StreamState.UploadStreamResource); the download
     /// worker waits until it is loaded.
     /// </summary>
-    public void RunInBackground(Stream stream)
+    public void OpenDownloadedPlayer(Stream stream)
     {
         StreamState state = new StreamState();
         state.Owner = this;
@@ -230,7 +230,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// <summary>
     /// The HTML object tag that embeds the saved player (the name box's file) at the given size.
     /// </summary>
-    private string BuildQuery(string name, int width, int height)
+    private string BuildObjectTag(string name, int width, int height)
     {
         return "<object data=\"data:application/x-silverlight-2,\" type=\"application/x-silverlight-2\" width=\"" + width + "\" height=\"" + height + "\"><param name=\"source\" value=\"" + HttpUtility.HtmlEncode(name) + StringTable.Get(-1126973225) + "\"/></object>";
     }
@@ -238,9 +238,9 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// <summary>
     /// A whole HTML page that holds only the embedded player.
     /// </summary>
-    private string BuildUrl(string name, int width, int height)
+    private string BuildPlayerPage(string name, int width, int height)
     {
-        return "<html><body>" + BuildQuery(name, width, height) + "</body></html>";
+        return "<html><body>" + BuildObjectTag(name, width, height) + "</body></html>";
     }
     #endregion
 
@@ -293,7 +293,7 @@ public sealed partial class CloudEditorPage : IEditorPage
     /// </summary>
     private void SetOptionsState(bool enabled)
     {
-        document.ResetFlag(enabled);
+        document.ResetOptions(enabled);
     }
     #endregion
 
@@ -417,7 +417,7 @@ public sealed partial class CloudEditorPage : IEditorPage
             /// </summary>
             public void SendRequestKey()
             {
-                Owner.Page.CreateInstances(StringTable.Get(-1126970513), Request.requestId);
+                Owner.Page.RaiseScriptEvent(StringTable.Get(-1126970513), Request.requestId);
             }
         }
     }

@@ -169,7 +169,7 @@ public sealed partial class CloudEditorPage : IEditorPage {
     /// This list is public and can be changed by any code holding the page, not only through this
     /// class.
     /// </summary>
-    public List<String> SharedUrls;
+    public List<String> ScriptCallbacks;
     private double zoomLevel;
     /// <summary>
     /// The pan and scale transforms are kept as fields so the current offset and zoom can be

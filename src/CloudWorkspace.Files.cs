@@ -225,7 +225,7 @@ public sealed partial class CloudWorkspace
 		string[] t = line.Split(new string[] { StringTable.Get(-1127018984) }, StringSplitOptions.None);
 		string[] f = t[1].Split(new string[] { StringTable.Get(-1127018991) }, StringSplitOptions.None)[0].Split(new string[] { sep }, StringSplitOptions.None);
 		Animator a = new Animator { Text = t[0], Index = index, FontSize = (int)Math.Round(double.Parse(f[3])), Weight = int.Parse(f[5]), Host = this };
-		a.Context = EntryRegistry.GetInstance().FindByName(f[6]) ?? EntryRegistry.GetInstance().PickRandomEntry(random);
+		a.FontEntry = EntryRegistry.GetInstance().FindByName(f[6]) ?? EntryRegistry.GetInstance().PickRandomEntry(random);
 		VisualKit.ArgbColor color;
 		if (TryParseColor(f[4], out color)) a.SetColor(color);
 		a.SetRotation(int.Parse(f[2]));
@@ -271,7 +271,7 @@ public sealed partial class CloudWorkspace
 					string word = WebUtility.HtmlEncode(a.Text), link = d.DefaultLink.GetValue();
 					if (link != string.Empty) word = "<a href=\"" + WebUtility.HtmlEncode(link + Uri.EscapeDataString(a.Text)) + "\" style=\"color:inherit;text-decoration:none\">" + word + "</a>";
 					b.AppendFormat(CultureInfo.InvariantCulture, "<span style=\"position:absolute;left:{0:0.#}px;top:{1:0.#}px;white-space:nowrap;font-family:'{2}';font-size:{3:0.#}px;color:{4};transform:translate(-50%,-50%) rotate({5}deg)\">{6}</span>",
-						a.Location.Value.X * s, a.Location.Value.Y * s, WebUtility.HtmlEncode(a.Context.GetName()), a.FontSize * s, Hex(twoColor ? d.palette.colors[0].ToColor() : a.Color), a.Rotation, word);
+						a.Location.Value.X * s, a.Location.Value.Y * s, WebUtility.HtmlEncode(a.FontEntry.GetName()), a.FontSize * s, Hex(twoColor ? d.palette.colors[0].ToColor() : a.Color), a.Rotation, word);
 				}
 			b.Append("</div>");
 			if (!fragment) b.Append("</body></html>");

@@ -139,7 +139,7 @@ public sealed partial class CloudWorkspace
 		else if (places) ClearTiles();
 		foreach (Animator a in tiles)
 		{
-			if (words || fonts) a.Context = EntryRegistry.GetInstance().PickRandomEntry(random);
+			if (words || fonts) a.FontEntry = EntryRegistry.GetInstance().PickRandomEntry(random);
 			if (words || angles) a.SetRotation(a.PickAngle(angleType == Galtevik.AngleType.Random ? (Galtevik.AngleType)random.Next(4) : angleType, random));
 		}
 		if (places) Arrange();
@@ -302,7 +302,7 @@ public sealed partial class CloudWorkspace
 		foreach (Animator a in GetTilesFiltered(tiles, true))
 			for (int round = 1; round <= dejavu.GetValue() && a.FontSize >> round >= 6; round++)
 			{
-				Animator copy = new Animator { Index = all.Count + 1, Text = a.Text, Frequency = a.Frequency, Weight = a.Weight, Host = this, Context = a.Context, FontSize = a.FontSize >> round };
+				Animator copy = new Animator { Index = all.Count + 1, Text = a.Text, Frequency = a.Frequency, Weight = a.Weight, Host = this, FontEntry = a.FontEntry, FontSize = a.FontSize >> round };
 				copy.SetRotation(a.Rotation);
 				if (grid.Place(copy, false)) all.Add(copy);
 			}
@@ -398,7 +398,7 @@ public sealed partial class CloudWorkspace
 	{
 		float fontSize = (float)(a.FontSize * s);
 		if (!a.Location.HasValue || fontSize < 1) return;
-		VisualKit.IRenderable text = Animator.GetOrCreateOutline(null, a.Text, (VisualKit.ArgbColor)c, fontSize, a.Context.typeface, a.Context.font, null);
+		VisualKit.IRenderable text = Animator.GetOrCreateOutline(null, a.Text, (VisualKit.ArgbColor)c, fontSize, a.FontEntry.typeface, a.FontEntry.font, null);
 		int tw = (int)Math.Ceiling(text.ActualWidth) + 4, th = (int)Math.Ceiling(text.ActualHeight) + 4;
 		VisualKit.BitmapCanvas bitmap = new VisualKit.BitmapCanvas(tw, th);
 		text.DrawTo(bitmap, new VisualKit.TransformBuilder().Translate(2f, 2f), true);

@@ -313,14 +313,14 @@ public sealed partial class CloudWorkspace : IViewActions
 	}
 
 	/// <summary>As ApplySettings; a seed provider, when given, also restarts the random choices from its number.</summary>
-	public void LoadSettings2(Dictionary<string, object> values, UIntProvider seed, Action<bool, string> done)
+	public void LoadSettings(Dictionary<string, object> values, UIntProvider seed, Action<bool, string> done)
 	{
 		if (seed != null) random = new Random(unchecked((int)seed()));
 		ApplySettings(values, done);
 	}
 
 	/// <summary>With reset set, every option goes back to its initial value, else to its last committed one.</summary>
-	public void ResetFlag(bool reset)
+	public void ResetOptions(bool reset)
 	{
 		foreach (Setting s in settings.Values)
 			if (reset) s.Reset();
@@ -328,7 +328,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	}
 
 	/// <summary>Whether a cloud counts as made; false lets the start load the default one.</summary>
-	public void SetFlag(bool loaded)
+	public void SetLoaded(bool loaded)
 	{
 		Loaded = loaded;
 	}
@@ -393,7 +393,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	}
 
 	/// <summary>Takes the size and resolution from a "width x height x dpi" start parameter.</summary>
-	public void GetScaleMode(Triple<int, int, int> spec)
+	public void ApplySizeSpec(Triple<int, int, int> spec)
 	{
 		size = new CloudSize(size.GetUnit(), spec.GetFirst(), spec.GetSecond());
 		dpi = spec.GetThird();
@@ -455,7 +455,7 @@ public sealed partial class CloudWorkspace : IViewActions
 
 	public ColorPalette GetPalette() { return palette; }
 
-	public void SetImageSource(ColorPalette palette)
+	public void SetPalette(ColorPalette palette)
 	{
 		this.palette = palette;
 		ApplyBackground(null);
@@ -506,7 +506,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	public bool IsColorInvert() { return invert; }
 
 	/// <summary>Colour inversion paints the shape in the theme's colour and the words in the background colour.</summary>
-	public void SetMode(bool invert)
+	public void SetColorInvert(bool invert)
 	{
 		this.invert = invert;
 		if (tiles != null) foreach (Animator a in tiles) a.SetColor(PickColor(a));
@@ -534,7 +534,7 @@ public sealed partial class CloudWorkspace : IViewActions
 	public void SetPage(PageView view) { page = view; }
 
 	/// <summary>Restores a snapshot from the history; null (no snapshot there) does nothing.</summary>
-	public void ResetText(PageView view)
+	public void RestoreSnapshot(PageView view)
 	{
 		if (view != null) view.Render();
 	}

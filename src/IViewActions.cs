@@ -8,7 +8,7 @@ using System.Windows.Controls;
 public interface IViewActions : IStateChecker {
 	void ApplyOptions(CloudSize size, SvgPath shape, bool inverted, bool regenerate);
 	void CancelPending();
-	void ResetText(PageView view);
+	void RestoreSnapshot(PageView view);
 	void ClearTiles();
 	IEnumerable<Pair2<string, string>> GetAttributes();
 	VisualKit.ArgbColor GetBackgroundColor();
@@ -43,7 +43,7 @@ public interface IViewActions : IStateChecker {
 	void ResetAngleType(Galtevik.AngleType orientation);
 	void CommitBackgroundColor(VisualKit.ArgbColor background);
 	void SetFlags(bool modified, bool addToHistory);
-	void SetImageSource(ColorPalette palette);
+	void SetPalette(ColorPalette palette);
 	void SetPage(PageView view);
 	void SetLayout(Animator[] tiles);
 	void SetTile(Animator tile);

@@ -95,7 +95,7 @@ public sealed class PageView
                     Rank = tile.Rotation,
                     Accent = tile.Color,
                     Scale = tile.FontSize,
-                    Resource = tile.Context,
+                    Resource = tile.FontEntry,
                     Label = tile.Label
                 };
                 this.pages[num] = item;
@@ -165,7 +165,7 @@ public sealed class PageView
             // resets the background to the default settings.
             this.Outline.MouseLeftButtonUp += delegate (object sender, MouseButtonEventArgs b) {
                 this.host.CancelPending();
-                this.host.ResetText(((Border) sender).Tag as PageView);
+                this.host.RestoreSnapshot(((Border) sender).Tag as PageView);
                 CloudEditorPage.Instance.ApplyBackground(BackgroundSettings.Default);
             };
             CloudEditorPage.Instance.AddElement(this.Outline);
@@ -385,7 +385,7 @@ public sealed class PageView
         Color fromArgb = Color.FromArgb((byte) this.host.GetBackgroundOpacity(), this.Tint.Red, this.Tint.Green, this.Tint.Blue);
         this.host.CommitBackgroundColor((VisualKit.ArgbColor) fromArgb);
         this.host.GetCanvas().Background = new SolidColorBrush((Color) this.host.GetBackgroundColor());
-        this.host.SetImageSource(this.Palette);
+        this.host.SetPalette(this.Palette);
         this.host.ApplyAngle(this.Rotation, false);
         this.host.ResetAngleType(this.Orientation);
         if (this.FontGroup != null)
@@ -406,7 +406,7 @@ public sealed class PageView
                 Text = page.Title,
                 Color = page.Accent,
                 FontSize = (int) page.Scale,
-                Context = page.Resource,
+                FontEntry = page.Resource,
                 Location = null,
                 SavedLocation = nullable,
                 Index = num + 1,

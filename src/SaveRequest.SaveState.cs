@@ -2,7 +2,7 @@ public sealed partial class SaveRequest
 {
     /// <summary>
     /// Upload state of a save request: NOT_ATTEMPTED when it is registered, Uploading while it is
-    /// sent, then SUCCESS or one of the errors. ModeConverter (WebParams.cs) reads and writes it.
+    /// sent, then SUCCESS or one of the errors. SaveStateConverter (WebParams.cs) reads and writes it.
     /// </summary>
     public enum SaveState
     {

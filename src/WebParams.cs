@@ -42,9 +42,9 @@ public sealed class KindConverter : ObservableChoice<TextKind>.IChoiceConverter
         }
     }
 }
-public sealed class ModeConverter : ObservableChoice<SaveRequest.SaveState>.IChoiceConverter
+public sealed class SaveStateConverter : ObservableChoice<SaveRequest.SaveState>.IChoiceConverter
 {
-    public ModeConverter() { }
+    public SaveStateConverter() { }
     public bool TryParse(string str, out SaveRequest.SaveState ret)
     {
         str = str.Replace(" ", string.Empty);

@@ -52,7 +52,7 @@ namespace Galtevik
 
         /// <summary>
         /// The function name is handed to the engine as given; nothing is checked here, so empty or
-        /// duplicate names reach AddUrl as they are.
+        /// duplicate names reach AddScriptCallback as they are.
         /// </summary>
         [ScriptableMember]
         public void RegisterCallback(string function)
@@ -61,7 +61,7 @@ namespace Galtevik
             {
                 return;
             }
-            UI.AddUrl(function);
+            UI.AddScriptCallback(function);
         }
 #endregion
 

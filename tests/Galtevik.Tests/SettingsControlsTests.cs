@@ -28,7 +28,7 @@ public class SettingsControlsTests
         System.Windows.Deployment.Current.Dispatcher.Run();
         Assert.Equal("moss:9", document.FrequencyModifier.GetValue());
         Assert.Equal("moss:9", box.Text);
-        document.ResetFlag(false);
+        document.ResetOptions(false);
         System.Windows.Deployment.Current.Dispatcher.Run();
         Assert.Equal(string.Empty, box.Text);
         Assert.Equal(string.Empty, document.FrequencyModifier.GetValue());

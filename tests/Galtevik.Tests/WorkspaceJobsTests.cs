@@ -207,7 +207,7 @@ public class WorkspaceJobsTests : IDisposable
     public void PreviewCardLayoutHasTheSizeItAsksFor()
     {
         var d = Cloud();
-        d.GetScaleMode(new Triple<int, int, int>(800, 500, 96));
+        d.ApplySizeSpec(new Triple<int, int, int>(800, 500, 96));
         var card = d.CreateLayout(new Pair2<int, int>(60, 60), false, AngleSetting.None, d.GetTint(), false, false).GetFirst();
         Assert.Equal((60, 60, 3600), (card.Offset, card.Count, card.Items.Length));
     }
@@ -308,10 +308,10 @@ public class WorkspaceJobsTests : IDisposable
         var d = Cloud();
         int background = d.GetTint().ToArgbInt(), theme = d.GetPalette().colors[0].ToColor().ToArgbInt();
         int Share(int colour) => d.RenderPixels(700, 700, true).Items.Count(p => p == colour);
-        d.SetMode(true);
+        d.SetColorInvert(true);
         Assert.All(d.GetTiles(), a => Assert.Equal(background, a.Color.ToArgbInt()));
         Assert.True(Share(theme) > 700 * 700 / 2);
-        d.SetMode(false);
+        d.SetColorInvert(false);
         Assert.DoesNotContain(d.GetTiles(), a => a.Color.ToArgbInt() == background);
         Assert.True(Share(background) > 700 * 700 / 2);
     }
@@ -352,7 +352,7 @@ public class WorkspaceJobsTests : IDisposable
         {
             var group = EntryRegistry.GetInstance().FindSingleGroup(name);
             Assert.True(Run(done => d.Respin(CloudWorkspace.RespinMode.Font, new CloudWorkspace.GenerationRequest { FontGroup = group }, done, FilterFlag.Font)));
-            Assert.All(d.GetTiles(), a => Assert.Equal(name, a.Context.GetName()));
+            Assert.All(d.GetTiles(), a => Assert.Equal(name, a.FontEntry.GetName()));
         }
     }
 
@@ -427,7 +427,7 @@ public class WorkspaceJobsTests : IDisposable
     {
         Cloud();
         var d = new CloudWorkspace(new Grid(), new CloudSize("1:1", 700, 700), 2);
-        d.SetImageSource(new ColorPalette("Saved", PaletteStore.PaletteKind.Mixed, 0xFF102030, 0xFFFF8000));
+        d.SetPalette(new ColorPalette("Saved", PaletteStore.PaletteKind.Mixed, 0xFF102030, 0xFFFF8000));
         Assert.Throws<NullReferenceException>(() => new PageView(d));
         Assert.NotNull(Application.GetResourceStream(Saved(d.GetPage()), new Uri(StringTable.Get(-1127018559), UriKind.Relative)));
     }

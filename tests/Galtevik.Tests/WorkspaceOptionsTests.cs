@@ -53,11 +53,11 @@ public class WorkspaceOptionsTests
         document.Numbers.Commit();
         document.Emphasis.SetValue(150);
         document.FrequencyModifier.SetValue("fern");
-        document.ResetFlag(false);
+        document.ResetOptions(false);
         Assert.Equal(120, document.Emphasis.GetValue());
         Assert.True(document.Numbers.GetValue());
         Assert.Equal(string.Empty, document.FrequencyModifier.GetValue());
-        document.ResetFlag(true);
+        document.ResetOptions(true);
         Assert.Equal(100, document.Emphasis.GetValue());
         Assert.False(document.Numbers.GetValue());
     }
