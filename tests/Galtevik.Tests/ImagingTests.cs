@@ -37,7 +37,7 @@ public class ImagingTests
         Assert.Equal(36, System.Array.FindAll(pixels, p => p != 0).Length);
     }
 
-    // The copy panel's stacks (CloudEditorPage.Canvas.cs:432-461) hold one thumbnail turned four ways.
+    // The copy panel's stacks (CloudEditorPage.Canvas.cs:434-462) hold one thumbnail turned four ways.
     [Fact]
     public void ThumbnailStackStaysVisibleAndShowsOneTurnAtATimeFromTheProgressGiven()
     {

@@ -202,7 +202,7 @@ public class WorkspaceJobsTests : IDisposable
         Assert.Equal(d.RenderPixels(612, 792, true).Items.SelectMany(p => new[] { (byte)(p >> 16), (byte)(p >> 8), (byte)p }), rgb.ToArray());
     }
 
-    // The preview card copies 60 x 60 pixels (CloudEditorPage.ToolbarHandlers.cs:888-889) from a wide cloud.
+    // The preview card copies 60 x 60 pixels (CloudEditorPage.ToolbarHandlers.cs:893-894) from a wide cloud.
     [Fact]
     public void PreviewCardLayoutHasTheSizeItAsksFor()
     {
