@@ -1,17 +1,6 @@
 using System;
-using System.IO;
-using System.Xml;
-using System.Linq;
 using System.Windows;
-using System.Windows.Ink;
-using System.Windows.Media;
-using System.Collections.Generic;
-using System.Globalization;
 using System.Windows.Controls;
-using System.Windows.Media.Effects;
-using System.Windows.Shapes;
-using System.Windows.Browser;
-using Path = System.Windows.Shapes.Path;
 
 public sealed partial class ColorPalette
 {
