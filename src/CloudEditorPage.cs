@@ -44,12 +44,12 @@ public sealed partial class CloudEditorPage : IEditorPage {
     private TextBlock hintText;
     private Button openButton;
     private Button showHistoryButton;
-    private Button undoButton2;
-    private Button redoButton2;
-    private Button zoomInButton;
-    private Button zoomOutButton;
-    private Button resetButton;
-    private Button rotateButton;
+    private Button fontLockButton;
+    private Button changeShapeButton;
+    private Button respinThemeButton;
+    private Button themeLockButton;
+    private Button respinOrientationButton;
+    private Button orientationLockButton;
     private Button horizontalButton;
     private Button verticalButton;
     private Button orthogonalButton;
